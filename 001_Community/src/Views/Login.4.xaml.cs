@@ -1,0 +1,74 @@
+using System;
+using System.Runtime.CompilerServices;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Community.CommonClasses;
+
+namespace Community.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Login : ContentPage
+    {
+        /// <summary>
+        /// Runs each time a row cell comes into view; on platforms other than iOS it clears the
+        /// list's selection, so a tapped row does not stay highlighted.
+        /// </summary>
+        [Obsolete]
+        private void Cell_Appearing(object sender, EventArgs e)
+        {
+            if (Device.RuntimePlatform == Device.iOS)
+            {
+
+            }
+            else
+            {
+                // The cast gives null if lstDplist is not a ListView, and the next line would then
+                // throw.
+                ListView lv = (lstDplist as ListView);
+                lv.SelectedItem = null;
+            }
+        }
+
+        /// <summary>
+        /// Builds one row of the list: the display name on the left and the customer-care number on
+        /// the right.
+        /// </summary>
+        private ViewCell CreateDplistCell()
+        {
+            Grid grid = new Grid
+            {
+                VerticalOptions = LayoutOptions.Center,
+                Margin = new Thickness(0, 0, 0, 5)
+            };
+            grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            // Star widths of 6.5 and 3.5 split the row 65/35 between the name and the number.
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(6.5, GridUnitType.Star) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(3.5, GridUnitType.Star) });
+
+            StackLayout nameLayout = new StackLayout
+            {
+                Orientation = StackOrientation.Vertical,
+                Margin = new Thickness(5, 2, 2, 5),
+                VerticalOptions = LayoutOptions.Center,
+                Spacing = 0
+            };
+            Label nameLabel = new Label();
+            nameLabel.SetBinding(Label.TextProperty, "dispname");
+            // A dynamic resource picks up later changes to the ListViewContentSubTitle style
+            // without rebuilding the cell.
+            nameLabel.SetDynamicResource(VisualElement.StyleProperty, "ListViewContentSubTitle");
+            nameLayout.Children.Add(nameLabel);
+            grid.Children.Add(nameLayout, 0, 0);
+
+            Label careLabel = new Label();
+            careLabel.SetBinding(Label.TextProperty, "custcareno");
+            careLabel.SetDynamicResource(VisualElement.StyleProperty, "ListViewContentSubTitle");
+            grid.Children.Add(careLabel, 1, 0);
+
+            ViewCell cell = new ViewCell { View = grid };
+            cell.Appearing += Cell_Appearing;
+            return cell;
+        }
+    }
+}

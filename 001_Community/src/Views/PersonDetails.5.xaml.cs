@@ -1,0 +1,13 @@
+using Community.Renderers;
+using Community.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Community.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PersonDetails : ContentPage
+    {
+        
+    }
+}

@@ -1,0 +1,12 @@
+using Community.Resources;
+using Community.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Community.Views.Shopping
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CustomerOrders : ContentPage
+    {
+    }
+}

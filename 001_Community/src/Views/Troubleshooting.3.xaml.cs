@@ -1,0 +1,14 @@
+using Community.Services;
+using Community.ViewModels;
+using Community.Helpers;
+using Community.Models;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Community.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Troubleshooting : ContentPage
+    {
+    }
+}
