@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using Newtonsoft.Json;
 using Community.AppResources;
-using Firebase.Iid;
 using Plugin.Media.Abstractions;
 using Plugin.Media;
 using System.IO;

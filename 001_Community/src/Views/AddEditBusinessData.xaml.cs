@@ -1,6 +1,5 @@
 using Community.Controls;
 using Community.Models;
-using Community.ViewModels;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -9,7 +8,6 @@ using System.Linq;
 using System.Net.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Community.ViewModels.AddEditBlogsViewModel;
 namespace Community.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]

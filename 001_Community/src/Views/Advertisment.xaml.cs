@@ -5,8 +5,6 @@ using Xamarin.Forms.Xaml;
 using Xamarin.CommunityToolkit;
 using Community.AppResources;
 using Community.Controls;
-using Community.CustomRenders;
-using Community.Behaviors;
 using Community.Models;
 using System.Net.Http;
 using System.IO;

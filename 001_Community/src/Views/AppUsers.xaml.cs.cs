@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Community.Classes;
 using Community.Controls;
 using Newtonsoft.Json;
 using Community.Models;

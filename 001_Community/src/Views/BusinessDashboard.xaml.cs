@@ -5,7 +5,6 @@
 	using Xamarin.CommunityToolkit.Extensions;
 	using Xamarin.Essentials;
 	using Xamarin.Forms;
-	using static Community.Views.MemberDetails;
 	namespace Community.Views
 	{
 		public partial class BusinessDashboard : ContentPage

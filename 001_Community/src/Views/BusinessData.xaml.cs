@@ -1,6 +1,6 @@
 using System.Linq;
 using Xamarin.Forms;
-using Community.Model;
+using Community.Models;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Net.Http;

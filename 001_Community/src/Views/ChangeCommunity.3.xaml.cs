@@ -1,7 +1,6 @@
 using Community.Helpers;
 using Community.Models;
 using Community.Services;
-using Community.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

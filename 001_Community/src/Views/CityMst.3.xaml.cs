@@ -2,16 +2,12 @@
 #pragma warning disable CA1416 // Validate platform compatibility
 using System.Collections.Generic;
 using System.Net.Http;
-using Community.AppClasses;
-using Community.CSClasses;
-using Community.ViewModels;
 using Newtonsoft.Json;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using ZXing.Common;
 using ZXing.Net.Mobile.Forms;
-using static Community.CSClasses.Class_Generic;
 namespace Community.Views
 {
     public partial class CityMst : ContentPage

@@ -1,8 +1,6 @@
 using Community.AppResources;
 using Community.Controls;
-using Community.CustomRenders;
 using Community.Models;
-using Community.Models.Groups;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using Community.AppResources;
-using Community.Menu;
-using Community.Model;
+using Community.Models;
 using Newtonsoft.Json;
 using Plugin.FirebasePushNotification;
 using Plugin.Screenshot;

@@ -14,7 +14,6 @@ using Xamarin.CommunityToolkit.Extensions;
 using Plugin.Screenshot;
 using Community.Controls;
 using ZXing.Net.Mobile.Forms;
-using Community.CommModels;
 using Community.Models;
 using ZXing;
 

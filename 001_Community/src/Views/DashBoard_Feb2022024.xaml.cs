@@ -1,7 +1,5 @@
 using Community.AppResources;
 using Community.Models;
-using Community.Rendering;
-using Community.Service;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using Community.AppResources;
-using Community.Class;
-using Community.Model;
+using Community.Models;
 using Plugin.Media;
 using System;
 using System.Collections.Generic;

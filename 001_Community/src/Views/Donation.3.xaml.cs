@@ -1,7 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Community.CustomRenderes;
-using Community.PageModels;
 using System.Net.Http;
 using Community.Models;
 

@@ -1,7 +1,5 @@
 using Community.AppResources;
 using Community.Controls;
-using Community.CSClass;
-using Community.XFClass;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -3,14 +3,9 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Community.Class;
 using Community.Views.Launchers;
-using Community.CustomClass;
-using Community.CustomControls;
 using Community.AppResources;
-using Community.RequestModel;
 using Xamarin.Essentials;
-using Community.Resources;
 
 namespace Community.Views
 {

@@ -2,7 +2,6 @@ using Community.AppResources;
 using Community.Controls;
 using Community.Helpers;
 using Community.Models;
-using Community.ViewModels;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

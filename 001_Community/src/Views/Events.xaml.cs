@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Linq;
-using Community.Views.AdminView;
 using Xamarin.Forms;
 
 using Xamarin.Forms.Xaml;

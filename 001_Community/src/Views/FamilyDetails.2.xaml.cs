@@ -1,11 +1,6 @@
 using Community.AppResources;
-using Community.BuildConfig;
 using Community.Models;
 using Community.Services;
-using Community.ViewModels;
-using Community.Views.Settings;
-using Community.Views.Transactions;
-using Firebase.Crashlytics;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

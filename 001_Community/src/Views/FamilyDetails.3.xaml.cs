@@ -1,6 +1,5 @@
 using Community.Models;
 using Community.Services;
-using Community.ViewModels;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

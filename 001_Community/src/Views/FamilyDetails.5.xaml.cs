@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Community.Models;
-using Community.ViewModels;
 using Community.Controls;
 using Community.Helpers;
 using System.Net.Http;

@@ -1,23 +1,13 @@
-using Community.ViewModels;
-using Community.DB;
 using Community.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Essentials;
 using Community.Models;
-using Community.Validation_Utility;
-using Community.CustomRenders;
 using Community.Controls;
 
 using System.Web;
 using System.Security.Cryptography;
 
-using Message = Community.Models.Message;
-using Message_Code.Services;
-using Message_Code.Model;
-using static Community.App;
-using Community.PopUp_Views;
-using Community.Views.Transaction;
 
 using Community.AppResources;
 using ZXing.QrCode.Internal;

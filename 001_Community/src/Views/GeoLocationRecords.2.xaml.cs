@@ -1,9 +1,7 @@
 using System;
 using System.ComponentModel;
-using Community.APIServices;
 using Community.Controls;
-using Community.Model;
-using Community.ViewModels;
+using Community.Models;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;

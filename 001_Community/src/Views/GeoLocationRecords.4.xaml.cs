@@ -1,8 +1,4 @@
-using Community.ApiStructures;
-using Community.CLAdmin;
 using Community.Models;
-using Community.PageModels;
-using Community.Resources;
 using Plugin.FirebasePushNotification;
 using Plugin.Media;
 using Plugin.Media.Abstractions;

@@ -1,5 +1,4 @@
 using Community.AppResources;
-using Community.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

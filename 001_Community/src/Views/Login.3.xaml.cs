@@ -3,14 +3,11 @@ using Xamarin.Forms.Xaml;
 using CountryPicker = Community.Controls.CustomPicker;
 using System.Net.Http;
 using Community.AppResources;
-using Firebase.Iid;
 using Plugin.FirebasePushNotification;
 using Community.Services;
-using static Community.CommonData;
 using Community.Models;
 using Xamarin.Essentials;
 using Newtonsoft.Json;
-using Firebase.Auth;
 using Firebase.Database;
 
 namespace Community.Views

@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Community.CommonClasses;
 
 namespace Community.Views
 {

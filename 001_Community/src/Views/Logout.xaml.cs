@@ -2,7 +2,6 @@ using System;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Community.CommonClasses;
 
 namespace Community.Views
 {

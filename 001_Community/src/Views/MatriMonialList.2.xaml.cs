@@ -1,7 +1,5 @@
 using Community.Controls;
-using Community.CustomClasses;
 using Community.Models;
-using Community.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,11 +4,9 @@ using Community.Controls;
 using Community.Models;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
-using Community.CustomRenders;
 using Plugin.FirebasePushNotification;
 using System.Net.Http;
 using Community.AppResources;
-using Community.ViewModels;
 using Xamarin.Essentials;
 using Newtonsoft.Json;
 namespace Community.Views

@@ -2,9 +2,7 @@ using ZXing;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using Community.Models;
-using Community.CustomRenderer;
 using Community.AppResources;
-using Community.ViewModels;
 using Xamarin.Forms.Xaml;
 
 namespace Community.Views

@@ -1,6 +1,4 @@
-using Community.Data;
 using Community.Helpers;
-using Community.Interface;
 using Community.Models;
 using Community.Views.USERCONTROL;
 using Newtonsoft.Json;

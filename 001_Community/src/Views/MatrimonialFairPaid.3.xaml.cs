@@ -1,12 +1,8 @@
 using Community.Models;
-using Community.ViewModels;
 using Xamarin.Forms;
 using Xamarin.CommunityToolkit.Extensions;
-using Community.Validations;
 using Community.Helpers;
 using Community.Services;
-using Community.CustomExceptions;
-using Community.Converter;
 
 namespace Community.Views
 {

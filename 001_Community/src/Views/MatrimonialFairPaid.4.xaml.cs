@@ -1,15 +1,11 @@
 using Community.Helpers;
 using Community.Models;
-using Community.Res;
-using Community.ViewModels;
 using System;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Community.Helpers.Helper;
-using static Community.Helpers.Models;
 
 namespace Community.Views
 {

@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Plugin.Media.Abstractions;
 using Community.Models;
 using Community.Views;
-using Community.Classes;
 
 using System;
 using System.Net.Http;

@@ -6,7 +6,6 @@ using System.Net.Http;
 using Newtonsoft.Json;
 using Community.Models;
 using Community.AppResources;
-using Community.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -6,14 +6,10 @@ using System.Runtime.CompilerServices;
 using System.ComponentModel;
 using Community.Views;
 using Community.Models;
-using Community.ViewModels;
 using Community.Controls;
 using Xamarin.Essentials;
 using System.Resources;
-using Community.Resources;
-using Community.Services.User;
 using Community.Services;
-using Community.Services.Enquiry;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 

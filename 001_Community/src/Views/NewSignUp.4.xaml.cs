@@ -1,7 +1,5 @@
 using Community.Controls;
 using Community.Models;
-using Community.Repositories;
-using Community.ViewModels;
 using Plugin.FirebasePushNotification;
 using Plugin.Screenshot;
 using Xamarin.Forms;

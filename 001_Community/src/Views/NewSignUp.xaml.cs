@@ -1,6 +1,4 @@
-using Community.Api_interface;
 using Community.Models;
-using Community.Validators;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net.Http;
-using Community.ViewModels;
 
 using Newtonsoft.Json;
 using Community.AppResources;

@@ -1,22 +1,14 @@
-using Community.Models.Base_Model;
 using Community.Models;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Community.Controls;
-using MonkeyCache.FileStore;
-using Community.Devices;
-using Community.g;
 using Xamarin.Essentials;
 using System.Collections.Generic;
-using static Community.Models.Constant;
 using System.Net.Http;
-using Community.Models.Responses;
-using Community.Models.Requests;
 using Newtonsoft.Json;
 using ZXing.Net.Mobile.Forms;
 using ZXing;
-using Community.ViewModels;
 
 namespace Community.Views
 {

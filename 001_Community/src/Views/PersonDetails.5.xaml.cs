@@ -1,5 +1,3 @@
-using Community.Renderers;
-using Community.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -4,11 +4,9 @@ using Xamarin.Forms.Xaml;
 using Community.Views;
 using Community.Services;
 using Community.Models;
-using Firebase.Auth;
 using System.Resources;
 using Community.AppResources;
 using Community.Controls;
-using Community.CustomRenderer;
 
 namespace Community.Views
 {

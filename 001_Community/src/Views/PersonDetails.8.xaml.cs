@@ -1,6 +1,5 @@
 using System;
 using Community.Models;
-using Community.ViewModels.Members;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,5 +1,3 @@
-using Community.AppModels;
-using Community.ViewModels.CommunityFundViewModel;
 using Community.Views.Shopping;
 using Newtonsoft.Json;
 using System;

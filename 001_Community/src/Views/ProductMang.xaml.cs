@@ -1,8 +1,6 @@
 using Community.AppResources;
 using Community.Controls;
 using Community.Helpers;
-using Community.POSClass;
-using Community.ViewModel;
 using Newtonsoft.Json;
 using Plugin.Media;
 using System;

@@ -2,9 +2,7 @@
 using Community.AppResources;
 using Community.Controls;
 using Community.Helpers;
-using Community.Model;
-using Community.Service;
-using Community.ViewModel;
+using Community.Models;
 using Firebase.Database;
 using Newtonsoft.Json;
 using System;

@@ -1,5 +1,4 @@
 using Community.Models;
-using Community.ViewModels;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

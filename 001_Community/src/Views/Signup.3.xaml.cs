@@ -2,7 +2,6 @@ using Community.AppResources;
 using Community.Helpers;
 using Community.Models;
 using Community.Controls;
-using Community.Controls.Messages;
 using System.Net.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

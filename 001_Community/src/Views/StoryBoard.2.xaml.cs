@@ -1,10 +1,7 @@
 using Community.AppResources;
 using Community.Controls;
-using Community.CoreClasses;
 using Community.Helpers;
 using Community.Models;
-using Community.Repositories;
-using Community.Web;
 using Newtonsoft.Json.Linq;
 using Plugin.Media;
 using Plugin.Media.Abstractions;

@@ -1,5 +1,4 @@
 using Community.Controls;
-using Community.Interface;
 using Newtonsoft.Json;
 using Plugin.Media.Abstractions;
 using Plugin.Screenshot;
@@ -11,7 +10,6 @@ using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static Community.Views.DashBoard;
-using static Community.Views.eVidyalayainfo;
 
 namespace Community.Views
 {

@@ -8,7 +8,6 @@ using System.Net.Http;
 using System.Collections.ObjectModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Community.Models.Matrimonial;
 
 namespace Community.Views
 {

@@ -1,12 +1,7 @@
 using Community.AppResources;
 using Community.Controls;
-using Community.CustomRenders;
-using Community.ViewModels;
-using JalteVan.Models;
-using JalteVan.Utility;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Color = Community.Themes.Color;
 
 namespace Community.Views
 {

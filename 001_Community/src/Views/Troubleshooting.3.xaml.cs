@@ -1,5 +1,4 @@
 using Community.Services;
-using Community.ViewModels;
 using Community.Helpers;
 using Community.Models;
 using Xamarin.Forms;

@@ -1,8 +1,6 @@
 using Community.AppResources;
 using Community.Controls;
 using Community.Models;
-using Community.ViewModels;
-using Community.CustomRender;
 using System;
 using System.Diagnostics;
 using Xamarin.Forms;

@@ -11,8 +11,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using ZXing;
 
-using Community.CustomClass;
-using Community.CustomControls;
 using static ZXing.QrCode.Internal.Mode;
 using Plugin.Media;
 using Image = Xamarin.Forms.Image;

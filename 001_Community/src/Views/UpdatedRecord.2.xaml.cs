@@ -1,6 +1,5 @@
-using AndroidNetwork;
 using Community.Controls;
-using Community.Model;
+using Community.Models;
 using Community.Services;
 using Plugin.Media;
 using Plugin.Media.Abstractions;

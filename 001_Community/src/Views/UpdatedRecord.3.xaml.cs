@@ -1,15 +1,9 @@
 using System.Net.Http;
 using System.Net.NetworkInformation;
 using Community.Controls;
-using Community.CustomControls;
-using Community.Enum;
 using Community.Helpers;
-using Community.Model;
-using Community.Resources;
-using Community.Resources.Layout;
+using Community.Models;
 using Community.Services;
-using Community.Views.Popup_Views;
-using Community.Views.Report_View;
 using Newtonsoft.Json;
 using Plugin.FirebasePushNotification;
 using Xamarin.Essentials;

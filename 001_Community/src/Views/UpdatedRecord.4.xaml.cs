@@ -2,8 +2,6 @@ using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using System.Net.Http;
-using WebAPI_DataModel.App;
-using WebAPI_DataModel;
 using Community.Views;
 
 namespace Community.Views

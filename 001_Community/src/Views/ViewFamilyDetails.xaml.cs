@@ -1,5 +1,4 @@
 using Community.AppResources;
-using Community.Class;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net.Http;
-using Community.Common;
 using Community.Controls;
 using Newtonsoft.Json;
 using Xamarin.Forms;

@@ -1,5 +1,3 @@
-using Community.Helper;
-using Community.ViewModels;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

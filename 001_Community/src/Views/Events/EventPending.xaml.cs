@@ -1,6 +1,5 @@
 using Community.AppResources;
-using Community.DBService;
-using Community.Model;
+using Community.Models;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

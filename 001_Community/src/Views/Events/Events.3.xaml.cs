@@ -1,14 +1,5 @@
-using Community.CreateTables;
-using Community.Converters;
-using Community.Interfaces;
 using Community.Models;
 using Community.Services;
-using Community.Services.Services;
-using Community.ViewModels.AddEventViewModel;
-using Community.Views.Anouncements;
-using Community.Views.Discussions;
-using Community.Views.FormPage;
-using Community.Views.TestScroll;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

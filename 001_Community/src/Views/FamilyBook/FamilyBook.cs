@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net.Http;
 using Community.AppResources;
 using Community.Models;
-using Community.ViewModels;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
 using xCommunity        = Community.AppResources.Resources;
 using xModels           = Community.Models;
-using xVMs              = Community.ViewModels;
 using System.Globalization;
 using System.Threading;
 using Xamarin.Essentials;

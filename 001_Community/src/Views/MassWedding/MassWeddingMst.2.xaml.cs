@@ -1,8 +1,6 @@
 using Community.AppResources;
 using Community.Controls;
 using Community.Models;
-using Community.SQLite;
-using Community.SQLite.Services.MassWedding;
 using System;
 using System.Data;
 using System.Globalization;

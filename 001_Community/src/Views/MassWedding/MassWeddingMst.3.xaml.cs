@@ -1,5 +1,4 @@
-using Community.CSS;
-using Community.Model;
+using Community.Models;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,4 +1,3 @@
-using Community.Models.MassWed;
 
 using System;
 using System.Collections.Generic;

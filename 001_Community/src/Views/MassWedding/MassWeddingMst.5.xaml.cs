@@ -1,6 +1,5 @@
 using Community.AppResources;
 using Community.Models;
-using Community.VModels;
 using System;
 using System.Linq;
 using Xamarin.Essentials;

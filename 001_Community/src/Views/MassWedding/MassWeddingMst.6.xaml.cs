@@ -1,10 +1,6 @@
 using Community.AppResources;
-using Community.CustomTools;
 using Community.Helpers;
 using Community.Models;
-using Community.Services.DataServices.MassWedding;
-using Community.Services.RestService.WebServices.MassWedding;
-using Community.ViewModels.MassWedding;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;

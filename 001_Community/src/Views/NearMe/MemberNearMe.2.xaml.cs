@@ -1,8 +1,7 @@
 using System;
 using System.Linq;
 using Xamarin.Forms;
-using Community.Service;
-using Community.Model;
+using Community.Models;
 using Community.AppResources;
 using Community.Controls;
 using Xamarin.Forms.Maps;

@@ -1,9 +1,6 @@
 using Community.AppResources;
 using Community.Models;
 using Community.Services;
-using Community.ViewModels;
-using Community.ViewModels.NearMe;
-using Community.Views.MatchProfiles;
 using Plugin.FirebasePushNotification;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

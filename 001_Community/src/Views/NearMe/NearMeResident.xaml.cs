@@ -1,7 +1,5 @@
 using Community.AppResources;
 using Community.Services;
-using Community.TargetViews;
-using Community.ViewModels.NearMe;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,4 @@
-using Community.Controllers;
-using Community.CustomPopups;
-using Community.CustomRenderer;
-using Community.DependencyInterfaces;
-using Community.Model;
+using Community.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,9 +13,7 @@ using ZXing;
 using ZXing.Common;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json.Linq;
-using static Community.CommonStaticClass;
 using Xamarin.CommunityToolkit.ObjectModel;
-using Community.PageModels.Shopping;
 
 namespace Community.Views.Shopping
 {

@@ -1,4 +1,3 @@
-using Community.CommunityClass;
 using Community.Controls;
 using System;
 using System.Collections.Generic;
@@ -7,7 +6,6 @@ using System.Net.Http;
 using Xamarin.Forms.Xaml;
 using Plugin.Screenshot;
 using Xamarin.Essentials;
-using Firebase.Storage;
 using Plugin.Media.Abstractions;
 using Plugin.Media;
 using Xamarin.Forms.Maps;

@@ -1,8 +1,6 @@
 using Xamarin.Forms;
 using Community.Models;
-using Community.ViewModels;
 using Community.Services;
-using Community.CustomRender;
 using SwipeView = Xamarin.Forms.SwipeView;
 
 namespace Community.Views.Shopping

@@ -1,12 +1,8 @@
 using Community.Controls;
-using Community.CustomModels;
 using Community.Models;
-using Community.Resources;
-using Community.ViewModels;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using static Community.CustomModels.ShoppingModels;
 
 namespace Community.Views.Shopping
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Community.CustomControl;
-using Firebase.Auth;
 using Community.Models;
 
 namespace Community.Views.Shopping

@@ -4,7 +4,6 @@ using ZXing.Net.Mobile.Forms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Community.Models;
-using Community.CustomControl;
 
 namespace Community.Views.Shopping
 {

@@ -1,5 +1,3 @@
-using Community.Resources;
-using Community.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,5 +1,4 @@
-using Community.Model;
-using Community.ViewModel;
+using Community.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

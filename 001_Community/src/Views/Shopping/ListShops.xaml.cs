@@ -1,4 +1,3 @@
-using Community.ViewModels;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
 using System;
-using Community.ViewModels.Shopping;
-using Community.Models.LittleEcommerce;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Collections.Generic;

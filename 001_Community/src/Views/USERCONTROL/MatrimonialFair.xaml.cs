@@ -1,4 +1,3 @@
-using Community.Data;
 using Community.Models;
 using System;
 using System.Text;
@@ -8,8 +7,6 @@ using ZXing;
 using ZXing.Net.Mobile.Forms;
 using Community.Helpers;
 using System.Threading.Tasks;
-using Community.Interface;
-using Community.ViewModels;
 using Plugin.FirebasePushNotification;
 using Newtonsoft.Json;
 using System.Net.Http;
