@@ -10,7 +10,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace Community.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AddEditBusinessData : ContentPage
     {
         ObservableCollection<ClassCityMst> PickerDatas_City;

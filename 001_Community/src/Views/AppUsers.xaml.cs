@@ -5,14 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Community.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AppUsers : ContentPage
     {
-        public AppUsers()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds one list row in code; returns object so it can serve as a DataTemplate factory.
         /// Every row wires the same page handlers, so handlers must tell rows apart by the swiped

@@ -9,7 +9,6 @@ using Community.Models;
 
 namespace Community.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AppUsers : ContentPage
     {
         /// <summary>
@@ -240,71 +239,6 @@ namespace Community.Views
             root.Children.Add(overlay);
 
             Content = root;
-        }
-
-        private void SearchinListView_TextChanged(object sender, TextChangedEventArgs e) // Search on Modellist
-        {
-            // Empty or whitespace text restores the full list; otherwise matching is
-            // case-insensitive by upper-casing both sides, so a null membername would throw.
-            if (string.IsNullOrWhiteSpace(e.NewTextValue))
-                ListDetail.ItemsSource = sideBarlist;
-            else
-                ListDetail.ItemsSource = sideBarlist.Where(i => i.membername.ToUpper().Contains(e.NewTextValue.ToUpper()));
-        }
-
-        void ListDetail_ItemSelected(object sender, SelectedItemChangedEventArgs e)
-        {
-
-        }
-
-        private async void BtnSave_Clicked(object sender, EventArgs e)
-        {
-            // Saving needs a picked user type; its id, user id, employee code and passcode are
-            // sent together with the displayed name.
-            if (usertype.SelectedItem == null )
-            {
-                await DisplayAlert("Error", "Title cannot be empty.", "Ok");
-                return;
-            }
-
-            var type = usertype.SelectedItem as ModelUserType;
-
-            var UploadPara = new AppUserUpload();
-            UploadPara.membername = membername.Text;
-            UploadPara.employeecode = type.employeecode;
-            UploadPara.passcode = type.passcode;
-            UploadPara.userid = type.userid;
-            UploadPara.TenantCode = Settings.TenantCode;
-            UploadPara.user_name = Settings.fullname;
-            UploadPara.id = type.id;
-            // Process id 3 selects the server operation for this upload.
-            UploadPara.processid = 3;
-
-            Thread.Sleep(500);
-
-            var response =await AppUsersData.AppUserUpload(UploadPara);
-
-            // Response code 1 counts as success; the overlay closes first, then other pages are
-            // notified before the confirmation alert.
-            if (response.ResponseCode == 1)
-            {
-                BtnClose_Clicked(sender, e);
-                MessagingCenter.Send<AppUsers>(this, "Hi");
-                await DisplayAlert("Member Profile", "You have successfully updated a member profile.", "Ok");
-
-            }
-            else
-            {
-                // Any other code shows the server's own message and leaves the overlay open so the
-                // choice can be retried.
-                await DisplayAlert("Member Profile", response.ResponseMessage, "Ok");
-                return;
-            }
-        }
-
-        private void BtnClose_Clicked(object sender, EventArgs e)
-        { 
-            AddEdit_Data.IsVisible = false;
         }
     }
 }

@@ -1,3 +1,4 @@
+using Community.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,14 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Community.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChangeCommunity : ContentPage
     {
-        public ChangeCommunity()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds one list row in code: a ViewCell wrapping a SwipeView whose left side holds Edit
         /// and whose right side holds Info, Notification and View New, over a two-column grid.

@@ -12,7 +12,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Community.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChangeCommunity : ContentPage
     {
         ObservableCollection<CommunityGroup> mListViewData = new ObservableCollection<CommunityGroup>();

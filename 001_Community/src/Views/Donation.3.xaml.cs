@@ -8,11 +8,6 @@ namespace Community.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Donation : ContentPage
     {
-        public Donation()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// SetDynamicResource looks up the ListViewContentSubTitle style at runtime. Changes to
         /// that resource therefore restyle labels that already exist.

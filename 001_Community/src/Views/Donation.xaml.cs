@@ -11,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Community.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Donation : ContentPage
 	{
         ObservableCollection<ClsDonation> ListViewData;

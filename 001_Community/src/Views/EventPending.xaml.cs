@@ -1,3 +1,4 @@
+using Community.Models;
 using Community.AppResources;
 using System;
 using System.Collections.Generic;

@@ -18,7 +18,6 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace Community.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class FamilyDetails : ContentPage
     {
 

@@ -19,7 +19,6 @@ using System.Linq;
 
 namespace Community.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FamilyDetails : ContentPage
     {
         /// <summary>

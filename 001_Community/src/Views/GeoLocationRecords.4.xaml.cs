@@ -13,11 +13,6 @@ namespace Community.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GeoLocationRecords : ContentPage
     {
-        public GeoLocationRecords()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds one list row: a SwipeView wrapping a bound Frame. Every binding path is resolved
         /// against the row's BindingContext, so each record type shown here must expose these

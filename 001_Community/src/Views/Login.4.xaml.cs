@@ -10,26 +10,6 @@ namespace Community.Views
     public partial class Login : ContentPage
     {
         /// <summary>
-        /// Runs each time a row cell comes into view; on platforms other than iOS it clears the
-        /// list's selection, so a tapped row does not stay highlighted.
-        /// </summary>
-        [Obsolete]
-        private void Cell_Appearing(object sender, EventArgs e)
-        {
-            if (Device.RuntimePlatform == Device.iOS)
-            {
-
-            }
-            else
-            {
-                // The cast gives null if lstDplist is not a ListView, and the next line would then
-                // throw.
-                ListView lv = (lstDplist as ListView);
-                lv.SelectedItem = null;
-            }
-        }
-
-        /// <summary>
         /// Builds one row of the list: the display name on the left and the customer-care number on
         /// the right.
         /// </summary>

@@ -16,7 +16,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Community.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Login : ContentPage
     {
         ObservableCollection<ClassCountryCode> PickerCountryCode;

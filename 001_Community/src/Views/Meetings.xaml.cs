@@ -17,7 +17,6 @@ using System.Net.Http;
 
 namespace Community.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Meetings : ContentPage
     {
         ObservableCollection<ModelMeetings> ListViewData;

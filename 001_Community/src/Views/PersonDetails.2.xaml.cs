@@ -366,19 +366,5 @@ namespace Community.Views
             }
             overlay.IsVisible = false;
         }
-        private void lblEventDate_SizeChanged(object sender, EventArgs e)
-        {
-            if (sender is Label label)
-            {
-                if (ListEventHistory.HeightRequest == -1)
-                {
-                    ListEventHistory.HeightRequest = 1;
-                }
-
-                ListView list = ListEventHistory;
-
-                list.HeightRequest += (label.Height/2);
-            }
-        }
     }
 }

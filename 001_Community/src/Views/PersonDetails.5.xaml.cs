@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Community.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PersonDetails : ContentPage
     {
         

@@ -10,7 +10,6 @@ using Community.Controls;
 
 namespace Community.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PersonDetails : ContentPage
     {       
         public PersonDetails()
@@ -31,10 +30,6 @@ namespace Community.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();            
-        }
-
-        private void Cell_Appearing(object sender, EventArgs e)
-        {
         }
 
         private ViewCell LoadPersonTemplate()

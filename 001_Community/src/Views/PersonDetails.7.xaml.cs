@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Community.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PersonDetails : ContentPage
     {
     }

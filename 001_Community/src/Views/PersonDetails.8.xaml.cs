@@ -6,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Community.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views/PersonDetails.xaml")]
     public partial class PersonDetails : ContentPage
     {
-        public PersonDetails()
-        {
-            InitializeComponent();
-        }
         /// <summary>
         /// Fades the row's view to full opacity over 1000 ms. The row only appears to fade in if
         /// its view starts below opacity 1, and nothing in this builder sets that start value.

@@ -16,7 +16,6 @@ using Community.Models;
 
 namespace Community.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Signup : ContentPage
     {
         readonly IDeviceInfo deviceInfo = DependencyService.Get<IDeviceInfo>();

@@ -10,7 +10,6 @@ namespace Community.Views
     /// <summary>
     /// Represents the StoryBoard page.
     /// </summary>
-    [XamlFilePath("Views/StoryBoard.xaml")]
     public partial class StoryBoard : ContentPage
     {
         /// <summary>

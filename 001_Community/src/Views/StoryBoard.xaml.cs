@@ -18,7 +18,7 @@ namespace Community.Views
         int mStoryID;
         ObservableCollection<storyinfo> ListViewData;
         ObservableCollection<ClsCommunityArea> ListCommunityArea;
-        ObservableCollection<Models.Matrimonial.ClsCommunityGroup> ListCommunityGroup;
+        ObservableCollection<ClsCommunityGroup> ListCommunityGroup;
         public StoryBoard(int storyid)
         {
             InitializeComponent();

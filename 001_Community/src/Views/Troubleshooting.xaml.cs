@@ -19,7 +19,6 @@ using Xamarin.CommunityToolkit.Extensions;
 
 namespace Community.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class Troubleshooting : ContentPage
 	{
 		private ObservableCollection<ModelTrouble> ListViewData;

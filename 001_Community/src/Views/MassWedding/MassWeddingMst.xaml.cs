@@ -13,7 +13,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Community.Views.MassWedding
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MassWeddingMst : ContentPage
     {
         /// <summary>

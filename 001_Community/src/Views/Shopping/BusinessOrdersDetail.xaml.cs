@@ -11,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Community.Views.Shopping
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BusinessOrdersDetail : ContentPage
     {
         /// <summary>
