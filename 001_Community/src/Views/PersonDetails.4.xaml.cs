@@ -8,6 +8,7 @@ namespace Community.Views {
     public partial class PersonDetails : global::Xamarin.Forms.ContentPage {
         
         private sealed partial class pk {
+            internal PersonDetails root;
             /// <summary>
             /// Builds one list cell per member; the binding paths below must match the item's
             /// property names exactly, or the label or image silently shows nothing.

@@ -119,7 +119,7 @@ namespace Community.Views
         /// </summary>
         private void lblEventDate_SizeChanged(object sender, EventArgs e)
         {
-            if (lblEventDate!=null)
+            if (sender is Label lblEventDate)
             {
                 // The sender is the label that was resized, so each row adjusts its own date text
                 // and not a shared one.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net.Http;
+using Community.Models;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -11,6 +12,70 @@ namespace Community.Views
 {
     public partial class PersonDetails : ContentPage
     {
+        int mPersonID = 0, mCommunityID = 0, mFamilyID = 0, mViewFor = 0;
+        string mSrchFrom = "", mMemberName = "", mNativeName = "", mResident = "", mLikingStatus = "", mCallingURL1 = "", mCallingURL2 = "";
+        bool mShowFamilyBtn, isNewLoad = true;
+        ClsPrivar mDatas;
+        ObservableCollection<ClassSamajMst> PickerCommunity;
+        ObservableCollection<ClassCityMst> PickerNative, PickerCity;
+        ObservableCollection<ModelUserType> PickerUserType;
+
+        class businessinfo
+        {
+            public string categoryname { get; set; }
+            public string businessname { get; set; }
+            public string description { get; set; }
+            public string businessaddress { get; set; }
+            public string businessarea { get; set; }
+            public string cityname { get; set; }
+            public double latitude { get; set; }
+            public double longitude { get; set; }
+        }
+        class EventHistory
+        {
+            public int presentid { get; set; }
+            public int eventid { get; set; }
+            public int noofpax { get; set; }
+            public int presents { get; set; }
+            public int absent { get; set; }
+            public DateTime updatedt { get; set; }
+            public DateTime paiddate { get; set; }
+            public DateTime eventdate { get; set; }
+            public string title { get; set; }
+            public string communityname { get; set; }
+        }
+
+        /// <summary>
+        /// personid is the member shown; from is the search origin sent as viewfrom (and kept as
+        /// favoritefrom); showfamilybtn shows the family button when the reply has no family list;
+        /// viewfor is the matrimonial candidate the profile is viewed for.
+        /// </summary>
+        public PersonDetails(int personid, string from, bool showfamilybtn = true, int viewfor = 0) : this()
+        {
+            mPersonID = personid;
+            mSrchFrom = from;
+            mShowFamilyBtn = showfamilybtn;
+            mViewFor = viewfor;
+            ListDetail.ItemTemplate = new DataTemplate(new pk { root = this }.LoadDataTemplate);
+            ListEventHistory.ItemTemplate = new DataTemplate(LoadPersonTemplate);
+            ListLogs.ItemTemplate = CreateViewerTemplate();
+            btnSettings.Clicked += (s, e) => Settings_Selection.IsVisible = true;
+            btnQRCode.Clicked += (s, e) => btnQRCode_Clicked();
+            btnFamilyTreeIcon.Clicked += (s, e) => btnFamily_Clicked();
+            btnFamilyIcon.Clicked += (s, e) => btnFamily_Clicked();
+            btnMapLocation.Clicked += (s, e) => BtnMapLocation_Clicked();
+            btnMessage.Clicked += (s, e) => SendMessage_Data.IsVisible = true;
+            btnFavorite.Clicked += (s, e) => btnFavorite_Clicked();
+            BTNLike.Clicked += (s, e) => { mLikingStatus = "LIKE"; BTNLike_Clicked(); };
+            BTNNotLike.Clicked += (s, e) => { mLikingStatus = "NOT LIKE"; BTNLike_Clicked(); };
+            MnuCall1.Clicked += (s, e) => Launcher.OpenAsync(new Uri(mCallingURL1));
+            MnuCall2.Clicked += (s, e) => Launcher.OpenAsync(new Uri(mCallingURL2));
+            var tgr = new TapGestureRecognizer();
+            tgr.Tapped += (s, e) => View_Image.IsVisible = false;
+            View_Image.GestureRecognizers.Add(tgr);
+            LoadData();
+        }
+
         /// <summary>
         /// Fills the whole profile page from one "FamilyDetails/Person" call. It only runs when
         /// InitData.fullview is set; otherwise it shows an error and leaves the page. Any exception
