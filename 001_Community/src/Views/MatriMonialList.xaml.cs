@@ -33,6 +33,7 @@ namespace Community.Views
         public MatriMonialList(string PageTitle)
         {
             InitializeComponent();
+            ListDetail.ItemTemplate = LoadDataTemplate();
             mTItle = PageTitle;
             this.Appearing += _Appring;
 
