@@ -8,6 +8,16 @@ namespace Community.Views.Shopping
 {
     public partial class CustomerOrders : ContentPage
     {
+        private Label RowCounts;
+        private ListView ListDetail;
+        private ContentView AddEdit_Data;
+        private Image Img_Close;
+        private ListView ListDetailView;
+        private Label LBLGrossAmount;
+        private Label LBLDeliveryCharges;
+        private Label LBLNetAmount;
+        private ContentView overlay;
+
         /// <summary>
         /// Builds the page in code and registers each named control so lookups by name resolve;
         /// popup and overlay start hidden.
@@ -73,7 +83,7 @@ namespace Community.Views.Shopping
             ListDetail.HasUnevenRows = true;
             ListDetail.SeparatorVisibility = SeparatorVisibility.None;
             ListDetail.SetDynamicResource(StyleProperty, "ThemeListView");
-            ListDetail.ItemTemplate = new DataTemplate(LoadOrderListTemplate);
+            ListDetail.ItemTemplate = new DataTemplate(LoadDataTemplate);
             listLayout.Children.Add(ListDetail);
             rootLayout.Children.Add(listLayout);
 
@@ -119,7 +129,7 @@ namespace Community.Views.Shopping
             ListDetailView.HasUnevenRows = true;
             ListDetailView.SeparatorVisibility = SeparatorVisibility.None;
             ListDetailView.SetDynamicResource(StyleProperty, "ThemeListView");
-            ListDetailView.ItemTemplate = new DataTemplate(LoadOrderDetailTemplate);
+            ListDetailView.ItemTemplate = new DataTemplate(new ux { root = this }.LoadDataTemplate);
             detailLayout.Children.Add(ListDetailView);
             popupGrid.Children.Add(detailLayout);
 

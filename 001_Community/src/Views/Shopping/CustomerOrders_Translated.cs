@@ -8,6 +8,7 @@ namespace Community.Views.Shopping
     {
         private sealed partial class ux
         {
+            internal CustomerOrders root;
             /// <summary>
             /// Builds one order row from code each time the list needs a template instance, so
             /// every row gets its own cell, grid and labels.
