@@ -10,6 +10,7 @@ using Community.Controls;
 
 namespace Community.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PersonDetails : ContentPage
     {       
         public PersonDetails()
