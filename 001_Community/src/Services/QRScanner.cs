@@ -156,7 +156,7 @@ namespace Community.Services
             char[] splitchar = { ':' };
             string[] arr = commandlist.Split(splitchar);
             // The scheme is compared in any letter case.
-            if (arr[0].ToUpper() == Community.Models.InitData.DataScheme.ToUpper() || arr[0].ToUpper() == "INDIANCOMMUNITY")
+            if (arr[0].ToUpper() == InitData.DataScheme.ToUpper() || arr[0].ToUpper() == "INDIANCOMMUNITY")
             {
                 var uri = new Uri(commandlist.ToString(), UriKind.Absolute);
                 var lastpath = uri.PathAndQuery.Trim('/');
@@ -164,19 +164,19 @@ namespace Community.Services
                 if (uri.Host.ToUpper() == "PROFILE")
                 {
                     arr[0] = "ProfileID";
-                    arr[1] = Community.Models.InitData.Decrypt(lastpath);
+                    arr[1] = InitData.Decrypt(lastpath);
                 }
 
                 if (uri.Host.ToLower() == "invitation")
                 {
                     arr[0] = "Invitation";
-                    arr[1] = Community.Models.InitData.Decrypt(lastpath);
+                    arr[1] = InitData.Decrypt(lastpath);
                 }
 
                 if (uri.Host.ToLower() == "eventpresent")
                 {
                     arr[0] = "EventPresent";
-                    arr[1] = Community.Models.InitData.Decrypt(lastpath);
+                    arr[1] = InitData.Decrypt(lastpath);
                 }
 
             }

@@ -1,4 +1,5 @@
 using Community.Controls;
+using Community.Models;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -26,7 +27,7 @@ namespace Community.Views
                 var MnuAddEntry = new ToolbarItem();
                 MnuAddEntry = new ToolbarItem()
                 {
-                    IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png", null)
+                    IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png", (System.Reflection.Assembly)null)
                 };
 
                 MnuAddEntry.Clicked += MnuHelp_Clicked;

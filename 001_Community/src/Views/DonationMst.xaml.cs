@@ -39,7 +39,7 @@ namespace Community.Views
                 ToolbarItem ti = new ToolbarItem();
                 ti = new ToolbarItem
                 {
-                    IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png", null)
+                    IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png", (System.Reflection.Assembly)null)
                 };
                 ti.Clicked += MnuHelp_Clicked;
                 this.ToolbarItems.Add(ti);

@@ -94,7 +94,7 @@ namespace Community.Views
             {
                 ToolbarItem toolbarMenuitem = new ToolbarItem()
                 {
-                    IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png", null),
+                    IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png", (System.Reflection.Assembly)null),
 
                 };
                 toolbarMenuitem.Clicked += MnuHelp_Clicked;

@@ -12,18 +12,12 @@ using Firebase.Database;
 
 namespace Community.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Login : ContentPage
     {
         /// <summary>
         /// These fields are static, so every Login instance shares their values.
         /// </summary>
         private static string CountryCode = "", TokenKEY = "";
-        public Login()
-        {
-            InitializeComponent();
-        }
-
         private static DataTemplate CreateSimDetailHeaderTemplate()
         {
             return new DataTemplate(() => new Label { Text = "Select Your Registered Mobile No" });

@@ -57,7 +57,7 @@ namespace Community.Views
         {
             string MobileNo = txtMobile.Text.Replace(".", "");
             MobileNo = MobileNo.Replace("-", "").Replace("#", "").Replace("*", "").Replace("+", "").Replace(",", "").Replace("(", "").Replace(")", "").Replace("/", "").Replace("N", "").Replace(";", "");
-            int Length = PickerCountryCode.Where(x => x._countrycode.Equals(PicCountryCode.Items[PicCountryCode.SelectedIndex])).FirstOrDefault().mobiledigit;
+            int Length = (int)PickerCountryCode.Where(x => x._countrycode.Equals(PicCountryCode.Items[PicCountryCode.SelectedIndex])).FirstOrDefault().mobiledigit;
             if (MobileNo.Length > Length)
             {
                 txtMobile.Text = e.OldTextValue;

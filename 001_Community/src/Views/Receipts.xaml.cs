@@ -127,7 +127,7 @@ namespace Community.Views
                     Title = "";
                     ModelReceipts receipt = (ModelReceipts)e.SelectedItem;
 
-                    mID = receipt.id;
+                    mID = (int)receipt.id;
                     recremarks.Text = receipt.recremarks;
                     recfrom.Text = receipt.recfrom;
                     recamount.Text = receipt.recamount.ToString();
@@ -220,8 +220,8 @@ namespace Community.Views
                 // Both pickers must already have a selection; with SelectedIndex at -1 the Items
                 // lookup throws, the catch hides the overlay, and nothing is saved while the form
                 // has already been closed by the caller.
-                int recid = PickerDatas_ReceiptFor.FirstOrDefault(x => x.recfor.Equals(picRecFor.Items[picRecFor.SelectedIndex])).id;
-                int tranid = PickerDatas_RecType.FirstOrDefault(x => x.trantype.Equals(picRecType.Items[picRecType.SelectedIndex])).id;
+                int recid = (int)PickerDatas_ReceiptFor.FirstOrDefault(x => x.recfor.Equals(picRecFor.Items[picRecFor.SelectedIndex])).id;
+                int tranid = (int)PickerDatas_RecType.FirstOrDefault(x => x.trantype.Equals(picRecType.Items[picRecType.SelectedIndex])).id;
                 var formContent = new FormUrlEncodedContent(new[]
                 {
                     new KeyValuePair<string, string>("id", mID.ToString()),

@@ -1,6 +1,7 @@
 using Community.AppResources;
 using Community.Controls;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace Community.Views

@@ -250,7 +250,7 @@ namespace Community.Views.Events
 
             // The title is cleared before pushing the family page.
             Title = "";
-            Navigation.PushAsync(new Directory.ViewFamilyDetails((int)obj.communityid, (int)obj.familyid, obj.membername));
+            Navigation.PushAsync(new ViewFamilyDetails((int)obj.communityid, (int)obj.familyid, obj.membername));
 
         }
 

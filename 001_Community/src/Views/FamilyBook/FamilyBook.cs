@@ -98,7 +98,7 @@ namespace Community.Views.FamilyBook
             {
                 ModelNativeMst item = (ModelNativeMst)e.SelectedItem;
                 Title = "";
-                Navigation.PushAsync(new SearchParivar(item.cityid, item.cityname));
+                Navigation.PushAsync(new SearchParivar((int)item.cityid, item.cityname));
             }
 
             // Clearing the selection lets the same town be tapped again. This re-raises the event

@@ -31,7 +31,7 @@ namespace Community.Views.Missing
                 ToolbarItem tlbHelp = new ToolbarItem();
                 tlbHelp = new ToolbarItem
                 {
-                    IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png", null),
+                    IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png", (System.Reflection.Assembly)null),
                 };
                 tlbHelp.Clicked += MnuHelp_Clicked;
                 this.ToolbarItems.Add(tlbHelp);

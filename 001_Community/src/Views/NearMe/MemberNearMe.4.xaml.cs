@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Community.Views.NearMe
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MemberNearMe : ContentPage
     {
         /// <summary>
