@@ -31,6 +31,7 @@ namespace Community.Views.Shopping
         public BusinessOrdersDetail(int businessid, int orderstatus, string statusname)
         {
             InitializeComponent();
+            ListDetailView.ItemTemplate = CreateOrderItemTemplate();
             mBusinessID = businessid;
             mOrderStatus = orderstatus;
             mStatusName = statusname;
