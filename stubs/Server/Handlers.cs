@@ -1,0 +1,201 @@
+// Stands in for the community's web API: the table of paths the app calls (lower case; a key
+// "get x" / "post x" wins over "x") and the stored procedures its raw SQL names.
+namespace Community.Server
+{
+    using Row = Dictionary<string, object>;
+
+    sealed partial class Api
+    {
+        const string PersonCommunity = "(select f.communityid from familydetails p join familymst f using (familyid) where p.personid = @personid)";
+
+        static readonly Dictionary<string, (string[] args, string sql)> Procedures = new(StringComparer.OrdinalIgnoreCase)
+        {
+            ["GetAllCountryCode"] = (new[] { "appsid" },
+                "select countrycode, country, mobiledigit, mapcountrycode from country order by country"),
+            ["checkduplicatemobile"] = (new[] { "mobileno", "personid", "countrycode" },
+                @"select 'Mobile No. ' || mobileno || ' is registered to ' || membername as msg from familydetails
+                  where isdeleted = 0 and (mobileno = @mobileno or alternateno = @mobileno)
+                  and personid <> coalesce(@personid, 0) and (@countrycode is null or countrycode = @countrycode)"),
+            ["sp_getnativeidfromMobileNo"] = (new[] { "mobileno", "nativeid", "cityid", "communityid" },
+                @"select f.nativeid, p.percityid, p.personid, f.communityid from familydetails p join familymst f using (familyid)
+                  where p.isdeleted = 0 and (p.mobileno = @mobileno or p.alternateno = @mobileno) and f.communityid = @communityid limit 1"),
+            ["GetUserTypeMst"] = (new[] { "loginid" },
+                "select usertype, usertypename from usertypemst where usertype >= (select usertype from familydetails where personid = @loginid) order by usertype"),
+        };
+
+        static readonly Dictionary<string, Func<Call, object>> Handlers = new()
+        {
+            // Raw SQL gateways
+            ["sql"] = c => Sql(c, false),
+            ["sql/getjsonresult"] = c => Sql(c, true),
+
+            // Login, token, theme, language
+            ["login/login_v2"] = c =>
+            {
+                if (c["DeviceInfo"] != null)
+                    c.Exec("update familydetails set deviceinfo = @deviceinfo, notification_id = @devicetoken, logintime = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @id");
+                return RowsOrEmpty(c.Rows(@"select p.countrycode, p.mobileno, p.usertype, coalesce(u.menuids, '') as menuids, p.gender,
+                    p.membername, f.nativeid, n.cityname as nativename, p.profileid, p.familyid, c.communityid, c.communityname,
+                    c.communityalias, c.communitygroup, c.communityarea, c.appsid, c.notificationgroup, p.tiny_photoimage, c.storeurl,
+                    c.sharelinktitle, c.sharelinktext, coalesce(nullif(p.langcode, ''), c.defaultlang) as defaultlang, p.fullview,
+                    c.getdonation, c.membershipfees, c.merchantid, c.merchantkey, c.transactionurl, c.transactionstatusurl,
+                    c.transactionwebsite, c.industrytype, c.abouturl, c.aboutappurl, c.income_expense, c.allrelation, c.youtubelink,
+                    0 as notification, p.deviceinfo, p.notification_id, c.communitylanguage, 0 as isselling, c.isgotra,
+                    p.latitude, p.longitude, p.perpin
+                    from familydetails p join familymst f using (familyid) join community c using (communityid)
+                    left join citymst n on n.cityid = f.nativeid left join usertypemst u on u.usertype = p.usertype
+                    where p.personid = @id and p.isdeleted = 0 and f.isblocked = 0 and c.isactive = 1"));
+            },
+            ["login/checkexistinglogin"] = c => c.Rows(@"select p.personid, p.familyid, p.countrycode, p.mobileno, p.alternateno,
+                p.emailid, p.usertype, p.membername, c.otprequired, (select value from settings where name = 'smscenter') as smscenter
+                from familydetails p join familymst f using (familyid) join community c using (communityid)
+                where p.isdeleted = 0 and p.countrycode = @countrycode and (p.mobileno = @mobileno or p.alternateno = @mobileno)"),
+            ["login/sendotp"] = c =>
+            {
+                if (c.Text("select 1 from familydetails where isdeleted = 0 and countrycode = @countrycode and (mobileno = @mobileno or alternateno = @mobileno)") == "")
+                    return "";
+                var otp = NewCode(4);
+                c.Exec("insert into outbox (kind, countrycode, mobileno, code, txtmessage) values ('OTP', @countrycode, @mobileno, @otp, @otp || ' is your OTP to log in')", ("otp", otp));
+                return otp;
+            },
+            ["login/loadstartapp"] = c => new[]
+            {
+                new Row
+                {
+                    ["alert"] = c.Rows($@"select id, communityid, alert, startdate, enddate from alert where communityid = {PersonCommunity}
+                        and date('now') between date(startdate) and date(enddate) order by id"),
+                    ["events"] = new List<Row>(),
+                    ["pendingrelations"] = new List<Row>(),
+                    ["matrimonialfairs"] = new List<Row>(),
+                    ["masswedding"] = new List<Row>(),
+                }
+            },
+            ["token/getsmscenter"] = c => c.Text("select value from settings where name = 'smscenter'"),
+            ["token/verifytokenv3"] = c =>
+                c.Text("select 1 from smsinbox where mobileno = @reqmobileno and txtmessage = 'community:' || @tokenkey") == "" ? "false" : "true",
+            ["misc/gettheme"] = c => c.Rows(@"select * from theme where appidentityname = @appidentityname
+                order by thememode = @thememode desc, thememode = 'LIGHT' desc limit 1"),
+            ["language/list"] = c => c.Rows("select langcode, lang from language order by sortorder"),
+            ["language/languagechange"] = c => { c.Exec("update familydetails set langcode = @langcode where personid = @personid"); return ""; },
+
+            // Community, dashboard, share
+            ["get community"] = c => c.Rows(@"select *, case when eulalink like 'http%' then eulalink else @baseurl || eulalink end as eulalink
+                from communityview where isactive = 1 and (@all = 1 or appsid = @appsid) and (@issignup is not 1 or issignup = 1)
+                order by communityname"),
+            ["community/{id}"] = c => c.Rows("select * from communityview where communityid = @id"),
+            ["community/geteula"] = c => c.Rows(@"select communityid, communityname, communityalias, appsid, custcareno, defaultlang, dispname,
+                case when eulalink like 'http%' then eulalink else @baseurl || eulalink end as eulalink
+                from communityview where appsid = @appsid and isactive = 1 order by communityid limit 1"),
+            ["community/getdashboard"] = c =>
+            {
+                var rows = c.Rows("select * from communityview where communityid = @communityid");
+                foreach (var row in rows)
+                    row["dashboard"] = c.Rows(@"select row_number() over (order by sortorder) as recordno, id, sortorder, title, iconfile
+                        from dashboard where communityid = @communityid order by sortorder");
+                return rows;
+            },
+            ["community/getshareapps"] = c => c.Rows($"select shareappmsg as msg from community where communityid = {PersonCommunity}"),
+            ["community/getgrouparea"] = c => c.Rows(@"select distinct communitygrouparea from communityview
+                where appsid = @appsid and isactive = 1 and issignup = 1 order by communitygrouparea"),
+            ["community/getcommunitygroupname"] = c => c.Rows(@"select distinct communitygroupname from communityview
+                where appsid = @appsid and communitygrouparea = @grouparea and isactive = 1 and issignup = 1 order by communitygroupname"),
+            ["community/getgrouptitle"] = c => c.Rows(@"select distinct communitygrouptitle, helpurl from communityview
+                where appsid = @appsid and communitygrouparea = @grouparea and communitygroupname = @communitygroupname
+                and isactive = 1 and issignup = 1 order by communitygrouptitle"),
+            // The last row (id 0) is the choice to ask for a new community.
+            ["community/getcommunity"] = c => c.Rows(@"select * from (select communityid, communityname, communityalias, appsid, custcareno,
+                defaultlang, dispname from communityview where appsid = @appsid and communitygrouparea = @communitygrouparea
+                and communitygrouptitle = @groupname and isactive = 1 and issignup = 1 order by communityname)
+                union all select 0, 'New community', 'New community', @appsid, '', 'en', 'New community'"),
+            ["community/newsignup"] = c =>
+            {
+                c.Exec(@"insert into communitysignup (communityname, contactperson, appsid, adminemail, custcareno, nativename, cityname, estddate)
+                    values (@communityname, @contactperson, @appsid, @adminemail, @custcareno, @nativename, @cityname, @estddate)");
+                return "Request for new community sent Successfully";
+            },
+
+            // City / native master
+            ["city/getcity"] = c => c.Rows(@"select cityid, communityid, communityid as communiyid, isnative, cityname, statename, country,
+                countrycode, cityinfo, mobiledigit, isresident, issignup, smsenable,
+                (select count(*) from familymst f where f.cityid = m.cityid) as familycount,
+                (select count(*) from familydetails p where p.percityid = m.cityid and p.isdeleted = 0) as personscount
+                from citymst m where communityid = @communityid and (@native is not 1 or isnative = 1)
+                and (@resident is not 1 or isresident = 1)
+                and (@signup is not 1 or (issignup = 1 and (@countrycode is null or countrycode = @countrycode)))
+                order by country, cityname"),
+
+            // Member sign-up
+            ["signup/sendotp"] = c =>
+            {
+                var otp = NewCode(4);
+                c.Exec(@"insert into outbox (kind, countrycode, mobileno, emailid, code, txtmessage)
+                    values ('SIGNUP', @countrycode, @mobileno, @email, @otp, @otp || ' is your OTP to sign up')", ("otp", otp));
+                return otp;
+            },
+            ["get signup"] = c => SignupRow(c, c["signupid"]),
+            ["post signup"] = c =>
+            {
+                if (c["signupid"] is null or "0")
+                {
+                    if (c.Text("select 1 from familydetails where isdeleted = 0 and (mobileno = @mobileno or alternateno = @mobileno)") != "")
+                        return "ERROR: Mobile No. is already registered";
+                    var id = c.Text(@"insert into signup (communityid, fname, mname, lname, countrycode, mobileno, emailid, nativeid,
+                        nativearea, percityid, refid) values (@communityid, @fname, @mname, @lname,
+                        (select countrycode from citymst where cityid = @percityid), @mobileno, @emailid, @nativeid, @nativearea,
+                        @percityid, nullif(@refid, 0)) returning signupid");
+                    c.Exec(@"insert into outbox (kind, sendto, title, txtmessage) select 'PUSH', notificationgroup, 'New sign-up',
+                        'NEWSIGNUP:' || @id from community where communityid = @communityid", ("id", id));
+                    return SignupRow(c, id);
+                }
+                c.Exec(@"update signup set communityid = @communityid, fname = @fname, mname = @mname, lname = @lname, mobileno = @mobileno,
+                    emailid = @emailid, nativeid = @nativeid, nativearea = @nativearea, percityid = @percityid where signupid = @signupid");
+                return "";
+            },
+
+            // Opt out
+            ["optout/getfirstperson"] = c => c.Rows(@"select h.countrycode, h.mobileno, h.emailid, h.familyid from familydetails p
+                join familydetails h on h.familyid = p.familyid and h.ismain = 1 and h.isdeleted = 0 where p.personid = @personid"),
+            ["optout/sendcode"] = c =>
+            {
+                var rows = c.Rows(@"select h.countrycode, h.mobileno, h.emailid, h.familyid from familydetails p
+                    join familydetails h on h.familyid = p.familyid and h.ismain = 1 and h.isdeleted = 0 where p.personid = @personid");
+                foreach (var row in rows)
+                {
+                    row["optoutcode"] = NewCode(6);
+                    c.Exec(@"insert into outbox (kind, countrycode, mobileno, emailid, code, txtmessage)
+                        values ('OPTOUT', @countrycode, @mobileno, @emailid, @code, @code || ' is your code to opt out')",
+                        ("countrycode", row["countrycode"]), ("mobileno", row["mobileno"]), ("emailid", row["emailid"]), ("code", row["optoutcode"]));
+                }
+                return rows;
+            },
+            ["optout"] = c =>
+            {
+                c.Exec("update familymst set isblocked = 1, logs = 'Opted out by ' || @membername where familyid = @familyid");
+                return c.Rows("select isblocked from familymst where familyid = @familyid");
+            },
+
+            // Adverts, location
+            ["advertisment/getadvt_v3"] = c => RowsOrEmpty(c.Rows(@"select advtid, advtimage, seconds from advertisment
+                where communityid = @communityid and date(expdate) >= date('now') and (@dashboard is not 1 or ondashboard = 1)
+                and (@familydetails is not 1 or onfamilydetails = 1) and (@matrimonial is not 1 or onmatrimonial = 1)
+                order by random() limit 1")),
+            ["misc/addlocationhistory"] = c =>
+            {
+                c.Exec(@"insert into locationhistory (personid, latitude, longitude) values (@personid, @latitude, @longitude);
+                    update familydetails set last_latitude = @latitude, last_longitude = @longitude,
+                    last_logtime = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @personid");
+                return "";
+            },
+            ["misc/sethomelocation"] = c =>
+            {
+                c.Exec("update familydetails set latitude = @latitude, longitude = @longitude, perpin = coalesce(@perpin, '') where personid = @loginid");
+                return "SUCCESS";
+            },
+        };
+
+        static object SignupRow(Call c, string signupid) => c.Rows(@"select s.signupid, s.communityid as samajid, s.communityid, s.fname,
+            s.mname, s.lname, s.countrycode, s.mobileno, s.emailid, s.nativeid, s.nativearea, s.percityid, s.percityid as cityid,
+            s.familyid, s.isactivate, s.personid, c.custcareno, c.communityname, c.communityalias, c.defaultlang
+            from signup s left join community c using (communityid) where s.signupid = @signupid", ("signupid", signupid));
+    }
+}

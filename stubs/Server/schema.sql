@@ -1,0 +1,115 @@
+-- Tables of the community web API stand-in. Column names are the JSON field names the app's
+-- model classes read, so most replies are a plain select.
+
+create table settings (name text primary key, value text);
+
+create table country (
+  countrycode text primary key, country text, mobiledigit integer, mapcountrycode text);
+
+create table language (langcode text primary key, lang text, sortorder integer);
+
+create table theme (
+  appidentityname text, thememode text, ver_android text, ver_ios text, appleid text, verdiff integer,
+  splashlabel text, splashimage text, navigationprimary text, navbartextcolor text, dashboard01 text,
+  dashboard02 text, listviewevenrow text, listviewoddrow text, edittextcolor text, editbackground text,
+  darktextcolor text, lighttextcolor text, lightgraycolor text, inversetextcolor text, buttoncolor text,
+  groupheadercolor text, menubackground text, menutextcolor text, searchbackground text,
+  dashboardtextcolor text, smallfontsize integer, mediumfontsize integer, largefontsize integer,
+  extralargefontsize integer);
+
+create table communitygroup (
+  communitygroup integer primary key, communitygrouparea text, communitygroupname text,
+  communitygrouptitle text, helpurl text, groupinfo text);
+
+create table community (
+  communityid integer primary key, communitygroup integer references communitygroup,
+  communityname text, communityalias text, appsid text, adminemail text, custcareno text,
+  notificationgroup text, storeurl text, sharelinktitle text, sharelinktext text, shareappmsg text,
+  isactive integer default 1, issignup integer default 1, usegroupcity integer default 0,
+  income_expense integer default 0, membershipfees integer default 0, getdonation integer default 0,
+  allrelation integer default 0, isgotra integer default 0, changecommunity integer default 0,
+  matrimonial_showmynative integer default 0, otprequired integer default 1,
+  merchantid text default '', merchantkey text default '', transactionurl text default '',
+  transactionstatusurl text default '', transactionwebsite text default '', industrytype text default '',
+  currencysymbol text, defaultlang text, communitylanguage text, communityarea text,
+  languages text, appsids text, abouturl text default '', aboutappurl text default '',
+  youtubelink text default '', eulalink text, communityinfo text);
+
+create table dashboard (
+  communityid integer, id integer, sortorder integer, title text, iconfile text,
+  primary key (communityid, id));
+
+create table citymst (
+  cityid integer primary key, communityid integer, cityname text, statename text, country text,
+  countrycode text, mobiledigit integer, isnative integer default 0, isresident integer default 0,
+  issignup integer default 0, smsenable integer default 0, cityinfo text);
+
+create table usertypemst (usertype integer primary key, usertypename text, menuids text);
+
+create table familymst (
+  familyid integer primary key, communityid integer, nativeid integer, nativearea text,
+  cityid integer, mobileno text, emailid text, point integer default 0, adminpoint integer default 0,
+  hidecontacts integer default 0, isblocked integer default 0, logs text,
+  createdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), createdby text);
+
+create table familydetails (
+  personid integer primary key, familyid integer references familymst, profileid text,
+  fname text, mname text, lname text, membername text, dob text, birthtime text, birthplace text,
+  gender integer default 0, matstatus integer default 0, husbandname text, inlaw_native text,
+  maternalhome text, relation_id integer, relation text, education_type text, education text,
+  occupation_id integer, occupation text, jobcompany text, jobdesignation text, height text,
+  weight text, bloodgroup text, donateblood integer default 0, gotra text, peraddr text,
+  perarea text, percityid integer, perpin text default '', residentid integer, countrycode text,
+  mobileno text, alternateno text default '', emailid text, photoimage text, tiny_photoimage text,
+  ismain integer default 0, deletelock integer default 0, notes text, preferredcountry text,
+  preferredcommunity text, matrimonialhide integer default 0, latitude real default 0,
+  longitude real default 0, last_latitude real, last_longitude real, last_logtime text,
+  usertype integer default 1, fullview integer default 1, langcode text, deviceinfo text,
+  notification_id text, logintime text, isdeleted integer default 0, deleteon text,
+  update_by integer, update_dt text);
+
+-- A member's own sign-up request (signup), and a request to add a new community.
+create table signup (
+  signupid integer primary key, communityid integer, fname text, mname text, lname text,
+  countrycode text, mobileno text, emailid text, nativeid integer, nativearea text,
+  percityid integer, refid integer, isactivate integer default 0, familyid integer,
+  personid integer, createon text default (strftime('%Y-%m-%dT%H:%M:%S','now')));
+
+create table communitysignup (
+  id integer primary key, communityname text, contactperson text, appsid text, adminemail text,
+  custcareno text, nativename text, cityname text, estddate text,
+  signupon text default (strftime('%Y-%m-%dT%H:%M:%S','now')));
+
+create table alert (
+  id integer primary key, communityid integer, alert text, startdate text, enddate text);
+
+-- What the real server would send onward (OTP and SMS, push, e-mail): kept here, not sent.
+create table outbox (
+  smsid integer primary key, senton text default (strftime('%Y-%m-%dT%H:%M:%S','now')),
+  kind text, countrycode text, mobileno text, emailid text, sendto text, code text, title text,
+  txtmessage text);
+
+-- SMS the SMS centre received from phones (a login token is "community:<token>").
+create table smsinbox (
+  id integer primary key, receivedon text default (strftime('%Y-%m-%dT%H:%M:%S','now')),
+  mobileno text, txtmessage text);
+
+create table webpage (path text primary key, title text, body text);
+
+create table advertisment (
+  advtid integer primary key, communityid integer, description text, expdate text, advtimage text,
+  tiny_advtimage text, ondashboard integer default 0, onfamilydetails integer default 0,
+  onmatrimonial integer default 0, seconds integer default 5);
+
+create table locationhistory (
+  id integer primary key, personid integer, latitude real, longitude real,
+  logtime text default (strftime('%Y-%m-%dT%H:%M:%S','now')));
+
+-- A community with its group and the counts several screens show.
+create view communityview as
+select c.*, g.communitygrouparea, g.communitygroupname, g.communitygrouptitle, g.helpurl,
+  c.communityname || ', ' || c.communityalias as dispname,
+  (select count(*) from familymst f where f.communityid = c.communityid and f.isblocked = 0) as familys,
+  (select count(*) from familydetails p join familymst f using (familyid)
+    where f.communityid = c.communityid and p.isdeleted = 0) as population
+from community c left join communitygroup g using (communitygroup);

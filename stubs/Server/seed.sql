@@ -1,0 +1,75 @@
+-- One small example community for the web API stand-in.
+
+insert into settings values ('smscenter', '');
+
+insert into country values ('91', 'India', 10, 'IN'), ('44', 'United Kingdom', 10, 'GB');
+
+insert into language values ('gu', 'ગુજરાતી', 1), ('hi', 'हिन्दी', 2), ('en', 'English', 3);
+
+insert into theme values
+ ('com.zaldazo.x22gam', 'LIGHT', '1.0', '1.0', '0', 10, 'Example Samaj', '',
+  '#1565C0', '#FFFFFF', '#E3F2FD', '#BBDEFB', '#FFFFFF', '#F5F5F5', '#000000', '#FFFFFF',
+  '#212121', '#FFFFFF', '#9E9E9E', '#FFFFFF', '#1565C0', '#90CAF9', '#FFFFFF', '#212121',
+  '#EEEEEE', '#0D47A1', 12, 14, 18, 22),
+ ('com.zaldazo.x22gam', 'DARK', '1.0', '1.0', '0', 10, 'Example Samaj', '',
+  '#0D47A1', '#FFFFFF', '#263238', '#37474F', '#212121', '#303030', '#FFFFFF', '#424242',
+  '#FFFFFF', '#000000', '#757575', '#000000', '#1976D2', '#455A64', '#212121', '#FFFFFF',
+  '#424242', '#FFFFFF', 12, 14, 18, 22);
+
+insert into communitygroup values
+ (1, 'Gujarat', 'Example Group', 'Example Samaj', 'help/samaj', 'The Example Samaj group of Gujarat.');
+
+insert into community (communityid, communitygroup, communityname, communityalias, appsid, adminemail,
+  custcareno, notificationgroup, storeurl, sharelinktitle, sharelinktext, shareappmsg, currencysymbol,
+  defaultlang, communitylanguage, communityarea, languages, appsids, abouturl, aboutappurl, eulalink,
+  communityinfo)
+values
+ (1, 1, 'Example Samaj', 'Ahmedabad', 'com.zaldazo.x22gam', 'admin@samaj.example', '+919800000099',
+  'EXAMPLESAMAJ', 'https://play.google.com/store/apps/details?id=com.zaldazo.x22gam', 'Example Samaj',
+  'Our community app', 'Join {appname}: {storeurl}' || char(10) || 'from {sendername} {sendermobile}', '₹',
+  'en', 'gu', 'Gujarat', '[{"langcode":"gu","lang":"ગુજરાતી"},{"langcode":"en","lang":"English"}]',
+  '[{"appsid":"com.zaldazo.x22gam"}]', '/home/about', '/aboutapp', 'home/appeula',
+  'Example Samaj of Ahmedabad: families from Vadnagar.');
+
+insert into dashboard (communityid, id, sortorder, title, iconfile) values
+ (1, 1, 1, 'My Family', 'family.png'), (1, 2, 2, 'Family Book', 'familybook.png'),
+ (1, 3, 3, 'Business', 'business.png'), (1, 4, 4, 'Matrimonial', 'matrimonial.png'),
+ (1, 5, 5, 'Favorites', 'favorites.png'), (1, 6, 6, 'QR Scan', 'qrscan.png'),
+ (1, 7, 7, 'Messages', 'messages.png'), (1, 8, 8, 'Jobs', 'jobs.png'),
+ (1, 9, 9, 'Recipe', 'recipe.png'), (1, 10, 10, 'Shopping', 'shopping.png'),
+ (1, 11, 11, 'Blood Donor', 'blooddonor.png'), (1, 12, 12, 'Story Board', 'storyboard.png'),
+ (1, 13, 13, 'My Review', 'review.png'), (1, 14, 14, 'Committee', 'committee.png'),
+ (1, 15, 15, 'Share App', 'share.png'), (1, 16, 16, 'Traditional', 'traditional.png'),
+ (1, 17, 17, 'YouTube', 'youtube.png'), (1, 18, 18, 'Change Community', 'community.png'),
+ (1, 19, 19, 'New Committee', 'newcommittee.png'), (1, 20, 20, 'Troubleshooting', 'trouble.png'),
+ (1, 21, 21, 'Updated Records', 'updated.png'), (1, 22, 22, 'Near Me', 'nearme.png');
+
+insert into citymst (cityid, communityid, cityname, statename, country, countrycode, mobiledigit,
+  isnative, isresident, issignup, cityinfo) values
+ (1, 1, 'Vadnagar', 'Gujarat', 'India', '91', 10, 1, 0, 0, 'Vadnagar, native place of the Samaj.'),
+ (2, 1, 'Ahmedabad', 'Gujarat', 'India', '91', 10, 0, 1, 1, 'Ahmedabad, where most families live.');
+
+insert into usertypemst values
+ (0, 'Administrator', '01,02,03,04,05,06,07,08,09,10,11,12,13,14,15,16,17,18,19,20,21,22,23,24,25,26,'),
+ (1, 'Member', ''),
+ (2, 'Community Admin', '04,05,06,10,11,13,25,');
+
+insert into familymst (familyid, communityid, nativeid, nativearea, cityid, mobileno, emailid, isblocked, logs, createdby) values
+ (1, 1, 1, 'Station Road', 2, '9800000001', 'ramesh@mail.example', 0, '', 'seed'),
+ (2, 1, 1, 'Bazar', 2, '9800000003', 'mahesh@mail.example', 0, '', 'seed'),
+ (3, 1, 1, 'Bazar', 2, '9800000004', '', 1, 'Blocked by the committee', 'seed');
+
+insert into familydetails (personid, familyid, profileid, fname, mname, lname, membername, dob, gender,
+  relation_id, relation, peraddr, perarea, percityid, countrycode, mobileno, emailid, ismain, usertype, langcode)
+values
+ (1, 1, 'P0001', 'Ramesh', 'K', 'Patel', 'Ramesh K Patel', '1970-05-12T00:00:00', 0, 1, 'Self', '12 Station Road', 'Navrangpura', 2, '91', '9800000001', 'ramesh@mail.example', 1, 0, 'en'),
+ (2, 1, 'P0002', 'Sita', 'R', 'Patel', 'Sita R Patel', '1974-08-02T00:00:00', 1, 2, 'Wife', '12 Station Road', 'Navrangpura', 2, '91', '9800000002', '', 0, 1, 'en'),
+ (3, 2, 'P0003', 'Mahesh', 'J', 'Shah', 'Mahesh J Shah', '1982-01-20T00:00:00', 0, 1, 'Self', '4 Bazar', 'Maninagar', 2, '91', '9800000003', 'mahesh@mail.example', 1, 1, 'gu'),
+ (4, 3, 'P0004', 'Suresh', 'M', 'Mehta', 'Suresh M Mehta', '1965-11-30T00:00:00', 0, 1, 'Self', '9 Bazar', 'Paldi', 2, '91', '9800000004', '', 1, 1, 'en');
+
+insert into webpage values
+ ('help', 'Help', 'How to use the app: log in with your mobile number, open your family from the dashboard.'),
+ ('help/aboutapp', 'About the app', 'The Example Samaj app: family directory, events and more.'),
+ ('help/optout', 'Opt out', 'Opting out blocks your family from the app.'),
+ ('home/about', 'About the Samaj', 'Example Samaj, Ahmedabad.'),
+ ('home/appeula', 'End user licence agreement', 'Use of the app is subject to the rules of the community.');
