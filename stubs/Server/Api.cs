@@ -28,6 +28,15 @@ namespace Community.Server
             Http = http;
             Db = new SqliteConnection(connectionString);
             Db.Open();
+            Db.CreateFunction("distance", (double lat1, double lon1, double lat2, double lon2) => Distance(lat1, lon1, lat2, lon2));
+        }
+
+        /// <summary>Metres between two points (haversine).</summary>
+        static double Distance(double lat1, double lon1, double lat2, double lon2)
+        {
+            double r = Math.PI / 180, a = Math.Pow(Math.Sin((lat2 - lat1) * r / 2), 2)
+                + Math.Cos(lat1 * r) * Math.Cos(lat2 * r) * Math.Pow(Math.Sin((lon2 - lon1) * r / 2), 2);
+            return 2 * 6371000 * Math.Asin(Math.Sqrt(a));
         }
 
         public string this[string name] => Args.TryGetValue(name, out var v) ? v?.ToString() : null;

@@ -6,6 +6,7 @@ namespace Community.Server
 
     sealed partial class Api
     {
+        const string Age = "(cast(strftime('%Y','now') as integer) - cast(strftime('%Y', p.dob) as integer) - (strftime('%m-%d','now') < strftime('%m-%d', p.dob)))";
         const string PersonCommunity = "(select f.communityid from familydetails p join familymst f using (familyid) where p.personid = @personid)";
 
         static readonly Dictionary<string, (string[] args, string sql)> Procedures = new(StringComparer.OrdinalIgnoreCase)
@@ -64,10 +65,23 @@ namespace Community.Server
                 {
                     ["alert"] = c.Rows($@"select id, communityid, alert, startdate, enddate from alert where communityid = {PersonCommunity}
                         and date('now') between date(startdate) and date(enddate) order by id"),
-                    ["events"] = new List<Row>(),
+                    // Events whose registration is open and the family has not answered.
+                    ["events"] = c.Rows(@"select 0 as presentid, e.eventid, e.notes, 0 as noofpax, e.amountperpax,
+                        (select count(*) from familydetails m where m.familyid = p.familyid and m.isdeleted = 0) as persons
+                        from familydetails p join familymst f using (familyid) join events e on e.communityid = f.communityid
+                        where p.personid = @personid and date('now') between date(e.startdate) and date(e.enddate)
+                        and not exists (select 1 from eventpresent x where x.eventid = e.eventid and x.familyid = p.familyid)
+                        order by e.eventdate"),
                     ["pendingrelations"] = new List<Row>(),
                     ["matrimonialfairs"] = new List<Row>(),
-                    ["masswedding"] = new List<Row>(),
+                    // Open mass weddings for the family's unmarried members of age (girls 18, boys 21) not yet asked.
+                    ["masswedding"] = c.Rows($@"select null as id, p.personid, w.weddingid, w.weddingdate, w.details, w.organizedby,
+                        p.membername, 'Will ' || p.membername || ' take part in this mass wedding?' as msg
+                        from familydetails me join familydetails p on p.familyid = me.familyid and p.isdeleted = 0 and p.matstatus = 1
+                        join familymst f on f.familyid = p.familyid join masswedding w on w.communityid = f.communityid
+                        where me.personid = @personid and date('now') between date(w.startdate) and date(w.enddate)
+                        and ((p.gender = 1 and w.allow_girls = 1 and {Age} >= 18) or (p.gender = 0 and w.allow_boys = 1 and {Age} >= 21))
+                        and not exists (select 1 from massweddingmember m where m.weddingid = w.weddingid and m.personid = p.personid)"),
                 }
             },
             ["token/getsmscenter"] = c => c.Text("select value from settings where name = 'smscenter'"),
@@ -144,7 +158,11 @@ namespace Community.Server
                         (select countrycode from citymst where cityid = @percityid), @mobileno, @emailid, @nativeid, @nativearea,
                         @percityid, nullif(@refid, 0)) returning signupid");
                     c.Exec(@"insert into outbox (kind, sendto, title, txtmessage) select 'PUSH', notificationgroup, 'New sign-up',
-                        'NEWSIGNUP:' || @id from community where communityid = @communityid", ("id", id));
+                        'NEWSIGNUP:' || @id from community where communityid = @communityid;
+                        insert into logs_notification (personid, title, body, appcommand)
+                        select p.personid, 'New sign-up', @fname || ' ' || @lname || ' asks to join', 'NEWSIGNUP:' || @id
+                        from familydetails p join familymst f using (familyid)
+                        where f.communityid = @communityid and p.usertype in (0, 2) and p.isdeleted = 0", ("id", id));
                     return SignupRow(c, id);
                 }
                 c.Exec(@"update signup set communityid = @communityid, fname = @fname, mname = @mname, lname = @lname, mobileno = @mobileno,
@@ -174,6 +192,50 @@ namespace Community.Server
                 return c.Rows("select isblocked from familymst where familyid = @familyid");
             },
 
+            // Notifications
+            ["misc/getlistnotifications"] = c => RowsOrEmpty(c.Rows(@"select notificationid, personid, title, body, appcommand,
+                notificationdate, isread from logs_notification where personid = @personid order by notificationdate desc, notificationid desc")),
+
+            // Events, meetings, mass wedding (start-up notices, QR scans)
+            ["events/geteventinvitation"] = c => c.Rows(@"select coalesce(x.presentid, 0) as presentid, e.eventid, e.notes,
+                coalesce(x.noofpax, 0) as noofpax, e.amountperpax,
+                (select count(*) from familydetails m where m.familyid = p.familyid and m.isdeleted = 0) as persons
+                from events e join familydetails p on p.personid = @personid
+                left join eventpresent x on x.eventid = e.eventid and x.familyid = p.familyid where e.eventid = @eventid"),
+            ["events/setpresent"] = c =>
+            {
+                c.Exec(@"insert into eventpresent (eventid, familyid, noofpax, updateby) values (@eventid, @familyid, @noofpax, @updateby)
+                    on conflict (eventid, familyid) do update set noofpax = excluded.noofpax, updateby = excluded.updateby,
+                    updatedt = strftime('%Y-%m-%dT%H:%M:%S','now')");
+                return "";
+            },
+            ["meeting/addpresent"] = c =>
+            {
+                var running = c.Text(@"select datetime('now', 'localtime') between datetime(startdate) and datetime(enddate)
+                    from meetings where meetingid = @meetingid");
+                if (running == "") return "Meeting not found";
+                if (running == "0" && c["bypassrule"] != "True") return "The meeting is not running now";
+                if (c.Text("select 1 from meetingpresent where meetingid = @meetingid and personid = @personid") != "")
+                    return "Already marked present";
+                c.Exec("insert into meetingpresent (meetingid, personid, bypassrule) values (@meetingid, @personid, @bypassrule)");
+                return "Present: " + c.Text("select membername from familydetails where personid = @personid");
+            },
+            ["events/addmassweddingconfirmation"] = c =>
+            {
+                c.Exec("insert into massweddingmember (weddingid, personid, status, confirmby) values (@weddingid, @personid, 'NEW', @confirmby)");
+                return "SUCCESS";
+            },
+            ["events/nomassweddingconfirmation"] = c =>
+            {
+                c.Exec("insert into massweddingmember (weddingid, personid, status, confirmby) values (@weddingid, @personid, 'NOINTEREST', @confirmby)");
+                return "";
+            },
+            ["familydetails/getpersonqrinfo"] = c => c.Rows(@"select i.*, p.personid, p.profileid, p.membername, p.gender, c.communityname,
+                c.communityid, n.cityname as nativename, p.dob, u.usertypename as membertype, p.photoimage, null as qrcode
+                from familydetails p join familymst f using (familyid) join community c using (communityid)
+                left join citymst n on n.cityid = f.nativeid left join usertypemst u on u.usertype = p.usertype
+                left join idcard i on i.communityid = c.communityid where p.personid = @personid"),
+
             // Adverts, location
             ["advertisment/getadvt_v3"] = c => RowsOrEmpty(c.Rows(@"select advtid, advtimage, seconds from advertisment
                 where communityid = @communityid and date(expdate) >= date('now') and (@dashboard is not 1 or ondashboard = 1)
@@ -184,7 +246,14 @@ namespace Community.Server
                 c.Exec(@"insert into locationhistory (personid, latitude, longitude) values (@personid, @latitude, @longitude);
                     update familydetails set last_latitude = @latitude, last_longitude = @longitude,
                     last_logtime = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @personid");
-                return "";
+                // Being within range of a running meeting of one's community marks one present.
+                var meeting = c.Text($@"select meetingid from meetings m where communityid = {PersonCommunity}
+                    and datetime('now', 'localtime') between datetime(startdate) and datetime(enddate)
+                    and distance(@latitude, @longitude, coalesce(m.latitude, 0), coalesce(m.longitude, 0)) <= m.rangeinmtr
+                    and not exists (select 1 from meetingpresent x where x.meetingid = m.meetingid and x.personid = @personid)");
+                if (meeting == "") return "";
+                c.Exec("insert into meetingpresent (meetingid, personid) values (@meetingid, @personid)", ("meetingid", meeting));
+                return "LocationPresentSuccess";
             },
             ["misc/sethomelocation"] = c =>
             {

@@ -113,3 +113,40 @@ select c.*, g.communitygrouparea, g.communitygroupname, g.communitygrouptitle, g
   (select count(*) from familydetails p join familymst f using (familyid)
     where f.communityid = c.communityid and p.isdeleted = 0) as population
 from community c left join communitygroup g using (communitygroup);
+
+-- Events with a registration window (startdate..enddate) and each family's reply.
+create table events (
+  eventid integer primary key, communityid integer, eventdate text, startdate text, enddate text,
+  title text, notes text, amountperpax real default 0, personid integer);
+create table eventpresent (
+  presentid integer primary key, eventid integer, familyid integer, noofpax integer, presents integer default 0,
+  paiddate text, updateby integer, updatedt text default (strftime('%Y-%m-%dT%H:%M:%S','now')),
+  unique (eventid, familyid));
+
+create table meetings (
+  meetingid integer primary key, communityid integer, meetingtype integer, startdate text, enddate text,
+  place text, minutesinfo text, personid integer, agenda text, latitude real, longitude real,
+  rangeinmtr integer default 100, sendnotification integer default 0);
+create table meetingpresent (
+  id integer primary key, meetingid integer, personid integer,
+  presenton text default (strftime('%Y-%m-%dT%H:%M:%S','now')), bypassrule integer default 0);
+
+create table masswedding (
+  weddingid integer primary key, communityid integer, startdate text, enddate text, details text,
+  weddingdate text, allow_girls integer default 1, allow_boys integer default 1, organizedby text);
+-- status: NEW (said yes), APPROVED, NOINTEREST (said no).
+create table massweddingmember (
+  id integer primary key, weddingid integer, personid integer, status text, confirmby integer,
+  approvedby integer, updatedt text default (strftime('%Y-%m-%dT%H:%M:%S','now')));
+
+create table matstatusmst (statusid integer primary key, statusname text, detailsrequired integer default 0);
+
+create table logs_notification (
+  notificationid integer primary key, personid integer, title text, body text, appcommand text,
+  notificationdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), isread integer default 0);
+
+-- ID card layout per community (files under idcard/).
+create table idcard (
+  communityid integer primary key, headerimage text, footerimage text, inverstextcolor text, textcolor text,
+  titletextcolor text, communityfontsize integer, memberfontsize integer, nativefontsize integer,
+  idfontsize integer, qrcodesize integer);

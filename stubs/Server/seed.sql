@@ -73,3 +73,9 @@ insert into webpage values
  ('help/optout', 'Opt out', 'Opting out blocks your family from the app.'),
  ('home/about', 'About the Samaj', 'Example Samaj, Ahmedabad.'),
  ('home/appeula', 'End user licence agreement', 'Use of the app is subject to the rules of the community.');
+
+insert into matstatusmst values (1, 'Unmarried', 0), (2, 'Married', 1), (3, 'Widowed', 1), (4, 'Divorced', 1);
+update familydetails set matstatus = 2 where personid in (1, 2);
+update familydetails set matstatus = 1 where personid in (3, 4);
+
+insert into idcard values (1, 'header.png', 'footer.png', '#FFFFFF', '#000000', '#0D47A1', 18, 16, 14, 12, 160);
