@@ -236,6 +236,86 @@ namespace Community.Server
                 left join citymst n on n.cityid = f.nativeid left join usertypemst u on u.usertype = p.usertype
                 left join idcard i on i.communityid = c.communityid where p.personid = @personid"),
 
+            // Family and people
+            ["familydetails/getfamilydetails"] = c => c.Rows($@"select p.*, g.gender as gendername, s.statusname, r.cityname,
+                f.nativearea, coalesce(v.fullview, 1) as fullview, cm.communitylanguage, 'MICROSOFT' as translateservice,
+                1 as showicard, 1 as editcityid, coalesce({CanEdit} and p.ismain = 0 and coalesce(p.deletelock, 0) = 0, 0) as btndelete,
+                coalesce({CanEdit} and p.ismain = 0, 0) as issetmain, coalesce(v.usertype in (0, 2), 0) as ismove,
+                coalesce({CanEdit} and p.ismain = 0, 0) as isseperate, 0 as addinfair
+                from familydetails p join familymst f using (familyid) join community cm using (communityid)
+                left join gendermst g on g.genderid = p.gender left join matstatusmst s on s.statusid = p.matstatus
+                left join citymst r on r.cityid = p.percityid left join familydetails v on v.personid = @personid
+                where p.familyid = @familyid and p.isdeleted = 0 order by p.ismain desc, p.dob"),
+            ["familydetails/getpickerdata"] = c => new[]
+            {
+                new Row
+                {
+                    ["businesscategory"] = c.Rows("select categoryid, categoryname, categorytype, 0 as counts from businesscategory where communityid = @communityid order by categoryname"),
+                    ["businesscity"] = c.Rows("select * from citymst where communityid = @communityid and isresident = 1 order by cityname"),
+                    ["residenttype"] = c.Rows("select residentid, residenttype from residentmst order by residentid"),
+                    ["educationtype"] = c.Rows("select eduid, edutype from educationtype order by eduid"),
+                    ["bloodgrouptype"] = c.Rows("select bloodgroup from bloodgroupmst order by sortorder"),
+                    ["gendertype"] = c.Rows("select genderid, gender from gendermst order by genderid"),
+                    ["matstatusmst"] = c.Rows("select statusid, statusname, detailsrequired from matstatusmst order by statusid"),
+                    ["relationmst"] = c.Rows("select relationid, relation from relationmst order by relationid"),
+                    ["occupationmst"] = c.Rows("select occuid, occupation, isbusiness from occupationmst order by occuid"),
+                    ["matrimonial_country"] = c.Rows("select country, countrycode from country order by country"),
+                    ["businessarea"] = c.Rows("select distinct cityname from citymst where communityid = @communityid and isresident = 1 order by cityname"),
+                    ["communitygrouptitle"] = c.Rows("select distinct communitygrouptitle from communityview where isactive = 1 order by communitygrouptitle"),
+                }
+            },
+            ["familydetails"] = SavePerson,
+            ["familydetails/saveimage"] = c =>
+            {
+                c.Exec("update familydetails set photoimage = @photoimage, tiny_photoimage = @photoimage, update_by = @update_by, update_dt = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @personid");
+                return "SUCCESS";
+            },
+            ["familydetails/deleteperson"] = c =>
+            {
+                var p = c.Rows("select ismain, coalesce(deletelock, 0) as deletelock from familydetails where personid = @personid and isdeleted = 0");
+                if (p.Count == 0) return "Member not found";
+                if ((long)p[0]["ismain"] == 1) return "The head of the family can not be deleted";
+                if ((long)p[0]["deletelock"] == 1) return "This member is locked";
+                c.Exec("update familydetails set isdeleted = 1, deleteon = strftime('%Y-%m-%dT%H:%M:%S','now'), update_by = @update_by where personid = @personid");
+                return "Deleted Successfully";
+            },
+            ["familydetails/sendotp"] = c =>
+            {
+                var otp = NewCode(4);
+                c.Exec(@"insert into outbox (kind, countrycode, mobileno, emailid, code, txtmessage)
+                    values ('MOBILE', @countrycode, @mobileno, @emailid, @otp, @otp || ' is your OTP to verify this mobile number')", ("otp", otp));
+                return otp;
+            },
+            ["familydetails/setismain"] = c =>
+            {
+                c.Exec(@"update familydetails set ismain = (personid = @personid) where familyid = (select familyid from familydetails where personid = @personid);
+                    update familymst set mobileno = (select mobileno from familydetails where personid = @personid),
+                    emailid = (select emailid from familydetails where personid = @personid)
+                    where familyid = (select familyid from familydetails where personid = @personid)");
+                return "SUCCESS";
+            },
+            ["familydetails/seperate"] = c =>
+            {
+                var id = c.Text(@"insert into familymst (communityid, nativeid, nativearea, cityid, mobileno, emailid, createdby)
+                    select f.communityid, f.nativeid, f.nativearea, coalesce(p.percityid, f.cityid), p.mobileno, p.emailid, p.personid
+                    from familydetails p join familymst f using (familyid) where p.personid = @personid returning familyid");
+                c.Exec("update familydetails set familyid = @familyid, ismain = 1 where personid = @personid", ("familyid", id));
+                return "Separated as a new family";
+            },
+            ["familydetails/movetoanotherfamily"] = c =>
+            {
+                c.Exec("update familydetails set familyid = @familyid, ismain = 0 where personid = @personid");
+                return "Moved Successfully";
+            },
+            ["get family"] = c => c.Rows(FamilyList),
+            ["family/getfamilymst"] = c => c.Rows(FamilyList),
+            ["city/native"] = c => c.Rows(@"select m.cityid as nativeid, m.cityname as nativename, m.cityid, m.cityname, m.communityid,
+                m.isnative, m.statename, m.country, m.countrycode, m.mobiledigit, m.cityinfo,
+                (select count(*) from familymst f where f.nativeid = m.cityid and f.isblocked = 0) as counts,
+                (select count(*) from familymst f where f.nativeid = m.cityid and f.isblocked = 0) as familys,
+                (select count(*) from familydetails p join familymst f using (familyid) where f.nativeid = m.cityid and p.isdeleted = 0) as population
+                from citymst m where m.communityid = @communityid and m.isnative = 1 order by m.cityname"),
+
             // Adverts, location
             ["advertisment/getadvt_v3"] = c => RowsOrEmpty(c.Rows(@"select advtid, advtimage, seconds from advertisment
                 where communityid = @communityid and date(expdate) >= date('now') and (@dashboard is not 1 or ondashboard = 1)
@@ -261,6 +341,47 @@ namespace Community.Server
                 return "SUCCESS";
             },
         };
+
+        /// <summary>The viewer (v, from @personid) may edit family p: an administrator or one of the family.</summary>
+        const string CanEdit = "(v.usertype in (0, 2) or v.familyid = p.familyid)";
+
+        /// <summary>Families of a native place in the viewer's (@loginid) community, with their head.</summary>
+        const string FamilyList = @"select f.*, h.personid, h.membername, n.cityname as nativename, r.cityname,
+            (select count(*) from familydetails m where m.familyid = f.familyid and m.isdeleted = 0) as counts,
+            v.usertype in (0, 2) as isedit, v.usertype = 0 as isdelete, v.usertype in (0, 2) as showtrash
+            from familymst f join familydetails v on v.personid = @loginid
+            join familymst vf on vf.familyid = v.familyid and vf.communityid = f.communityid
+            left join familydetails h on h.familyid = f.familyid and h.ismain = 1 and h.isdeleted = 0
+            left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = f.cityid
+            where f.nativeid = @nativeid order by h.membername";
+
+        static readonly string[] PersonColumns = ("fname mname lname membername dob birthplace birthtime gender matstatus inlaw_native husbandname " +
+            "height weight relation relation_id maternalhome education_type education occupation occupation_id jobcompany jobdesignation " +
+            "peraddr perarea percityid perpin bloodgroup notes mobileno alternateno emailid residentid deletelock preferredcountry " +
+            "donateblood preferredcommunity gotra latitude longitude update_by").Split(' ');
+
+        /// <summary>familydetails (JSON ModelFamilyDetailsSet): adds (personid 0) or updates a member.</summary>
+        static object SavePerson(Call c)
+        {
+            if (!string.IsNullOrEmpty(c["mobileno"]))
+            {
+                var taken = c.Text("select membername from familydetails where isdeleted = 0 and personid <> @personid and (mobileno = @mobileno or alternateno = @mobileno)");
+                if (taken != "") return "Mobile No. " + c["mobileno"] + " is already registered to " + taken;
+            }
+            foreach (var (name, format) in new[] { ("dob", "yyyy-MM-dd'T'00:00:00"), ("birthtime", "'0001-01-01T'HH:mm:ss") })
+                if (DateTime.TryParse(c[name], System.Globalization.CultureInfo.InvariantCulture, out var d)) c.Args[name] = d.ToString(format);
+            var id = c["personid"];
+            if (id is null or "0")
+                id = c.Text($@"insert into familydetails (familyid, countrycode, profileid, {string.Join(", ", PersonColumns)})
+                    values (@familyid, (select countrycode from familydetails where familyid = @familyid and ismain = 1), null,
+                    {string.Join(", ", PersonColumns.Select(n => "@" + n))}) returning personid");
+            else
+                c.Exec($"update familydetails set {string.Join(", ", PersonColumns.Select(n => n + " = @" + n))} where personid = @personid");
+            c.Exec("update familydetails set profileid = coalesce(profileid, printf('P%04d', personid)), update_dt = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @id", ("id", id));
+            if (!string.IsNullOrEmpty(c["photoimage"]))
+                c.Exec("update familydetails set photoimage = @photoimage, tiny_photoimage = @photoimage where personid = @id", ("id", id));
+            return "SUCCESS";
+        }
 
         static object SignupRow(Call c, string signupid) => c.Rows(@"select s.signupid, s.communityid as samajid, s.communityid, s.fname,
             s.mname, s.lname, s.countrycode, s.mobileno, s.emailid, s.nativeid, s.nativearea, s.percityid, s.percityid as cityid,

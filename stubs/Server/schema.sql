@@ -150,3 +150,13 @@ create table idcard (
   communityid integer primary key, headerimage text, footerimage text, inverstextcolor text, textcolor text,
   titletextcolor text, communityfontsize integer, memberfontsize integer, nativefontsize integer,
   idfontsize integer, qrcodesize integer);
+
+-- Masters for the member form's pickers.
+create table gendermst (genderid integer primary key, gender text);
+create table relationmst (relationid integer primary key, relation text);
+create table occupationmst (occuid integer primary key, occupation text, isbusiness integer default 0);
+create table educationtype (eduid integer primary key, edutype text);
+create table bloodgroupmst (bloodgroup text primary key, sortorder integer);
+create table residentmst (residentid integer primary key, residenttype text);
+create table businesscategory (
+  categoryid integer primary key, communityid integer, categoryname text, categorytype text);

@@ -79,3 +79,16 @@ update familydetails set matstatus = 2 where personid in (1, 2);
 update familydetails set matstatus = 1 where personid in (3, 4);
 
 insert into idcard values (1, 'header.png', 'footer.png', '#FFFFFF', '#000000', '#0D47A1', 18, 16, 14, 12, 160);
+
+insert into gendermst values (0, 'Male'), (1, 'Female');
+insert into relationmst values (1, 'Self'), (2, 'Wife'), (3, 'Husband'), (4, 'Son'), (5, 'Daughter'), (6, 'Father'),
+ (7, 'Mother'), (8, 'Brother'), (9, 'Sister'), (10, 'Daughter-in-law'), (11, 'Grandson'), (12, 'Granddaughter');
+insert into occupationmst values (1, 'Service', 0), (2, 'Business', 1), (3, 'Student', 0), (4, 'Housewife', 0),
+ (5, 'Retired', 0), (10, 'Employer / HR', 0);
+insert into educationtype values (1, 'Primary'), (2, 'Secondary'), (3, 'Graduate'), (4, 'Post graduate'), (5, 'Doctorate');
+insert into bloodgroupmst values ('A+', 1), ('A-', 2), ('B+', 3), ('B-', 4), ('AB+', 5), ('AB-', 6), ('O+', 7), ('O-', 8);
+insert into residentmst values (1, 'Own house'), (2, 'Rented');
+insert into businesscategory values (1, 1, 'Grocery', 'Retail'), (2, 1, 'Textiles', 'Wholesale');
+update familydetails set occupation_id = 2, occupation = 'Business', education_type = 'Graduate', bloodgroup = 'B+', residentid = 1 where personid = 1;
+update familydetails set occupation_id = 4, occupation = 'Housewife', education_type = 'Secondary', bloodgroup = 'O+', residentid = 1 where personid = 2;
+update familydetails set occupation_id = 1, occupation = 'Service', education_type = 'Graduate', bloodgroup = 'A+', residentid = 2 where personid in (3, 4);
