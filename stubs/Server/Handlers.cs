@@ -265,6 +265,30 @@ namespace Community.Server
                 }
             },
             ["familydetails"] = SavePerson,
+            // A profile as the viewer (@viewby) sees it; an empty list when the person or the family is blocked.
+            ["familydetails/person"] = c => c.Rows($@"select p.*, p.mobileno as mobileno_actual, p.countrycode as countrycoderesi,
+                f.nativearea, f.hidecontacts, n.cityname as nativename, r.cityname, cm.communityid, cm.communityname,
+                h.membername as headperson, g.gender as gendername, s.statusname, rs.residenttype, {Age} as age,
+                coalesce(o.isbusiness, 0) as isbusiness, cm.communitylanguage, 'MICROSOFT' as translateservice,
+                'tel:+' || p.countrycode || p.mobileno as callingurl,
+                case when p.alternateno <> '' then 'tel:' || p.alternateno end as callingurl2, 0 as isfavorite, 0 as viewcounts,
+                coalesce({CanEdit}, 0) as isedit, 1 as viewprofile, 1 as btnqrcode, coalesce(v.usertype = 0, 0) as btnsettings,
+                coalesce(v.usertype in (0, 2), 0) as btnaddcommittee, coalesce(v.usertype = 0, 0) as btnchangecommunity,
+                coalesce(v.usertype = 0, 0) as btnchangerights, coalesce({CanEdit}, 0) as updateinfo, 1 as canaddcomments,
+                coalesce(v.usertype in (0, 2) and p.last_latitude is not null, 0) as islastlocation, coalesce(v.fullview, 1) as fullview,
+                (select json_group_array(json_object('personid', m.personid, 'familyid', m.familyid, 'membername', m.membername,
+                  'relation', m.relation, 'gender', m.gender, 'mobileno', m.mobileno, 'countrycode', m.countrycode))
+                  from familydetails m where m.familyid = p.familyid and m.isdeleted = 0 and m.personid <> p.personid) as familypersons,
+                (select json_group_array(json_object('presentid', x.presentid, 'eventid', e.eventid, 'noofpax', x.noofpax,
+                  'presents', x.presents, 'updatedt', x.updatedt, 'eventdate', e.eventdate, 'title', e.title, 'communityname', cm.communityname))
+                  from eventpresent x join events e using (eventid) where x.familyid = p.familyid) as eventhistory
+                from familydetails p join familymst f using (familyid) join community cm using (communityid)
+                left join familydetails h on h.familyid = p.familyid and h.ismain = 1 and h.isdeleted = 0
+                left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
+                left join gendermst g on g.genderid = p.gender left join matstatusmst s on s.statusid = p.matstatus
+                left join residentmst rs on rs.residentid = p.residentid left join occupationmst o on o.occuid = p.occupation_id
+                left join familydetails v on v.personid = @viewby
+                where p.personid = @personid and p.isdeleted = 0 and f.isblocked = 0"),
             ["familydetails/saveimage"] = c =>
             {
                 c.Exec("update familydetails set photoimage = @photoimage, tiny_photoimage = @photoimage, update_by = @update_by, update_dt = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @personid");
