@@ -1,0 +1,57 @@
+// Stands in for Plugin.FirebasePushNotification's shared API (CrossFirebasePushNotification.Current):
+// there is no Firebase here, so registering gives the device a new token of its own and the topics
+// it subscribes to are kept, for the backend stand-in, the screen or a test to read.
+using System;
+using System.Collections.Generic;
+
+namespace Plugin.FirebasePushNotification
+{
+    public class FirebasePushNotificationTokenEventArgs : EventArgs
+    {
+        public FirebasePushNotificationTokenEventArgs(string token) => Token = token;
+
+        public string Token { get; }
+    }
+
+    public delegate void FirebasePushNotificationTokenEventHandler(object source, FirebasePushNotificationTokenEventArgs e);
+
+    public interface IFirebasePushNotification
+    {
+        string Token { get; }
+
+        string[] SubscribedTopics { get; }
+
+        event FirebasePushNotificationTokenEventHandler OnTokenRefresh;
+
+        void RegisterForPushNotifications();
+
+        void Subscribe(string topic);
+    }
+
+    public static class CrossFirebasePushNotification
+    {
+        public static IFirebasePushNotification Current { get; } = new PushNotifications();
+
+        class PushNotifications : IFirebasePushNotification
+        {
+            readonly List<string> topics = new List<string>();
+
+            public string Token { get; private set; }
+
+            public string[] SubscribedTopics { get { lock (topics) return topics.ToArray(); } }
+
+            public event FirebasePushNotificationTokenEventHandler OnTokenRefresh;
+
+            public void RegisterForPushNotifications()
+            {
+                Token = Guid.NewGuid().ToString("N");
+                OnTokenRefresh?.Invoke(this, new FirebasePushNotificationTokenEventArgs(Token));
+            }
+
+            public void Subscribe(string topic)
+            {
+                lock (topics) if (!topics.Contains(topic)) topics.Add(topic);
+            }
+        }
+    }
+}
