@@ -1,0 +1,71 @@
+// Stands in for Xam.Plugin.Media (CrossMedia.Current): this machine has no camera, so the plugin
+// says so, as on a phone without one, and taking a photo gives none (null, as when cancelled).
+using System.Threading;
+using System.Threading.Tasks;
+using Plugin.Media.Abstractions;
+
+namespace Plugin.Media.Abstractions
+{
+    public enum PhotoSize { Small, Medium, Large, Full, Custom, MaxWidthHeight }
+
+    public enum CameraDevice { Rear, Front }
+
+    public class StoreMediaOptions
+    {
+        protected StoreMediaOptions() { }
+
+        public string Directory { get; set; }
+
+        public string Name { get; set; }
+    }
+
+    public class StoreCameraMediaOptions : StoreMediaOptions
+    {
+        public PhotoSize PhotoSize { get; set; }
+
+        public int CustomPhotoSize { get; set; } = 100;
+
+        public int CompressionQuality { get; set; } = 100;
+
+        public CameraDevice DefaultCamera { get; set; }
+
+        public bool? AllowCropping { get; set; }
+    }
+
+    public class MediaFile
+    {
+        public MediaFile(string path) => Path = path;
+
+        public string Path { get; }
+    }
+
+    public interface IMedia
+    {
+        Task<bool> Initialize();
+
+        bool IsCameraAvailable { get; }
+
+        bool IsTakePhotoSupported { get; }
+
+        Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options, CancellationToken token = default);
+    }
+}
+
+namespace Plugin.Media
+{
+    public static class CrossMedia
+    {
+        public static IMedia Current { get; } = new Media();
+
+        class Media : IMedia
+        {
+            public Task<bool> Initialize() => Task.FromResult(true);
+
+            public bool IsCameraAvailable => false;
+
+            public bool IsTakePhotoSupported => false;
+
+            public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options, CancellationToken token = default) => Task.FromResult<MediaFile>(null);
+        }
+    }
+}
