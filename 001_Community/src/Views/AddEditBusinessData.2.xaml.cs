@@ -99,7 +99,7 @@ namespace Community.Views
                 HorizontalOptions = LayoutOptions.Fill,
                 WidthRequest = 150d
             };
-            var areaLabel = new Label { Text = Resources.ResidentArea, HorizontalOptions = LayoutOptions.Start };
+            var areaLabel = new Label { Text = AppResources.Resources.ResidentArea, HorizontalOptions = LayoutOptions.Start };
             areaLabel.SetDynamicResource(StyleProperty, "EntryLabel");
             areaStack.Children.Add(areaLabel);
             var areaFrame = new Frame();
@@ -118,7 +118,7 @@ namespace Community.Views
                 HorizontalOptions = LayoutOptions.Fill,
                 WidthRequest = 150d
             };
-            var cityLabel = new Label { Text = Resources.City, HorizontalOptions = LayoutOptions.Start };
+            var cityLabel = new Label { Text = AppResources.Resources.City, HorizontalOptions = LayoutOptions.Start };
             cityLabel.SetDynamicResource(StyleProperty, "EntryLabel");
             cityStack.Children.Add(cityLabel);
             var cityFrame = new Frame();
@@ -187,16 +187,16 @@ namespace Community.Views
                 HorizontalOptions = LayoutOptions.Center,
                 Margin = new Thickness(0d, 0d, 20d, 0d)
             };
-            BtnSave = new Button { Text = Resources.BTNSave };
+            BtnSave = new Button { Text = AppResources.Resources.BTNSave };
             BtnSave.SetDynamicResource(StyleProperty, "ThemeButton");
             BtnSave.Clicked += BtnSave_Clicked;
             addEditButtons.Children.Add(BtnSave);
-            BtnDelete = new Button { Text = Resources.BTNDelete };
+            BtnDelete = new Button { Text = AppResources.Resources.BTNDelete };
             BtnDelete.SetDynamicResource(StyleProperty, "ThemeButton");
             BtnDelete.Clicked += BtnDelete_Clicked;
             BtnDelete.IsVisible = false;
             addEditButtons.Children.Add(BtnDelete);
-            BtnClose = new Button { Text = Resources.BTNClose };
+            BtnClose = new Button { Text = AppResources.Resources.BTNClose };
             BtnClose.SetDynamicResource(StyleProperty, "ThemeButton");
             BtnClose.Clicked += BtnClose_Clicked;
             addEditButtons.Children.Add(BtnClose);
@@ -256,7 +256,7 @@ namespace Community.Views
                 HorizontalOptions = LayoutOptions.Center,
                 Margin = new Thickness(0d, 0d, 20d, 0d)
             };
-            BtnCloseView = new Button { Text = Resources.BTNClose };
+            BtnCloseView = new Button { Text = AppResources.Resources.BTNClose };
             BtnCloseView.SetDynamicResource(StyleProperty, "ThemeButton");
             BtnCloseView.Clicked += BtnClose_Clicked;
             viewButtons.Children.Add(BtnCloseView);

@@ -148,7 +148,7 @@ namespace Community.Views
                 }
                 // This counts cities, not groups; for example, 12 cities across 3 countries shows
                 // 12.
-                RowCounts.Text = string.Format("{0} {1}", ListViewData.Count(), Resources.NoOfRecords);
+                RowCounts.Text = string.Format("{0} {1}", ListViewData.Count(), AppResources.Resources.NoOfRecords);
 
             }
             catch (Exception)
@@ -250,7 +250,7 @@ namespace Community.Views
             {
                 if (errormsg != "")
                 {
-                    DisplayAlert("Error", errormsg, Resources.Ok);
+                    DisplayAlert("Error", errormsg, AppResources.Resources.Ok);
                 }
             }
         }

@@ -34,7 +34,7 @@ namespace Community.Views
                         {
                             for (int i = 0; i < TaskListItem.Count; i++)
                             {
-                                await DisplayAlert("Information", "\n" + TaskListItem[i].alert, Resources.Ok);
+                                await DisplayAlert("Information", "\n" + TaskListItem[i].alert, AppResources.Resources.Ok);
                             }
                         }
                     }
@@ -52,8 +52,8 @@ namespace Community.Views
                         if (ItemDatas.Count > 0)
                         {
                             var MatDatas = ItemDatas.FirstOrDefault();
-                            String details = string.Format(Resources.MatrimonialFairDetails,MatDatas.communityname, MatDatas._fairdate, MatDatas._fairtime, MatDatas.address, MatDatas._enddate, MatDatas.femaleamount,MatDatas.maleamount,MatDatas.remarks);
-                            bool confirm = await DisplayAlert(Resources.InformationTitle, details, Resources.BTNNext,Resources.BTNClose);
+                            String details = string.Format(AppResources.Resources.MatrimonialFairDetails,MatDatas.communityname, MatDatas._fairdate, MatDatas._fairtime, MatDatas.address, MatDatas._enddate, MatDatas.femaleamount,MatDatas.maleamount,MatDatas.remarks);
+                            bool confirm = await DisplayAlert(AppResources.Resources.InformationTitle, details, AppResources.Resources.BTNNext,AppResources.Resources.BTNClose);
                             if (confirm)
                                 await Navigation.PushAsync(new MatrimonialFairPresent(MatDatas.fairid, details));
                         }
@@ -99,7 +99,7 @@ namespace Community.Views
                             for (int i = 0; i < MassWedding.Count; i++)
                             {
                                 ModelStartMassWedding Data = MassWedding[i];
-                                bool confirm = await DisplayAlert("", Data.details + "\n\n" + Data.msg, Resources.Yes, Resources.No);
+                                bool confirm = await DisplayAlert("", Data.details + "\n\n" + Data.msg, AppResources.Resources.Yes, AppResources.Resources.No);
                                 if (confirm == true)
                                 {
                                     overlay.IsVisible = true;
@@ -111,7 +111,7 @@ namespace Community.Views
                                     // thank-you shows only then, and any other reply is passed
                                     // over without a message.
                                     if (dataAddMass.ToUpper().Contains("SUCCESS"))
-                                        await DisplayAlert("",Resources.ThankYouMassWedding,Resources.BTNClose);
+                                        await DisplayAlert("",AppResources.Resources.ThankYouMassWedding,AppResources.Resources.BTNClose);
                                 }
                                 else
                                 {
@@ -302,13 +302,13 @@ namespace Community.Views
                         if (InitData.fullview == true)
                             Navigation.PushAsync(new Jobs(Datas.title));
                         else
-                            DisplayAlert("Error", Resources.ERRFamilyDetailsRequired, Resources.Ok);
+                            DisplayAlert("Error", AppResources.Resources.ERRFamilyDetailsRequired, AppResources.Resources.Ok);
                         break;
                     case 9: //Recipe
                         if (InitData.fullview == true)
                             Navigation.PushAsync(new Recipe(Datas.title));
                         else
-                            DisplayAlert("Error", Resources.ERRFamilyDetailsRequired, Resources.Ok);
+                            DisplayAlert("Error", AppResources.Resources.ERRFamilyDetailsRequired, AppResources.Resources.Ok);
                         break;
                     case 10: //Shopping
                         Navigation.PushAsync(new ShoppingDashboard(Datas.title));

@@ -42,7 +42,7 @@ namespace Community.Views
 		}
 		private void _Appring(object sender, EventArgs e)
 		{
-			this.Title = mMemberName + " ("+ Resources.RelativesTitle+")";
+			this.Title = mMemberName + " ("+ AppResources.Resources.RelativesTitle+")";
 			LoadData();
 
 			// The add button is hidden when the member belongs to the signed-in user's own family;

@@ -32,7 +32,7 @@ namespace Community.Views
 
         private void _Appring(object sender, EventArgs e)
         {
-            this.Title = Resources.UnpaidMatrimonialFair;
+            this.Title = AppResources.Resources.UnpaidMatrimonialFair;
             // PushAsync to the payment page sets this flag, so the list is fetched again only when
             // coming back from an online payment. Ordinary reappearances keep the current list.
             if (ReturnFromPayOnline)
@@ -158,7 +158,7 @@ namespace Community.Views
                     ListDetail.ItemsSource = null;
                 }
                 // The count covers every row, not the number of groups.
-                RowCounts.Text = string.Format("{0} {1}", Resources.NoOfRecords, ListViewData.Count());
+                RowCounts.Text = string.Format("{0} {1}", AppResources.Resources.NoOfRecords, ListViewData.Count());
             }
             catch (Exception)
             {
@@ -197,7 +197,7 @@ namespace Community.Views
                         Edit = new MenuItem { Text = "Edit Name", IsDestructive = true, CommandParameter = viewCell.BindingContext };
                         Edit.Clicked += MenuItem_EditName_Clicked;
                         viewCell.ContextActions.Add(Edit);
-                        Edit = new MenuItem { Text = Resources.BTNDelete, IsDestructive = true, CommandParameter = viewCell.BindingContext };
+                        Edit = new MenuItem { Text = AppResources.Resources.BTNDelete, IsDestructive = true, CommandParameter = viewCell.BindingContext };
                         Edit.Clicked += MenuItem_Delete_Clicked;
                         viewCell.ContextActions.Add(Edit);
                     }

@@ -70,83 +70,83 @@ namespace Community.Views
                 // Entry 0 is always first and has no TargetType.
                 MenuItems = new ObservableCollection<HomeMenuItem>(new[]
                 {
-                    new HomeMenuItem {Id = 0, Title = Resources.Menu01 }
+                    new HomeMenuItem {Id = 0, Title = AppResources.Resources.Menu01 }
                 });
                 if (InitData.income_expense)
                 {
-                    MenuItems.Add(new HomeMenuItem { Id = 1, Title = Resources.Menu22, TargetType = typeof(ReceiptExpenses) });
+                    MenuItems.Add(new HomeMenuItem { Id = 1, Title = AppResources.Resources.Menu22, TargetType = typeof(ReceiptExpenses) });
                 }
                 // Meetings and the language entry are added unconditionally; order of Add calls is
                 // the order shown in the list.
-                MenuItems.Add(new HomeMenuItem { Id = 2, Title = Resources.MenuMeetings, TargetType = typeof(Meetings) });
+                MenuItems.Add(new HomeMenuItem { Id = 2, Title = AppResources.Resources.MenuMeetings, TargetType = typeof(Meetings) });
                 if (InitData.isseller)
                 {
                     // The shop dashboard receives the current LoginID as its argument, captured
                     // when the menu is built.
-                    MenuItems.Add(new HomeMenuItem { Id = 33, Title = Resources.MyShop, TargetType = typeof(BusinessDashboard), args = new object[] { InitData.LoginID } });
+                    MenuItems.Add(new HomeMenuItem { Id = 33, Title = AppResources.Resources.MyShop, TargetType = typeof(BusinessDashboard), args = new object[] { InitData.LoginID } });
                 }
                 // menuids is matched by substring, so each code carries its trailing comma; "04,"
                 // also matches inside "104,", so codes are assumed to stay two digits and
                 // comma-separated.
                 if (InitData.menuids.Contains("04,"))
                 {
-                    MenuItems.Add(new HomeMenuItem { Id = 4, Title = Resources.Menu03, TargetType = typeof(NativeMaster) });
+                    MenuItems.Add(new HomeMenuItem { Id = 4, Title = AppResources.Resources.Menu03, TargetType = typeof(NativeMaster) });
                 }
                 if (InitData.menuids.Contains("05,"))
                 {
                     // NativeID and NativeName are read once here; later changes to them do not
                     // reach this entry until a new view model is created.
-                    MenuItems.Add(new HomeMenuItem { Id = 5, Title = Resources.Menu03, TargetType = typeof(FamilyMst), args = new object[] { InitData.NativeID, InitData.NativeName } });
+                    MenuItems.Add(new HomeMenuItem { Id = 5, Title = AppResources.Resources.Menu03, TargetType = typeof(FamilyMst), args = new object[] { InitData.NativeID, InitData.NativeName } });
                 }
                 if (InitData.menuids.Contains("06,"))
                 {
-                    MenuItems.Add(new HomeMenuItem { Id = 6, Title = Resources.Menu04, TargetType = typeof(NewSignup)  });
+                    MenuItems.Add(new HomeMenuItem { Id = 6, Title = AppResources.Resources.Menu04, TargetType = typeof(NewSignup)  });
                 }
                 if (InitData.menuids.Contains("07,"))
                 {
-                    MenuItems.Add(new HomeMenuItem { Id = 7, Title = Resources.Menu21, TargetType = typeof(Community.Views.Missing.MissingTabbed) });
+                    MenuItems.Add(new HomeMenuItem { Id = 7, Title = AppResources.Resources.Menu21, TargetType = typeof(Community.Views.Missing.MissingTabbed) });
                 }
                 if (InitData.menuids.Contains("09,"))
                 {
-                    MenuItems.Add(new HomeMenuItem { Id = 9, Title = Resources.Menu10, TargetType = typeof(MatrimonialFair) });
+                    MenuItems.Add(new HomeMenuItem { Id = 9, Title = AppResources.Resources.Menu10, TargetType = typeof(MatrimonialFair) });
                 }
                 if (InitData.menuids.Contains("10,"))
                 {
-                    MenuItems.Add(new HomeMenuItem { Id = 10, Title = Resources.Menu17, TargetType = typeof(Alerts) });
+                    MenuItems.Add(new HomeMenuItem { Id = 10, Title = AppResources.Resources.Menu17, TargetType = typeof(Alerts) });
                 }
                 if (InitData.menuids.Contains("11,"))
                 {
-                    MenuItems.Add(new HomeMenuItem { Id = 11, Title = Resources.Menu11, TargetType = typeof(Community.Views.Events.Events) });
+                    MenuItems.Add(new HomeMenuItem { Id = 11, Title = AppResources.Resources.Menu11, TargetType = typeof(Community.Views.Events.Events) });
                 }
                 if (InitData.menuids.Contains("12,"))
                 {
-                    MenuItems.Add(new HomeMenuItem { Id = 12, Title = Resources.Menu06, TargetType = typeof(Advertisment) });
+                    MenuItems.Add(new HomeMenuItem { Id = 12, Title = AppResources.Resources.Menu06, TargetType = typeof(Advertisment) });
                 }
                 if (InitData.menuids.Contains("13,"))
                 {
-                    MenuItems.Add(new HomeMenuItem { Id = 13, Title = Resources.Menu07, TargetType = typeof(CityMst) });
+                    MenuItems.Add(new HomeMenuItem { Id = 13, Title = AppResources.Resources.Menu07, TargetType = typeof(CityMst) });
                 }
                 if (InitData.menuids.Contains("14,"))
                 {
-                    MenuItems.Add(new HomeMenuItem { Id = 14, Title = Resources.Menu08, TargetType = typeof(AppUsers) });
+                    MenuItems.Add(new HomeMenuItem { Id = 14, Title = AppResources.Resources.Menu08, TargetType = typeof(AppUsers) });
                 }
                 // Fee entries need both the menu code and the membershipfees flag, so turning fees
                 // off hides all three regardless of menuids.
                 if (InitData.menuids.Contains("15,") && InitData.membershipfees)
                 {
-                    MenuItems.Add(new HomeMenuItem { Id = 15, Title = Resources.Menu19, TargetType = typeof(ListMyMembershipFees) });
+                    MenuItems.Add(new HomeMenuItem { Id = 15, Title = AppResources.Resources.Menu19, TargetType = typeof(ListMyMembershipFees) });
                 }
                 if (InitData.menuids.Contains("16,") && InitData.membershipfees)
                 {
-                    MenuItems.Add(new HomeMenuItem { Id = 16, Title = Resources.Menu25, TargetType = typeof(ListMemberFeesDuration) });
+                    MenuItems.Add(new HomeMenuItem { Id = 16, Title = AppResources.Resources.Menu25, TargetType = typeof(ListMemberFeesDuration) });
                 }
                 if (InitData.menuids.Contains("17,") && InitData.membershipfees)
                 {
-                    MenuItems.Add(new HomeMenuItem { Id = 17, Title = Resources.Menu18, TargetType = typeof(PendingMemberFees) });
+                    MenuItems.Add(new HomeMenuItem { Id = 17, Title = AppResources.Resources.Menu18, TargetType = typeof(PendingMemberFees) });
                 }
                 if (InitData.menuids.Contains("18,"))
                 {
-                    MenuItems.Add(new HomeMenuItem { Id = 18, Title = Resources.Menu26, TargetType = typeof(DonationMst) });
+                    MenuItems.Add(new HomeMenuItem { Id = 18, Title = AppResources.Resources.Menu26, TargetType = typeof(DonationMst) });
                 }
                 if (InitData.menuids.Contains("19,"))
                 {
@@ -166,25 +166,25 @@ namespace Community.Views
                 }
                 if (InitData.menuids.Contains("23,"))
                 {
-                    MenuItems.Add(new HomeMenuItem { Id = 23, Title = Resources.MassWeddingTitle, TargetType = typeof(Community.Views.MassWedding.MassWeddingMst) });
+                    MenuItems.Add(new HomeMenuItem { Id = 23, Title = AppResources.Resources.MassWeddingTitle, TargetType = typeof(Community.Views.MassWedding.MassWeddingMst) });
                 }
                 if(InitData.menuids.Contains("25,"))
                 {
-                    MenuItems.Add(new HomeMenuItem { Id = 25, Title = Resources.MenuBirthdays, TargetType = typeof(Views.Birthdays) });
+                    MenuItems.Add(new HomeMenuItem { Id = 25, Title = AppResources.Resources.MenuBirthdays, TargetType = typeof(Views.Birthdays) });
                 }
                 if(InitData.menuids.Contains("26,"))
                 {
                     // Code "26," adds an item with Id 24, and Ids 23, 25 and 33 are each used by
                     // two entries, so Id does not identify a single menu item.
-                    MenuItems.Add(new HomeMenuItem { Id = 24, Title = Resources.Menu09, TargetType = typeof(WAMsg) });
+                    MenuItems.Add(new HomeMenuItem { Id = 24, Title = AppResources.Resources.Menu09, TargetType = typeof(WAMsg) });
                 }
                 // ExportData is shown only to UserType 0.
                 if (InitData.UserType == 0)
                 {
 
-                    MenuItems.Add(new HomeMenuItem { Id = 23, Title = Resources.Menu23, TargetType = typeof(ExportData) });
+                    MenuItems.Add(new HomeMenuItem { Id = 23, Title = AppResources.Resources.Menu23, TargetType = typeof(ExportData) });
                 }
-                MenuItems.Add(new HomeMenuItem { Id = 25, Title = Resources.MenuLanguage, TargetType = typeof(ChangeLanguage) });
+                MenuItems.Add(new HomeMenuItem { Id = 25, Title = AppResources.Resources.MenuLanguage, TargetType = typeof(ChangeLanguage) });
                 // An empty string hides the entry; the comparison is with "" only, so a null value
                 // would reach StartsWith and throw.
                 if (InitData.aboutappurl != "")
@@ -193,7 +193,7 @@ namespace Community.Views
                     {
                         InitData.aboutappurl = InitData.HelpURL + InitData.aboutappurl.Substring(1) + "?language=" + InitData.AppLanguage;
                     }
-                    MenuItems.Add(new HomeMenuItem { Id = 26, Title = Resources.AboutApp, TargetType = typeof(OpenWebView), args = new object[] { InitData.aboutappurl } });
+                    MenuItems.Add(new HomeMenuItem { Id = 26, Title = AppResources.Resources.AboutApp, TargetType = typeof(OpenWebView), args = new object[] { InitData.aboutappurl } });
                 }
                 if (InitData.abouturl != "")
                 {
@@ -211,7 +211,7 @@ namespace Community.Views
                     MenuItems.Add(new HomeMenuItem { Id = 32, Title = "Logout" , TargetType = typeof(Logout)});
                 }
                 // Opt-out is always the last entry.
-                MenuItems.Add(new HomeMenuItem { Id = 33, Title = Resources.OptOut, TargetType = typeof(Optout) });
+                MenuItems.Add(new HomeMenuItem { Id = 33, Title = AppResources.Resources.OptOut, TargetType = typeof(Optout) });
                 
             }
             

@@ -38,7 +38,7 @@ namespace Community.Views
         }
         void _Appring(object sender, EventArgs e)
         {
-            Title = Resources.OptOut;
+            Title = AppResources.Resources.OptOut;
         }
 
         async void LoadData()
@@ -58,7 +58,7 @@ namespace Community.Views
                     mFamilyID = Result[0].familyid;
                     if (Result[0].mobileno != InitData.MobileNo)
                     {
-                        await DisplayAlert("Error", "You can't optout because you are not a First Person of the family....!", Resources.BTNClose);
+                        await DisplayAlert("Error", "You can't optout because you are not a First Person of the family....!", AppResources.Resources.BTNClose);
                         App.Current.MainPage = new MainPage();
                     }
                     var retValue = await InitData.GetSMSCenter();
@@ -201,13 +201,13 @@ namespace Community.Views
                 {
                     TokenKEY = InitData.RandomString(25);
                     string StrMessage = "community:" + TokenKEY;
-                    bool isYes = await this.DisplayAlert(Resources.Confirmation, Resources.SendSMSInfo, Resources.Ok, Resources.Cancel);
+                    bool isYes = await this.DisplayAlert(AppResources.Resources.Confirmation, AppResources.Resources.SendSMSInfo, AppResources.Resources.Ok, AppResources.Resources.Cancel);
                     if (isYes)
                     {
                         string response = await InitData.SendMessage(StrMessage, SMSCenter);
                         if (response != "")
                         {
-                            await DisplayAlert("Error...!", response, Resources.BTNClose);
+                            await DisplayAlert("Error...!", response, AppResources.Resources.BTNClose);
                         }
                         else
                         {
@@ -268,7 +268,7 @@ namespace Community.Views
                 }
                 else
                 {
-                    DisplayAlert("Error...!", "Please select registered Mobileno", Resources.BTNClose);
+                    DisplayAlert("Error...!", "Please select registered Mobileno", AppResources.Resources.BTNClose);
                 }
             }
         }

@@ -44,7 +44,7 @@ namespace Community.Views
 
         private void _Appring(object sender, EventArgs e)
         {
-            Title = Resources.ReceiptTitle;
+            Title = AppResources.Resources.ReceiptTitle;
             LoadData();
         }
 

@@ -128,7 +128,7 @@ namespace Community.Views.NearMe
 
             // The caption comes from the app's resource strings, not from the row's data, so it is
             // the same for every member.
-            var distanceCaption = new Label { Text = Resources.Distance };
+            var distanceCaption = new Label { Text = AppResources.Resources.Distance };
             distanceCaption.SetDynamicResource(VisualElement.StyleProperty, "ListViewContentLabel");
             distanceRow.Children.Add(distanceCaption);
 

@@ -72,12 +72,12 @@ namespace Community.Views.Shopping
 
                     ListViewData = new ObservableCollection<ModelOrderDetails>(ParsedDta);
                     ListDetail.ItemsSource = ListViewData;
-                    RowCounts.Text = Resources.NoOfRecords + " " + (ListViewData.Count());
+                    RowCounts.Text = AppResources.Resources.NoOfRecords + " " + (ListViewData.Count());
 
                 }
                 else
                 {
-                    RowCounts.Text = Resources.NoOfRecords + " " + ("0");
+                    RowCounts.Text = AppResources.Resources.NoOfRecords + " " + ("0");
                     ListDetail.ItemsSource = null;
 
                 }

@@ -54,7 +54,7 @@ namespace Community.Views.YouTube
                 YouTubeItems = JsonConvert.DeserializeObject<List<YouTubeItem>>(result);
                 ListDetail.ItemsSource = YouTubeItems;
 
-                RowCounts.Text = $"{YouTubeItems.Count()} {Resources.NoOfRecords}";
+                RowCounts.Text = $"{YouTubeItems.Count()} {AppResources.Resources.NoOfRecords}";
             }
             catch (Exception)
             {
