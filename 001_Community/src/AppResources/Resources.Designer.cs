@@ -58,6 +58,12 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string AdminTitle {
+            get {
+                return ResourceManager.GetString("AdminTitle", resourceCulture);
+            }
+        }
+        
         internal static string Age {
             get {
                 return ResourceManager.GetString("Age", resourceCulture);
@@ -67,6 +73,12 @@ namespace Community.AppResources {
         internal static string AgeMonth {
             get {
                 return ResourceManager.GetString("AgeMonth", resourceCulture);
+            }
+        }
+        
+        internal static string Alert {
+            get {
+                return ResourceManager.GetString("Alert", resourceCulture);
             }
         }
         
@@ -97,6 +109,12 @@ namespace Community.AppResources {
         internal static string AnotherOption {
             get {
                 return ResourceManager.GetString("AnotherOption", resourceCulture);
+            }
+        }
+        
+        internal static string AppTitle {
+            get {
+                return ResourceManager.GetString("AppTitle", resourceCulture);
             }
         }
         
@@ -166,6 +184,18 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string BTNAttended {
+            get {
+                return ResourceManager.GetString("BTNAttended", resourceCulture);
+            }
+        }
+        
+        internal static string BTNCancel {
+            get {
+                return ResourceManager.GetString("BTNCancel", resourceCulture);
+            }
+        }
+        
         internal static string BTNClose {
             get {
                 return ResourceManager.GetString("BTNClose", resourceCulture);
@@ -184,15 +214,57 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string BTNMylocation {
+            get {
+                return ResourceManager.GetString("BTNMylocation", resourceCulture);
+            }
+        }
+        
+        internal static string BTNMyPosts {
+            get {
+                return ResourceManager.GetString("BTNMyPosts", resourceCulture);
+            }
+        }
+        
+        internal static string BTNMyRegFamily {
+            get {
+                return ResourceManager.GetString("BTNMyRegFamily", resourceCulture);
+            }
+        }
+        
+        internal static string BTNNew {
+            get {
+                return ResourceManager.GetString("BTNNew", resourceCulture);
+            }
+        }
+        
         internal static string BTNNext {
             get {
                 return ResourceManager.GetString("BTNNext", resourceCulture);
             }
         }
         
+        internal static string BTNNo {
+            get {
+                return ResourceManager.GetString("BTNNo", resourceCulture);
+            }
+        }
+        
+        internal static string BTNOK {
+            get {
+                return ResourceManager.GetString("BTNOK", resourceCulture);
+            }
+        }
+        
         internal static string BTNPay {
             get {
                 return ResourceManager.GetString("BTNPay", resourceCulture);
+            }
+        }
+        
+        internal static string BTNPreview {
+            get {
+                return ResourceManager.GetString("BTNPreview", resourceCulture);
             }
         }
         
@@ -229,6 +301,12 @@ namespace Community.AppResources {
         internal static string BTNWithoutPhoto {
             get {
                 return ResourceManager.GetString("BTNWithoutPhoto", resourceCulture);
+            }
+        }
+        
+        internal static string BTNYes {
+            get {
+                return ResourceManager.GetString("BTNYes", resourceCulture);
             }
         }
         
@@ -334,6 +412,12 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string CreatedDate {
+            get {
+                return ResourceManager.GetString("CreatedDate", resourceCulture);
+            }
+        }
+        
         internal static string CurrentPlace {
             get {
                 return ResourceManager.GetString("CurrentPlace", resourceCulture);
@@ -382,9 +466,33 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string DefaultCommissinPopuptext {
+            get {
+                return ResourceManager.GetString("DefaultCommissinPopuptext", resourceCulture);
+            }
+        }
+        
+        internal static string Delete {
+            get {
+                return ResourceManager.GetString("Delete", resourceCulture);
+            }
+        }
+        
         internal static string DeleteLock {
             get {
                 return ResourceManager.GetString("DeleteLock", resourceCulture);
+            }
+        }
+        
+        internal static string DeleteMessage {
+            get {
+                return ResourceManager.GetString("DeleteMessage", resourceCulture);
+            }
+        }
+        
+        internal static string DisclamerNearMe {
+            get {
+                return ResourceManager.GetString("DisclamerNearMe", resourceCulture);
             }
         }
         
@@ -454,6 +562,180 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string ErrArea {
+            get {
+                return ResourceManager.GetString("ErrArea", resourceCulture);
+            }
+        }
+        
+        internal static string ErrBirthplaceEngOnly {
+            get {
+                return ResourceManager.GetString("ErrBirthplaceEngOnly", resourceCulture);
+            }
+        }
+        
+        internal static string ErrBirthplaceMax25 {
+            get {
+                return ResourceManager.GetString("ErrBirthplaceMax25", resourceCulture);
+            }
+        }
+        
+        internal static string ErrCompanyName {
+            get {
+                return ResourceManager.GetString("ErrCompanyName", resourceCulture);
+            }
+        }
+        
+        internal static string ErrCompanyNameEngOnly {
+            get {
+                return ResourceManager.GetString("ErrCompanyNameEngOnly", resourceCulture);
+            }
+        }
+        
+        internal static string ErrCompanyNameMaxCharacter {
+            get {
+                return ResourceManager.GetString("ErrCompanyNameMaxCharacter", resourceCulture);
+            }
+        }
+        
+        internal static string ErrDesignation {
+            get {
+                return ResourceManager.GetString("ErrDesignation", resourceCulture);
+            }
+        }
+        
+        internal static string ErrDesignationMax25 {
+            get {
+                return ResourceManager.GetString("ErrDesignationMax25", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEducation {
+            get {
+                return ResourceManager.GetString("ErrEducation", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEducationEngOnly {
+            get {
+                return ResourceManager.GetString("ErrEducationEngOnly", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEducationMax25 {
+            get {
+                return ResourceManager.GetString("ErrEducationMax25", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEducationType {
+            get {
+                return ResourceManager.GetString("ErrEducationType", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEnterAddress {
+            get {
+                return ResourceManager.GetString("ErrEnterAddress", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEnterAddressMax150 {
+            get {
+                return ResourceManager.GetString("ErrEnterAddressMax150", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEnterAreaMaxCharacter {
+            get {
+                return ResourceManager.GetString("ErrEnterAreaMaxCharacter", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEnterBirthplace {
+            get {
+                return ResourceManager.GetString("ErrEnterBirthplace", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEnterDOB {
+            get {
+                return ResourceManager.GetString("ErrEnterDOB", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEnterFirstName {
+            get {
+                return ResourceManager.GetString("ErrEnterFirstName", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEnterFirstNameEngOnly {
+            get {
+                return ResourceManager.GetString("ErrEnterFirstNameEngOnly", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEnterFirstNameMax18 {
+            get {
+                return ResourceManager.GetString("ErrEnterFirstNameMax18", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEnterLastName {
+            get {
+                return ResourceManager.GetString("ErrEnterLastName", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEnterLastNameEngOnly {
+            get {
+                return ResourceManager.GetString("ErrEnterLastNameEngOnly", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEnterLastNameMax18 {
+            get {
+                return ResourceManager.GetString("ErrEnterLastNameMax18", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEnterMiddleName {
+            get {
+                return ResourceManager.GetString("ErrEnterMiddleName", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEnterMiddleNameEngOnly {
+            get {
+                return ResourceManager.GetString("ErrEnterMiddleNameEngOnly", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEnterMiddleNameMax18 {
+            get {
+                return ResourceManager.GetString("ErrEnterMiddleNameMax18", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEnterMobileNo {
+            get {
+                return ResourceManager.GetString("ErrEnterMobileNo", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEnterValidAlternateMobileNo {
+            get {
+                return ResourceManager.GetString("ErrEnterValidAlternateMobileNo", resourceCulture);
+            }
+        }
+        
+        internal static string ErrEnterValidMobileNo {
+            get {
+                return ResourceManager.GetString("ErrEnterValidMobileNo", resourceCulture);
+            }
+        }
+        
         internal static string ERRFamilyDetailsRequired {
             get {
                 return ResourceManager.GetString("ERRFamilyDetailsRequired", resourceCulture);
@@ -472,6 +754,18 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string ErrHusbandName {
+            get {
+                return ResourceManager.GetString("ErrHusbandName", resourceCulture);
+            }
+        }
+        
+        internal static string ErrHusbandNameMaxCharacter {
+            get {
+                return ResourceManager.GetString("ErrHusbandNameMaxCharacter", resourceCulture);
+            }
+        }
+        
         internal static string ERRInLawData {
             get {
                 return ResourceManager.GetString("ERRInLawData", resourceCulture);
@@ -484,9 +778,51 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string ErrMaternalhome {
+            get {
+                return ResourceManager.GetString("ErrMaternalhome", resourceCulture);
+            }
+        }
+        
+        internal static string ErrMaternalhomeEngOnly {
+            get {
+                return ResourceManager.GetString("ErrMaternalhomeEngOnly", resourceCulture);
+            }
+        }
+        
+        internal static string ErrMaternalhomeMax25 {
+            get {
+                return ResourceManager.GetString("ErrMaternalhomeMax25", resourceCulture);
+            }
+        }
+        
+        internal static string ErrNativeplace {
+            get {
+                return ResourceManager.GetString("ErrNativeplace", resourceCulture);
+            }
+        }
+        
+        internal static string ErrNativeplaceEngOnly {
+            get {
+                return ResourceManager.GetString("ErrNativeplaceEngOnly", resourceCulture);
+            }
+        }
+        
+        internal static string ErrNativeplaceMax25 {
+            get {
+                return ResourceManager.GetString("ErrNativeplaceMax25", resourceCulture);
+            }
+        }
+        
         internal static string ERRNotValidRelation {
             get {
                 return ResourceManager.GetString("ERRNotValidRelation", resourceCulture);
+            }
+        }
+        
+        internal static string Error {
+            get {
+                return ResourceManager.GetString("Error", resourceCulture);
             }
         }
         
@@ -496,9 +832,63 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string ErrPinCode {
+            get {
+                return ResourceManager.GetString("ErrPinCode", resourceCulture);
+            }
+        }
+        
+        internal static string ErrPinCodeMaxCharacter {
+            get {
+                return ResourceManager.GetString("ErrPinCodeMaxCharacter", resourceCulture);
+            }
+        }
+        
         internal static string ERRProfileNotSeenUnmarried {
             get {
                 return ResourceManager.GetString("ERRProfileNotSeenUnmarried", resourceCulture);
+            }
+        }
+        
+        internal static string ErrSelectCurrentPlace {
+            get {
+                return ResourceManager.GetString("ErrSelectCurrentPlace", resourceCulture);
+            }
+        }
+        
+        internal static string ErrSelectGender {
+            get {
+                return ResourceManager.GetString("ErrSelectGender", resourceCulture);
+            }
+        }
+        
+        internal static string ErrSelectMaritalStatus {
+            get {
+                return ResourceManager.GetString("ErrSelectMaritalStatus", resourceCulture);
+            }
+        }
+        
+        internal static string ErrSelectOccupation {
+            get {
+                return ResourceManager.GetString("ErrSelectOccupation", resourceCulture);
+            }
+        }
+        
+        internal static string ErrSelectRelation {
+            get {
+                return ResourceManager.GetString("ErrSelectRelation", resourceCulture);
+            }
+        }
+        
+        internal static string ErrValidEmailID {
+            get {
+                return ResourceManager.GetString("ErrValidEmailID", resourceCulture);
+            }
+        }
+        
+        internal static string ErrValidMobileNo {
+            get {
+                return ResourceManager.GetString("ErrValidMobileNo", resourceCulture);
             }
         }
         
@@ -610,6 +1000,18 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string HelloText {
+            get {
+                return ResourceManager.GetString("HelloText", resourceCulture);
+            }
+        }
+        
+        internal static string HiText {
+            get {
+                return ResourceManager.GetString("HiText", resourceCulture);
+            }
+        }
+        
         internal static string HomeLocationError {
             get {
                 return ResourceManager.GetString("HomeLocationError", resourceCulture);
@@ -697,6 +1099,48 @@ namespace Community.AppResources {
         internal static string LocationPresent {
             get {
                 return ResourceManager.GetString("LocationPresent", resourceCulture);
+            }
+        }
+        
+        internal static string LocMapsButton {
+            get {
+                return ResourceManager.GetString("LocMapsButton", resourceCulture);
+            }
+        }
+        
+        internal static string LocMapsButtonOff {
+            get {
+                return ResourceManager.GetString("LocMapsButtonOff", resourceCulture);
+            }
+        }
+        
+        internal static string LocMapsButtonOn {
+            get {
+                return ResourceManager.GetString("LocMapsButtonOn", resourceCulture);
+            }
+        }
+        
+        internal static string LocMapTitle {
+            get {
+                return ResourceManager.GetString("LocMapTitle", resourceCulture);
+            }
+        }
+        
+        internal static string LocMapTitleOff {
+            get {
+                return ResourceManager.GetString("LocMapTitleOff", resourceCulture);
+            }
+        }
+        
+        internal static string LocMapTitleOn {
+            get {
+                return ResourceManager.GetString("LocMapTitleOn", resourceCulture);
+            }
+        }
+        
+        internal static string LoginResources {
+            get {
+                return ResourceManager.GetString("LoginResources", resourceCulture);
             }
         }
         
@@ -940,6 +1384,18 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string MenuRateNReview {
+            get {
+                return ResourceManager.GetString("MenuRateNReview", resourceCulture);
+            }
+        }
+        
+        internal static string MenuRateNReviewApp {
+            get {
+                return ResourceManager.GetString("MenuRateNReviewApp", resourceCulture);
+            }
+        }
+        
         internal static string Message {
             get {
                 return ResourceManager.GetString("Message", resourceCulture);
@@ -973,6 +1429,18 @@ namespace Community.AppResources {
         internal static string MobileNo {
             get {
                 return ResourceManager.GetString("MobileNo", resourceCulture);
+            }
+        }
+        
+        internal static string MonthString {
+            get {
+                return ResourceManager.GetString("MonthString", resourceCulture);
+            }
+        }
+        
+        internal static string MsgAndroidAlertBack {
+            get {
+                return ResourceManager.GetString("MsgAndroidAlertBack", resourceCulture);
             }
         }
         
@@ -1066,9 +1534,21 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string NoText {
+            get {
+                return ResourceManager.GetString("NoText", resourceCulture);
+            }
+        }
+        
         internal static string Notifications {
             get {
                 return ResourceManager.GetString("Notifications", resourceCulture);
+            }
+        }
+        
+        internal static string notificationTitle {
+            get {
+                return ResourceManager.GetString("notificationTitle", resourceCulture);
             }
         }
         
@@ -1210,9 +1690,27 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string recipenamenotification {
+            get {
+                return ResourceManager.GetString("recipenamenotification", resourceCulture);
+            }
+        }
+        
+        internal static string recipenamenotificationdelete {
+            get {
+                return ResourceManager.GetString("recipenamenotificationdelete", resourceCulture);
+            }
+        }
+        
         internal static string RecType {
             get {
                 return ResourceManager.GetString("RecType", resourceCulture);
+            }
+        }
+        
+        internal static string RefNo {
+            get {
+                return ResourceManager.GetString("RefNo", resourceCulture);
             }
         }
         
@@ -1234,6 +1732,12 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string Registration {
+            get {
+                return ResourceManager.GetString("Registration", resourceCulture);
+            }
+        }
+        
         internal static string Relation {
             get {
                 return ResourceManager.GetString("Relation", resourceCulture);
@@ -1249,6 +1753,12 @@ namespace Community.AppResources {
         internal static string Remarks {
             get {
                 return ResourceManager.GetString("Remarks", resourceCulture);
+            }
+        }
+        
+        internal static string Required {
+            get {
+                return ResourceManager.GetString("Required", resourceCulture);
             }
         }
         
@@ -1318,6 +1828,12 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string SelectPlease {
+            get {
+                return ResourceManager.GetString("SelectPlease", resourceCulture);
+            }
+        }
+        
         internal static string SendSMSInfo {
             get {
                 return ResourceManager.GetString("SendSMSInfo", resourceCulture);
@@ -1339,6 +1855,24 @@ namespace Community.AppResources {
         internal static string Skip {
             get {
                 return ResourceManager.GetString("Skip", resourceCulture);
+            }
+        }
+        
+        internal static string SpaceSymbol {
+            get {
+                return ResourceManager.GetString("SpaceSymbol", resourceCulture);
+            }
+        }
+        
+        internal static string SpecialDonation {
+            get {
+                return ResourceManager.GetString("SpecialDonation", resourceCulture);
+            }
+        }
+        
+        internal static string SponsorshipAlertMSG {
+            get {
+                return ResourceManager.GetString("SponsorshipAlertMSG", resourceCulture);
             }
         }
         
@@ -1438,6 +1972,12 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string TxtRequire {
+            get {
+                return ResourceManager.GetString("TxtRequire", resourceCulture);
+            }
+        }
+        
         internal static string UnderMaintenance01 {
             get {
                 return ResourceManager.GetString("UnderMaintenance01", resourceCulture);
@@ -1492,9 +2032,21 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string useridlabel {
+            get {
+                return ResourceManager.GetString("useridlabel", resourceCulture);
+            }
+        }
+        
         internal static string Verb_s {
             get {
                 return ResourceManager.GetString("Verb_s", resourceCulture);
+            }
+        }
+        
+        internal static string Waitingmessag {
+            get {
+                return ResourceManager.GetString("Waitingmessag", resourceCulture);
             }
         }
         
@@ -1516,15 +2068,39 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string WelcomeText {
+            get {
+                return ResourceManager.GetString("WelcomeText", resourceCulture);
+            }
+        }
+        
         internal static string Yes {
             get {
                 return ResourceManager.GetString("Yes", resourceCulture);
             }
         }
         
+        internal static string YesText {
+            get {
+                return ResourceManager.GetString("YesText", resourceCulture);
+            }
+        }
+        
+        internal static string YesTitle {
+            get {
+                return ResourceManager.GetString("YesTitle", resourceCulture);
+            }
+        }
+        
         internal static string YourRelative {
             get {
                 return ResourceManager.GetString("YourRelative", resourceCulture);
+            }
+        }
+        
+        internal static string YourText {
+            get {
+                return ResourceManager.GetString("YourText", resourceCulture);
             }
         }
     }
