@@ -96,8 +96,8 @@ namespace Community.Views.Shopping
             if (viewCell.View != null && viewCell.View.BackgroundColor == Color.Default)
             {
                 viewCell.View.BackgroundColor = isRowEven
-              ? Color.FromHex(((Color)Application.Current.Resources["ListviewOddRow"]).ToString())
-              : Color.FromHex(((Color)Application.Current.Resources["ListviewEvenRow"]).ToString());
+              ? Color.FromHex(Application.Current.Resources["ListviewOddRow"].ToString())
+              : Color.FromHex(Application.Current.Resources["ListviewEvenRow"].ToString());
                 isRowEven = !isRowEven;
             }
         }
