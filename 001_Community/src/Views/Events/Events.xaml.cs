@@ -31,6 +31,7 @@ namespace Community.Views.Events
         public Events()
         {
             InitializeComponent();
+            ListDetail.ItemTemplate = new DataTemplate(CreateEventCell);
 
             // Placeholder values that are replaced with the real link when a QR panel is opened.
             QRCode.BarcodeValue = "EventID:";
