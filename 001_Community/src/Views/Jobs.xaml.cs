@@ -10,6 +10,8 @@ namespace Community.Views
     {
         private sealed partial class hp
         {
+            internal Jobs root;
+
             /// <summary>
             /// Builds one job row on every call, so each row gets its own cell, labels and
             /// bindings; returning a shared instance would make rows overwrite each other.
