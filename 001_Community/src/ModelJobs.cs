@@ -14,6 +14,7 @@ namespace Community
         public string emailid { get; set; }
         public string requirement { get; set; }
         public DateTime lastdate { get; set; }
+        public string _lastdate { get { return lastdate.ToString("dd-MMM-yyyy"); } }
         public string categoryname { get; set; }
         public int communityid { get; set; }
         public string communityname { get; set; }
