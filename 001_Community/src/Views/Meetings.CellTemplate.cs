@@ -12,6 +12,8 @@ namespace Community.Views
             /// </summary>
             private const string DetailStyleKey = "ListViewContentDetails";
 
+            internal Meetings root;
+
             internal object LoadDataTemplate()
             {
                 var cell = new ViewCell();

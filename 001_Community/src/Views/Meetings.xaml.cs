@@ -41,6 +41,8 @@ namespace Community.Views
         public Meetings()
         {
             InitializeComponent();
+            ListPresents.GroupHeaderTemplate = CreateGroupHeaderTemplate();
+            ListPresents.ItemTemplate = new DataTemplate(new MeetingCellTemplate { root = this }.LoadDataTemplate);
             LoadPickerData();
             LoadData();
 
