@@ -133,7 +133,7 @@ namespace Community.Views
                 IndicatorView = indiview,
                 HorizontalScrollBarVisibility = ScrollBarVisibility.Never,
                 BackgroundColor = Color.Transparent,
-                ItemTemplate = new DataTemplate(LoadMediaTemplate)
+                ItemTemplate = CreateImageViewerTemplate()
             };
             imageViewer.SetBinding(ItemsView.ItemsSourceProperty, "media");
 

@@ -22,6 +22,8 @@ namespace Community.Views
         public StoryBoard(int storyid)
         {
             InitializeComponent();
+            ListDetail.ItemTemplate = new DataTemplate(LoadStoryTemplate);
+            ImageViewer.ItemTemplate = CreateImageAddEditTemplate();
             mStoryID = storyid;
             if (InitData.HelpURL != "")
             {
