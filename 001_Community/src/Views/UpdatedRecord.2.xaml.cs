@@ -108,8 +108,8 @@ namespace Community.Views
             ListDetail.ItemSelected += ListDetail_ItemSelected;
             ListDetail.Refreshing += ListDetail_Refreshing;
             ListDetail.SetDynamicResource(VisualElement.StyleProperty, "ThemeListView");
-            ListDetail.GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate);
-            ListDetail.ItemTemplate = new DataTemplate(LoadItemTemplate);
+            ListDetail.GroupHeaderTemplate = CreateGroupHeaderTemplate();
+            ListDetail.ItemTemplate = new DataTemplate(CreateRecordCell);
 
             var mainStack = new StackLayout { Spacing = 0 };
             AbsoluteLayout.SetLayoutBounds(mainStack, new Rectangle(0, 0, 1, 1));
@@ -249,54 +249,6 @@ namespace Community.Views
             rootLayout.Children.Add(overlay);
 
             Content = rootLayout;
-        }
-
-        private void SearchinListView_SearchButtonPressed(object sender, EventArgs e)
-        {
-        }
-
-        private void SearchinListView_TextChanged(object sender, TextChangedEventArgs e)
-        {
-
-        }
-
-        private void ImageButton_Clicked(object sender, EventArgs e)
-        {
-        }
-
-
-        private async void ListDetail_Refreshing(object sender, EventArgs e)
-        {
-
-        }
-
-        private void ListDetail_ItemSelected(object sender, SelectedItemChangedEventArgs e)
-        {
-
-        }
-
-        private async void BtnSave_Clicked(object sender, EventArgs e)
-        {
-
-            // Only null or empty text is rejected. A name made only of spaces passes this check.
-            if (string.IsNullOrEmpty(membername.Text))
-            {
-                Helpers.DisplayMessage("Please enter Name of the person.");
-                return;
-            }
-
-            // The popup stays open until a non-empty name has been entered.
-            AddEdit_Data.IsVisible = false;
-        }
-        private void BtnClose_Clicked(object sender, EventArgs e)
-        {
-            // Closing skips validation and leaves the entered text in the field.
-            AddEdit_Data.IsVisible = false;
-        }
-
-        private void membername_Unfocused(object sender, FocusEventArgs e)
-        {
-           
         }
     }
 }
