@@ -24,6 +24,8 @@ namespace Community.Views {
 
 		public GeoLocationRecords() {
 			InitializeComponent();
+			ListDetail.GroupHeaderTemplate = CreateGroupHeaderTemplate();
+			ListDetail.ItemTemplate = new DataTemplate(CreateRecordCell);
 			this.Appearing += _Appring;
 		}
 
@@ -132,8 +134,8 @@ namespace Community.Views {
 
 				// Subscribers and expired subscriptions get no reload after the home location is
 				// cleared.
-				if(InitData.UserType != (int)Component.UserTypeEnum.Subscriber &&
-					InitData.UserType != (int)Component.UserTypeEnum.SubcriptionExpired) {
+				if(InitData.UserType != 0 &&
+					InitData.UserType != 4) {
 					LoadData();
 				}
 
