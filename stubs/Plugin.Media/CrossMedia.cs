@@ -10,6 +10,9 @@ namespace Plugin.Media.Abstractions
 
     public enum CameraDevice { Rear, Front }
 
+    // Named only by a using alias in the app; no member of it is used.
+    public class MediaOptions { }
+
     public class StoreMediaOptions
     {
         protected StoreMediaOptions() { }

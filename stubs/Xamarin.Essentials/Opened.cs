@@ -13,7 +13,8 @@ namespace Xamarin.Essentials.StandIn
     {
         static readonly List<string> all = new List<string>();
 
-        // What the phone was asked to open, oldest first: a URI (https:, tel:, smsto:, geo:, share:...).
+        // What the phone was asked to open or show, oldest first: a URI (https:, tel:, smsto:, geo:,
+        // share:, settings:, toast:...).
         public static IReadOnlyList<string> All { get { lock (all) return all.ToArray(); } }
 
         public static event Action<string> Added;
