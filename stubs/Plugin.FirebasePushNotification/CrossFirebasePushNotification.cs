@@ -15,6 +15,15 @@ namespace Plugin.FirebasePushNotification
 
     public delegate void FirebasePushNotificationTokenEventHandler(object source, FirebasePushNotificationTokenEventArgs e);
 
+    public class FirebasePushNotificationResponseEventArgs : EventArgs
+    {
+        public FirebasePushNotificationResponseEventArgs(IDictionary<string, object> data) => Data = data;
+
+        public IDictionary<string, object> Data { get; }
+    }
+
+    public delegate void FirebasePushNotificationResponseEventHandler(object source, FirebasePushNotificationResponseEventArgs e);
+
     public interface IFirebasePushNotification
     {
         string Token { get; }
@@ -22,6 +31,11 @@ namespace Plugin.FirebasePushNotification
         string[] SubscribedTopics { get; }
 
         event FirebasePushNotificationTokenEventHandler OnTokenRefresh;
+
+        // Raised when the user opens a notification; the launcher opens one with OpenNotification.
+        event FirebasePushNotificationResponseEventHandler OnNotificationOpened;
+
+        void OpenNotification(IDictionary<string, object> data);
 
         void RegisterForPushNotifications();
 
@@ -41,6 +55,11 @@ namespace Plugin.FirebasePushNotification
             public string[] SubscribedTopics { get { lock (topics) return topics.ToArray(); } }
 
             public event FirebasePushNotificationTokenEventHandler OnTokenRefresh;
+
+            public event FirebasePushNotificationResponseEventHandler OnNotificationOpened;
+
+            public void OpenNotification(IDictionary<string, object> data) =>
+                OnNotificationOpened?.Invoke(this, new FirebasePushNotificationResponseEventArgs(data));
 
             public void RegisterForPushNotifications()
             {
