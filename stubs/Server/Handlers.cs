@@ -72,8 +72,14 @@ namespace Community.Server
                         where p.personid = @personid and date('now') between date(e.startdate) and date(e.enddate)
                         and not exists (select 1 from eventpresent x where x.eventid = e.eventid and x.familyid = p.familyid)
                         order by e.eventdate"),
-                    ["pendingrelations"] = new List<Row>(),
-                    ["matrimonialfairs"] = new List<Row>(),
+                    ["pendingrelations"] = c.Rows(RelationPending + @" join familydetails me on me.personid = @personid
+                        where t.familyid = me.familyid and x.status = 'PENDING'"),
+                    // Open fairs of the community while the family has an unmarried member of age not registered.
+                    ["matrimonialfairs"] = c.Rows($@"select x.*, cm.communityname from matrimonialfair x join community cm using (communityid)
+                        where x.communityid = {PersonCommunity} and date('now') between date(x.startdate) and date(x.enddate)
+                        and exists (select 1 from familydetails me join familydetails p on p.familyid = me.familyid and p.isdeleted = 0
+                          and p.matstatus = 1 where me.personid = @personid and {Age} >= 18
+                          and not exists (select 1 from fairmember m where m.fairid = x.fairid and m.personid = p.personid))"),
                     // Open mass weddings for the family's unmarried members of age (girls 18, boys 21) not yet asked.
                     ["masswedding"] = c.Rows($@"select null as id, p.personid, w.weddingid, w.weddingdate, w.details, w.organizedby,
                         p.membername, 'Will ' || p.membername || ' take part in this mass wedding?' as msg
@@ -241,7 +247,9 @@ namespace Community.Server
                 f.nativearea, coalesce(v.fullview, 1) as fullview, cm.communitylanguage, 'MICROSOFT' as translateservice,
                 1 as showicard, 1 as editcityid, coalesce({CanEdit} and p.ismain = 0 and coalesce(p.deletelock, 0) = 0, 0) as btndelete,
                 coalesce({CanEdit} and p.ismain = 0, 0) as issetmain, coalesce(v.usertype in (0, 2), 0) as ismove,
-                coalesce({CanEdit} and p.ismain = 0, 0) as isseperate, 0 as addinfair
+                coalesce({CanEdit} and p.ismain = 0, 0) as isseperate,
+                coalesce({CanEdit} and p.matstatus <> 2 and exists (select 1 from matrimonialfair x where x.communityid = f.communityid
+                  and date('now') between date(x.startdate) and date(x.enddate)), 0) as addinfair
                 from familydetails p join familymst f using (familyid) join community cm using (communityid)
                 left join gendermst g on g.genderid = p.gender left join matstatusmst s on s.statusid = p.matstatus
                 left join citymst r on r.cityid = p.percityid left join familydetails v on v.personid = @personid
@@ -266,12 +274,28 @@ namespace Community.Server
             },
             ["familydetails"] = SavePerson,
             // A profile as the viewer (@viewby) sees it; an empty list when the person or the family is blocked.
-            ["familydetails/person"] = c => c.Rows($@"select p.*, p.mobileno as mobileno_actual, p.countrycode as countrycoderesi,
+            ["familydetails/person"] = c =>
+            {
+                c.Exec(@"insert into viewlogs (personid, viewby, viewfrom) select @personid, @viewby, @viewfrom
+                    where (select familyid from familydetails where personid = @viewby) <> (select familyid from familydetails where personid = @personid)
+                    on conflict (personid, viewby) do update set viewcounts = viewcounts + 1, viewfrom = excluded.viewfrom, lastview = excluded.lastview");
+                return c.Rows($@"select p.*, p.mobileno as mobileno_actual, p.countrycode as countrycoderesi,
                 f.nativearea, f.hidecontacts, n.cityname as nativename, r.cityname, cm.communityid, cm.communityname,
                 h.membername as headperson, g.gender as gendername, s.statusname, rs.residenttype, {Age} as age,
                 coalesce(o.isbusiness, 0) as isbusiness, cm.communitylanguage, 'MICROSOFT' as translateservice,
                 'tel:+' || p.countrycode || p.mobileno as callingurl,
-                case when p.alternateno <> '' then 'tel:' || p.alternateno end as callingurl2, 0 as isfavorite, 0 as viewcounts,
+                case when p.alternateno <> '' then 'tel:' || p.alternateno end as callingurl2,
+                exists (select 1 from favorite x where x.personid = @viewby and x.favorite = p.personid) as isfavorite,
+                (select coalesce(sum(viewcounts), 0) from viewlogs x where x.personid = p.personid) as viewcounts,
+                coalesce((select likingstatus from liking x where x.personid = p.personid and x.likingfamilyid = v.familyid), '') as likingstatus,
+                (select profilenotesid from profilenotes x where x.personid = p.personid and x.notesfamilyid = v.familyid) as profilenotesid,
+                (select profilenotes from profilenotes x where x.personid = p.personid and x.notesfamilyid = v.familyid) as profilenotes,
+                (select json_group_array(json_object('id', x.id, 'commentsfor', x.commentsfor, 'commentsby', x.commentsby,
+                  'commentson', x.commentson, 'ispublic', json(iif(x.ispublic, 'true', 'false')), 'comments', x.comments,
+                  'comments_by', b.membername, 'display', b.membername || ', ' || substr(x.commentson, 1, 10),
+                  'canpublish', json(iif({CanEdit}, 'true', 'false'))))
+                  from comments x join familydetails b on b.personid = x.commentsby
+                  where x.commentsfor = p.personid and (x.ispublic = 1 or x.commentsby = @viewby or {CanEdit})) as comments,
                 coalesce({CanEdit}, 0) as isedit, 1 as viewprofile, 1 as btnqrcode, coalesce(v.usertype = 0, 0) as btnsettings,
                 coalesce(v.usertype in (0, 2), 0) as btnaddcommittee, coalesce(v.usertype = 0, 0) as btnchangecommunity,
                 coalesce(v.usertype = 0, 0) as btnchangerights, coalesce({CanEdit}, 0) as updateinfo, 1 as canaddcomments,
@@ -288,7 +312,8 @@ namespace Community.Server
                 left join gendermst g on g.genderid = p.gender left join matstatusmst s on s.statusid = p.matstatus
                 left join residentmst rs on rs.residentid = p.residentid left join occupationmst o on o.occuid = p.occupation_id
                 left join familydetails v on v.personid = @viewby
-                where p.personid = @personid and p.isdeleted = 0 and f.isblocked = 0"),
+                where p.personid = @personid and p.isdeleted = 0 and f.isblocked = 0");
+            },
             ["familydetails/saveimage"] = c =>
             {
                 c.Exec("update familydetails set photoimage = @photoimage, tiny_photoimage = @photoimage, update_by = @update_by, update_dt = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @personid");
@@ -364,10 +389,138 @@ namespace Community.Server
                 c.Exec("update familydetails set latitude = @latitude, longitude = @longitude, perpin = coalesce(@perpin, '') where personid = @loginid");
                 return "SUCCESS";
             },
+
+            // Profile: views, favourites, likes, notes, comments, messages
+            ["matrimonial/viewlogs"] = c => c.Rows(@"select v.personid as viewerid, p.personid, p.membername as viewby_membername, p.familyid,
+                n.cityname as nativename, r.cityname, cm.communityname, cm.communityalias, v.viewcounts, v.lastview
+                from viewlogs v join familydetails p on p.personid = v.viewby join familymst f on f.familyid = p.familyid
+                join community cm on cm.communityid = f.communityid left join citymst n on n.cityid = f.nativeid
+                left join citymst r on r.cityid = p.percityid where v.personid = @personid order by v.lastview desc"),
+            // Toggles: a second tap removes the favourite.
+            ["familydetails/addupdatefavorite"] = c =>
+            {
+                if (c.Exec("delete from favorite where personid = @personid and favorite = @favorite") == 0)
+                    c.Exec("insert into favorite (personid, favorite, favoritefrom) values (@personid, @favorite, @favoritefrom)");
+                return "";
+            },
+            ["familydetails/getmyfavorite"] = c => c.Rows($@"select l.*, x.favoritefrom from ({PersonList}) l
+                join favorite x on x.favorite = l.personid and x.personid = @personid order by l.membername"),
+            ["familydetails/addupdateliking"] = c =>
+            {
+                c.Exec(@"insert into liking (personid, likingfamilyid, likingstatus, loginid) values (@personid, @likingfamilyid, @likingstatus, @loginid)
+                    on conflict (personid, likingfamilyid) do update set likingstatus = excluded.likingstatus, loginid = excluded.loginid");
+                return "";
+            },
+            ["familydetails/saveprofilenotes"] = c =>
+            {
+                c.Exec(@"insert into profilenotes (personid, notesfamilyid, profilenotes) values (@personid, @notesfamilyid, @profilenotes)
+                    on conflict (personid, notesfamilyid) do update set profilenotes = excluded.profilenotes");
+                return "";
+            },
+            ["familydetails/savecomments"] = c =>
+            {
+                c.Exec("insert into comments (commentsfor, commentsby, comments) values (@personid, @commentsby, @comments)");
+                return "";
+            },
+            ["familydetails/publiccomments"] = c => { c.Exec("update comments set ispublic = 1 where id = @id"); return ""; },
+            ["familydetails/savemessage"] = c =>
+            {
+                c.Exec(@"insert into messages (sender, messagefor, messagetext) values (@sender, @messagefor, @messagetext);
+                    insert into outbox (kind, sendto, title, txtmessage) select 'PUSH', r.notification_id, 'Message from ' || s.membername, @messagetext
+                    from familydetails r join familydetails s on s.personid = @sender where r.personid = @messagefor");
+                return "";
+            },
+            // Messages to or from anyone of the viewer's family; "Received" when sent to the family.
+            ["messages/getlist"] = c => c.Rows(@"select cast(m.messageid as text) as messageid, m.messagedate, t.familyid,
+                case when t.familyid = me.familyid then 'Received' else 'Sent' end as messagetype, m.sender, m.messagefor, m.messagetext,
+                m.readby, m.readon, s.membername as sendby, s.gender as sendgender, t.membername as toname, t.gender as togender,
+                case when t.familyid = me.familyid then s.membername else t.membername end as displayname,
+                case when t.familyid = me.familyid then s.gender else t.gender end as displaygender,
+                rb.membername as read_membername, rb.gender as readgender, cm.communityname, n.cityname as nativename
+                from messages m join familydetails s on s.personid = m.sender join familydetails t on t.personid = m.messagefor
+                join familydetails me on me.personid = @personid join familymst sf on sf.familyid = s.familyid
+                join community cm on cm.communityid = sf.communityid left join citymst n on n.cityid = sf.nativeid
+                left join familydetails rb on rb.personid = m.readby
+                where t.familyid = me.familyid or s.familyid = me.familyid order by m.messagedate desc, m.messageid desc"),
+            ["messages/addreadmark"] = c =>
+            {
+                c.Exec("update messages set readby = @readby, readon = strftime('%Y-%m-%dT%H:%M:%S','now') where messageid = @messageid and readby is null");
+                return "";
+            },
+            // Photos are stored as sent; this stand-in decodes no images, so it cannot turn one.
+            ["familydetails/rotateimage"] = c => "Turning a photo is not available on this server",
+
+            // Relations, family book
+            ["relation/getrelationmst"] = c => c.Rows("select relationid as id, relation from relationmst order by relationid"),
+            ["relation/getpending"] = c => c.Rows(RelationPending + " where t.familyid = @familyid and x.status = 'PENDING' order by x.id"),
+            ["relation/acceptrelation"] = c =>
+            {
+                c.Exec("update relative set status = 'ACCEPTED', relationid = @relationid where id = @id");
+                return "";
+            },
+            ["relation/rejectrelation"] = c => { c.Exec("update relative set status = 'REJECTED' where id = @id"); return ""; },
+            ["city/getcityinfo"] = c => c.Rows(@"select cityid as nativeid, cityname as nativename, cityid, cityname, cityinfo
+                from citymst where cityid = @cityid"),
+            ["searchparivar/native"] = c => c.Rows(PersonList + $@" and f.nativeid = @nativeid and f.communityid = {PersonCommunity}
+                order by h.membername, p.familyid, p.ismain desc, p.dob"),
+            ["searchparivar/city"] = c => c.Rows(PersonList + @" and p.percityid = @cityid and f.communityid = @communityid
+                order by h.membername, p.familyid, p.ismain desc, p.dob"),
+
+            // Matrimonial fair: a family registers its unmarried members
+            ["events/getmymatrimonialmember"] = c => c.Rows($@"select p.personid, p.membername, p.profileid, p.birthtime, {Age} as age,
+                p.education, n.cityname as nativename, p.maternalhome, p.gender, g.gender as gendername, p.relation,
+                case when m.paiddate is not null then 'Paid' when m.fairid is not null then 'Registered' else 'Not registered' end as status,
+                p.occupation, s.statusname, coalesce(cast(coalesce(m.height, p.height) as real), 0) as height,
+                coalesce(cast(coalesce(m.weight, p.weight) as real), 0) as weight, p.photoimage, p.tiny_photoimage,
+                coalesce(m.fairid, 0) as fairid, m.amount, m.refno, m.paiddate,
+                case when p.gender = 1 then x.femaleamount else x.maleamount end as fairamount, x.organizedby,
+                cm.merchantid, cm.merchantkey, cm.industrytype, cm.transactionurl, cm.transactionwebsite, cm.transactionstatusurl
+                from familydetails p join familymst f using (familyid) join community cm using (communityid)
+                join matrimonialfair x on x.fairid = @fairid left join fairmember m on m.fairid = x.fairid and m.personid = p.personid
+                left join citymst n on n.cityid = f.nativeid left join gendermst g on g.genderid = p.gender
+                left join matstatusmst s on s.statusid = p.matstatus
+                where p.familyid = @familyid and p.isdeleted = 0 and p.matstatus <> 2 order by p.dob"),
+            // fairid 0: the open fair of the member's community.
+            ["events/registermatrimonialmember"] = c =>
+            {
+                var fair = c.Text($@"select fairid from matrimonialfair where (fairid = @fairid or (coalesce(@fairid, '0') = '0'
+                    and communityid = {PersonCommunity} and date('now') between date(startdate) and date(enddate))) order by fairdate limit 1");
+                if (fair == "") return "No matrimonial fair is open for registration";
+                if (c.Text("select 1 from fairmember where fairid = @fair and personid = @personid", ("fair", fair)) != "") return "Already registered";
+                c.Exec(@"insert into fairmember (fairid, personid, height, weight, registerby) values (@fair, @personid, @height, @weight, @registerby);
+                    update familydetails set height = @height, weight = @weight where personid = @personid", ("fair", fair));
+                return "";
+            },
         };
 
         /// <summary>The viewer (v, from @personid) may edit family p: an administrator or one of the family.</summary>
         const string CanEdit = "(v.usertype in (0, 2) or v.familyid = p.familyid)";
+
+        /// <summary>Members (ClsPrivar rows) of unblocked families; callers add "and ..." conditions.</summary>
+        const string PersonList = $@"select p.personid, p.familyid, p.profileid, p.fname, p.mname, p.lname, p.membername, p.dob,
+            p.birthplace, p.gender, g.gender as gendername, p.matstatus, s.statusname, p.relation, p.education, p.education_type,
+            p.occupation, p.occupation_id, p.jobcompany, p.jobdesignation, p.maternalhome, p.husbandname, p.inlaw_native, p.height,
+            p.weight, p.bloodgroup, p.donateblood, p.countrycode, p.countrycode as countrycoderesi, p.mobileno, p.alternateno,
+            p.emailid, p.peraddr, p.perarea, p.perpin, p.percityid, p.ismain, p.notes, p.photoimage, p.tiny_photoimage, p.latitude,
+            p.longitude, p.last_latitude, p.last_longitude, p.last_logtime, p.update_dt, p.logintime, p.deviceinfo, p.usertype,
+            p.matrimonialhide, p.preferredcountry, p.gotra, f.nativearea, f.hidecontacts, n.cityname as nativename, r.cityname,
+            cm.communityid, cm.communityname, cm.communityalias, h.membername as headperson, {Age} as age,
+            'tel:+' || p.countrycode || p.mobileno as callingurl, case when p.alternateno <> '' then 'tel:' || p.alternateno end as callingurl2,
+            1 as viewprofile, 1 as fullview, co.mapcountrycode
+            from familydetails p join familymst f using (familyid) join community cm using (communityid)
+            left join familydetails h on h.familyid = p.familyid and h.ismain = 1 and h.isdeleted = 0
+            left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
+            left join gendermst g on g.genderid = p.gender left join matstatusmst s on s.statusid = p.matstatus
+            left join country co on co.countrycode = p.countrycode
+            where p.isdeleted = 0 and f.isblocked = 0";
+
+        /// <summary>Relation requests (x) to member t, from member q.</summary>
+        const string RelationPending = @"select x.id, q.membername as requestfrom, t.membername as requestto, m.relation,
+            n.cityname as nativename, r.cityname, cm.communityname, q.tiny_photoimage
+            from relative x join familydetails q on q.personid = x.personid1 join familydetails t on t.personid = x.personid2
+            join familymst qf on qf.familyid = q.familyid join community cm on cm.communityid = qf.communityid
+            left join relationmst m on m.relationid = x.relationid left join citymst n on n.cityid = qf.nativeid
+            left join citymst r on r.cityid = q.percityid";
 
         /// <summary>Families of a native place in the viewer's (@loginid) community, with their head.</summary>
         const string FamilyList = @"select f.*, h.personid, h.membername, n.cityname as nativename, r.cityname,

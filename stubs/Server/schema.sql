@@ -160,3 +160,34 @@ create table bloodgroupmst (bloodgroup text primary key, sortorder integer);
 create table residentmst (residentid integer primary key, residenttype text);
 create table businesscategory (
   categoryid integer primary key, communityid integer, categoryname text, categorytype text);
+
+-- A profile's views, favourites, likes (per family), private notes (per family) and comments.
+create table viewlogs (
+  personid integer, viewby integer, viewfrom text, viewcounts integer default 1,
+  lastview text default (strftime('%Y-%m-%dT%H:%M:%S','now')), primary key (personid, viewby));
+create table favorite (personid integer, favorite integer, favoritefrom text, primary key (personid, favorite));
+create table liking (
+  personid integer, likingfamilyid integer, likingstatus text, loginid integer, primary key (personid, likingfamilyid));
+create table profilenotes (
+  profilenotesid integer primary key, personid integer, notesfamilyid integer, profilenotes text,
+  unique (personid, notesfamilyid));
+create table comments (
+  id integer primary key, commentsfor integer, commentsby integer, comments text,
+  commentson text default (strftime('%Y-%m-%dT%H:%M:%S','now')), ispublic integer default 0);
+
+create table messages (
+  messageid integer primary key, messagedate text default (strftime('%Y-%m-%dT%H:%M:%S','now')),
+  sender integer, messagefor integer, messagetext text, readby integer, readon text);
+
+-- Relation requests between members (status PENDING, ACCEPTED, REJECTED).
+create table relative (
+  id integer primary key, personid1 integer, personid2 integer, relationid integer, status text default 'PENDING');
+
+create table matrimonialfair (
+  fairid integer primary key, communityid integer, startdate text, enddate text, fairdate text, address text,
+  remarks text, maleamount real default 0, femaleamount real default 0, organizedby integer);
+-- A member registered for a fair; paiddate is set when a fee is recorded.
+create table fairmember (
+  fairid integer, personid integer, height text, weight text, registerby integer,
+  registeron text default (strftime('%Y-%m-%dT%H:%M:%S','now')), amount real, refno text, paiddate text,
+  remarks text, recdby integer, primary key (fairid, personid));

@@ -92,3 +92,14 @@ insert into businesscategory values (1, 1, 'Grocery', 'Retail'), (2, 1, 'Textile
 update familydetails set occupation_id = 2, occupation = 'Business', education_type = 'Graduate', bloodgroup = 'B+', residentid = 1 where personid = 1;
 update familydetails set occupation_id = 4, occupation = 'Housewife', education_type = 'Secondary', bloodgroup = 'O+', residentid = 1 where personid = 2;
 update familydetails set occupation_id = 1, occupation = 'Service', education_type = 'Graduate', bloodgroup = 'A+', residentid = 2 where personid in (3, 4);
+
+insert into favorite values (1, 3, 'SRH');
+insert into liking values (3, 1, 'LIKE', 1);
+insert into comments (commentsfor, commentsby, comments, ispublic) values (3, 1, 'Helpful and kind, always ready to help.', 1);
+insert into viewlogs (personid, viewby, viewfrom, viewcounts) values (3, 1, 'MAT', 2);
+insert into messages (sender, messagefor, messagetext) values
+ (3, 1, 'Namaste, the community hall is booked for Sunday.'), (1, 3, 'Thank you, see you there.');
+insert into relative (personid1, personid2, relationid) values (2, 3, 8);
+insert into matrimonialfair (communityid, startdate, enddate, fairdate, address, remarks, maleamount, femaleamount, organizedby) values
+ (1, date('now', '-5 days'), date('now', '+30 days'), datetime(date('now', '+35 days'), '+10 hours'), 'Samaj Hall, Navrangpura',
+  'Bring two photos.', 500, 300, 1);
