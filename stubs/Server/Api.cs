@@ -104,6 +104,9 @@ namespace Community.Server
                     ?? (Args.TryGetValue(name, out var a) ? a : null);
                 if (v is string s && (s.Equals("true", StringComparison.OrdinalIgnoreCase) || s.Equals("false", StringComparison.OrdinalIgnoreCase)))
                     v = s.Length == 4 ? 1 : 0;
+                // A number sent as text binds as a number, so that it compares with computed values.
+                else if (v is string n && Regex.IsMatch(n, @"^-?(0|[1-9][0-9]{0,14})(\.[0-9]+)?$"))
+                    v = n.Contains('.') ? double.Parse(n, System.Globalization.CultureInfo.InvariantCulture) : (object)long.Parse(n);
                 cmd.Parameters.AddWithValue("@" + name, v ?? DBNull.Value);
             }
             return cmd;

@@ -20,6 +20,17 @@ namespace Community.Server
             ["sp_getnativeidfromMobileNo"] = (new[] { "mobileno", "nativeid", "cityid", "communityid" },
                 @"select f.nativeid, p.percityid, p.personid, f.communityid from familydetails p join familymst f using (familyid)
                   where p.isdeleted = 0 and (p.mobileno = @mobileno or p.alternateno = @mobileno) and f.communityid = @communityid limit 1"),
+            ["GET_FamilyCountCityWise"] = (new[] { "communityid" },
+                @"select m.cityid, m.cityname, m.cityid as nativeid, m.cityname as nativename, m.cityinfo,
+                  (select count(*) from familymst f where f.cityid = m.cityid and f.isblocked = 0) as familys,
+                  (select count(*) from familymst f where f.cityid = m.cityid and f.isblocked = 0) as counts,
+                  (select count(*) from familydetails p join familymst f using (familyid) where p.percityid = m.cityid and p.isdeleted = 0 and f.isblocked = 0) as population
+                  from citymst m where m.communityid = @communityid and m.isresident = 1 order by m.cityname"),
+            ["move_to_anothercommunity"] = (new[] { "familyid", "communityid", "nativeid", "cityid" },
+                "update familymst set communityid = @communityid, nativeid = @nativeid, cityid = @cityid where familyid = @familyid"),
+            ["GETMatrimonialStatus"] = (new[] { "lang" }, "select statusid, statusname, detailsrequired from matstatusmst order by statusid"),
+            ["GetCommunityArea"] = (new[] { "loginid" },
+                "select distinct communityarea from community where isactive = 1 and communityarea is not null order by communityarea"),
             ["GetUserTypeMst"] = (new[] { "loginid" },
                 "select usertype, usertypename from usertypemst where usertype >= (select usertype from familydetails where personid = @loginid) order by usertype"),
         };
@@ -491,6 +502,112 @@ namespace Community.Server
                     update familydetails set height = @height, weight = @weight where personid = @personid", ("fair", fair));
                 return "";
             },
+
+            // Near me, blood donors
+            ["misc/getnearme"] = c => RowsOrEmpty(c.Rows($@"select l.*, distance(@latitude, @longitude, l.latitude, l.longitude) as distance_mtr,
+                coalesce(v.usertype in (0, 2) or v.familyid = l.familyid, 0) as showclear from ({PersonList}) l
+                join familydetails v on v.personid = @loginid where l.latitude <> 0 and l.longitude <> 0
+                and distance(@latitude, @longitude, l.latitude, l.longitude) <= @distance order by distance_mtr")),
+            // Members whose live location was logged within the last @min minutes and @distance km.
+            ["misc/getmembernearme"] = c => RowsOrEmpty(c.Rows($@"select l.*, l.last_latitude as latitude, l.last_longitude as longitude,
+                distance(@latitude, @longitude, l.last_latitude, l.last_longitude) as distance_mtr from ({PersonList}) l
+                where l.personid <> @loginid and l.last_latitude is not null
+                and l.last_logtime >= strftime('%Y-%m-%dT%H:%M:%S', 'now', '-' || @min || ' minutes')
+                and distance(@latitude, @longitude, l.last_latitude, l.last_longitude) <= @distance * 1000 order by distance_mtr")),
+            ["misc/getblooddonergroup"] = c => c.Rows($@"select distinct p.bloodgroup from familydetails p join familymst f using (familyid)
+                join bloodgroupmst b on b.bloodgroup = p.bloodgroup where p.donateblood = 1 and p.isdeleted = 0 and f.isblocked = 0
+                and f.communityid = {PersonCommunity} order by b.sortorder"),
+            ["misc/getblooddonercity"] = c => c.Rows($@"select distinct r.cityname from familydetails p join familymst f using (familyid)
+                join citymst r on r.cityid = p.percityid where p.donateblood = 1 and p.isdeleted = 0 and f.isblocked = 0
+                and f.communityid = {PersonCommunity} and p.bloodgroup = @bloodgroup order by r.cityname", ("bloodgroup", BloodGroup(c))),
+            // CityName NA: all the donors, nearest first when a position is given.
+            ["misc/getblooddonerlist"] = c => RowsOrEmpty(c.Rows($@"select l.*, case when @latitude is not null and l.latitude <> 0
+                then distance(@latitude, @longitude, l.latitude, l.longitude) end as distance_mtr from ({PersonList}) l
+                where l.donateblood = 1 and l.bloodgroup = @bloodgroup and l.communityid = {PersonCommunity}
+                and (@cityname = 'NA' or l.cityname = @cityname) order by distance_mtr, l.membername",
+                ("bloodgroup", BloodGroup(c)))),
+
+            // Matrimonial search
+            ["matrimonial/getmarriageable"] = c => RowsOrEmpty(c.Rows($@"select p.personid, p.membername, {Age} as age, p.gender,
+                case when p.gender = 1 then 18 else 21 end as minage, 65 as maxage, 5 as agerange, p.matstatus, p.preferredcountry,
+                cm.communityarea, p.education_type from familydetails me join familydetails p on p.familyid = me.familyid and p.isdeleted = 0
+                join familymst f on f.familyid = p.familyid join community cm on cm.communityid = f.communityid
+                where me.personid = @loginid and p.matstatus <> 2 and {Age} >= case when p.gender = 1 then 18 else 21 end order by p.dob")),
+            // Members of the other sex than the one searched for (srhMFType), within the filters; empty filters match all.
+            ["matrimonial/getmatrimoniallist"] = c => RowsOrEmpty(c.Rows($@"select p.personid, f.communityid, p.profileid, p.familyid,
+                p.membername, p.maternalhome, r.cityname, p.dob, {Age} as age, p.gender, p.education, n.cityname as nativename,
+                'MAT' as viewfrom, p.photoimage, (select coalesce(sum(viewcounts), 0) from viewlogs x where x.personid = p.personid) as viewcounts,
+                coalesce(cast(p.height as real), 0) as height, coalesce(cast(p.weight as real), 0) as weight, 1 as viewprofile,
+                coalesce((select likingstatus from liking x where x.personid = p.personid and x.likingfamilyid = v.familyid), '') as likingstatus
+                from familydetails p join familymst f using (familyid) join communityview cm using (communityid)
+                join familydetails v on v.personid = @personid left join citymst r on r.cityid = p.percityid
+                left join citymst n on n.cityid = f.nativeid left join residentmst rs on rs.residentid = p.residentid
+                where p.isdeleted = 0 and f.isblocked = 0 and p.matrimonialhide = 0 and p.familyid <> v.familyid
+                and p.gender <> @srhmftype and p.matstatus = @statusid and {Age} between @minage and @maxage
+                and (coalesce(@edutype, '') = '' or instr(@edutype, p.education_type) > 0)
+                and (coalesce(@country, 'All') = 'All' or r.country = @country)
+                and (coalesce(@communityarea, '') = '' or instr(@communityarea, cm.communityarea) > 0)
+                and (coalesce(@residenttype, '') = '' or instr(@residenttype, rs.residenttype) > 0)
+                and (coalesce(@communitygrouptitle, '') = '' or instr(@communitygrouptitle, cm.communitygrouptitle) > 0)
+                order by age")),
+            ["get matrimonial/allcountry"] = c => c.Rows(@"select 'All' as country, '' as countrycode
+                union all select * from (select distinct country, countrycode from citymst where communityid = @communityid order by country)"),
+            ["matrimonial/getcommunityareagroup"] = c => c.Rows(@"select distinct communitygrouptitle from communityview
+                where isactive = 1 and (coalesce(@communityarea, '') = '' or instr(@communityarea, communityarea) > 0) order by communitygrouptitle"),
+
+            // Updated records, names
+            ["misc/updatedrecords"] = c => RowsOrEmpty(c.Rows(PersonList + $@" and f.communityid = {PersonCommunity}
+                and p.update_dt >= @date order by p.update_dt desc", ("date", Iso(c["date"])))),
+            ["misc/searchrecords"] = c => RowsOrEmpty(c.Rows(PersonList + $@" and f.communityid = {PersonCommunity}
+                and (p.membername like '%' || @search || '%' or p.mobileno like '%' || @search || '%' or p.profileid = @search)
+                order by p.membername")),
+            // Translation is an outside service: the request is kept and the text comes back as it is.
+            ["microsoftapi/translate"] = c =>
+            {
+                c.Exec("insert into outbox (kind, code, txtmessage) values ('TRANSLATE', @translate_to, @text)");
+                return c["text"] ?? "";
+            },
+            ["familydetails/updatemembername"] = c =>
+            {
+                c.Exec(@"update familydetails set membername = @membername, update_by = @update_by,
+                    update_dt = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @personid");
+                return "";
+            },
+
+            // Committee, birthdays, rights
+            ["committee/getcommittee"] = c => c.Rows(Committee + " order by t.sortorder, p.membername"),
+            ["committee/getnewcommittee"] = c => c.Rows($@"select row_number() over (order by n.cityname, t.sortorder, p.membername) as recordno,
+                l.*, 1 as iswamsg, (select count(*) from familydetails m where m.familyid = p.familyid and m.logintime is not null) as activation_count
+                from ({Committee}) l join familydetails p using (personid) join committeetype t using (membertypeid)
+                join familymst f on f.familyid = p.familyid left join citymst n on n.cityid = f.nativeid order by recordno"),
+            ["committee/getcommitteetype"] = c => c.Rows("select membertypeid, membertypename from committeetype where communityid = @communityid order by sortorder"),
+            ["committee/setcommitteetype"] = c => { c.Exec("update committee set membertypeid = @membertypeid where personid = @personid"); return ""; },
+            ["committee/deletecommitteemember"] = c => { c.Exec("delete from committee where personid = @personid"); return ""; },
+            ["committee/addmembers"] = c =>
+            {
+                c.Exec($@"insert or ignore into committee (personid, membertypeid) select @personid, membertypeid from committeetype
+                    where communityid = {PersonCommunity} order by sortorder desc limit 1");
+                return "";
+            },
+            ["misc/getbirthdate"] = c => new[]
+            {
+                new Row
+                {
+                    ["msg"] = c.Text("select birthdaymsg from community where communityid = @communityid"),
+                    // Birthdays of the coming week.
+                    ["birthdays"] = c.Rows($@"select row_number() over (order by (strftime('%j', p.dob) - strftime('%j', 'now') + 366) % 366) as recordno,
+                        f.communityid, p.familyid, p.personid, p.membername, {Age} + 1 as age, n.cityname as nativename, r.cityname,
+                        p.countrycode, p.mobileno, f.createdate from familydetails p join familymst f using (familyid)
+                        left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
+                        where f.communityid = @communityid and p.isdeleted = 0 and f.isblocked = 0 and p.dob is not null
+                        and (strftime('%j', p.dob) - strftime('%j', 'now') + 366) % 366 < 7 order by recordno"),
+                }
+            },
+            ["post appusers"] = c =>
+            {
+                c.Exec("update familydetails set usertype = @usertype where personid = @personid");
+                return "Rights updated";
+            },
         };
 
         /// <summary>The viewer (v, from @personid) may edit family p: an administrator or one of the family.</summary>
@@ -513,6 +630,14 @@ namespace Community.Server
             left join gendermst g on g.genderid = p.gender left join matstatusmst s on s.statusid = p.matstatus
             left join country co on co.countrycode = p.countrycode
             where p.isdeleted = 0 and f.isblocked = 0";
+
+        /// <summary>Committee members of a community (@communityid) as the viewer (@personid) sees them.</summary>
+        const string Committee = @"select p.personid, f.communityid, p.familyid, p.membername, p.countrycode, p.mobileno, f.nativearea,
+            n.cityname as nativename, r.cityname, t.membertypename, t.membertypeid, p.gender, coalesce(v.usertype in (0, 2), 0) as isedit,
+            p.tiny_photoimage from committee x join familydetails p using (personid) join familymst f on f.familyid = p.familyid
+            join committeetype t on t.membertypeid = x.membertypeid left join citymst n on n.cityid = f.nativeid
+            left join citymst r on r.cityid = p.percityid left join familydetails v on v.personid = @personid
+            where f.communityid = @communityid and p.isdeleted = 0";
 
         /// <summary>Relation requests (x) to member t, from member q.</summary>
         const string RelationPending = @"select x.id, q.membername as requestfrom, t.membername as requestto, m.relation,
@@ -559,6 +684,13 @@ namespace Community.Server
                 c.Exec("update familydetails set photoimage = @photoimage, tiny_photoimage = @photoimage where personid = @id", ("id", id));
             return "SUCCESS";
         }
+
+        /// <summary>A date the app sent (e.g. "05-Mar-2024") as ISO text; other text as it is.</summary>
+        static string Iso(string s) => DateTime.TryParse(s, System.Globalization.CultureInfo.InvariantCulture,
+            System.Globalization.DateTimeStyles.None, out var d) ? d.ToString("yyyy-MM-dd'T'HH:mm:ss") : s;
+
+        /// <summary>The blood group from the query, where an unescaped "+" arrives as a space.</summary>
+        static string BloodGroup(Call c) => c["bloodgroup"]?.Replace(' ', '+').Trim();
 
         static object SignupRow(Call c, string signupid) => c.Rows(@"select s.signupid, s.communityid as samajid, s.communityid, s.fname,
             s.mname, s.lname, s.countrycode, s.mobileno, s.emailid, s.nativeid, s.nativearea, s.percityid, s.percityid as cityid,

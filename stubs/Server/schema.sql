@@ -33,7 +33,8 @@ create table community (
   transactionstatusurl text default '', transactionwebsite text default '', industrytype text default '',
   currencysymbol text, defaultlang text, communitylanguage text, communityarea text,
   languages text, appsids text, abouturl text default '', aboutappurl text default '',
-  youtubelink text default '', eulalink text, communityinfo text);
+  youtubelink text default '', eulalink text, communityinfo text,
+  birthdaymsg text, inactivemsg text, singlenamemsg text);
 
 create table dashboard (
   communityid integer, id integer, sortorder integer, title text, iconfile text,
@@ -191,3 +192,7 @@ create table fairmember (
   fairid integer, personid integer, height text, weight text, registerby integer,
   registeron text default (strftime('%Y-%m-%dT%H:%M:%S','now')), amount real, refno text, paiddate text,
   remarks text, recdby integer, primary key (fairid, personid));
+
+-- Committee posts per community, and the members holding one.
+create table committeetype (membertypeid integer primary key, communityid integer, membertypename text, sortorder integer);
+create table committee (personid integer primary key, membertypeid integer);

@@ -103,3 +103,13 @@ insert into relative (personid1, personid2, relationid) values (2, 3, 8);
 insert into matrimonialfair (communityid, startdate, enddate, fairdate, address, remarks, maleamount, femaleamount, organizedby) values
  (1, date('now', '-5 days'), date('now', '+30 days'), datetime(date('now', '+35 days'), '+10 hours'), 'Samaj Hall, Navrangpura',
   'Bring two photos.', 500, 300, 1);
+
+update community set birthdaymsg = 'Happy birthday {membername}! Best wishes from {sendername} ({sendermobile}), {appname}: {storeurl}',
+  inactivemsg = 'Dear {membername}, please install {appname}: {storeurl} - {sendername} {sendermobile}',
+  singlenamemsg = 'Dear {membername}, please add your family members in {appname}: {storeurl} - {sendername} {sendermobile}';
+update familydetails set donateblood = 1 where personid in (1, 3);
+update familydetails set latitude = 23.0225, longitude = 72.5714, perpin = '380009' where personid = 1;
+update familydetails set latitude = 23.0300, longitude = 72.5800, perpin = '380008' where personid = 3;
+update familydetails set dob = strftime('%Y', 'now', '-52 years') || strftime('-%m-%dT00:00:00', 'now', '+2 days') where personid = 2;
+insert into committeetype values (1, 1, 'President', 1), (2, 1, 'Secretary', 2), (3, 1, 'Treasurer', 3), (4, 1, 'Member', 4);
+insert into committee values (1, 1), (3, 2);
