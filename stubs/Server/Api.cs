@@ -1,6 +1,6 @@
 // Stands in for the community's web API: one handler per path the app calls (paths matched
 // case-insensitively), parameters from the query, the form or a JSON body, replies in the shape
-// each caller parses: a JSON array of rows, a bare string, or an empty body for "none".
+// each caller parses: a JSON array of rows, a bare string, a file it uploaded, or an empty body for "none".
 using System.Net;
 using System.Security.Cryptography;
 using System.Text.Encodings.Web;
@@ -152,6 +152,7 @@ namespace Community.Server
                 reply = ex.Message;
             }
             if (reply == null) { http.Response.StatusCode = 404; return; }
+            if (reply is byte[] file) { http.Response.ContentType = "application/octet-stream"; await http.Response.Body.WriteAsync(file); return; }
             if (reply is Html page) { http.Response.ContentType = "text/html; charset=utf-8"; reply = page.Text; }
             else if (reply is string) http.Response.ContentType = "text/plain; charset=utf-8";
             else { http.Response.ContentType = "application/json; charset=utf-8"; reply = JsonSerializer.Serialize(reply, Json); }
@@ -164,6 +165,10 @@ namespace Community.Server
             var m = Regex.Match(path, @"^community/(\d+)$");
             if (m.Success) { c.Args["id"] = m.Groups[1].Value; return Handlers["community/{id}"](c); }
             if (path == "help" || path.StartsWith("help/") || path.StartsWith("home/")) return Page(c, path);
+            m = Regex.Match(path, @"^(storydata|productdata)/(.+)$");
+            if (m.Success)
+                return c.Rows("select data from media where folder = @folder and medianame = @name",
+                    ("folder", m.Groups[1].Value), ("name", m.Groups[2].Value)).Select(r => r["data"]).FirstOrDefault();
             return null;
         }
 

@@ -608,6 +608,175 @@ namespace Community.Server
                 c.Exec("update familydetails set usertype = @usertype where personid = @personid");
                 return "Rights updated";
             },
+
+            // Story board
+            ["storyboard/getstory"] = c =>
+            {
+                var rows = c.Rows(@"select s.storyid, s.storyby, s.storydescription, s.countlike,
+                    (select count(*) from media m where m.storyid = s.storyid) as noofmedia, s.storydate, p.membername, cm.communityname,
+                    p.tiny_photoimage, coalesce(s.storyby = v.personid or v.usertype in (0, 2), 0) as isedit, 1 as isadd,
+                    s.communityarea, s.communityareagroup from story s join familydetails p on p.personid = s.storyby
+                    join familymst f on f.familyid = p.familyid join community cm on cm.communityid = f.communityid
+                    join familydetails v on v.personid = @personid join familymst vf on vf.familyid = v.familyid
+                    join communityview vc on vc.communityid = vf.communityid
+                    where (coalesce(@storyid, 0) = 0 or s.storyid = @storyid)
+                    and (s.communityarea = '' or instr(s.communityarea, vc.communityarea) > 0 or s.storyby = v.personid)
+                    and (s.communityareagroup = '' or instr(s.communityareagroup, vc.communitygrouptitle) > 0 or s.storyby = v.personid)
+                    order by s.storydate desc, s.storyid desc");
+                foreach (var row in rows)
+                    row["media"] = c.Rows(@"select mediaid, medianame,
+                        medialocation, 0 as isdeleted from media where storyid = @id order by mediaid", ("id", row["storyid"]));
+                return rows;
+            },
+            // The reply is the story's id, which the app sends with its media.
+            ["storyboard/addeditstory"] = c =>
+            {
+                if (c["storyid"] is null or "0")
+                    return c.Text(@"insert into story (storyby, storydescription, communityarea, communityareagroup)
+                        values (@storyby, @storydescription, coalesce(@communityarea, ''), coalesce(@communityareagroup, '')) returning storyid");
+                c.Exec(@"update story set storydescription = @storydescription, communityarea = coalesce(@communityarea, ''),
+                    communityareagroup = coalesce(@communityareagroup, '') where storyid = @storyid");
+                return c["storyid"];
+            },
+            // A link found in the text is kept as the story's YouTube media.
+            ["storyboard/addyoutubemedia"] = c =>
+            {
+                var link = System.Text.RegularExpressions.Regex.Match(c["medianame"] ?? "", @"https?://\S*youtu\S*").Value;
+                if (link != "") c.Exec("insert into media (folder, medianame, storyid, medialocation) values ('youtube', @link, @storyid, 'YouTube')", ("link", link));
+                return "";
+            },
+            ["storyboard/addmedia"] = c => SaveFile(c, "storydata", ("storyid", c["storyid"]), ("variantid", null)) + " saved",
+            ["storyboard/deletestory"] = c =>
+            {
+                c.Exec("delete from media where storyid = @storyid; delete from story where storyid = @storyid");
+                return "SUCCESS";
+            },
+
+            // Jobs, recipes, traditions, reviews
+            ["jobs/getlist"] = c => c.Rows($@"select cast(j.jobsid as text) as jobsid, cast(j.categoryid as text) as categoryid, j.createby,
+                j.createdate, j.compname, j.compaddress, j.cityid, j.emailid, j.requirement, j.lastdate, k.categoryname, f.communityid,
+                cm.communityname, n.cityname as nativename, p.membername, r.cityname, p.countrycode, p.mobileno, p.alternateno,
+                (select count(*) from jobsviewlogs x where x.jobsid = j.jobsid) as viewcount
+                from jobs j join familydetails p on p.personid = j.createby join familymst f on f.familyid = p.familyid
+                join community cm on cm.communityid = f.communityid left join jobscategory k on k.categoryid = j.categoryid
+                left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = j.cityid
+                where f.communityid = {PersonCommunity} and (date(j.lastdate) >= date('now') or j.createby = @personid)
+                order by j.createdate desc"),
+            ["jobs/category"] = c => c.Rows("select cast(categoryid as text) as categoryid, categoryname from jobscategory order by categoryname"),
+            ["jobs/addedit"] = c =>
+            {
+                c.Args["lastdate"] = Iso(c["lastdate"]);
+                if (string.IsNullOrEmpty(c["jobsid"]) || c["jobsid"] == "0")
+                    c.Exec(@"insert into jobs (categoryid, createby, compname, compaddress, cityid, emailid, requirement, lastdate)
+                        values (@categoryid, @createby, @compname, @compaddress, @cityid, @emailid, @requirement, @lastdate)");
+                else
+                    c.Exec(@"update jobs set categoryid = @categoryid, compname = @compname, compaddress = @compaddress, cityid = @cityid,
+                        emailid = @emailid, requirement = @requirement, lastdate = @lastdate where jobsid = @jobsid");
+                return "Saved Successfully";
+            },
+            ["jobs/deletejobs"] = c => { c.Exec("delete from jobs where jobsid = @jobsid"); return "Deleted Successfully"; },
+            ["jobs/addjobsviewlogs"] = c => { c.Exec("insert or ignore into jobsviewlogs values (@jobsid, @personid)"); return ""; },
+            ["recipe/getlist"] = c => RowsOrEmpty(c.Rows(@"select cast(r.recipeid as text) as recipeid, r.createby, p.membername, r.updatedt,
+                r.recipename, r.ingredients, r.wayofrecipe, r.keywords, p.gender, r.viewcount
+                from recipe r join familydetails p on p.personid = r.createby
+                where coalesce(@keywords, '') = '' or r.recipename like '%' || @keywords || '%' or r.keywords like '%' || @keywords || '%'
+                or r.ingredients like '%' || @keywords || '%' order by r.updatedt desc")),
+            ["recipe/addviewcouter"] = c => { c.Exec("update recipe set viewcount = viewcount + 1 where recipeid = @recipeid"); return ""; },
+            ["recipe/save"] = c =>
+            {
+                if (string.IsNullOrEmpty(c["recipeid"]) || c["recipeid"] == "0")
+                    c.Exec(@"insert into recipe (createby, recipename, ingredients, wayofrecipe, keywords)
+                        values (@personid, @recipename, @ingredients, @wayofrecipe, @keywords)");
+                else
+                    c.Exec(@"update recipe set recipename = @recipename, ingredients = @ingredients, wayofrecipe = @wayofrecipe,
+                        keywords = @keywords, updatedt = strftime('%Y-%m-%dT%H:%M:%S','now') where recipeid = @recipeid");
+                return "Saved Successfully";
+            },
+            ["recipe/delete"] = c => { c.Exec("delete from recipe where recipeid = @recipeid"); return "Deleted Successfully"; },
+            // Administrators add and edit the community's traditions.
+            ["traditional/getnewlist"] = c =>
+            {
+                var admin = c.Text("select usertype in (0, 2) from familydetails where personid = @personid") == "1";
+                return new[] { new Row { ["addedit"] = admin, ["traditional"] = c.Rows(@"select t.id, t.title, t.traditionaldetails,
+                    g.communitygrouptitle, @admin as addedit from traditional t left join communityview g on g.communityid = t.communityid
+                    where t.communityid = @communityid order by t.title", ("admin", admin ? 1 : 0)) } };
+            },
+            ["traditional/save"] = c =>
+            {
+                if (c["id"] is null or "" or "0")
+                    c.Exec("insert into traditional (personid, communityid, title, traditionaldetails) values (@personid, @communityid, @title, @traditionaldetails)");
+                else
+                    c.Exec("update traditional set title = @title, traditionaldetails = @traditionaldetails, personid = @personid where id = @id");
+                return "Saved Successfully";
+            },
+            ["traditional/delete"] = c => { c.Exec("delete from traditional where id = @id"); return "Deleted Successfully"; },
+            ["misc/getreview"] = c => c.Rows($@"select cast(r.id as text) as id, r.review, r.reviewdate, r.personid, cm.communityname, p.membername,
+                p.gender, p.countrycode, p.mobileno from review r join familydetails p using (personid) join familymst f on f.familyid = p.familyid
+                join community cm on cm.communityid = f.communityid where f.communityid = {PersonCommunity} order by r.reviewdate desc"),
+            ["misc/savereview"] = c =>
+            {
+                if (string.IsNullOrEmpty(c["id"]) || c["id"] == "0")
+                    c.Exec("insert into review (personid, review) values (@personid, @review)");
+                else
+                    c.Exec("update review set review = @review, reviewdate = strftime('%Y-%m-%dT%H:%M:%S','now') where id = @id");
+                return "Saved Successfully";
+            },
+            ["misc/deletereview"] = c => { c.Exec("delete from review where id = @id"); return "Deleted Successfully"; },
+
+            // YouTube playlists of the community
+            ["get youtube/getplaylist"] = c => c.Rows(@"select playlistid, title, description, publishedat from youtubeplaylist
+                where communityid = @communityid order by publishedat"),
+            ["youtube/getvideoidsfromplaylistidasync"] = c => c.Rows(@"select videoid as videoId, title as Title, description as Description,
+                channeltitle as ChannelTitle, 'https://i.ytimg.com/vi/' || videoid || '/default.jpg' as DefaultThumbnailUrl,
+                'https://i.ytimg.com/vi/' || videoid || '/mqdefault.jpg' as MediumThumbnailUrl,
+                'https://i.ytimg.com/vi/' || videoid || '/hqdefault.jpg' as HighThumnailUrl, publishedat as PublishedAt,
+                viewcount as ViewCount, likecount as LikeCount, 'https://i.ytimg.com/vi/' || videoid || '/hqdefault.jpg' as ThumbnailURL
+                from youtubevideo where playlistid = @playlistid order by publishedat desc"),
+
+            // Troubleshooting: a member sees his own tickets, an administrator all of the community's
+            ["troubleshooting/getlist"] = c =>
+            {
+                var admin = c.Text("select usertype = 0 from familydetails where personid = @personid") == "1";
+                return new[] { new Row { ["heading"] = admin ? "Problems reported by members" : "My reported problems", ["isadmin"] = admin,
+                    ["troubleshooting"] = c.Rows($@"select t.id, t.personid, t.troublesubject, t.trouble, t.createdate,
+                    l.readby, l.readdatetime, t.resolved, t.resolvedate, p.membername, p.gender, rb.membername as membername_readby,
+                    p.countrycode, p.mobileno, (select notes from troublenotes n where n.troubleid = t.id order by notesid desc limit 1) as lastnotes,
+                    (select count(*) from troublereadlogs x where x.id = t.id) as viewcounts,
+                    (select count(*) from troublenotes n where n.troubleid = t.id) as notescount, t.personid = @personid as isedit
+                    from trouble t join familydetails p on p.personid = t.personid join familymst f on f.familyid = p.familyid
+                    left join troublereadlogs l on l.logs_id = (select min(logs_id) from troublereadlogs x where x.id = t.id and x.readby <> t.personid)
+                    left join familydetails rb on rb.personid = l.readby
+                    where (t.personid = @personid or (@admin = 1 and f.communityid = {PersonCommunity})) order by t.resolved, t.createdate desc",
+                    ("admin", admin ? 1 : 0)) } };
+            },
+            ["troubleshooting/addreadmark"] = c => { c.Exec("insert into troublereadlogs (id, readby) values (@id, @readby)"); return ""; },
+            ["troubleshooting/save"] = c =>
+            {
+                if (c["id"] is null or "" or "0")
+                    c.Exec("insert into trouble (personid, troublesubject, trouble) values (@personid, @troublesubject, @trouble)");
+                else
+                    c.Exec("update trouble set troublesubject = @troublesubject, trouble = @trouble where id = @id");
+                return "Saved Successfully";
+            },
+            ["troubleshooting/delete"] = c =>
+            {
+                c.Exec("delete from troublenotes where troubleid = @id; delete from troublereadlogs where id = @id; delete from trouble where id = @id");
+                return "Deleted Successfully";
+            },
+            ["troubleshooting/getreadlogs"] = c => c.Rows(@"select l.logs_id, l.id, l.readby, l.readdatetime, p.membername, n.cityname as nativename,
+                r.cityname from troublereadlogs l join familydetails p on p.personid = l.readby join familymst f on f.familyid = p.familyid
+                left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid where l.id = @id order by l.logs_id desc"),
+            ["troubleshooting/savenotes"] = c =>
+            {
+                c.Exec(@"insert into troublenotes (troubleid, notesby, notes) values (@troubleid, @notesby, @notes);
+                    update trouble set resolved = @resolved, resolvedate = case when @resolved = 1 then strftime('%Y-%m-%dT%H:%M:%S','now') end
+                    where id = @troubleid");
+                return "Saved Successfully";
+            },
+            ["troubleshooting/getnotes"] = c => c.Rows(@"select n.notesid, n.troubleid, n.notesdate, n.notesby, n.notes, p.membername,
+                nn.cityname as nativename, r.cityname from troublenotes n join familydetails p on p.personid = n.notesby
+                join familymst f on f.familyid = p.familyid left join citymst nn on nn.cityid = f.nativeid
+                left join citymst r on r.cityid = p.percityid where n.troubleid = @id order by n.notesid"),
         };
 
         /// <summary>The viewer (v, from @personid) may edit family p: an administrator or one of the family.</summary>
@@ -691,6 +860,18 @@ namespace Community.Server
 
         /// <summary>The blood group from the query, where an unescaped "+" arrives as a space.</summary>
         static string BloodGroup(Call c) => c["bloodgroup"]?.Replace(' ', '+').Trim();
+
+        /// <summary>Keeps the uploaded part "File" under folder (served again as folder/name); returns the name.</summary>
+        static string SaveFile(Call c, string folder, params (string name, object value)[] owner)
+        {
+            var file = c.Http.Request.Form.Files.GetFile("File");
+            using var bytes = new MemoryStream();
+            file.CopyTo(bytes);
+            var name = $"{c["prefix"]}_{Guid.NewGuid():N}{Path.GetExtension(file.FileName)}".ToLowerInvariant();
+            c.Exec("insert into media (folder, medianame, data, storyid, variantid) values (@folder, @name, @data, @storyid, @variantid)",
+                owner.Concat(new (string, object)[] { ("folder", folder), ("name", name), ("data", bytes.ToArray()) }).ToArray());
+            return name;
+        }
 
         static object SignupRow(Call c, string signupid) => c.Rows(@"select s.signupid, s.communityid as samajid, s.communityid, s.fname,
             s.mname, s.lname, s.countrycode, s.mobileno, s.emailid, s.nativeid, s.nativearea, s.percityid, s.percityid as cityid,

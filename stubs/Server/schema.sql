@@ -196,3 +196,43 @@ create table fairmember (
 -- Committee posts per community, and the members holding one.
 create table committeetype (membertypeid integer primary key, communityid integer, membertypename text, sortorder integer);
 create table committee (personid integer primary key, membertypeid integer);
+
+-- Files uploaded by the app (story and product images), served again under their folder.
+create table media (
+  mediaid integer primary key, folder text, medianame text, data blob, storyid integer, variantid integer,
+  medialocation text default 'Server', unique (folder, medianame));
+
+create table story (
+  storyid integer primary key, storyby integer, storydescription text, countlike integer default 0,
+  storydate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), communityarea text default '', communityareagroup text default '');
+
+create table jobscategory (categoryid integer primary key, categoryname text);
+create table jobs (
+  jobsid integer primary key, categoryid integer, createby integer,
+  createdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), compname text, compaddress text, cityid integer,
+  emailid text, requirement text, lastdate text);
+create table jobsviewlogs (jobsid integer, personid integer, primary key (jobsid, personid));
+
+create table recipe (
+  recipeid integer primary key, createby integer, recipename text, ingredients text, wayofrecipe text, keywords text,
+  updatedt text default (strftime('%Y-%m-%dT%H:%M:%S','now')), viewcount integer default 0);
+
+create table traditional (id integer primary key, personid integer, communityid integer, title text, traditionaldetails text);
+
+create table review (
+  id integer primary key, personid integer, review text, reviewdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')));
+
+-- The community's YouTube playlists and their videos, as the YouTube service lists them.
+create table youtubeplaylist (playlistid text primary key, communityid integer, title text, description text, publishedat text);
+create table youtubevideo (
+  videoid text, playlistid text, title text, description text, channeltitle text, publishedat text,
+  viewcount integer, likecount integer, primary key (playlistid, videoid));
+
+create table trouble (
+  id integer primary key, personid integer, troublesubject text, trouble text,
+  createdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), resolved integer default 0, resolvedate text);
+create table troublereadlogs (
+  logs_id integer primary key, id integer, readby integer, readdatetime text default (strftime('%Y-%m-%dT%H:%M:%S','now')));
+create table troublenotes (
+  notesid integer primary key, troubleid integer, notesdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')),
+  notesby integer, notes text);

@@ -113,3 +113,16 @@ update familydetails set latitude = 23.0300, longitude = 72.5800, perpin = '3800
 update familydetails set dob = strftime('%Y', 'now', '-52 years') || strftime('-%m-%dT00:00:00', 'now', '+2 days') where personid = 2;
 insert into committeetype values (1, 1, 'President', 1), (2, 1, 'Secretary', 2), (3, 1, 'Treasurer', 3), (4, 1, 'Member', 4);
 insert into committee values (1, 1), (3, 2);
+
+insert into story (storyby, storydescription) values (1, 'Diwali get-together at the Samaj Hall: thank you all for coming!');
+insert into jobscategory values (1, 'Accounts'), (2, 'Sales'), (3, 'Engineering');
+insert into jobs (categoryid, createby, compname, compaddress, cityid, emailid, requirement, lastdate) values
+ (1, 1, 'Patel Traders', '12 Station Road, Ahmedabad', 2, 'jobs@patel.example', 'Accountant, 2 years experience', date('now', '+30 days'));
+insert into recipe (createby, recipename, ingredients, wayofrecipe, keywords) values
+ (2, 'Khaman', 'Gram flour, curd, lemon, mustard seeds', 'Mix, steam for 15 minutes, temper with mustard seeds.', 'snack steamed');
+insert into traditional (personid, communityid, title, traditionaldetails) values
+ (1, 1, 'Wedding: Mameru', 'The maternal uncle brings gifts for the bride before the wedding.');
+insert into review (personid, review) values (3, 'Very useful app to stay in touch with the Samaj.');
+insert into youtubeplaylist values ('PLexample1', 1, 'Samaj events', 'Videos of our events', '2024-01-10T00:00:00');
+insert into youtubevideo values ('dQw4w9WgXcQ', 'PLexample1', 'Annual meeting 2024', 'Highlights of the annual meeting.', 'Example Samaj', '2024-02-01T00:00:00', 120, 10);
+insert into trouble (personid, troublesubject, trouble) values (3, 'Photo not saved', 'My photo does not show after saving.');
