@@ -777,6 +777,204 @@ namespace Community.Server
                 nn.cityname as nativename, r.cityname from troublenotes n join familydetails p on p.personid = n.notesby
                 join familymst f on f.familyid = p.familyid left join citymst nn on nn.cityid = f.nativeid
                 left join citymst r on r.cityid = p.percityid where n.troubleid = @id order by n.notesid"),
+
+            // Meetings
+            ["meeting/getmeetings"] = c => new[]
+            {
+                new Row
+                {
+                    ["addmeetings"] = c.Text("select usertype in (0, 2) from familydetails where personid = @personid") == "1",
+                    ["meetings"] = c.Rows(@"select cast(m.meetingid as text) as meetingid, t.meetingname, m.startdate, m.enddate, m.place,
+                        m.agenda, coalesce(v.usertype in (0, 2) and datetime('now', 'localtime') < datetime(m.startdate), 0) as agendaedit,
+                        m.minutesinfo, m.meetingtype, (select count(*) from meetingpresent x where x.meetingid = m.meetingid) as present,
+                        coalesce(v.usertype in (0, 2) and datetime('now', 'localtime') >= datetime(m.startdate), 0) as minutesinfoedit,
+                        m.personid, m.startdate as createdate,
+                        datetime('now', 'localtime') between datetime(m.startdate) and datetime(m.enddate) as ismeetinglive,
+                        m.latitude, m.longitude, m.rangeinmtr
+                        from meetings m left join meetingtype t using (meetingtype) left join familydetails v on v.personid = @personid
+                        where m.communityid = @communityid order by m.startdate desc"),
+                }
+            },
+            ["get meeting/meetingtype"] = c => c.Rows("select meetingtype, meetingname, selectedmember from meetingtype order by meetingtype"),
+            ["meeting/save"] = c =>
+            {
+                c.Args["startdate"] = Iso(c["startdate"]);
+                c.Args["enddate"] = Iso(c["enddate"]);
+                if (string.IsNullOrEmpty(c["meetingid"]) || c["meetingid"] == "0")
+                    c.Args["meetingid"] = c.Text(@"insert into meetings (communityid, meetingtype, startdate, enddate, place, minutesinfo, personid,
+                        agenda, latitude, longitude, rangeinmtr, sendnotification) values (@communityid, @meetingtype, @startdate, @enddate,
+                        @place, @minutesinfo, @personid, @agenda, @latitude, @longitude, @rangeinmtr, @sendnotification) returning meetingid");
+                else
+                    c.Exec(@"update meetings set meetingtype = @meetingtype, startdate = @startdate, enddate = @enddate, place = @place,
+                        minutesinfo = @minutesinfo, agenda = @agenda, latitude = @latitude, longitude = @longitude, rangeinmtr = @rangeinmtr
+                        where meetingid = @meetingid");
+                if (c["sendnotification"] == "True")
+                    c.Exec(@"insert into outbox (kind, sendto, title, txtmessage) select 'PUSH', notificationgroup, 'Meeting on ' || @startdate,
+                        @place || ': ' || @agenda from community where communityid = @communityid");
+                return "Saved Successfully";
+            },
+            ["meeting/deletemeeting"] = c =>
+            {
+                c.Exec("delete from meetingpresent where meetingid = @meetingid; delete from meetings where meetingid = @meetingid");
+                return "SUCCESS";
+            },
+            ["meeting/getmeetingspresent"] = c => c.Rows(@"select x.id as presentid, cast(x.meetingid as text) as meetingid, x.presenton as presenttime,
+                x.personid, f.communityid, cm.communityname, p.membername, r.cityname, n.cityname as nativename,
+                count(*) over (partition by f.nativeid) as nativecount
+                from meetingpresent x join familydetails p using (personid) join familymst f on f.familyid = p.familyid
+                join community cm on cm.communityid = f.communityid left join citymst n on n.cityid = f.nativeid
+                left join citymst r on r.cityid = p.percityid where x.meetingid = @meetingid order by n.cityname, p.membername"),
+
+            // Events: registration window startdate..enddate, the event itself on eventdate
+            ["events/getall"] = c =>
+            {
+                var admin = c.Text("select usertype in (0, 2) from familydetails where personid = @personid") == "1";
+                return new[] { new Row { ["isadmin"] = admin, ["eventsmst"] = c.Rows(@"select e.eventid, e.communityid, cm.communityname,
+                    cm.communityalias, e.startdate, e.title, e.notes, e.enddate, e.eventdate,
+                    (select coalesce(sum(noofpax), 0) from eventpresent x where x.eventid = e.eventid) as paxcount,
+                    (select coalesce(sum(presents), 0) from eventpresent x where x.eventid = e.eventid) as presentcount, e.amountperpax,
+                    @admin as addguest, @admin and date(e.eventdate) >= date('now') as isedit, @admin as isadmin, @admin as showconfirmation,
+                    @admin as showpending, @admin and date(e.eventdate) = date('now') as startpresent,
+                    date(e.eventdate) = date('now') as showqrcode, date('now') between date(e.startdate) and date(e.enddate) as showinvitation,
+                    @admin as showopen, @admin as showcounts
+                    from events e join community cm using (communityid) where e.communityid = @communityid order by e.eventdate desc",
+                    ("admin", admin ? 1 : 0)) } };
+            },
+            ["events/addupdateevent"] = c =>
+            {
+                foreach (var d in new[] { "eventdate", "startdate", "enddate" }) c.Args[d] = Iso(c[d]);
+                if (c["eventid"] is null or "" or "0")
+                    c.Exec(@"insert into events (communityid, eventdate, startdate, enddate, title, notes, amountperpax, personid)
+                        values (@communityid, @eventdate, @startdate, @enddate, @title, @notes, @amountperpax, @personid)");
+                else
+                    c.Exec(@"update events set eventdate = @eventdate, startdate = @startdate, enddate = @enddate, title = @title, notes = @notes,
+                        amountperpax = @amountperpax where eventid = @eventid");
+                return "Saved Successfully";
+            },
+            ["events/delete"] = c =>
+            {
+                c.Exec("delete from eventpresent where eventid = @tid; delete from events where eventid = @tid");
+                return "Deleted Successfully";
+            },
+            // The scanned member's family: its booked servings (noofpax) and those served (presents); none left: "".
+            ["events/geteventperson"] = c => RowsOrEmpty(c.Rows(@"select p.personid, p.membername, n.cityname as nativename, x.noofpax, x.presents
+                from familydetails p join familymst f using (familyid) join eventpresent x on x.familyid = p.familyid and x.eventid = @eventid
+                left join citymst n on n.cityid = f.nativeid where p.personid = @personid and x.presents < x.noofpax")),
+            ["events/addeventperson_v2"] = c => c.Exec(@"update eventpresent set presents = presents + @noofperson, updatedt = strftime('%Y-%m-%dT%H:%M:%S','now')
+                where eventid = @eventid and familyid = (select familyid from familydetails where personid = @personid)
+                and presents + @noofperson <= noofpax") == 1 ? "SUCCESS" : "No more servings are booked for this family",
+            ["events/geteventpending"] = c => c.Rows(@"select f.communityid, n.cityname as nativename, r.cityname, h.membername, f.familyid,
+                (select count(*) from familydetails m where m.familyid = f.familyid and m.isdeleted = 0) as personcount, h.logintime,
+                h.countrycode, h.mobileno, h.alternateno, 1 as fullview, coalesce(v.usertype in (0, 2), 0) as showsetperson
+                from events e join familymst f on f.communityid = e.communityid and f.isblocked = 0
+                join familydetails h on h.familyid = f.familyid and h.ismain = 1 and h.isdeleted = 0
+                left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = f.cityid
+                left join familydetails v on v.personid = @personid
+                where e.eventid = @eventid and not exists (select 1 from eventpresent x where x.eventid = e.eventid and x.familyid = f.familyid)
+                order by n.cityname, h.membername"),
+            ["events/geteventpresents_v2"] = c => c.Rows(EventFamilies + " and x.noofpax > 0 order by n.cityname, h.membername"),
+            ["events/geteventnotpresents"] = c => c.Rows(EventFamilies + " and x.noofpax = 0 order by n.cityname, h.membername"),
+            // After the event: families that booked more servings than were served.
+            ["events/geteventabsent"] = c => c.Rows($@"select l.*, l.noofpax as noofperson, l.noofpax - l.presents as absents
+                from ({EventFamilies}) l join events e using (eventid) where l.presents < l.noofpax and date(e.eventdate) <= date('now')"),
+            ["events/deleteeventpresent"] = c => { c.Exec("delete from eventpresent where presentid = @tid"); return "Deleted Successfully"; },
+
+            // Mass wedding administration
+            ["events/getmassweddingmst"] = c =>
+            {
+                var admin = c.Text("select usertype in (0, 2) from familydetails where personid = @personid") == "1";
+                return new[] { new Row { ["addedit"] = admin,
+                    ["issuperadmin"] = c.Text("select usertype = 0 from familydetails where personid = @personid") == "1",
+                    ["massweddingmst"] = c.Rows(@"select w.weddingid, w.weddingdate, w.communityid, w.startdate, w.enddate, w.details,
+                    cm.communityname, w.allow_girls, w.allow_boys, 0 as organizedby, w.organizedby as organized, @admin as addedit,
+                    (select count(*) from massweddingmember m where m.weddingid = w.weddingid and m.status = 'NEW') as newmembers,
+                    (select count(*) from massweddingmember m where m.weddingid = w.weddingid and m.status = 'NOINTEREST') as nointerest,
+                    (select count(*) from massweddingmember m where m.weddingid = w.weddingid and m.status = 'APPROVED') as approvedmembers
+                    from masswedding w join community cm using (communityid) where w.communityid = @communityid order by w.weddingdate desc",
+                    ("admin", admin ? 1 : 0)) } };
+            },
+            ["events/savemassweddingmst"] = c =>
+            {
+                foreach (var d in new[] { "weddingdate", "startdate", "enddate" }) c.Args[d] = Iso(c[d]);
+                if (c["weddingid"] is null or "" or "0")
+                    c.Exec(@"insert into masswedding (communityid, startdate, enddate, details, weddingdate, allow_girls, allow_boys, organizedby)
+                        values (@communityid, @startdate, @enddate, @details, @weddingdate, @allow_girls, @allow_boys, @organizedby)");
+                else
+                    c.Exec(@"update masswedding set startdate = @startdate, enddate = @enddate, details = @details, weddingdate = @weddingdate,
+                        allow_girls = @allow_girls, allow_boys = @allow_boys, organizedby = @organizedby where weddingid = @weddingid");
+                return "Saved Successfully";
+            },
+            ["events/deletemassweddingmst"] = c =>
+            {
+                c.Exec("delete from massweddingmember where weddingid = @tid; delete from masswedding where weddingid = @tid");
+                return "Deleted Successfully";
+            },
+            ["events/getmassweddingnew"] = c => c.Rows(WeddingMembers, ("status", "NEW")),
+            ["events/getmassweddingapproved"] = c => c.Rows(WeddingMembers, ("status", "APPROVED")),
+            ["events/getmassweddingnointerest"] = c => c.Rows(WeddingMembers, ("status", "NOINTEREST")),
+            ["events/massweddingaproved"] = c =>
+            {
+                c.Exec(@"update massweddingmember set status = 'APPROVED', approvedby = @approvedby, updatedt = strftime('%Y-%m-%dT%H:%M:%S','now')
+                    where weddingid = @weddingid and personid = @personid");
+                return "";
+            },
+            ["events/massweddingdeleteperson"] = c =>
+            {
+                c.Exec("delete from massweddingmember where weddingid = @weddingid and personid = @personid");
+                return "";
+            },
+
+            // Matrimonial fair administration
+            ["events/getallmatrimonialfair"] = c => c.Rows(@"select x.fairid, x.communityid, cm.communityname, o.membername as organized,
+                x.startdate, x.remarks, x.enddate, x.fairdate, x.address,
+                (select count(*) from fairmember m where m.fairid = x.fairid and m.paiddate is null) as count_unpaid,
+                (select count(*) from fairmember m where m.fairid = x.fairid and m.paiddate is not null) as count_paid,
+                x.maleamount, x.femaleamount, coalesce(v.usertype in (0, 2), 0) as canedit, x.organizedby
+                from matrimonialfair x join community cm using (communityid) left join familydetails o on o.personid = x.organizedby
+                left join familydetails v on v.personid = @personid where x.communityid = @communityid order by x.fairdate desc"),
+            ["events/savematrimonialfair"] = c =>
+            {
+                foreach (var d in new[] { "fairdate", "startdate", "enddate" }) c.Args[d] = Iso(c[d]);
+                if (c["fairid"] is null or "" or "0")
+                    c.Exec(@"insert into matrimonialfair (communityid, startdate, enddate, fairdate, address, remarks, maleamount, femaleamount, organizedby)
+                        values (@communityid, @startdate, @enddate, @fairdate, @address, @remarks, @maleamount, @femaleamount, @organizedby)");
+                else
+                    c.Exec(@"update matrimonialfair set startdate = @startdate, enddate = @enddate, fairdate = @fairdate, address = @address,
+                        remarks = @remarks, maleamount = @maleamount, femaleamount = @femaleamount, organizedby = @organizedby where fairid = @fairid");
+                return "Saved Successfully";
+            },
+            ["get events/deletematrimonialfair"] = c =>
+            {
+                if (c.Text("select 1 from fairmember where fairid = @tid") != "") return "Members are registered for this fair";
+                c.Exec("delete from matrimonialfair where fairid = @tid");
+                return "Deleted Successfully";
+            },
+            ["events/getmatrimonialfairpaid"] = c => c.Rows(FairMembers + " and m.paiddate is not null order by p.gender, p.membername"),
+            ["events/getmatrimonialfairpending"] = c => c.Rows(FairMembers + " and m.paiddate is null order by p.gender, p.membername"),
+            // A fee the organiser received (cash, cheque) and records by hand.
+            ["events/savematrimonialfees"] = c =>
+            {
+                c.Exec(@"update fairmember set paiddate = @paiddate, refno = @refno, amount = @amount, remarks = @remarks, recdby = @recdby
+                    where fairid = @fairid and personid = @personid", ("paiddate", Iso(c["paiddate"])));
+                return "Saved Successfully";
+            },
+            ["events/matrimonialfairfeesremove"] = c =>
+            {
+                c.Exec("update fairmember set paiddate = null, refno = null, amount = null where fairid = @fairid and personid = @personid");
+                return "";
+            },
+            ["events/deletematrimonialfairmember"] = c =>
+            {
+                c.Exec("delete from fairmember where fairid = @fairid and personid = @personid");
+                return "Deleted Successfully";
+            },
+
+            // What the payment gateway posts back: kept as it came, nothing is marked paid here.
+            ["paytm/eventcallback"] = PaymentCallback,
+            ["paytm/eventpaymentcallback"] = PaymentCallback,
+            ["paytm/matrimonialcallback"] = PaymentCallback,
+            ["paytm/donationcallback"] = PaymentCallback,
+            ["paytm/memberfeescallback"] = PaymentCallback,
         };
 
         /// <summary>The viewer (v, from @personid) may edit family p: an administrator or one of the family.</summary>
@@ -807,6 +1005,42 @@ namespace Community.Server
             join committeetype t on t.membertypeid = x.membertypeid left join citymst n on n.cityid = f.nativeid
             left join citymst r on r.cityid = p.percityid left join familydetails v on v.personid = @personid
             where f.communityid = @communityid and p.isdeleted = 0";
+
+        /// <summary>Families that answered event @eventid (x), with their head (h); callers add "and ..." conditions.</summary>
+        const string EventFamilies = @"select x.presentid, n.cityname as nativename, r.cityname, h.personid, h.membername, x.eventid,
+            x.familyid, (select count(*) from familydetails m where m.familyid = x.familyid and m.isdeleted = 0) as personcount,
+            (select count(*) from familydetails m where m.familyid = x.familyid and m.isdeleted = 0) as totalperson, x.noofpax,
+            x.presents, e.amountperpax, x.paidamount, x.remarks, x.updatedt, coalesce(v.usertype in (0, 2), 0) as isdelete,
+            coalesce(v.usertype in (0, 2), 0) as isedit, x.paiddate is not null as ispaid, x.noofpax > 0 as showdigitalpass,
+            h.countrycode, h.mobileno, u.membername as updateby_member, 1 as fullview
+            from eventpresent x join events e using (eventid) join familymst f on f.familyid = x.familyid
+            left join familydetails h on h.familyid = x.familyid and h.ismain = 1 and h.isdeleted = 0
+            left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = f.cityid
+            left join familydetails u on u.personid = x.updateby left join familydetails v on v.personid = @personid
+            where x.eventid = @eventid";
+
+        /// <summary>Members who answered mass wedding @weddingid with @status.</summary>
+        const string WeddingMembers = @"select m.weddingid, m.personid, p.membername, n.cityname as nativename, r.cityname, m.approvedby,
+            case when m.status = 'APPROVED' then m.updatedt end as approvedon, a.membername as ap_membername,
+            an.cityname as ap_nativename, ar.cityname as ap_cityname
+            from massweddingmember m join familydetails p using (personid) join familymst f on f.familyid = p.familyid
+            left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
+            left join familydetails a on a.personid = m.approvedby left join familymst af on af.familyid = a.familyid
+            left join citymst an on an.cityid = af.nativeid left join citymst ar on ar.cityid = a.percityid
+            where m.weddingid = @weddingid and m.status = @status order by p.membername";
+
+        /// <summary>Members registered for fair @fairid; callers add "and ..." conditions.</summary>
+        const string FairMembers = $@"select p.personid, p.membername, p.profileid, p.birthtime, {Age} as age, p.education,
+            n.cityname as nativename, p.maternalhome, p.gender, g.gender as gendername, p.relation, 'Registered' as status, p.occupation,
+            s.statusname, p.countrycode, p.mobileno, p.alternateno, p.photoimage, p.tiny_photoimage, m.fairid,
+            coalesce(v.usertype in (0, 2), 0) as canpay, case when p.gender = 1 then x.femaleamount else x.maleamount end as fairamount,
+            m.amount, m.refno, m.remarks, m.registeron, m.paiddate, cm.merchantid, cm.merchantkey, cm.industrytype, cm.transactionurl,
+            cm.transactionwebsite, cm.transactionstatusurl
+            from fairmember m join matrimonialfair x using (fairid) join familydetails p on p.personid = m.personid
+            join familymst f on f.familyid = p.familyid join community cm on cm.communityid = x.communityid
+            left join citymst n on n.cityid = f.nativeid left join gendermst g on g.genderid = p.gender
+            left join matstatusmst s on s.statusid = p.matstatus left join familydetails v on v.personid = @personid
+            where m.fairid = @fairid";
 
         /// <summary>Relation requests (x) to member t, from member q.</summary>
         const string RelationPending = @"select x.id, q.membername as requestfrom, t.membername as requestto, m.relation,
@@ -871,6 +1105,14 @@ namespace Community.Server
             c.Exec("insert into media (folder, medianame, data, storyid, variantid) values (@folder, @name, @data, @storyid, @variantid)",
                 owner.Concat(new (string, object)[] { ("folder", folder), ("name", name), ("data", bytes.ToArray()) }).ToArray());
             return name;
+        }
+
+        /// <summary>paytm/*CallBack: keeps what the gateway posted (query and form) for the billing side.</summary>
+        static object PaymentCallback(Call c)
+        {
+            c.Exec("insert into paymentcallback (path, orderid, posted) values (@path, @orderid, @posted)",
+                ("path", c.Http.Request.Path.Value), ("posted", System.Text.Json.JsonSerializer.Serialize(c.Args.Where(a => a.Key != "baseurl"))));
+            return "";
         }
 
         static object SignupRow(Call c, string signupid) => c.Rows(@"select s.signupid, s.communityid as samajid, s.communityid, s.fname,

@@ -121,7 +121,7 @@ create table events (
   title text, notes text, amountperpax real default 0, personid integer);
 create table eventpresent (
   presentid integer primary key, eventid integer, familyid integer, noofpax integer, presents integer default 0,
-  paiddate text, updateby integer, updatedt text default (strftime('%Y-%m-%dT%H:%M:%S','now')),
+  paiddate text, paidamount real, remarks text, updateby integer, updatedt text default (strftime('%Y-%m-%dT%H:%M:%S','now')),
   unique (eventid, familyid));
 
 create table meetings (
@@ -236,3 +236,10 @@ create table troublereadlogs (
 create table troublenotes (
   notesid integer primary key, troubleid integer, notesdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')),
   notesby integer, notes text);
+
+create table meetingtype (meetingtype integer primary key, meetingname text, selectedmember integer default 0);
+
+-- What the payment gateway posted to a callback path; nothing is marked paid from it here.
+create table paymentcallback (
+  id integer primary key, path text, orderid text, posted text,
+  receivedon text default (strftime('%Y-%m-%dT%H:%M:%S','now')));

@@ -126,3 +126,13 @@ insert into review (personid, review) values (3, 'Very useful app to stay in tou
 insert into youtubeplaylist values ('PLexample1', 1, 'Samaj events', 'Videos of our events', '2024-01-10T00:00:00');
 insert into youtubevideo values ('dQw4w9WgXcQ', 'PLexample1', 'Annual meeting 2024', 'Highlights of the annual meeting.', 'Example Samaj', '2024-02-01T00:00:00', 120, 10);
 insert into trouble (personid, troublesubject, trouble) values (3, 'Photo not saved', 'My photo does not show after saving.');
+
+insert into meetingtype values (1, 'Committee meeting', 1), (2, 'General meeting', 0);
+insert into meetings (communityid, meetingtype, startdate, enddate, place, agenda, personid, latitude, longitude, rangeinmtr) values
+ (1, 2, datetime(date('now', '+1 day'), '+18 hours'), datetime(date('now', '+1 day'), '+20 hours'), 'Samaj Hall, Navrangpura',
+  'Annual accounts and the Diwali programme', 1, 23.0225, 72.5714, 200);
+insert into events (communityid, eventdate, startdate, enddate, title, notes, amountperpax, personid) values
+ (1, date('now', '+7 days'), date('now', '-1 day'), date('now', '+5 days'), 'Navratri dinner', 'Dinner at the Samaj Hall, 8 pm.', 0, 1);
+insert into eventpresent (eventid, familyid, noofpax, updateby) values (1, 1, 2, 1);
+insert into masswedding (communityid, startdate, enddate, details, weddingdate, organizedby) values
+ (1, date('now', '-10 days'), date('now', '+20 days'), 'Mass wedding at the Samaj grounds', date('now', '+60 days'), 'Example Samaj');
