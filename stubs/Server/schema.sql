@@ -33,7 +33,8 @@ create table community (
   transactionstatusurl text default '', transactionwebsite text default '', industrytype text default '',
   currencysymbol text, defaultlang text, communitylanguage text, communityarea text,
   languages text, appsids text, abouturl text default '', aboutappurl text default '',
-  youtubelink text default '', eulalink text, communityinfo text);
+  youtubelink text default '', eulalink text, communityinfo text,
+  birthdaymsg text, inactivemsg text, singlenamemsg text);
 
 create table dashboard (
   communityid integer, id integer, sortorder integer, title text, iconfile text,
@@ -120,7 +121,7 @@ create table events (
   title text, notes text, amountperpax real default 0, personid integer);
 create table eventpresent (
   presentid integer primary key, eventid integer, familyid integer, noofpax integer, presents integer default 0,
-  paiddate text, updateby integer, updatedt text default (strftime('%Y-%m-%dT%H:%M:%S','now')),
+  paiddate text, paidamount real, remarks text, updateby integer, updatedt text default (strftime('%Y-%m-%dT%H:%M:%S','now')),
   unique (eventid, familyid));
 
 create table meetings (
@@ -160,3 +161,85 @@ create table bloodgroupmst (bloodgroup text primary key, sortorder integer);
 create table residentmst (residentid integer primary key, residenttype text);
 create table businesscategory (
   categoryid integer primary key, communityid integer, categoryname text, categorytype text);
+
+-- A profile's views, favourites, likes (per family), private notes (per family) and comments.
+create table viewlogs (
+  personid integer, viewby integer, viewfrom text, viewcounts integer default 1,
+  lastview text default (strftime('%Y-%m-%dT%H:%M:%S','now')), primary key (personid, viewby));
+create table favorite (personid integer, favorite integer, favoritefrom text, primary key (personid, favorite));
+create table liking (
+  personid integer, likingfamilyid integer, likingstatus text, loginid integer, primary key (personid, likingfamilyid));
+create table profilenotes (
+  profilenotesid integer primary key, personid integer, notesfamilyid integer, profilenotes text,
+  unique (personid, notesfamilyid));
+create table comments (
+  id integer primary key, commentsfor integer, commentsby integer, comments text,
+  commentson text default (strftime('%Y-%m-%dT%H:%M:%S','now')), ispublic integer default 0);
+
+create table messages (
+  messageid integer primary key, messagedate text default (strftime('%Y-%m-%dT%H:%M:%S','now')),
+  sender integer, messagefor integer, messagetext text, readby integer, readon text);
+
+-- Relation requests between members (status PENDING, ACCEPTED, REJECTED).
+create table relative (
+  id integer primary key, personid1 integer, personid2 integer, relationid integer, status text default 'PENDING');
+
+create table matrimonialfair (
+  fairid integer primary key, communityid integer, startdate text, enddate text, fairdate text, address text,
+  remarks text, maleamount real default 0, femaleamount real default 0, organizedby integer);
+-- A member registered for a fair; paiddate is set when a fee is recorded.
+create table fairmember (
+  fairid integer, personid integer, height text, weight text, registerby integer,
+  registeron text default (strftime('%Y-%m-%dT%H:%M:%S','now')), amount real, refno text, paiddate text,
+  remarks text, recdby integer, primary key (fairid, personid));
+
+-- Committee posts per community, and the members holding one.
+create table committeetype (membertypeid integer primary key, communityid integer, membertypename text, sortorder integer);
+create table committee (personid integer primary key, membertypeid integer);
+
+-- Files uploaded by the app (story and product images), served again under their folder.
+create table media (
+  mediaid integer primary key, folder text, medianame text, data blob, storyid integer, variantid integer,
+  medialocation text default 'Server', unique (folder, medianame));
+
+create table story (
+  storyid integer primary key, storyby integer, storydescription text, countlike integer default 0,
+  storydate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), communityarea text default '', communityareagroup text default '');
+
+create table jobscategory (categoryid integer primary key, categoryname text);
+create table jobs (
+  jobsid integer primary key, categoryid integer, createby integer,
+  createdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), compname text, compaddress text, cityid integer,
+  emailid text, requirement text, lastdate text);
+create table jobsviewlogs (jobsid integer, personid integer, primary key (jobsid, personid));
+
+create table recipe (
+  recipeid integer primary key, createby integer, recipename text, ingredients text, wayofrecipe text, keywords text,
+  updatedt text default (strftime('%Y-%m-%dT%H:%M:%S','now')), viewcount integer default 0);
+
+create table traditional (id integer primary key, personid integer, communityid integer, title text, traditionaldetails text);
+
+create table review (
+  id integer primary key, personid integer, review text, reviewdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')));
+
+-- The community's YouTube playlists and their videos, as the YouTube service lists them.
+create table youtubeplaylist (playlistid text primary key, communityid integer, title text, description text, publishedat text);
+create table youtubevideo (
+  videoid text, playlistid text, title text, description text, channeltitle text, publishedat text,
+  viewcount integer, likecount integer, primary key (playlistid, videoid));
+
+create table trouble (
+  id integer primary key, personid integer, troublesubject text, trouble text,
+  createdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), resolved integer default 0, resolvedate text);
+create table troublereadlogs (
+  logs_id integer primary key, id integer, readby integer, readdatetime text default (strftime('%Y-%m-%dT%H:%M:%S','now')));
+create table troublenotes (
+  notesid integer primary key, troubleid integer, notesdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')),
+  notesby integer, notes text);
+
+create table meetingtype (meetingtype integer primary key, meetingname text, selectedmember integer default 0);
+
+-- What the payment gateway posted to a callback path; nothing is marked paid from it here.
+create table paymentcallback (
+  id integer primary key, path text, orderid text, posted text,
+  receivedon text default (strftime('%Y-%m-%dT%H:%M:%S','now')));

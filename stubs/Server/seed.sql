@@ -92,3 +92,47 @@ insert into businesscategory values (1, 1, 'Grocery', 'Retail'), (2, 1, 'Textile
 update familydetails set occupation_id = 2, occupation = 'Business', education_type = 'Graduate', bloodgroup = 'B+', residentid = 1 where personid = 1;
 update familydetails set occupation_id = 4, occupation = 'Housewife', education_type = 'Secondary', bloodgroup = 'O+', residentid = 1 where personid = 2;
 update familydetails set occupation_id = 1, occupation = 'Service', education_type = 'Graduate', bloodgroup = 'A+', residentid = 2 where personid in (3, 4);
+
+insert into favorite values (1, 3, 'SRH');
+insert into liking values (3, 1, 'LIKE', 1);
+insert into comments (commentsfor, commentsby, comments, ispublic) values (3, 1, 'Helpful and kind, always ready to help.', 1);
+insert into viewlogs (personid, viewby, viewfrom, viewcounts) values (3, 1, 'MAT', 2);
+insert into messages (sender, messagefor, messagetext) values
+ (3, 1, 'Namaste, the community hall is booked for Sunday.'), (1, 3, 'Thank you, see you there.');
+insert into relative (personid1, personid2, relationid) values (2, 3, 8);
+insert into matrimonialfair (communityid, startdate, enddate, fairdate, address, remarks, maleamount, femaleamount, organizedby) values
+ (1, date('now', '-5 days'), date('now', '+30 days'), datetime(date('now', '+35 days'), '+10 hours'), 'Samaj Hall, Navrangpura',
+  'Bring two photos.', 500, 300, 1);
+
+update community set birthdaymsg = 'Happy birthday {membername}! Best wishes from {sendername} ({sendermobile}), {appname}: {storeurl}',
+  inactivemsg = 'Dear {membername}, please install {appname}: {storeurl} - {sendername} {sendermobile}',
+  singlenamemsg = 'Dear {membername}, please add your family members in {appname}: {storeurl} - {sendername} {sendermobile}';
+update familydetails set donateblood = 1 where personid in (1, 3);
+update familydetails set latitude = 23.0225, longitude = 72.5714, perpin = '380009' where personid = 1;
+update familydetails set latitude = 23.0300, longitude = 72.5800, perpin = '380008' where personid = 3;
+update familydetails set dob = strftime('%Y', 'now', '-52 years') || strftime('-%m-%dT00:00:00', 'now', '+2 days') where personid = 2;
+insert into committeetype values (1, 1, 'President', 1), (2, 1, 'Secretary', 2), (3, 1, 'Treasurer', 3), (4, 1, 'Member', 4);
+insert into committee values (1, 1), (3, 2);
+
+insert into story (storyby, storydescription) values (1, 'Diwali get-together at the Samaj Hall: thank you all for coming!');
+insert into jobscategory values (1, 'Accounts'), (2, 'Sales'), (3, 'Engineering');
+insert into jobs (categoryid, createby, compname, compaddress, cityid, emailid, requirement, lastdate) values
+ (1, 1, 'Patel Traders', '12 Station Road, Ahmedabad', 2, 'jobs@patel.example', 'Accountant, 2 years experience', date('now', '+30 days'));
+insert into recipe (createby, recipename, ingredients, wayofrecipe, keywords) values
+ (2, 'Khaman', 'Gram flour, curd, lemon, mustard seeds', 'Mix, steam for 15 minutes, temper with mustard seeds.', 'snack steamed');
+insert into traditional (personid, communityid, title, traditionaldetails) values
+ (1, 1, 'Wedding: Mameru', 'The maternal uncle brings gifts for the bride before the wedding.');
+insert into review (personid, review) values (3, 'Very useful app to stay in touch with the Samaj.');
+insert into youtubeplaylist values ('PLexample1', 1, 'Samaj events', 'Videos of our events', '2024-01-10T00:00:00');
+insert into youtubevideo values ('dQw4w9WgXcQ', 'PLexample1', 'Annual meeting 2024', 'Highlights of the annual meeting.', 'Example Samaj', '2024-02-01T00:00:00', 120, 10);
+insert into trouble (personid, troublesubject, trouble) values (3, 'Photo not saved', 'My photo does not show after saving.');
+
+insert into meetingtype values (1, 'Committee meeting', 1), (2, 'General meeting', 0);
+insert into meetings (communityid, meetingtype, startdate, enddate, place, agenda, personid, latitude, longitude, rangeinmtr) values
+ (1, 2, datetime(date('now', '+1 day'), '+18 hours'), datetime(date('now', '+1 day'), '+20 hours'), 'Samaj Hall, Navrangpura',
+  'Annual accounts and the Diwali programme', 1, 23.0225, 72.5714, 200);
+insert into events (communityid, eventdate, startdate, enddate, title, notes, amountperpax, personid) values
+ (1, date('now', '+7 days'), date('now', '-1 day'), date('now', '+5 days'), 'Navratri dinner', 'Dinner at the Samaj Hall, 8 pm.', 0, 1);
+insert into eventpresent (eventid, familyid, noofpax, updateby) values (1, 1, 2, 1);
+insert into masswedding (communityid, startdate, enddate, details, weddingdate, organizedby) values
+ (1, date('now', '-10 days'), date('now', '+20 days'), 'Mass wedding at the Samaj grounds', date('now', '+60 days'), 'Example Samaj');
