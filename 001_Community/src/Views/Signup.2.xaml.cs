@@ -18,11 +18,11 @@ namespace Community.Views
             try
             {
                 overlay.IsVisible = true;
-                int mCommunityId = PickerCommunity.FirstOrDefault(x => x.communityalias.Equals(PicCommunity.Items[PicCommunity.SelectedIndex])).communityid;
+                int mCommunityId = (int)PickerCommunity.FirstOrDefault(x => x.communityalias.Equals(PicCommunity.Items[PicCommunity.SelectedIndex])).communityid;
 
-                int mNativeid = PickerNative.FirstOrDefault(x => x.cityname.Equals(picNative.Items[picNative.SelectedIndex])).cityid;
+                int mNativeid = (int)PickerNative.FirstOrDefault(x => x.cityname.Equals(picNative.Items[picNative.SelectedIndex])).cityid;
 
-                int mCityid = PickerCity.FirstOrDefault(x => x.cityname.Equals(picCity.Items[picCity.SelectedIndex])).cityid;
+                int mCityid = (int)PickerCity.FirstOrDefault(x => x.cityname.Equals(picCity.Items[picCity.SelectedIndex])).cityid;
 
                 var values = new FormUrlEncodedContent(new[]
                     {
@@ -152,7 +152,7 @@ namespace Community.Views
         {
             if (PicCommunity.SelectedIndex >= 0)
             {
-                mCommunityID = PickerCommunity.FirstOrDefault(x => x.communityalias.Equals(PicCommunity.Items[PicCommunity.SelectedIndex])).communityid;
+                mCommunityID = (int)PickerCommunity.FirstOrDefault(x => x.communityalias.Equals(PicCommunity.Items[PicCommunity.SelectedIndex])).communityid;
                 if (mCommunityID == 0)
                 {
                     Application.Current.MainPage = new SignUpCommunity(mCountryCode,MobileNo.Text);
@@ -199,9 +199,9 @@ namespace Community.Views
                 overlay.IsVisible = true;
                 try
                 {
-                    int mNativeID = PickerNative.FirstOrDefault(x => x.cityname.Equals(picNative.Items[picNative.SelectedIndex])).cityid;
-                    int mCommunityID = PickerCommunity.FirstOrDefault(x => x.communityalias.Equals(PicCommunity.Items[PicCommunity.SelectedIndex])).communityid;
-                    int mCityID = PickerCity.FirstOrDefault(x => x.cityname.Equals(picCity.Items[picCity.SelectedIndex])).cityid;
+                    int mNativeID = (int)PickerNative.FirstOrDefault(x => x.cityname.Equals(picNative.Items[picNative.SelectedIndex])).cityid;
+                    int mCommunityID = (int)PickerCommunity.FirstOrDefault(x => x.communityalias.Equals(PicCommunity.Items[PicCommunity.SelectedIndex])).communityid;
+                    int mCityID = (int)PickerCity.FirstOrDefault(x => x.cityname.Equals(picCity.Items[picCity.SelectedIndex])).cityid;
                     var httpClient = new HttpClient();
                     var response = await httpClient.PostAsync(InitData.URL + "sql/GetJsonResult?query=sp_getnativeidfromMobileNo '" + (RefMobileNo.Text ?? "").Replace("'", "''") + "'," + mNativeID.ToString() + "," + mCityID.ToString() + "," + mCommunityID.ToString(), null);
                     var json = await response.Content.ReadAsStringAsync();
@@ -232,14 +232,14 @@ namespace Community.Views
 
         private void picCity_SelectedIndexChanged(object sender, EventArgs e)
         {
-            int mLimit  = PickerCity.FirstOrDefault(x => x.cityname.Equals(picCity.Items[picCity.SelectedIndex])).mobiledigit;
+            int mLimit  = (int)PickerCity.FirstOrDefault(x => x.cityname.Equals(picCity.Items[picCity.SelectedIndex])).mobiledigit;
             RefMobileNo.MaxLength = mLimit;
             TXTCountryCode.Text = "+" + PickerCity.FirstOrDefault(x => x.cityname.Equals(picCity.Items[picCity.SelectedIndex])).countrycode;
         }
 
         private void RefMobileNo_TextChanged(object sender, TextChangedEventArgs e)
         {
-            int mLimit = PickerCity.FirstOrDefault(x => x.cityname.Equals(picCity.Items[picCity.SelectedIndex])).mobiledigit;
+            int mLimit = (int)PickerCity.FirstOrDefault(x => x.cityname.Equals(picCity.Items[picCity.SelectedIndex])).mobiledigit;
             if (RefMobileNo.Text.Length == mLimit)
             {
                 RefMobileNo.Unfocus();

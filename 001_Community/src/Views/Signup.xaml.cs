@@ -41,6 +41,8 @@ namespace Community.Views
         public Signup(string countrycode = "", string mno = "")
         {
             InitializeComponent();
+            ListDetail.HeaderTemplate = CreateSimHeaderTemplate();
+            ListDetail.ItemTemplate = CreateSimDetailTemplate();
             this.Appearing += _Appring;
             MobileNo.Text = mno;
             mCountryCode = countrycode;
@@ -69,9 +71,9 @@ namespace Community.Views
                 overlay.IsVisible = true;
                 try
                 {
-                    int samajid = PickerCommunity.FirstOrDefault(x => x.communityalias.Equals(PicCommunity.Items[PicCommunity.SelectedIndex])).communityid;
-                    int nativeid = PickerNative.FirstOrDefault(x => x.cityname.Equals(picNative.Items[picNative.SelectedIndex])).cityid;
-                    int cityid = PickerCity.FirstOrDefault(x => x.cityname.Equals(picCity.Items[picCity.SelectedIndex])).cityid; ;
+                    int samajid = (int)PickerCommunity.FirstOrDefault(x => x.communityalias.Equals(PicCommunity.Items[PicCommunity.SelectedIndex])).communityid;
+                    int nativeid = (int)PickerNative.FirstOrDefault(x => x.cityname.Equals(picNative.Items[picNative.SelectedIndex])).cityid;
+                    int cityid = (int)PickerCity.FirstOrDefault(x => x.cityname.Equals(picCity.Items[picCity.SelectedIndex])).cityid; ;
                     string emailid = "";
                     if (!string.IsNullOrEmpty(EmailID.Text))
                     {
@@ -330,7 +332,7 @@ namespace Community.Views
             overlay.IsVisible = false;
         }
 
-        private void SW_Agree_Toggled(object sender, ToggledEventArgs e)
+        private void SW_Agree_Toggled(object sender, CheckedChangedEventArgs e)
         {
             BtnSave.IsEnabled = SW_Agree.IsChecked;
             if (SMSCenter == "" && mOTP == "")
@@ -388,7 +390,7 @@ namespace Community.Views
             }
             if (picCity.SelectedIndex >= 0)
             {
-                int mobiledigit = PickerCity.FirstOrDefault(x => x.cityname.Equals(picCity.Items[picCity.SelectedIndex])).mobiledigit;
+                int mobiledigit = (int)PickerCity.FirstOrDefault(x => x.cityname.Equals(picCity.Items[picCity.SelectedIndex])).mobiledigit;
                 if (string.IsNullOrEmpty(MobileNo.Text) || MobileNo.Text.Length < mobiledigit || MobileNo.Text.StartsWith("0"))
                 {
                     mStatus += "\nWrong Mobile Number";
