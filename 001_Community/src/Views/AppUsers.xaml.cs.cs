@@ -79,7 +79,7 @@ namespace Community.Views
             ListDetail.ItemSelected += ListDetail_ItemSelected;
             ListDetail.Refreshing += ListDetail_Refreshing;
             ListDetail.SetDynamicResource(StyleProperty, "ThemeListView");
-            ListDetail.ItemTemplate = new DataTemplate(new ListItemTemplate { root = this }.LoadDataTemplate);
+            ListDetail.ItemTemplate = new DataTemplate(CreateUserCell);
 
             var listLayout = new StackLayout { Spacing = 0 };
             AbsoluteLayout.SetLayoutBounds(listLayout, new Rectangle(0, 0, 1, 1));
