@@ -6,6 +6,8 @@ namespace Community.Views {
         
         private sealed partial class cz {
 
+            internal CityMst root;
+
             /// <summary>
             /// Builds one row: the city name in column 0, then the native, resident and signup
             /// icons in columns 1 to 3.

@@ -24,6 +24,8 @@ namespace Community.Views
         public CityMst()
         {
             InitializeComponent();
+            ListDetail.GroupHeaderTemplate = CreateCountryGroupHeaderTemplate();
+            ListDetail.ItemTemplate = new DataTemplate(new cz { root = this }.LoadDataTemplate);
             // The help button is added only when a help address is configured.
             if (InitData.HelpURL != "")
             {
@@ -148,7 +150,7 @@ namespace Community.Views
                 }
                 // This counts cities, not groups; for example, 12 cities across 3 countries shows
                 // 12.
-                RowCounts.Text = string.Format("{0} {1}", ListViewData.Count(), Resources.NoOfRecords);
+                RowCounts.Text = string.Format("{0} {1}", ListViewData.Count(), AppResources.Resources.NoOfRecords);
 
             }
             catch (Exception)
@@ -250,7 +252,7 @@ namespace Community.Views
             {
                 if (errormsg != "")
                 {
-                    DisplayAlert("Error", errormsg, Resources.Ok);
+                    DisplayAlert("Error", errormsg, AppResources.Resources.Ok);
                 }
             }
         }
