@@ -27,6 +27,8 @@ namespace Community.Views
         public NewSignup()
         {
             InitializeComponent();
+            ListDetail.GroupHeaderTemplate = Create_GroupHeaderTemplate();
+            ListDetail.ItemTemplate = new DataTemplate(LoadSignupCellTemplate);
             BindingContext = this;
             // Runs on every appearance, so coming back from SignupInfo or the help page reloads
             // the list and restores the title.
