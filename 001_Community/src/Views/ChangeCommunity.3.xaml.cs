@@ -17,7 +17,7 @@ namespace Community.Views
             // The template factory runs once per realized row, so every row gets its own
             // SwipeView, SwipeItem and Invoked subscription; the row's data reaches them through
             // the inherited binding context.
-            ListDetail.ItemTemplate = new DataTemplate(() =>
+            ListDetail.GroupHeaderTemplate = new DataTemplate(() =>
             {
                 SwipeItem swpGroup = new SwipeItem
                 {
@@ -67,6 +67,7 @@ namespace Community.Views
                 }
                 return cell;
             });
+            ListDetail.ItemTemplate = new DataTemplate(CreateCommunityCell);
             #endregion
         }
     }

@@ -15,7 +15,7 @@ namespace Community.Views
             var cell = new ViewCell();
             // Each cell gets its own name scope so the same swipe item names can be registered
             // once per row without clashing between rows.
-            var nameScope = new NameScope();
+            INameScope nameScope = new NameScope();
             NameScope.SetNameScope(cell, nameScope);
             // The handler is attached before any binding context arrives, so it also sees the
             // first context the list assigns to the row.

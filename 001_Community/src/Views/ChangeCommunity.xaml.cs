@@ -22,9 +22,8 @@ namespace Community.Views
         int mID = 0;
         string mTitle = "";
 
-        public ChangeCommunity(string PageTitle)
+        public ChangeCommunity(string PageTitle) : this()
         {
-            InitializeComponent();
             this.mTitle = PageTitle;
             this.Appearing += new EventHandler(_Appring);
 
