@@ -24,6 +24,8 @@ namespace Community.Views
         public CityMst()
         {
             InitializeComponent();
+            ListDetail.GroupHeaderTemplate = CreateCountryGroupHeaderTemplate();
+            ListDetail.ItemTemplate = new DataTemplate(new cz { root = this }.LoadDataTemplate);
             // The help button is added only when a help address is configured.
             if (InitData.HelpURL != "")
             {
