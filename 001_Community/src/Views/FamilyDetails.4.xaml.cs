@@ -49,7 +49,7 @@ namespace Community.Views
                 IsBusy = false;
             }
         }
-        private async void GetHomeLocation(bool zoom = true)
+        private async void GetHomeLocation(bool isForce = true)
         {
             // View_Maps is shown only while the map popup is open.
             View_Maps.IsVisible = true;

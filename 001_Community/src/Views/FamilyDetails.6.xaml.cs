@@ -33,9 +33,9 @@ namespace Community.Views
 			string ValError = "";
 			// Throws if either picker has no selection (SelectedIndex -1) or the chosen text has
 			// no match in its list, since FirstOrDefault then yields null.
-			int ichkrelation = PickerDatas_Relation.FirstOrDefault(x => x.relation.Equals(PicRelation.Items[PicRelation.SelectedIndex])).relationid;
+			int ichkrelation = (int)PickerDatas_Relation.FirstOrDefault(x => x.relation.Equals(PicRelation.Items[PicRelation.SelectedIndex])).relationid;
 
-			int imstatus = this.PickerDatas.FirstOrDefault(x => x.statusname.Equals(PicMatStatus.Items[PicMatStatus.SelectedIndex])).statusid;
+			int imstatus = (int)this.PickerDatas.FirstOrDefault(x => x.statusname.Equals(PicMatStatus.Items[PicMatStatus.SelectedIndex])).statusid;
 	
 			if (ichkrelation == 0 || ichkrelation == 1 || ichkrelation == 2 || ichkrelation == 3
 				|| ichkrelation == 5 || ichkrelation == 11 || ichkrelation == 23)
@@ -207,7 +207,7 @@ namespace Community.Views
             }
 
 			// Job
-			int ioccup = PickerDatas_Occupation.FirstOrDefault(x => x.occupation.Equals(PicOccupation.Items[PicOccupation.SelectedIndex])).occuid;
+			int ioccup = (int)PickerDatas_Occupation.FirstOrDefault(x => x.occupation.Equals(PicOccupation.Items[PicOccupation.SelectedIndex])).occuid;
 			if (InitData.UserType != 0 && ioccup == 3)
 			{
 				if (string.IsNullOrEmpty(JobCompany.Text) || string.IsNullOrEmpty(JobDesignation.Text))
