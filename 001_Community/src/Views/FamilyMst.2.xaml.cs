@@ -71,8 +71,8 @@ namespace Community.Views
                 {
                     try
                     {
-                        int mNativeId = PickerDatas_Native.FirstOrDefault(x => x.cityname.Equals(this.nativename.Items[this.nativename.SelectedIndex])).cityid;
-                        int mCityId = PickerDatas_City.FirstOrDefault(x => x.cityname.Equals(this.cityname.Items[this.cityname.SelectedIndex])).cityid;
+                        int mNativeId = (int)PickerDatas_Native.FirstOrDefault(x => x.cityname.Equals(this.nativename.Items[this.nativename.SelectedIndex])).cityid;
+                        int mCityId = (int)PickerDatas_City.FirstOrDefault(x => x.cityname.Equals(this.cityname.Items[this.cityname.SelectedIndex])).cityid;
                         string uriCityId = InitData.URL + "FamilyDetails/SendOTP?countrycode=" + this.countrycode + "&mobileno=" + ((InputView)this.mobileno).Text + "&emailid=" + ((InputView)this.emailid).Text + "&communityid=" + InitData.CommunityID + "&usertype=" + InitData.UserType + "&nativeid=" + mNativeId + "&cityid=" + mCityId;
                         var client = new HttpClient();
                         var responseCity = await client.PostAsync(uriCityId, null);

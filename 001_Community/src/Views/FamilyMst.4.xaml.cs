@@ -189,7 +189,7 @@ namespace Community.Views
 
             // Assigning the template here means rows already realized are rebuilt with the new
             // template.
-            mfamilyList.ItemTemplate = dataTemplate;
+            ListDetail.ItemTemplate = dataTemplate;
 
         }
     }

@@ -65,7 +65,7 @@ namespace Community.Views
 
       var lblDeleted = new Label();
       // The format mixes HH with tt, so an afternoon time shows as, for example, 14:30 PM.
-      lblDeleted.SetBinding(Label.TextProperty, "deletedon", stringFormat: "Delete Dt. {0:dd-MMM-yyyy HH:mm tt}");
+      lblDeleted.SetBinding(Label.TextProperty, "deleteon", stringFormat: "Delete Dt. {0:dd-MMM-yyyy HH:mm tt}");
       lblDeleted.SetDynamicResource(VisualElement.StyleProperty, "ListViewContentDetails");
       lblDeleted.Margin = new Thickness(5, 0, 0, 0);
       lblDeleted.TextColor = Color.Gray;

@@ -38,6 +38,8 @@ namespace Community.Views
         public FamilyMst(int _nativeid,string _nativename)
         {
             InitializeComponent();
+            LoadDataTemplate();
+            ListTrash.ItemTemplate = new DataTemplate(CreateFamilyCell);
             mNativeID = _nativeid;
             mNativeName = _nativename;
 
