@@ -10,9 +10,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms.Maps;
 
 using Community.Models;
-using Community.Database;
 using Community.Services;
-using static Community.Database.CLocalDB;
 
 
 namespace Community.Views
