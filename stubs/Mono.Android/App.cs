@@ -22,6 +22,7 @@ namespace Android.App
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
+        protected virtual void OnRestart() { }
         protected virtual void OnResume() { }
         protected virtual void OnPause() { }
         protected virtual void OnStop() { }
@@ -44,6 +45,7 @@ namespace Android.App
 
         internal void PerformCreate(Bundle bundle) => OnCreate(bundle);
         internal void PerformStart() => OnStart();
+        internal void PerformRestart() => OnRestart();
         internal void PerformResume() => OnResume();
         internal void PerformPause() => OnPause();
         internal void PerformStop() => OnStop();
@@ -55,6 +57,7 @@ namespace Android.App
     {
         public void CallActivityOnCreate(Activity activity, Bundle icicle) => activity.PerformCreate(icicle);
         public void CallActivityOnStart(Activity activity) => activity.PerformStart();
+        public void CallActivityOnRestart(Activity activity) => activity.PerformRestart();
         public void CallActivityOnResume(Activity activity) => activity.PerformResume();
         public void CallActivityOnPause(Activity activity) => activity.PerformPause();
         public void CallActivityOnStop(Activity activity) => activity.PerformStop();

@@ -68,6 +68,7 @@ namespace Android.Content
         public Intent(Context packageContext, Type type) { Component = type; }
 
         public string Action { get; set; }
+        public string DataString { get; set; }
         public Type Component { get; }
         public ActivityFlags Flags { get; private set; }
         public Bundle Extras { get; private set; }
@@ -80,7 +81,7 @@ namespace Android.Content
             return this;
         }
 
-        public override string ToString() => Action ?? Component?.FullName;
+        public override string ToString() => DataString ?? Action ?? Component?.FullName;
     }
 }
 

@@ -1,0 +1,516 @@
+// The phone: runs the app's main looper on its own thread, creates the activity and drives its
+// lifecycle as Android does, shows the screen as text and takes the user's touches as commands
+// (show, tap, type, pick, item, back, answer, quit). The launcher and the tests drive the app
+// through it.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xamarin.Forms.Platform.Android;
+
+namespace Launcher
+{
+    public class Phone
+    {
+        static int httpInFlight;
+
+        /// <summary>Counts the app's HTTP requests under way, to tell when the screen has settled.</summary>
+        static Phone()
+        {
+            System.Diagnostics.DiagnosticListener.AllListeners.Subscribe(new Observer<System.Diagnostics.DiagnosticListener>(listener =>
+            {
+                if (listener.Name == "HttpHandlerSystem.Diagnostics.DiagnosticListener")
+                    listener.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
+                    {
+                        if (e.Key == "System.Net.Http.HttpRequestOut.Start") Interlocked.Increment(ref httpInFlight);
+                        else if (e.Key == "System.Net.Http.HttpRequestOut.Stop") Interlocked.Decrement(ref httpInFlight);
+                    }));
+            }));
+        }
+
+        readonly Instrumentation system = new Instrumentation();
+        readonly Thread thread;
+        Handler handler;
+        Exception crash;
+
+        public Activity Activity { get; private set; }
+        public bool Closed => Activity.IsFinishing || !thread.IsAlive;
+        Platform Platform => ((FormsAppCompatActivity)Activity).Platform;
+
+        /// <summary>Starts the app: the main thread creates the activity and calls OnCreate, OnStart and OnResume, then runs the main looper.</summary>
+        public Phone(Func<Activity> createActivity, Intent intent = null)
+        {
+            var created = new ManualResetEventSlim();
+            thread = new Thread(() =>
+            {
+                try
+                {
+                    Looper.PrepareMainLooper();
+                    handler = new Handler(Looper.MainLooper);
+                    Activity = createActivity();
+                    if (intent != null) Activity.Intent = intent;
+                    system.CallActivityOnCreate(Activity, null);
+                    system.CallActivityOnStart(Activity);
+                    system.CallActivityOnResume(Activity);
+                    created.Set();
+                    Looper.Loop();
+                }
+                catch (Exception e) { crash = e; }
+                finally { created.Set(); }
+            }) { IsBackground = true, Name = "main" };
+            thread.Start();
+            created.Wait();
+            ThrowIfCrashed();
+        }
+
+        void ThrowIfCrashed()
+        {
+            if (crash != null) throw new Exception("The app stopped: " + crash.Message, crash);
+        }
+
+        /// <summary>Runs f on the main thread and returns its result. An exception from the app ends the main looper: the app stopped, as on a phone.</summary>
+        public T Run<T>(Func<T> f)
+        {
+            ThrowIfCrashed();
+            var result = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            handler.Post(() =>
+            {
+                try { result.SetResult(f()); }
+                catch (CommandException e) { result.SetException(e); }
+                catch (Exception e) { result.SetException(e); throw; }
+            });
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!result.Task.Wait(50))
+            {
+                ThrowIfCrashed();
+                if (!thread.IsAlive) throw new Exception("The app has closed.");
+                if (watch.Elapsed > TimeSpan.FromSeconds(30)) throw new TimeoutException("The app is not responding.");
+            }
+            ThrowIfCrashed();
+            return result.Task.GetAwaiter().GetResult();
+        }
+
+        public void Run(Action a) => Run(() => { a(); return true; });
+
+        /// <summary>The screen as text, once the app has settled: no request under way and the same screen for 300 ms (at most 30 s).</summary>
+        public string Settle()
+        {
+            string last = null;
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            for (int same = 0; same < 3 && watch.Elapsed < TimeSpan.FromSeconds(30);)
+            {
+                Thread.Sleep(100);
+                if (Closed) return "(the app has closed)";
+                var now = Screen();
+                same = now == last && httpInFlight <= 0 ? same + 1 : 0;
+                last = now;
+            }
+            return last;
+        }
+
+        /// <summary>Waits until the condition (checked on the main thread) holds.</summary>
+        public bool WaitFor(Func<bool> condition, int seconds = 30)
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (watch.Elapsed < TimeSpan.FromSeconds(seconds))
+            {
+                if (Run(condition)) return true;
+                Thread.Sleep(50);
+            }
+            return false;
+        }
+
+        /// <summary>The page on top (the last modal page or the main page).</summary>
+        public Page Top => Run(() => Platform.Top);
+
+        /// <summary>The innermost page on screen (the current page inside flyout, navigation and tabbed pages).</summary>
+        public Page CurrentPage => Run(() => Leaf());
+
+        /// <summary>Does one typed command; returns null, or why it could not be done.</summary>
+        public string Do(string line)
+        {
+            var words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) return null;
+            Android.Phone.Opened.Clear();
+            lock (Android.Phone.Notifications) Android.Phone.Notifications.Clear();
+            var rest = words.Length > 1 ? words[1].Trim() : "";
+            string[] Args(int n)
+            {
+                var a = rest.Split(' ', n, StringSplitOptions.RemoveEmptyEntries);
+                if (a.Length < n) throw new CommandException("usage: " + words[0] + (n == 2 ? " <x:Name> <value>" : " <x:Name or text>"));
+                return a;
+            }
+            try
+            {
+                switch (words[0].ToLowerInvariant())
+                {
+                    case "show": return null;
+                    case "tap": Args(1); Run(() => Tap(rest)); return null;
+                    case "type": { var a = Args(2); Run(() => Type(a[0], a[1])); return null; }
+                    case "pick": { var a = Args(2); Run(() => Pick(a[0], Index(a[1]))); return null; }
+                    case "item": { var a = Args(2); Run(() => Item(a[0], Index(a[1]))); return null; }
+                    case "back": Run(() => Activity.OnBackPressed()); return null;
+                    case "answer": Args(1); Run(() => Answer(rest)); return null;
+                    case "quit": Quit(); return null;
+                    default: return "commands: show, tap <x:Name or text>, type <x:Name> <text>, pick <x:Name> <index>, item <list x:Name> <index>, back, answer <button>, quit";
+                }
+            }
+            catch (CommandException e) { return e.Message; }
+        }
+
+        static int Index(string s) => int.TryParse(s, out var i) ? i : throw new CommandException("not an index: " + s);
+
+        /// <summary>The user leaves the app: the activity is paused, stopped (the app sleeps and saves its properties) and destroyed.</summary>
+        public void Quit()
+        {
+            if (!thread.IsAlive) return;
+            Run(() =>
+            {
+                system.CallActivityOnPause(Activity);
+                system.CallActivityOnStop(Activity);
+                system.CallActivityOnDestroy(Activity);
+            });
+            Thread.Sleep(200);
+            Run(() => Looper.MainLooper.Quit());
+            thread.Join(5000);
+        }
+
+        // ---- the screen ----
+
+        sealed class Node
+        {
+            public Element Element;
+            public string Name, Text, Line;
+            public object Item;
+        }
+
+        Page Leaf()
+        {
+            var page = Platform.Top;
+            while (true)
+            {
+                if (page is FlyoutPage f) page = f.IsPresented ? f.Flyout : f.Detail;
+                else if (page is IPageContainer<Page> c && c.CurrentPage != null) page = c.CurrentPage;
+                else return page;
+            }
+        }
+
+        /// <summary>What is on screen, top to bottom: title bar, toolbar items, tabs, the page's views and list rows, then the open dialog.</summary>
+        List<Node> Nodes()
+        {
+            var nodes = new List<Node>();
+            var names = new Dictionary<Element, string>();
+            var chain = new List<Page>();
+            for (var page = Platform.Top; page != null;)
+            {
+                chain.Add(page);
+                if (page is FlyoutPage f)
+                {
+                    if (!f.IsPresented) nodes.Add(new Node { Element = f, Text = "≡", Line = "[≡] (menu)" });
+                    page = f.IsPresented ? f.Flyout : f.Detail;
+                }
+                else if (page is IPageContainer<Page> c && c.CurrentPage != null)
+                {
+                    if (page is MultiPage<Page> tabs)
+                        nodes.Add(new Node { Line = "Tabs: " + string.Join(" | ", tabs.Children.Select(p => p == c.CurrentPage ? "[" + p.Title + "]" : p.Title)) });
+                    foreach (var p in (page as MultiPage<Page>)?.Children ?? Enumerable.Empty<Page>())
+                        nodes.Add(new Node { Element = p, Text = p.Title });
+                    page = c.CurrentPage;
+                }
+                else break;
+            }
+            var leaf = chain.Last();
+            var back = leaf.Parent is NavigationPage nav && nav.Navigation.NavigationStack.Count > 1 ? "< " : "";
+            nodes.Insert(0, new Node { Line = "== " + back + (leaf.Title ?? "") + " == (" + leaf.GetType().FullName + ")" });
+            var toolbar = chain.SelectMany(p => p.ToolbarItems).ToList();
+            if (toolbar.Count > 0)
+            {
+                nodes.Add(new Node { Line = "Toolbar: " + string.Join(" ", toolbar.Select(t => "[" + (string.IsNullOrEmpty(t.Text) ? (t.IconImageSource as FileImageSource)?.File ?? "icon" : t.Text) + "]")) });
+                foreach (var t in toolbar) nodes.Add(new Node { Element = t, Text = t.Text });
+            }
+            Walk(leaf, 0, nodes, names);
+            return nodes;
+        }
+
+        static string Indent(int depth) => new string(' ', 2 * Math.Max(0, depth));
+
+        static void Name(object owner, Dictionary<Element, string> names)
+        {
+            for (var type = owner.GetType(); type != null && type.Assembly != typeof(Element).Assembly; type = type.BaseType)
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (typeof(Element).IsAssignableFrom(field.FieldType) && field.GetValue(owner) is Element e && !names.ContainsKey(e))
+                        names[e] = field.Name;
+        }
+
+        void Walk(Element e, int depth, List<Node> nodes, Dictionary<Element, string> names)
+        {
+            if (e is VisualElement v && !v.IsVisible) return;
+            Name(e, names);
+            names.TryGetValue(e, out var name);
+            var n = name == null ? "" : name + ": ";
+            void Add(string text, string line) => nodes.Add(new Node { Element = e, Name = name, Text = text, Line = Indent(depth) + line });
+            switch (e)
+            {
+                case Label l:
+                    var text = l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text;
+                    if (!string.IsNullOrWhiteSpace(text) || name != null) Add(text, text);
+                    return;
+                case Button b: Add(b.Text, "[" + b.Text + "]" + (name != null ? " (" + name + ")" : "") + (b.IsEnabled ? "" : " (disabled)")); return;
+                case ImageButton ib: Add(name, "[" + (name ?? (ib.Source as FileImageSource)?.File ?? "image") + "]"); return;
+                case Entry en: Add(en.Text, n + "\"" + (en.IsPassword ? new string('•', en.Text?.Length ?? 0) : en.Text) + "\"" + (string.IsNullOrEmpty(en.Placeholder) ? "" : " (" + en.Placeholder + ")")); return;
+                case Editor ed: Add(ed.Text, n + "\"" + ed.Text + "\"" + (string.IsNullOrEmpty(ed.Placeholder) ? "" : " (" + ed.Placeholder + ")")); return;
+                case SearchBar sb: Add(sb.Text, n + "\"" + sb.Text + "\" (search" + (string.IsNullOrEmpty(sb.Placeholder) ? "" : ": " + sb.Placeholder) + ")"); return;
+                case Picker p:
+                    Add(p.Title, n + (p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "(" + p.Title + ")") + " ▾ [" + string.Join(" | ", p.Items.Select((s, i) => i + " " + s)) + "]");
+                    return;
+                case DatePicker dp: Add(null, n + dp.Date.ToString(string.IsNullOrEmpty(dp.Format) ? "d" : dp.Format) + " (date)"); return;
+                case TimePicker tp: Add(null, n + DateTime.Today.Add(tp.Time).ToString(string.IsNullOrEmpty(tp.Format) ? "t" : tp.Format) + " (time)"); return;
+                case Switch sw: Add(name, n + (sw.IsToggled ? "(on)" : "(off)")); return;
+                case CheckBox cb: Add(name, (cb.IsChecked ? "[x] " : "[ ] ") + name); return;
+                case RadioButton rb: Add(rb.Content?.ToString(), (rb.IsChecked ? "(•) " : "( ) ") + rb.Content); return;
+                case ActivityIndicator ai: if (ai.IsRunning) Add(null, "(busy…)"); return;
+                case ListView lv:
+                    Add(null, n + "list");
+                    if (lv.HeaderElement is View header) Walk(header, depth + 1, nodes, names);
+                    var cells = ((ITemplatedItemsView<Cell>)lv).TemplatedItems;
+                    int row = 0;
+                    if (lv.IsGroupingEnabled)
+                        for (int g = 0; g < cells.Count; g++)
+                        {
+                            var group = cells.GetGroup(g);
+                            nodes.Add(new Node { Line = Indent(depth + 1) + "-- " + CellText(group.HeaderContent) });
+                            for (int i = 0; i < group.Count; i++) Row(lv, group[i], (g, i), row++, depth + 1, nodes);
+                        }
+                    else
+                        for (int i = 0; i < cells.Count; i++) Row(lv, cells[i], (-1, i), row++, depth + 1, nodes);
+                    return;
+                case ItemsView iv:
+                    Add(null, n + "list");
+                    int index = 0;
+                    foreach (var item in iv.ItemsSource ?? new object[0])
+                    {
+                        var content = ItemView(iv, item);
+                        nodes.Add(new Node { Element = content, Item = (iv, item), Line = Indent(depth + 1) + index++ + ". " + string.Join(" | ", Texts(content)) });
+                    }
+                    return;
+                case Image _: return;
+            }
+            int before = nodes.Count;
+            foreach (var child in ((IElementController)e).LogicalChildren) Walk(child, depth, nodes, names);
+            if (nodes.Count == before && e is View tappable && tappable.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+                Add(name, "[" + (name ?? "image") + "]");
+        }
+
+        static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
+
+        /// <summary>The view that an ItemsView's template makes for an item (made once, as a recycled row would keep it).</summary>
+        static View ItemView(ItemsView iv, object item)
+        {
+            var views = itemViews.GetOrCreateValue(iv);
+            if (!views.TryGetValue(item, out var view))
+            {
+                var template = iv.ItemTemplate is DataTemplateSelector s ? s.SelectTemplate(item, iv) : iv.ItemTemplate;
+                view = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
+                view.BindingContext = item;
+                view.Parent = iv;
+                views[item] = view;
+            }
+            return view;
+        }
+
+        void Row(ListView lv, Cell cell, (int group, int index) at, int row, int depth, List<Node> nodes)
+        {
+            nodes.Add(new Node { Element = cell, Item = (lv, cell, at), Line = Indent(depth) + row + ". " + CellText(cell) });
+            if (cell is ViewCell vc && vc.View != null)
+            {
+                var inner = new List<Node>();
+                Walk(vc.View, depth + 1, inner, new Dictionary<Element, string>());
+                nodes.AddRange(inner.Where(x => x.Element != null).Select(x => { x.Line = null; return x; }));
+            }
+        }
+
+        static string CellText(Cell cell)
+        {
+            switch (cell)
+            {
+                case null: return "";
+                case TextCell t: return string.Join(" | ", new[] { t.Text, t.Detail }.Where(s => !string.IsNullOrEmpty(s)));
+                case SwitchCell s: return s.Text + (s.On ? " (on)" : " (off)");
+                case EntryCell en: return en.Label + " \"" + en.Text + "\"";
+                case ViewCell v: return string.Join(" | ", Texts(v.View));
+                default: return cell.ToString();
+            }
+        }
+
+        static IEnumerable<string> Texts(Element e)
+        {
+            if (e is VisualElement v && !v.IsVisible) yield break;
+            var text = e is Label l ? (l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text)
+                : e is Button b ? "[" + b.Text + "]" : e is Entry en ? "\"" + en.Text + "\"" : null;
+            if (!string.IsNullOrWhiteSpace(text)) yield return text;
+            foreach (var child in ((IElementController)e).LogicalChildren)
+                foreach (var t in Texts(child)) yield return t;
+        }
+
+        /// <summary>The screen as text.</summary>
+        public string Screen() => Run(() =>
+        {
+            var screen = new StringBuilder();
+            foreach (var node in Nodes().Where(x => x.Line != null)) screen.AppendLine(node.Line);
+            if (Platform.Dialogs.LastOrDefault() is object dialog)
+            {
+                switch (dialog)
+                {
+                    case AlertArguments a: screen.AppendLine("+-- " + a.Title).AppendLine("| " + a.Message).AppendLine("| " + Buttons(a.Accept, a.Cancel)); break;
+                    case ActionSheetArguments s: screen.AppendLine("+-- " + s.Title).AppendLine("| " + Buttons(new[] { s.Destruction }.Concat(s.Buttons).Concat(new[] { s.Cancel }).ToArray())); break;
+                    case PromptArguments p: screen.AppendLine("+-- " + p.Title).AppendLine("| " + p.Message).AppendLine("| \"" + p.InitialValue + "\" (" + p.Placeholder + ")").AppendLine("| " + Buttons(p.Accept, p.Cancel)); break;
+                }
+            }
+            lock (Android.Phone.Notifications)
+                foreach (var note in Android.Phone.Notifications.Values) screen.AppendLine("(notification: " + note.Title + ": " + note.Text + ")");
+            foreach (var intent in Android.Phone.Opened) screen.AppendLine("(the phone opened: " + intent + ")");
+            return screen.ToString();
+        });
+
+        static string Buttons(params string[] buttons) => string.Join(" ", buttons.Where(b => !string.IsNullOrEmpty(b)).Select(b => "[" + b + "]"));
+
+        // ---- the touches ----
+
+        Node Find(string target, Func<Node, bool> fits = null)
+        {
+            var nodes = Nodes().Where(x => x.Element != null && (fits == null || fits(x))).ToList();
+            return nodes.FirstOrDefault(x => x.Name == target)
+                ?? nodes.FirstOrDefault(x => string.Equals(x.Text?.Trim(), target, StringComparison.OrdinalIgnoreCase))
+                ?? nodes.FirstOrDefault(x => x.Text?.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0)
+                ?? throw new CommandException("nothing called \"" + target + "\" on the screen");
+        }
+
+        void NoDialog()
+        {
+            if (Platform.Dialogs.Count > 0) throw new CommandException("a dialog is open: answer it first");
+        }
+
+        bool Tap(string target)
+        {
+            NoDialog();
+            var node = Find(target);
+            switch (node.Element)
+            {
+                case FlyoutPage f: f.IsPresented = true; return true;
+                case Page p when p.Parent is MultiPage<Page> tabs: tabs.CurrentPage = p; return true;
+                case ToolbarItem t: ((IMenuItemController)t).Activate(); return true;
+                case Button b: ((IButtonController)b).SendClicked(); return true;
+                case ImageButton ib: ib.SendClicked(); return true;
+                case Switch sw: sw.IsToggled = !sw.IsToggled; return true;
+                case CheckBox cb: cb.IsChecked = !cb.IsChecked; return true;
+                case RadioButton rb: rb.IsChecked = true; return true;
+            }
+            for (Element e = node.Element; e != null; e = e.Parent)
+            {
+                if (e is View view && view.IsEnabled && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
+                {
+                    tap.SendTapped(view);
+                    return true;
+                }
+                if (e is Cell cell && cell.Parent is ListView lv) return TapRow(lv, cell);
+            }
+            if (node.Item is ValueTuple<ListView, Cell, (int, int)> r) return TapRow(r.Item1, r.Item2);
+            if (node.Item is ValueTuple<ItemsView, object> it) return SelectItem(it.Item1, it.Item2);
+            throw new CommandException("\"" + target + "\" does nothing when tapped");
+        }
+
+        static bool TapRow(ListView lv, Cell cell)
+        {
+            var cells = ((ITemplatedItemsView<Cell>)lv).TemplatedItems;
+            if (lv.IsGroupingEnabled)
+            {
+                for (int g = 0; g < cells.Count; g++)
+                {
+                    int i = cells.GetGroup(g).IndexOf(cell);
+                    if (i >= 0) { lv.NotifyRowTapped(g, i, cell); return true; }
+                }
+            }
+            else lv.NotifyRowTapped(cells.IndexOf(cell), cell);
+            return true;
+        }
+
+        static bool SelectItem(ItemsView iv, object item)
+        {
+            if (iv is SelectableItemsView s && s.SelectionMode != SelectionMode.None) s.SelectedItem = item;
+            return true;
+        }
+
+        Element Named(string name) => Find(name, x => x.Name == name).Element;
+
+        bool Type(string name, string text)
+        {
+            NoDialog();
+            switch (Named(name))
+            {
+                case InputView input: input.Text = text; return true;
+                case DatePicker dp: dp.Date = DateTime.Parse(text); return true;
+                case TimePicker tp: tp.Time = TimeSpan.Parse(text); return true;
+                default: throw new CommandException(name + " takes no text");
+            }
+        }
+
+        bool Pick(string name, int index)
+        {
+            NoDialog();
+            if (!(Named(name) is Picker p)) throw new CommandException(name + " is not a picker");
+            if (index < 0 || index >= p.Items.Count) throw new CommandException(name + " has items 0 to " + (p.Items.Count - 1));
+            p.SelectedIndex = index;
+            return true;
+        }
+
+        bool Item(string name, int index)
+        {
+            NoDialog();
+            var rows = Nodes().SkipWhile(x => x.Element == null || x.Name != name).Where(x => x.Item != null && x.Line != null).ToList();
+            var list = Named(name);
+            rows = rows.Where(x => x.Item is ValueTuple<ListView, Cell, (int, int)> r ? r.Item1 == list : x.Item is ValueTuple<ItemsView, object> i && i.Item1 == list).ToList();
+            if (index < 0 || index >= rows.Count) throw new CommandException(name + " has rows 0 to " + (rows.Count - 1));
+            return rows[index].Item is ValueTuple<ListView, Cell, (int, int)> row ? TapRow(row.Item1, row.Item2) : SelectItem(((ValueTuple<ItemsView, object>)rows[index].Item).Item1, ((ValueTuple<ItemsView, object>)rows[index].Item).Item2);
+        }
+
+        bool Answer(string button)
+        {
+            bool Is(string b) => string.Equals(b, button, StringComparison.OrdinalIgnoreCase);
+            switch (Platform.Dialogs.LastOrDefault())
+            {
+                case AlertArguments a when Is(a.Accept) || Is(a.Cancel): a.SetResult(Is(a.Accept)); break;
+                case ActionSheetArguments s when s.Buttons.Append(s.Cancel).Append(s.Destruction).Any(Is): s.SetResult(s.Buttons.Append(s.Cancel).Append(s.Destruction).First(Is)); break;
+                case PromptArguments p when Is(p.Accept) || Is(p.Cancel): p.SetResult(Is(p.Accept) ? p.InitialValue : null); break;
+                case null: throw new CommandException("no dialog is open");
+                default: throw new CommandException("the dialog has no button \"" + button + "\"");
+            }
+            Platform.Dialogs.RemoveAt(Platform.Dialogs.Count - 1);
+            return true;
+        }
+
+        sealed class Observer<T> : IObserver<T>
+        {
+            readonly Action<T> next;
+            public Observer(Action<T> next) { this.next = next; }
+            public void OnNext(T value) => next(value);
+            public void OnError(Exception error) { }
+            public void OnCompleted() { }
+        }
+    }
+
+    /// <summary>A command the screen cannot do (nothing of that name, a dialog in the way).</summary>
+    public class CommandException : Exception
+    {
+        public CommandException(string message) : base(message) { }
+    }
+}
