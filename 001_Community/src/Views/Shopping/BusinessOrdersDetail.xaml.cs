@@ -11,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Community.Views.Shopping
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BusinessOrdersDetail : ContentPage
     {
         /// <summary>
@@ -32,6 +31,7 @@ namespace Community.Views.Shopping
         public BusinessOrdersDetail(int businessid, int orderstatus, string statusname)
         {
             InitializeComponent();
+            ListDetailView.ItemTemplate = CreateOrderItemTemplate();
             mBusinessID = businessid;
             mOrderStatus = orderstatus;
             mStatusName = statusname;

@@ -1,0 +1,162 @@
+-- Tables of the community web API stand-in. Column names are the JSON field names the app's
+-- model classes read, so most replies are a plain select.
+
+create table settings (name text primary key, value text);
+
+create table country (
+  countrycode text primary key, country text, mobiledigit integer, mapcountrycode text);
+
+create table language (langcode text primary key, lang text, sortorder integer);
+
+create table theme (
+  appidentityname text, thememode text, ver_android text, ver_ios text, appleid text, verdiff integer,
+  splashlabel text, splashimage text, navigationprimary text, navbartextcolor text, dashboard01 text,
+  dashboard02 text, listviewevenrow text, listviewoddrow text, edittextcolor text, editbackground text,
+  darktextcolor text, lighttextcolor text, lightgraycolor text, inversetextcolor text, buttoncolor text,
+  groupheadercolor text, menubackground text, menutextcolor text, searchbackground text,
+  dashboardtextcolor text, smallfontsize integer, mediumfontsize integer, largefontsize integer,
+  extralargefontsize integer);
+
+create table communitygroup (
+  communitygroup integer primary key, communitygrouparea text, communitygroupname text,
+  communitygrouptitle text, helpurl text, groupinfo text);
+
+create table community (
+  communityid integer primary key, communitygroup integer references communitygroup,
+  communityname text, communityalias text, appsid text, adminemail text, custcareno text,
+  notificationgroup text, storeurl text, sharelinktitle text, sharelinktext text, shareappmsg text,
+  isactive integer default 1, issignup integer default 1, usegroupcity integer default 0,
+  income_expense integer default 0, membershipfees integer default 0, getdonation integer default 0,
+  allrelation integer default 0, isgotra integer default 0, changecommunity integer default 0,
+  matrimonial_showmynative integer default 0, otprequired integer default 1,
+  merchantid text default '', merchantkey text default '', transactionurl text default '',
+  transactionstatusurl text default '', transactionwebsite text default '', industrytype text default '',
+  currencysymbol text, defaultlang text, communitylanguage text, communityarea text,
+  languages text, appsids text, abouturl text default '', aboutappurl text default '',
+  youtubelink text default '', eulalink text, communityinfo text);
+
+create table dashboard (
+  communityid integer, id integer, sortorder integer, title text, iconfile text,
+  primary key (communityid, id));
+
+create table citymst (
+  cityid integer primary key, communityid integer, cityname text, statename text, country text,
+  countrycode text, mobiledigit integer, isnative integer default 0, isresident integer default 0,
+  issignup integer default 0, smsenable integer default 0, cityinfo text);
+
+create table usertypemst (usertype integer primary key, usertypename text, menuids text);
+
+create table familymst (
+  familyid integer primary key, communityid integer, nativeid integer, nativearea text,
+  cityid integer, mobileno text, emailid text, point integer default 0, adminpoint integer default 0,
+  hidecontacts integer default 0, isblocked integer default 0, logs text,
+  createdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), createdby text);
+
+create table familydetails (
+  personid integer primary key, familyid integer references familymst, profileid text,
+  fname text, mname text, lname text, membername text, dob text, birthtime text, birthplace text,
+  gender integer default 0, matstatus integer default 0, husbandname text, inlaw_native text,
+  maternalhome text, relation_id integer, relation text, education_type text, education text,
+  occupation_id integer, occupation text, jobcompany text, jobdesignation text, height text,
+  weight text, bloodgroup text, donateblood integer default 0, gotra text, peraddr text,
+  perarea text, percityid integer, perpin text default '', residentid integer, countrycode text,
+  mobileno text, alternateno text default '', emailid text, photoimage text, tiny_photoimage text,
+  ismain integer default 0, deletelock integer default 0, notes text, preferredcountry text,
+  preferredcommunity text, matrimonialhide integer default 0, latitude real default 0,
+  longitude real default 0, last_latitude real, last_longitude real, last_logtime text,
+  usertype integer default 1, fullview integer default 1, langcode text, deviceinfo text,
+  notification_id text, logintime text, isdeleted integer default 0, deleteon text,
+  update_by integer, update_dt text);
+
+-- A member's own sign-up request (signup), and a request to add a new community.
+create table signup (
+  signupid integer primary key, communityid integer, fname text, mname text, lname text,
+  countrycode text, mobileno text, emailid text, nativeid integer, nativearea text,
+  percityid integer, refid integer, isactivate integer default 0, familyid integer,
+  personid integer, createon text default (strftime('%Y-%m-%dT%H:%M:%S','now')));
+
+create table communitysignup (
+  id integer primary key, communityname text, contactperson text, appsid text, adminemail text,
+  custcareno text, nativename text, cityname text, estddate text,
+  signupon text default (strftime('%Y-%m-%dT%H:%M:%S','now')));
+
+create table alert (
+  id integer primary key, communityid integer, alert text, startdate text, enddate text);
+
+-- What the real server would send onward (OTP and SMS, push, e-mail): kept here, not sent.
+create table outbox (
+  smsid integer primary key, senton text default (strftime('%Y-%m-%dT%H:%M:%S','now')),
+  kind text, countrycode text, mobileno text, emailid text, sendto text, code text, title text,
+  txtmessage text);
+
+-- SMS the SMS centre received from phones (a login token is "community:<token>").
+create table smsinbox (
+  id integer primary key, receivedon text default (strftime('%Y-%m-%dT%H:%M:%S','now')),
+  mobileno text, txtmessage text);
+
+create table webpage (path text primary key, title text, body text);
+
+create table advertisment (
+  advtid integer primary key, communityid integer, description text, expdate text, advtimage text,
+  tiny_advtimage text, ondashboard integer default 0, onfamilydetails integer default 0,
+  onmatrimonial integer default 0, seconds integer default 5);
+
+create table locationhistory (
+  id integer primary key, personid integer, latitude real, longitude real,
+  logtime text default (strftime('%Y-%m-%dT%H:%M:%S','now')));
+
+-- A community with its group and the counts several screens show.
+create view communityview as
+select c.*, g.communitygrouparea, g.communitygroupname, g.communitygrouptitle, g.helpurl,
+  c.communityname || ', ' || c.communityalias as dispname,
+  (select count(*) from familymst f where f.communityid = c.communityid and f.isblocked = 0) as familys,
+  (select count(*) from familydetails p join familymst f using (familyid)
+    where f.communityid = c.communityid and p.isdeleted = 0) as population
+from community c left join communitygroup g using (communitygroup);
+
+-- Events with a registration window (startdate..enddate) and each family's reply.
+create table events (
+  eventid integer primary key, communityid integer, eventdate text, startdate text, enddate text,
+  title text, notes text, amountperpax real default 0, personid integer);
+create table eventpresent (
+  presentid integer primary key, eventid integer, familyid integer, noofpax integer, presents integer default 0,
+  paiddate text, updateby integer, updatedt text default (strftime('%Y-%m-%dT%H:%M:%S','now')),
+  unique (eventid, familyid));
+
+create table meetings (
+  meetingid integer primary key, communityid integer, meetingtype integer, startdate text, enddate text,
+  place text, minutesinfo text, personid integer, agenda text, latitude real, longitude real,
+  rangeinmtr integer default 100, sendnotification integer default 0);
+create table meetingpresent (
+  id integer primary key, meetingid integer, personid integer,
+  presenton text default (strftime('%Y-%m-%dT%H:%M:%S','now')), bypassrule integer default 0);
+
+create table masswedding (
+  weddingid integer primary key, communityid integer, startdate text, enddate text, details text,
+  weddingdate text, allow_girls integer default 1, allow_boys integer default 1, organizedby text);
+-- status: NEW (said yes), APPROVED, NOINTEREST (said no).
+create table massweddingmember (
+  id integer primary key, weddingid integer, personid integer, status text, confirmby integer,
+  approvedby integer, updatedt text default (strftime('%Y-%m-%dT%H:%M:%S','now')));
+
+create table matstatusmst (statusid integer primary key, statusname text, detailsrequired integer default 0);
+
+create table logs_notification (
+  notificationid integer primary key, personid integer, title text, body text, appcommand text,
+  notificationdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), isread integer default 0);
+
+-- ID card layout per community (files under idcard/).
+create table idcard (
+  communityid integer primary key, headerimage text, footerimage text, inverstextcolor text, textcolor text,
+  titletextcolor text, communityfontsize integer, memberfontsize integer, nativefontsize integer,
+  idfontsize integer, qrcodesize integer);
+
+-- Masters for the member form's pickers.
+create table gendermst (genderid integer primary key, gender text);
+create table relationmst (relationid integer primary key, relation text);
+create table occupationmst (occuid integer primary key, occupation text, isbusiness integer default 0);
+create table educationtype (eduid integer primary key, edutype text);
+create table bloodgroupmst (bloodgroup text primary key, sortorder integer);
+create table residentmst (residentid integer primary key, residenttype text);
+create table businesscategory (
+  categoryid integer primary key, communityid integer, categoryname text, categorytype text);
