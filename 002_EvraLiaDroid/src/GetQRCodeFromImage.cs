@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Community;
 
+[assembly: Xamarin.Forms.Dependency(typeof(EvraLia.Droid.GetQRCodeFromImage))]
+
 namespace EvraLia.Droid
 {
     public class GetQRCodeFromImage: CustomInterface

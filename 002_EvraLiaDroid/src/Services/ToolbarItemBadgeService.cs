@@ -6,6 +6,8 @@ using Xamarin.Forms.Platform.Android;
 using Community.Services;
 using Android.Views;
 
+[assembly: Xamarin.Forms.Dependency(typeof(EvraLia.Droid.Services.ToolbarItemBadgeService))]
+
 namespace EvraLia.Droid.Services
 {
     public class ToolbarItemBadgeService : IToolbarItemBadgeService
