@@ -81,6 +81,7 @@ namespace Launcher
         /// <summary>Runs f on the main thread and returns its result. An exception from the app ends the main looper: the app stopped, as on a phone.</summary>
         public T Run<T>(Func<T> f)
         {
+            if (thread == Thread.CurrentThread) return f();
             ThrowIfCrashed();
             var result = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
             handler.Post(() =>

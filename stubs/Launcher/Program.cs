@@ -1,13 +1,65 @@
-// The launcher: the phone on which the app runs here (see Phone).
+// The launcher: the phone on which the app runs here. Settings: COMMUNITY_SERVER (the backend's URL;
+// unset: the backend stand-in is started in-process on a free loopback port), COMMUNITY_DATA (the
+// phone's storage and the backend's database), COMMUNITY_SIM (SIM numbers, comma-separated),
+// COMMUNITY_POSITION ("lat,lon": the GPS fix).
 using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Android.Content;
+using Community.Server;
 
 namespace Launcher
 {
     public static class Program
     {
-        public static int Main(string[] args)
+        /// <summary>Points the app at the backend, then starts it through its MainActivity as Android does.</summary>
+        public static Phone StartApp(string serverUrl, Intent intent = null)
         {
-            return 0;
+            Community.InitData.URL = serverUrl;
+            Community.InitData.HelpURL = serverUrl + "help/";
+            Community.InitData.EULAURL = serverUrl + "home/appeula";
+            return new Phone(() => new EvraLia.Droid.MainActivity(), intent);
+        }
+
+        static string Setting(string name) => string.IsNullOrEmpty(Environment.GetEnvironmentVariable(name)) ? null : Environment.GetEnvironmentVariable(name);
+
+        public static int Main()
+        {
+            var data = Setting("COMMUNITY_DATA") ?? Path.Combine(Path.GetTempPath(), "community-phone");
+            Environment.SetEnvironmentVariable("COMMUNITY_DATA", data);
+            Directory.CreateDirectory(data);
+            Android.Phone.StorageDir = data;
+            Android.Phone.Sims = (Setting("COMMUNITY_SIM") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ToList();
+            Android.Phone.Position = Setting("COMMUNITY_POSITION")?.Split(',').Select(p => double.Parse(p, CultureInfo.InvariantCulture)).ToArray();
+            BackendServer server = null;
+            var url = Setting("COMMUNITY_SERVER");
+            if (url == null) url = (server = BackendServer.Start(data)).Url;
+            if (!url.EndsWith("/")) url += "/";
+            Console.WriteLine("Server: " + url + "   Data: " + data);
+            try
+            {
+                var phone = StartApp(url);
+                Console.WriteLine(phone.Settle());
+                for (string line; !phone.Closed && (line = Console.ReadLine()) != null;)
+                {
+                    Console.WriteLine("> " + line);
+                    var answer = phone.Do(line);
+                    if (answer != null) Console.WriteLine(answer);
+                    if (!phone.Closed) Console.WriteLine(phone.Settle());
+                }
+                phone.Quit();
+                return 0;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+                return 1;
+            }
+            finally
+            {
+                server?.Dispose();
+            }
         }
     }
 }
