@@ -91,7 +91,7 @@ namespace Launcher
                 catch (Exception e) { result.SetException(e); throw; }
             });
             var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (!result.Task.Wait(50))
+            while (Task.WaitAny(new Task[] { result.Task }, 50) < 0)
             {
                 ThrowIfCrashed();
                 if (!thread.IsAlive) throw new Exception("The app has closed.");

@@ -43,10 +43,10 @@ namespace Launcher
                 Console.WriteLine(phone.Settle());
                 for (string line; !phone.Closed && (line = Console.ReadLine()) != null;)
                 {
-                    Console.WriteLine("> " + line);
+                    if (Console.IsInputRedirected) Console.WriteLine("> " + line);
                     var answer = phone.Do(line);
                     if (answer != null) Console.WriteLine(answer);
-                    if (!phone.Closed) Console.WriteLine(phone.Settle());
+                    Console.WriteLine(phone.Closed ? "(the app has closed)" : phone.Settle());
                 }
                 phone.Quit();
                 return 0;
