@@ -42,6 +42,7 @@ namespace Launcher
         readonly Thread thread;
         Handler handler;
         Exception crash;
+        int openedBefore = Xamarin.Essentials.StandIn.Opened.All.Count;
 
         public Activity Activity { get; private set; }
         public bool Closed => Activity.IsFinishing || !thread.IsAlive;
@@ -143,6 +144,7 @@ namespace Launcher
             var words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) return null;
             Android.Phone.Opened.Clear();
+            openedBefore = Xamarin.Essentials.StandIn.Opened.All.Count;
             lock (Android.Phone.Notifications) Android.Phone.Notifications.Clear();
             var rest = words.Length > 1 ? words[1].Trim() : "";
             string[] Args(int n)
@@ -380,6 +382,7 @@ namespace Launcher
             lock (Android.Phone.Notifications)
                 foreach (var note in Android.Phone.Notifications.Values) screen.AppendLine("(notification: " + note.Title + ": " + note.Text + ")");
             foreach (var intent in Android.Phone.Opened) screen.AppendLine("(the phone opened: " + intent + ")");
+            foreach (var opened in Xamarin.Essentials.StandIn.Opened.All.Skip(openedBefore)) screen.AppendLine("(the phone opened: " + opened + ")");
             return screen.ToString();
         });
 

@@ -1,5 +1,8 @@
 // Stands in for Plugin.FirebasePushNotification's FirebasePushNotificationManager on Android: the
-// default notification channel, and the set-up calls the main activity makes.
+// default notification channel, registration at start (the token of CrossFirebasePushNotification),
+// and the extras of the intent that started the activity, handed on as an opened notification.
+using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 using Android.Content;
 
@@ -16,8 +19,14 @@ namespace Plugin.FirebasePushNotification
             if (createDefaultNotificationChannel)
                 ((NotificationManager)context.GetSystemService(Context.NotificationService))
                     .CreateNotificationChannel(new NotificationChannel(DefaultNotificationChannelId, DefaultNotificationChannelName, DefaultNotificationChannelImportance));
+            if (autoRegistration) CrossFirebasePushNotification.Current.RegisterForPushNotifications();
         }
 
-        public static void ProcessIntent(Activity activity, Intent intent, bool enableDelayedResponse = true) { }
+        public static void ProcessIntent(Activity activity, Intent intent, bool enableDelayedResponse = true)
+        {
+            var extras = intent?.Extras;
+            if (extras == null || extras.IsEmpty) return;
+            CrossFirebasePushNotification.Current.OpenNotification(extras.KeySet().ToDictionary(k => k, k => (object)extras.GetString(k)));
+        }
     }
 }
