@@ -1972,6 +1972,12 @@ namespace Community.AppResources {
             }
         }
         
+        internal static string TroubleShootingViews {
+            get {
+                return ResourceManager.GetString("TroubleShootingViews", resourceCulture);
+            }
+        }
+        
         internal static string TxtRequire {
             get {
                 return ResourceManager.GetString("TxtRequire", resourceCulture);

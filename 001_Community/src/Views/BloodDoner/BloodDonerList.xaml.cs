@@ -44,7 +44,7 @@ namespace Community.Views.BloodDoner
                 ClsPrivar m = (ClsPrivar)e.SelectedItem;
 
                 Title = "";
-                Navigation.PushAsync(new PersonDetails(m.personid, "BLOOD", false, 0));
+                Navigation.PushAsync(new PersonDetails((int)m.personid, "BLOOD", false, 0));
             }
             // Clearing the selection lets the same donor be tapped again; this re-raises the event
             // with a null item, which the check above ignores.
