@@ -975,6 +975,128 @@ namespace Community.Server
             ["paytm/matrimonialcallback"] = PaymentCallback,
             ["paytm/donationcallback"] = PaymentCallback,
             ["paytm/memberfeescallback"] = PaymentCallback,
+
+            // Donations: a pledge stays unpaid until the community records its receipt
+            ["donation/getdonationmst"] = c => c.Rows(@"select id, communityid, case when @lang = 'en' then donationname_en else donationname end
+                as donationname, donationname_en, minamount, isactive from donationmst where communityid = @communityid and isactive = 1 order by id"),
+            ["donation/getdonations"] = c => c.Rows("select * from donationmst where communityid = @communityid order by id"),
+            ["donation/savedonations"] = c =>
+            {
+                if (c["id"] is null or "" or "0")
+                    c.Exec(@"insert into donationmst (communityid, donationname, donationname_en, minamount, isactive)
+                        values (@communityid, @donationname, @donationname_en, @minamount, @isactive)");
+                else
+                    c.Exec(@"update donationmst set donationname = @donationname, donationname_en = @donationname_en, minamount = @minamount,
+                        isactive = @isactive where id = @id");
+                return "Saved Successfully";
+            },
+            ["donation/deletedonations"] = c =>
+            {
+                if (c.Text("select 1 from donation where donationfor = @id") != "") c.Exec("update donationmst set isactive = 0 where id = @id");
+                else c.Exec("delete from donationmst where id = @id");
+                return "";
+            },
+            // The family's donations; a treasurer or administrator sees the community's.
+            ["donation/getdonationlist"] = c => c.Rows(@"select d.communityid, d.personid, p.membername, n.cityname as nativename, r.cityname,
+                d.donationid, cast(d.donationfor as text) as donationfor,
+                case when @lang = 'en' then m.donationname_en else m.donationname end as donationname, d.amount, d.donationdate,
+                d.paiddate, d.refno, d.remarks, d.rectype, d.ispaid, p.tiny_photoimage
+                from donation d join familydetails p using (personid) join familymst f on f.familyid = p.familyid
+                left join donationmst m on m.id = d.donationfor left join citymst n on n.cityid = f.nativeid
+                left join citymst r on r.cityid = p.percityid join familydetails v on v.personid = @personid
+                where d.communityid = @communityid and (p.familyid = v.familyid or v.usertype in (0, 2, 3, 4))
+                order by d.donationdate desc"),
+            ["donation/offlinebymembers"] = c =>
+            {
+                var min = c.Text("select minamount from donationmst where id = @donationfor");
+                if (double.TryParse(c["amount"], System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var a)
+                    && double.TryParse(min, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var m) && a < m)
+                    return "The minimum amount is " + min;
+                c.Exec("insert into donation (communityid, personid, donationfor, amount) values (@communityid, @personid, @donationfor, @amount)");
+                return "";
+            },
+            ["donation/offlinereceipt"] = c =>
+            {
+                c.Exec(@"update donation set refno = @refno, remarks = @remarks, rectype = 'Cash', ispaid = 1,
+                    paiddate = strftime('%Y-%m-%dT%H:%M:%S','now') where donationid = @id");
+                return "";
+            },
+            ["donation/deleteunpaid"] = c => { c.Exec("delete from donation where donationid = @id and ispaid = 0"); return ""; },
+            ["relation/getmyfamily"] = c => c.Rows("select personid, membername from familydetails where familyid = @familyid and isdeleted = 0 order by ismain desc, dob"),
+
+            // Membership fees
+            ["memberfees/getyears"] = c => c.Rows("select yearid, communityid, startdate, enddate, feesamount from feesyear where communityid = @communityid order by startdate desc"),
+            ["memberfees/saveyear"] = c =>
+            {
+                c.Args["startdate"] = Iso(c["startdate"]);
+                c.Args["enddate"] = Iso(c["enddate"]);
+                if (c["yearid"] is null or "" or "0")
+                    c.Exec("insert into feesyear (communityid, startdate, enddate, feesamount, createby) values (@communityid, @startdate, @enddate, @feesamount, @createby)");
+                else
+                    c.Exec("update feesyear set startdate = @startdate, enddate = @enddate, feesamount = @feesamount where yearid = @yearid");
+                return "Saved Successfully";
+            },
+            ["memberfees/listfeesreceipt"] = c => c.Rows(@"select r.recid, r.familyid, substr(y.startdate, 1, 4) || '-' || substr(y.enddate, 1, 4) as feesyear,
+                r.recdate, t.rectype as rectypename, r.refno, r.remarks, h.membername, r.amount
+                from feesreceipt r join feesyear y using (yearid) left join rectypemst t on t.rectypeid = r.rectype
+                left join familydetails h on h.familyid = r.familyid and h.ismain = 1 and h.isdeleted = 0
+                where r.communityid = @communityid and r.yearid = @yearid order by r.recdate desc"),
+            ["memberfees/listmymembershipfees"] = c => c.Rows(@"select f.communityid, f.familyid, h.membername, h.countrycode, h.mobileno,
+                h.alternateno, n.cityname as nativename, y.yearid, y.startdate, y.enddate, y.feesamount, coalesce(r.recid, 0) as recid,
+                r.recdate, r.rectype, r.refno, r.remarks, h.membername as headperson, r.amount, cm.currencysymbol
+                from familymst f join community cm using (communityid) join feesyear y on y.communityid = f.communityid
+                left join feesreceipt r on r.familyid = f.familyid and r.yearid = y.yearid
+                left join familydetails h on h.familyid = f.familyid and h.ismain = 1 and h.isdeleted = 0
+                left join citymst n on n.cityid = f.nativeid where f.familyid = @familyid order by y.startdate desc"),
+            ["memberfees/getpending"] = c => c.Rows(@"select f.communityid, f.familyid, y.yearid, h.membername, y.startdate, y.enddate, y.feesamount,
+                n.cityname as nativename, h.countrycode, h.mobileno, h.alternateno
+                from familymst f join feesyear y on y.communityid = f.communityid
+                join familydetails h on h.familyid = f.familyid and h.ismain = 1 and h.isdeleted = 0 left join citymst n on n.cityid = f.nativeid
+                where f.communityid = @communityid and f.isblocked = 0 and date(y.startdate) <= date('now')
+                and not exists (select 1 from feesreceipt r where r.familyid = f.familyid and r.yearid = y.yearid) order by n.cityname, h.membername"),
+            ["memberfees/getrectype"] = c => c.Rows("select rectypeid, rectype from rectypemst order by rectypeid"),
+            // A receipt the community's collector wrote out.
+            ["post memberfees"] = c =>
+            {
+                if (c.Text("select 1 from feesreceipt where familyid = @familyid and yearid = @yearid") != "") return "The fees of this year are already received";
+                c.Exec(@"insert into feesreceipt (communityid, familyid, yearid, recdate, rectype, refno, remarks, recby, amount)
+                    values (@communityid, @familyid, @yearid, @recdate, @rectype, @refno, @remarks, @recby, @amount)", ("recdate", Iso(c["recdate"])));
+                return "Saved Successfully";
+            },
+
+            // Income and expenses
+            ["recexp/getrecexp"] = c => c.Rows(@"select 10 as recexpid, 'Receipts' as recexptype, coalesce(sum(recamount), 0) as netamount
+                from receipts where communityid = @communityid
+                union all select 11, 'Payments', coalesce(sum(payamount), 0) from payments where communityid = @communityid"),
+            ["recexp/receipts"] = c => c.Rows(@"select r.id, r.recdate, r.recfor, f.recfor as recfor_name, r.trantype, t.trantype as trantype_name,
+                r.recfrom, r.recremarks, r.recamount from receipts r left join receiptfor f on f.id = r.recfor
+                left join trantype t on t.id = r.trantype where r.communityid = @communityid order by r.recdate desc"),
+            ["get recexp/receiptfor"] = c => c.Rows("select id, recfor from receiptfor order by id"),
+            ["get recexp/rectype"] = c => c.Rows("select id, trantype from trantype order by id"),
+            ["recexp/recsave"] = c =>
+            {
+                if (c["id"] is null or "" or "0")
+                    c.Exec(@"insert into receipts (communityid, recfor, trantype, recfrom, recremarks, recamount, recby)
+                        values (@communityid, @recfor, @trantype, @recfrom, @recremarks, @recamount, @recby)");
+                else
+                    c.Exec(@"update receipts set recfor = @recfor, trantype = @trantype, recfrom = @recfrom, recremarks = @recremarks,
+                        recamount = @recamount, recby = @recby where id = @id");
+                return "Saved Successfully";
+            },
+            ["recexp/recdelete"] = c => { c.Exec("delete from receipts where id = @id"); return "Deleted Successfully"; },
+            ["recexp/payments"] = c => c.Rows(@"select p.id, p.paydate, p.trantype, t.trantype as trantype_name, p.payto, p.payremarks, p.payamount
+                from payments p left join trantype t on t.id = p.trantype where p.communityid = @communityid order by p.paydate desc"),
+            ["recexp/paysave"] = c =>
+            {
+                if (c["id"] is null or "" or "0")
+                    c.Exec(@"insert into payments (communityid, trantype, payto, payremarks, payamount, payby)
+                        values (@communityid, @trantype, @payto, @payremarks, @payamount, @payby)");
+                else
+                    c.Exec(@"update payments set trantype = @trantype, payto = @payto, payremarks = @payremarks, payamount = @payamount,
+                        payby = @payby where id = @id");
+                return "Saved Successfully";
+            },
+            ["recexp/paydelete"] = c => { c.Exec("delete from payments where id = @id"); return "Deleted Successfully"; },
         };
 
         /// <summary>The viewer (v, from @personid) may edit family p: an administrator or one of the family.</summary>
@@ -1111,7 +1233,7 @@ namespace Community.Server
         static object PaymentCallback(Call c)
         {
             c.Exec("insert into paymentcallback (path, orderid, posted) values (@path, @orderid, @posted)",
-                ("path", c.Http.Request.Path.Value), ("posted", System.Text.Json.JsonSerializer.Serialize(c.Args.Where(a => a.Key != "baseurl"))));
+                ("path", c.Http.Request.Path.Value), ("posted", System.Text.Json.JsonSerializer.Serialize(c.Args.Where(a => a.Key != "baseurl").ToDictionary())));
             return "";
         }
 

@@ -243,3 +243,28 @@ create table meetingtype (meetingtype integer primary key, meetingname text, sel
 create table paymentcallback (
   id integer primary key, path text, orderid text, posted text,
   receivedon text default (strftime('%Y-%m-%dT%H:%M:%S','now')));
+
+-- Donation heads, and donations: ispaid is set from a receipt the community recorded.
+create table donationmst (
+  id integer primary key, communityid integer, donationname text, donationname_en text, minamount real default 0, isactive integer default 1);
+create table donation (
+  donationid integer primary key, communityid integer, personid integer, donationfor integer, amount real,
+  donationdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), paiddate text, refno text, remarks text, rectype text,
+  ispaid integer default 0);
+
+-- Membership fee years and the receipts of each family.
+create table feesyear (yearid integer primary key, communityid integer, startdate text, enddate text, feesamount real, createby integer);
+create table rectypemst (rectypeid integer primary key, rectype text);
+create table feesreceipt (
+  recid integer primary key, communityid integer, familyid integer, yearid integer, recdate text, rectype integer, refno text,
+  remarks text, recby integer, amount real, unique (familyid, yearid));
+
+-- The community's income (receipts) and expenses (payments).
+create table receiptfor (id integer primary key, recfor text);
+create table trantype (id integer primary key, trantype text);
+create table receipts (
+  id integer primary key, communityid integer, recdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), recfor integer,
+  trantype integer, recfrom text, recremarks text, recamount real, recby text);
+create table payments (
+  id integer primary key, communityid integer, paydate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), trantype integer,
+  payto text, payremarks text, payamount real, payby text);

@@ -136,3 +136,19 @@ insert into events (communityid, eventdate, startdate, enddate, title, notes, am
 insert into eventpresent (eventid, familyid, noofpax, updateby) values (1, 1, 2, 1);
 insert into masswedding (communityid, startdate, enddate, details, weddingdate, organizedby) values
  (1, date('now', '-10 days'), date('now', '+20 days'), 'Mass wedding at the Samaj grounds', date('now', '+60 days'), 'Example Samaj');
+
+update community set getdonation = 1, membershipfees = 1, income_expense = 1 where communityid = 1;
+insert into donationmst (communityid, donationname, donationname_en, minamount) values
+ (1, 'ભોજન દાન', 'Food donation', 101), (1, 'શિક્ષણ દાન', 'Education fund', 501);
+insert into donation (communityid, personid, donationfor, amount, paiddate, refno, rectype, ispaid) values
+ (1, 1, 2, 1001, date('now', '-20 days'), 'CASH-17', 'Cash', 1);
+insert into rectypemst values (1, 'Cash'), (2, 'Cheque'), (3, 'Bank transfer');
+insert into feesyear (communityid, startdate, enddate, feesamount, createby) values
+ (1, date('now', 'start of year'), date('now', 'start of year', '+1 year', '-1 day'), 250, 1);
+insert into feesreceipt (communityid, familyid, yearid, recdate, rectype, refno, recby, amount) values (1, 1, 1, date('now', '-30 days'), 1, 'R-1', 1, 250);
+insert into receiptfor values (1, 'Membership fees'), (2, 'Donation'), (3, 'Hall rent');
+insert into trantype values (1, 'Cash'), (2, 'Cheque'), (3, 'Bank transfer');
+insert into receipts (communityid, recfor, trantype, recfrom, recremarks, recamount, recby) values
+ (1, 3, 1, 'Mahesh J Shah', 'Hall for a birthday party', 2000, 'Ramesh K Patel');
+insert into payments (communityid, trantype, payto, payremarks, payamount, payby) values
+ (1, 1, 'Electricity board', 'Hall electricity bill', 850, 'Ramesh K Patel');
