@@ -31,6 +31,16 @@ namespace Community.Server
             ["GETMatrimonialStatus"] = (new[] { "lang" }, "select statusid, statusname, detailsrequired from matstatusmst order by statusid"),
             ["GetCommunityArea"] = (new[] { "loginid" },
                 "select distinct communityarea from community where isactive = 1 and communityarea is not null order by communityarea"),
+            ["GetVariantPicker"] = (new[] { "itemid" },
+                @"select (select json_group_array(json_object('subunitid', s.subunitid, 'unitid', s.unitid, 'subunitname', s.subunitname))
+                  from subunit s join item i on i.unitid = s.unitid where i.itemid = @itemid) as subunit"),
+            ["GetItemMasterPicker"] = (new string[0],
+                @"select (select json_group_array(json_object('groupid', groupid, 'groupname', groupname)) from itemgroup) as itemgroupmaster,
+                  (select json_group_array(json_object('unitid', unitid, 'unitname', unitname)) from unitmaster) as unitmaster"),
+            ["GetBusinessCategoryPicker"] = (new string[0],
+                @"select json_array(json_object('categorytype', 'Retail'), json_object('categorytype', 'Wholesale'),
+                  json_object('categorytype', 'Service'), json_object('categorytype', 'Manufacturing')) as businesscategory"),
+            ["GetOrderStatusMst"] = (new string[0], "select statusid, statusname from orderstatusmst order by statusid"),
             ["GetUserTypeMst"] = (new[] { "loginid" },
                 "select usertype, usertypename from usertypemst where usertype >= (select usertype from familydetails where personid = @loginid) order by usertype"),
         };
@@ -307,6 +317,12 @@ namespace Community.Server
                   'canpublish', json(iif({CanEdit}, 'true', 'false'))))
                   from comments x join familydetails b on b.personid = x.commentsby
                   where x.commentsfor = p.personid and (x.ispublic = 1 or x.commentsby = @viewby or {CanEdit})) as comments,
+                (select json_group_array(json_object('categoryname', k.categoryname, 'businessname', b.businessname,
+                  'description', b.description, 'businessaddress', b.businessaddress, 'businessarea', b.businessarea,
+                  'cityname', bc.cityname, 'latitude', b.latitude, 'longitude', b.longitude)) from business b
+                  left join businesscategory k on k.categoryid = b.categoryid left join citymst bc on bc.cityid = b.cityid
+                  where b.personid = p.personid) as businessinfo,
+                exists (select 1 from business b where b.personid = p.personid) as isbusinessvalid,
                 coalesce({CanEdit}, 0) as isedit, 1 as viewprofile, 1 as btnqrcode, coalesce(v.usertype = 0, 0) as btnsettings,
                 coalesce(v.usertype in (0, 2), 0) as btnaddcommittee, coalesce(v.usertype = 0, 0) as btnchangecommunity,
                 coalesce(v.usertype = 0, 0) as btnchangerights, coalesce({CanEdit}, 0) as updateinfo, 1 as canaddcomments,
@@ -1097,6 +1113,202 @@ namespace Community.Server
                 return "Saved Successfully";
             },
             ["recexp/paydelete"] = c => { c.Exec("delete from payments where id = @id"); return "Deleted Successfully"; },
+
+            // Business directory
+            ["business"] = c => c.Rows(@"select k.categoryid, k.categoryname, k.categorytype,
+                (select count(*) from business b where b.categoryid = k.categoryid and b.communityid = @communityid) as counts
+                from businesscategory k where k.communityid = @communityid or k.communityid is null order by k.categoryname"),
+            // A new category has no community in the request, so it is offered to all of them.
+            ["business/category"] = c =>
+            {
+                if (c["categoryid"] is null or "" or "0")
+                    c.Exec("insert into businesscategory (categoryname, categorytype) values (@categoryname, @categorytype)");
+                else
+                    c.Exec("update businesscategory set categoryname = @categoryname, categorytype = @categorytype where categoryid = @categoryid");
+                return "Saved Successfully";
+            },
+            ["business/category/delete"] = c =>
+            {
+                if (c.Text("select 1 from business where categoryid = @tid") != "") return "Businesses use this category";
+                c.Exec("delete from businesscategory where categoryid = @tid");
+                return "Deleted Successfully";
+            },
+            // With a form: saves a business; with the query only: the businesses of a category.
+            ["business/data"] = c =>
+            {
+                if (c["businessname"] == null)
+                    return c.Rows(BusinessList + " where b.communityid = @communityid and b.categoryid = @categoryid order by b.businessname");
+                if (c["id"] is null or "" or "0")
+                    c.Exec(@"insert into business (personid, categoryid, communityid, businessname, description, businessaddress, businessarea,
+                        gstno, sellingarea, cityid, createby) values (@personid, @categoryid, @communityid, @businessname, @description,
+                        @businessaddress, @businessarea, @gstno, @sellingarea, @cityid, @createby)");
+                else
+                    c.Exec(@"update business set categoryid = @categoryid, businessname = @businessname, description = @description,
+                        businessaddress = @businessaddress, businessarea = @businessarea, gstno = @gstno, sellingarea = @sellingarea,
+                        cityid = @cityid, updatedt = strftime('%Y-%m-%dT%H:%M:%S','now') where id = @id");
+                return "Saved Successfully";
+            },
+            ["business/datadelete"] = c =>
+            {
+                if (c.Text("select 1 from item where businessid = @tid") != "") return "Remove the products of this business first";
+                c.Exec("delete from business where id = @tid");
+                return "Deleted Successfully";
+            },
+            ["searchparivar/getbusiness"] = c => c.Rows(BusinessList + " where b.personid = @personid order by b.businessname"),
+            ["city/resident"] = c => c.Rows(@"select cityid, communityid, communityid as communiyid, isnative, cityname, statename, country,
+                countrycode, mobiledigit, isresident, issignup, smsenable, cityinfo from citymst
+                where communityid = @communityid and isresident = 1 order by cityname"),
+            ["business/getbusinesscitynames"] = c => c.Rows($@"select 'All' as cityname union all select * from (select cityname from citymst
+                where communityid = {PersonCommunity} and isresident = 1 order by cityname)"),
+
+            // My shop
+            ["business/getbusinessinfo"] = c => RowsOrEmpty(c.Rows("select id, businessname, isselling, communityid from business where personid = @personid order by id limit 1")),
+            ["business/changebusinessstatus"] = c => { c.Exec("update business set isselling = @status where personid = @personid"); return ""; },
+            ["business/getitemmaster"] = c => RowsOrEmpty(c.Rows(@"select i.*, (select count(*) from variant v where v.itemid = i.itemid) as variantcount
+                from item i where i.businessid = @businessid order by i.itemname")),
+            // "" when saved.
+            ["business/addedititem"] = c =>
+            {
+                if (c["itemid"] is null or "" or "0")
+                    c.Exec(@"insert into item (businessid, groupid, brandname, itemname, itemdescription, unitid)
+                        values (@businessid, @groupid, @brandname, @itemname, @itemdescription, @unitid)");
+                else
+                    c.Exec(@"update item set groupid = @groupid, brandname = @brandname, itemname = @itemname, itemdescription = @itemdescription,
+                        unitid = @unitid where itemid = @itemid");
+                return "";
+            },
+            ["business/deleteitem"] = c =>
+            {
+                if (c.Text("select 1 from variant where itemid = @itemid") != "") return "Remove the variants of this product first";
+                c.Exec("delete from item where itemid = @itemid");
+                return "SUCCESS";
+            },
+            ["business/getitemvariant"] = c =>
+            {
+                var rows = c.Rows("select variantid, itemid, variantname, subunitid, unitqty, mrp, sellingprice, instock from variant where itemid = @itemid order by variantid");
+                foreach (var row in rows)
+                    row["itemimages"] = c.Rows(@"select mediaid as imageid, variantid, medianame as imagename, medialocation, 0 as isdeleted
+                        from media where folder = 'productdata' and variantid = @id order by mediaid", ("id", row["variantid"]));
+                return RowsOrEmpty(rows);
+            },
+            // The reply is the variant's id, which the app sends with its images.
+            ["business/addeditvariant"] = c =>
+            {
+                if (c["variantid"] is null or "" or "0")
+                    return c.Text(@"insert into variant (itemid, variantname, subunitid, unitqty, mrp, sellingprice, instock, updateby)
+                        values (@itemid, @variantname, @subunitid, @unitqty, @mrp, @sellingprice, @instock, @updateby) returning variantid");
+                c.Exec(@"update variant set variantname = @variantname, subunitid = @subunitid, unitqty = @unitqty, mrp = @mrp,
+                    sellingprice = @sellingprice, instock = @instock, updateby = @updateby, updatedt = strftime('%Y-%m-%dT%H:%M:%S','now')
+                    where variantid = @variantid");
+                return c["variantid"];
+            },
+            ["business/deletevariant"] = c =>
+            {
+                if (c.Text("select 1 from orderdtl where variantid = @variantid") != "")
+                {
+                    c.Exec("update variant set instock = 0 where variantid = @variantid");
+                    return "Ordered before: marked out of stock - SUCCESS";
+                }
+                c.Exec("delete from media where folder = 'productdata' and variantid = @variantid; delete from variant where variantid = @variantid");
+                return "SUCCESS";
+            },
+            ["business/addmedia"] = c => "SUCCESS " + SaveFile(c, "productdata", ("storyid", null), ("variantid", c["variantid"])),
+            ["business/deleteitemimage"] = c => { c.Exec("delete from media where folder = 'productdata' and mediaid = @imageid"); return ""; },
+            ["business/getshops"] = c => RowsOrEmpty(c.Rows($@"select cm.communitygroup, b.communityid, p.familyid, p.personid, p.membername,
+                n.cityname as nativename, r.cityname, p.countrycode, p.mobileno, b.id as businessid, b.businessname, b.isselling,
+                (select count(*) from item i where i.businessid = b.id) as noofitems,
+                (select count(*) from variant v join item i using (itemid) where i.businessid = b.id) as noofvariants,
+                (select max(v.updatedt) from variant v join item i using (itemid) where i.businessid = b.id) as lastupdateon,
+                (select count(*) from orders o where o.orderfor = b.id and o.orderstatus = 1) as neworders,
+                (select max(o.orderdate) from orders o where o.orderfor = b.id) as lastorderdate,
+                (select count(*) from orders o where o.orderfor = b.id and o.orderstatus = 4) as deliveredorders
+                from business b join familydetails p using (personid) join familymst f on f.familyid = p.familyid
+                join community cm on cm.communityid = b.communityid left join citymst n on n.cityid = f.nativeid
+                left join citymst r on r.cityid = b.cityid where b.communityid = {PersonCommunity} and exists
+                (select 1 from item i where i.businessid = b.id) order by b.businessname")),
+
+            // Shopping: products of open shops that sell in the buyer's city
+            ["business/getshoppingdashboard"] = c => new[]
+            {
+                new Row
+                {
+                    ["lastorders"] = c.Text($@"select json_group_array(json(o)) from (select {DashboardItem} as o from ({Products}) l
+                        where l.variantid in (select d.variantid from orderdtl d join orders x using (orderid) where x.buyerid = @personid)
+                        order by l.variantid desc limit 10)"),
+                    ["onsale"] = c.Text($@"select json_group_array(json(o)) from (select {DashboardItem} as o from ({Products}) l
+                        where l.sellingprice < l.mrp order by (l.mrp - l.sellingprice) / l.mrp desc limit 10)"),
+                    ["newitems"] = c.Text($"select json_group_array(json(o)) from (select {DashboardItem} as o from ({Products}) l order by l.updatedt desc limit 10)"),
+                    ["topsales"] = c.Text($@"select json_group_array(json(o)) from (select {DashboardItem} as o from ({Products}) l
+                        order by (select coalesce(sum(orderqty), 0) from orderdtl d where d.variantid = l.variantid) desc limit 10)"),
+                    ["topviews"] = c.Text($"select json_group_array(json(o)) from (select {DashboardItem} as o from ({Products}) l order by l.viewcount desc limit 10)"),
+                }
+            },
+            ["business/getvariantdetails"] = c =>
+            {
+                c.Exec("update variant set viewcount = viewcount + 1 where variantid = @variantid");
+                var rows = c.Rows($"select * from ({Products.Replace("where b.isselling = 1", "where 1")}) l where l.variantid = @variantid");
+                foreach (var row in rows)
+                    row["images"] = c.Rows("select medianame as imagename from media where folder = 'productdata' and variantid = @variantid order by mediaid");
+                return rows;
+            },
+            ["shopping/searchproducts"] = c => RowsOrEmpty(c.Rows($@"select * from ({Products}) l where l.itemname like '%' || @searchword || '%'
+                or l.brandname like '%' || @searchword || '%' or l.itemdescription like '%' || @searchword || '%' or l.variantname like '%' || @searchword || '%'
+                order by l.itemname, l.sellingprice")),
+            // The cart (JSON list): one order for each shop, at the shop's present prices.
+            ["orders/saveneworder"] = c =>
+            {
+                var cart = System.Text.Json.JsonDocument.Parse(c["body"]).RootElement.EnumerateArray()
+                    .Select(i => (shop: i.GetProperty("orderfor").GetInt32(), buyer: i.GetProperty("buyerid").GetInt32(),
+                        variant: i.GetProperty("variantid").GetInt32(), qty: i.GetProperty("orderqty").GetInt32())).ToList();
+                if (cart.Count == 0) return "The cart is empty";
+                foreach (var shop in cart.GroupBy(i => (i.shop, i.buyer)))
+                {
+                    var id = c.Text("insert into orders (buyerid, orderfor) values (@buyer, @shop) returning orderid", ("buyer", shop.Key.buyer), ("shop", shop.Key.shop));
+                    foreach (var i in shop)
+                        c.Exec(@"insert into orderdtl (orderid, variantid, orderqty, sellingprice, itemamount)
+                            select @id, variantid, @qty, sellingprice, sellingprice * @qty from variant where variantid = @variant",
+                            ("id", id), ("qty", i.qty), ("variant", i.variant));
+                    c.Exec(@"update orders set grossamount = (select sum(itemamount) from orderdtl where orderid = @id),
+                        netamount = (select sum(itemamount) from orderdtl where orderid = @id) where orderid = @id;
+                        insert into outbox (kind, sendto, title, txtmessage) select 'PUSH', p.notification_id, 'New order',
+                        'Order ' || @id || ' for ' || b.businessname from business b join familydetails p using (personid) where b.id = @shop",
+                        ("id", id), ("shop", shop.Key.shop));
+                }
+                return "SUCCESS";
+            },
+            ["orders/getcustomerorders"] = c => RowsOrEmpty(c.Rows(OrderList + " where o.buyerid = @personid order by o.orderdate desc")),
+            ["orders/getbusinessorders"] = c => RowsOrEmpty(c.Rows(OrderList + " where o.orderfor = @businessid and o.orderstatus = @orderstatus order by o.orderdate desc")),
+            ["orders/getorderview"] = c =>
+            {
+                var rows = c.Rows(@"select o.orderid, o.orderdate, o.grossamount, o.shippingcharges, o.netamount, o.deliverytypename, o.paymenttype,
+                    o.orderstatus, s.statusname, s.goahead from orders o left join orderstatusmst s on s.statusid = o.orderstatus where o.orderid = @orderid");
+                foreach (var row in rows)
+                {
+                    row["orderdetails"] = c.Rows(@"select d.orderdtlid, d.orderid, i.brandname, i.itemname, v.variantname,
+                        i.itemname || ' ' || v.variantname as _itemname, d.orderqty, d.sellingprice, d.itemamount, d.isdelete
+                        from orderdtl d join variant v using (variantid) join item i using (itemid) where d.orderid = @orderid and d.isdelete = 0");
+                    row["orderstatusmst"] = c.Rows("select statusid, statusname, goahead from orderstatusmst order by statusid");
+                }
+                return rows;
+            },
+            // "" when saved.
+            ["orders/updateorder"] = c =>
+            {
+                c.Exec(@"update orders set shippingcharges = @shippingcharges, orderstatus = @orderstatus,
+                    netamount = grossamount + @shippingcharges where orderid = @orderid;
+                    insert into outbox (kind, sendto, title, txtmessage) select 'PUSH', p.notification_id, 'Your order ' || o.orderid,
+                    s.statusname from orders o join familydetails p on p.personid = o.buyerid join orderstatusmst s on s.statusid = o.orderstatus
+                    where o.orderid = @orderid");
+                return "";
+            },
+            ["orders/deleteitem"] = c =>
+            {
+                c.Exec(@"update orderdtl set isdelete = 1 where orderdtlid = @orderdtlid;
+                    update orders set grossamount = (select coalesce(sum(itemamount), 0) from orderdtl d where d.orderid = orders.orderid and d.isdelete = 0),
+                    netamount = shippingcharges + (select coalesce(sum(itemamount), 0) from orderdtl d where d.orderid = orders.orderid and d.isdelete = 0)
+                    where orderid = (select orderid from orderdtl where orderdtlid = @orderdtlid)");
+                return "";
+            },
         };
 
         /// <summary>The viewer (v, from @personid) may edit family p: an administrator or one of the family.</summary>
@@ -1164,6 +1376,35 @@ namespace Community.Server
             left join matstatusmst s on s.statusid = p.matstatus left join familydetails v on v.personid = @personid
             where m.fairid = @fairid";
 
+        /// <summary>Businesses (b) with their owner (ModelBusinessData); callers add the where clause.</summary>
+        const string BusinessList = @"select row_number() over (order by b.businessname) as recordno, b.id, b.categoryid, b.communityid,
+            b.personid, p.familyid, p.membername, b.businessname, b.description, b.businessaddress, b.businessarea, b.cityid, r.cityname,
+            p.countrycode, b.latitude, b.longitude, p.mobileno, b.createby, b.id as businessid, b.gstno, b.pincode, b.sellingarea,
+            b.isselling, exists (select 1 from item i where i.businessid = b.id) as isshop, 1 as isedit
+            from business b join familydetails p using (personid) left join citymst r on r.cityid = b.cityid";
+
+        /// <summary>In-stock variants of open shops of the buyer's (@personid) community selling in the buyer's city.</summary>
+        const string Products = $@"select b.id as businessid, b.businessname, i.itemid, v.variantid, i.itemname, i.brandname, i.itemdescription,
+            v.variantname, s.subunitname, v.mrp, v.sellingprice, v.viewcount, v.updatedt,
+            (select medianame from media m where m.folder = 'productdata' and m.variantid = v.variantid order by mediaid limit 1) as imagename
+            from variant v join item i using (itemid) join business b on b.id = i.businessid left join subunit s on s.subunitid = v.subunitid
+            where b.isselling = 1 and v.instock = 1 and b.communityid = {PersonCommunity}
+            and (coalesce(b.sellingarea, 'All') like '%All%' or instr(b.sellingarea, (select r.cityname from familydetails p
+              join citymst r on r.cityid = p.percityid where p.personid = @personid)) > 0)";
+
+        const string DashboardItem = @"json_object('businessid', l.businessid, 'variantid', l.variantid, 'brandname', l.brandname,
+            'itemname', l.itemname, 'itemdescription', l.itemdescription, 'variantname', l.variantname, 'mrp', l.mrp,
+            'sellingprice', l.sellingprice, 'imagename', l.imagename)";
+
+        /// <summary>Orders (o) with the shop's and the buyer's details, for either side's list.</summary>
+        const string OrderList = @"select o.orderid, o.orderdate, o.buyerid, o.orderfor, o.grossamount, o.shippingcharges, o.netamount,
+            o.orderstatus, s.statusname, b.personid, b.businessname, br.cityname as sellercity, sp.countrycode as seller_countrycode,
+            sp.mobileno as seller_mobileno, sp.mobileno as _mobileno, u.membername as buyername, ur.cityname as buyercity,
+            u.countrycode as buyer_countrycode, u.mobileno as buyer_mobileno, 1 as callvisible
+            from orders o join business b on b.id = o.orderfor join familydetails sp on sp.personid = b.personid
+            join familydetails u on u.personid = o.buyerid left join citymst br on br.cityid = b.cityid
+            left join citymst ur on ur.cityid = u.percityid left join orderstatusmst s on s.statusid = o.orderstatus";
+
         /// <summary>Relation requests (x) to member t, from member q.</summary>
         const string RelationPending = @"select x.id, q.membername as requestfrom, t.membername as requestto, m.relation,
             n.cityname as nativename, r.cityname, cm.communityname, q.tiny_photoimage
@@ -1207,6 +1448,18 @@ namespace Community.Server
             c.Exec("update familydetails set profileid = coalesce(profileid, printf('P%04d', personid)), update_dt = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @id", ("id", id));
             if (!string.IsNullOrEmpty(c["photoimage"]))
                 c.Exec("update familydetails set photoimage = @photoimage, tiny_photoimage = @photoimage where personid = @id", ("id", id));
+            // The member's business, entered on the same form.
+            if (c["isbusiness"] == "True" && !string.IsNullOrEmpty(c["businessname"]))
+            {
+                var b = c.Text("select id from business where personid = @id order by id limit 1", ("id", id));
+                c.Exec(b == "" ? @"insert into business (personid, categoryid, communityid, businessname, description, businessaddress,
+                        businessarea, gstno, sellingarea, cityid, latitude, longitude, createby) values (@id, @categoryid,
+                        (select communityid from familymst where familyid = @familyid), @businessname, @description, @businessaddress,
+                        @businessarea, @gstno, coalesce(@sellingarea, 'All'), @businesscityid, @blatitude, @blongitude, @update_by)"
+                    : @"update business set categoryid = @categoryid, businessname = @businessname, description = @description,
+                        businessaddress = @businessaddress, businessarea = @businessarea, gstno = @gstno, sellingarea = coalesce(@sellingarea, 'All'),
+                        cityid = @businesscityid, latitude = @blatitude, longitude = @blongitude where id = @b", ("id", id), ("b", b));
+            }
             return "SUCCESS";
         }
 

@@ -268,3 +268,27 @@ create table receipts (
 create table payments (
   id integer primary key, communityid integer, paydate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), trantype integer,
   payto text, payremarks text, payamount real, payby text);
+
+-- Businesses (shops when isselling), their products (items with variants) and orders.
+create table business (
+  id integer primary key, personid integer, categoryid integer, communityid integer, businessname text, description text,
+  businessaddress text, businessarea text, gstno text, sellingarea text default 'All', cityid integer, pincode text,
+  latitude real default 0, longitude real default 0, isselling integer default 0, createby integer,
+  updatedt text default (strftime('%Y-%m-%dT%H:%M:%S','now')));
+create table itemgroup (groupid integer primary key, groupname text);
+create table unitmaster (unitid integer primary key, unitname text);
+create table subunit (subunitid integer primary key, unitid integer, subunitname text);
+create table item (
+  itemid integer primary key, businessid integer, groupid integer, brandname text, itemname text, itemdescription text, unitid integer);
+create table variant (
+  variantid integer primary key, itemid integer, variantname text, subunitid integer, unitqty integer, mrp real, sellingprice real,
+  instock integer default 1, updateby integer, viewcount integer default 0,
+  updatedt text default (strftime('%Y-%m-%dT%H:%M:%S','now')));
+create table orderstatusmst (statusid integer primary key, statusname text, goahead integer default 1);
+create table orders (
+  orderid integer primary key, orderdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), buyerid integer, orderfor integer,
+  grossamount real default 0, shippingcharges real default 0, netamount real default 0, orderstatus integer default 1,
+  deliverytypename text default 'Home delivery', paymenttype text default 'Cash on delivery');
+create table orderdtl (
+  orderdtlid integer primary key, orderid integer, variantid integer, orderqty integer, sellingprice real, itemamount real,
+  isdelete integer default 0);

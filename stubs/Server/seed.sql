@@ -152,3 +152,18 @@ insert into receipts (communityid, recfor, trantype, recfrom, recremarks, recamo
  (1, 3, 1, 'Mahesh J Shah', 'Hall for a birthday party', 2000, 'Ramesh K Patel');
 insert into payments (communityid, trantype, payto, payremarks, payamount, payby) values
  (1, 1, 'Electricity board', 'Hall electricity bill', 850, 'Ramesh K Patel');
+
+insert into business (personid, categoryid, communityid, businessname, description, businessaddress, businessarea, cityid, pincode,
+  latitude, longitude, isselling, createby) values
+ (1, 1, 1, 'Patel Provision Store', 'Grains, spices and daily needs', '12 Station Road', 'Navrangpura', 2, '380009', 23.0226, 72.5715, 1, 1);
+insert into itemgroup values (1, 'Grains'), (2, 'Spices'), (3, 'Snacks');
+insert into unitmaster values (1, 'Weight'), (2, 'Count');
+insert into subunit values (1, 1, 'kg'), (2, 1, 'g'), (3, 2, 'pcs');
+insert into item (businessid, groupid, brandname, itemname, itemdescription, unitid) values
+ (1, 1, 'Farm Fresh', 'Basmati rice', 'Long grain rice', 1), (1, 2, 'Desi', 'Turmeric powder', 'Pure haldi', 1);
+insert into variant (itemid, variantname, subunitid, unitqty, mrp, sellingprice, updateby) values
+ (1, '5 kg bag', 1, 5, 650, 599, 1), (1, '1 kg pack', 1, 1, 140, 130, 1), (2, '200 g', 2, 200, 60, 55, 1);
+insert into orderstatusmst values (1, 'New', 1), (2, 'Accepted', 1), (3, 'Dispatched', 1), (4, 'Delivered', 0), (5, 'Cancelled', 0);
+insert into orders (buyerid, orderfor, grossamount, netamount, orderstatus) values (3, 1, 599, 599, 1);
+insert into orderdtl (orderid, variantid, orderqty, sellingprice, itemamount) values (1, 1, 1, 599, 599);
+update familydetails set occupation_id = 2 where personid = 1;
