@@ -413,7 +413,9 @@ namespace Community.Server
             },
             ["misc/sethomelocation"] = c =>
             {
-                c.Exec("update familydetails set latitude = @latitude, longitude = @longitude, perpin = coalesce(@perpin, '') where personid = @loginid");
+                c.Exec(@"update familydetails set latitude = @latitude, longitude = @longitude, perpin = coalesce(@perpin, ''),
+                    home_featurename = @featurename, home_locality = @locality, home_adminarea = @adminarea, home_countryname = @countryname,
+                    home_countrycode = @countrycode, home_dt = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @loginid");
                 return "SUCCESS";
             },
 
@@ -1309,6 +1311,272 @@ namespace Community.Server
                     where orderid = (select orderid from orderdtl where orderdtlid = @orderdtlid)");
                 return "";
             },
+
+            // Community administration
+            ["post community"] = c =>
+            {
+                if (c["communitygroup"] is { } g && g != "" && g != "0" && c.Text("select 1 from communitygroup where communitygroup = @communitygroup") != "")
+                    c.Exec(@"update communitygroup set communitygrouparea = @communitygrouparea, communitygroupname = @communitygroupname,
+                        communitygrouptitle = @communitygrouptitle where communitygroup = @communitygroup");
+                else
+                    c.Args["communitygroup"] = c.Text(@"insert into communitygroup (communitygrouparea, communitygroupname, communitygrouptitle)
+                        values (@communitygrouparea, @communitygroupname, @communitygrouptitle) returning communitygroup");
+                if (c["communityid"] is null or "" or "0")
+                    c.Exec(@"insert into community (communitygroup, communityname, communityalias, appsid, adminemail, custcareno, notificationgroup,
+                        storeurl, isactive, sharelinktitle, merchantid, merchantkey, transactionwebsite, industrytype, communityarea, issignup,
+                        usegroupcity, defaultlang, abouturl, aboutappurl, isgotra) values (@communitygroup, @communityname, @communityalias, @appsid,
+                        @adminemail, @custcareno, @notificationgroup, @storeurl, @isactive, @sharelinktitle, coalesce(@merchantid, ''),
+                        coalesce(@merchantkey, ''), coalesce(@transactionwebsite, ''), coalesce(@industrytype, ''), @communityarea, @issignup,
+                        @usegroupcity, @defaultlang, coalesce(@abouturl, ''), coalesce(@aboutappurl, ''), @isgotra)");
+                else
+                    c.Exec(@"update community set communitygroup = @communitygroup, communityname = @communityname, communityalias = @communityalias,
+                        appsid = @appsid, adminemail = @adminemail, custcareno = @custcareno, notificationgroup = @notificationgroup,
+                        storeurl = @storeurl, isactive = @isactive, sharelinktitle = @sharelinktitle, merchantid = coalesce(@merchantid, ''),
+                        merchantkey = coalesce(@merchantkey, ''), transactionwebsite = coalesce(@transactionwebsite, ''),
+                        industrytype = coalesce(@industrytype, ''), communityarea = @communityarea, issignup = @issignup,
+                        usegroupcity = @usegroupcity, defaultlang = @defaultlang, abouturl = coalesce(@abouturl, ''),
+                        aboutappurl = coalesce(@aboutappurl, ''), isgotra = @isgotra where communityid = @communityid");
+                return "Saved Successfully";
+            },
+            ["community/getcommunityinfo"] = c => c.Text("select coalesce(communityinfo, '') from community where communityid = @communityid"),
+            ["community/getcommunitygroupinfo"] = c => c.Text("select coalesce(groupinfo, '') from communitygroup where communitygrouptitle = @communitygrouptitle"),
+            ["community/getnotificationcounter"] = c => c.Rows(@"select f.communityid,
+                count(case when p.notification_id is not null and p.deviceinfo not like '%iOS%' and p.deviceinfo not like '%iPhone%' then 1 end) as android,
+                count(case when p.notification_id is not null and (p.deviceinfo like '%iOS%' or p.deviceinfo like '%iPhone%') then 1 end) as iphone
+                from familydetails p join familymst f using (familyid) where f.communityid = @communityid and p.isdeleted = 0"),
+            ["community/sendnotification"] = c =>
+            {
+                c.Exec(@"insert into outbox (kind, sendto, title, txtmessage) select 'PUSH', notificationgroup, @title, trim(@body || ' ' || coalesce(@url, ''))
+                    from community where communityid = @communityid;
+                    insert into logs_notification (personid, title, body, appcommand) select p.personid, @title, @body, nullif(@url, '')
+                    from familydetails p join familymst f using (familyid) where f.communityid = @communityid and p.isdeleted = 0 and f.isblocked = 0");
+                return "";
+            },
+            ["community/deletecommunity"] = c =>
+            {
+                if (c.Text("select 1 from familymst where communityid = @communityid") != "") return "Families are registered in this community";
+                c.Exec("delete from dashboard where communityid = @communityid; delete from citymst where communityid = @communityid; delete from community where communityid = @communityid");
+                return "SUCCESS";
+            },
+            ["community/getsignuplist"] = c => c.Rows("select id, communityname, contactperson, custcareno, signupon, nativename, cityname from communitysignup order by signupon desc"),
+            // A confirmed request becomes a community of its app, with its native and resident city.
+            ["community/confirmsignup"] = c =>
+            {
+                var id = c.Text(@"insert into community (communitygroup, communityname, communityalias, appsid, adminemail, custcareno, defaultlang, communitylanguage)
+                    select (select min(communitygroup) from communitygroup), communityname, cityname, appsid, adminemail, custcareno, 'en', 'en'
+                    from communitysignup where id = @id returning communityid");
+                if (id == "") return "Request not found";
+                c.Exec(@"insert into citymst (communityid, cityname, country, countrycode, mobiledigit, isnative) select @community, nativename, 'India', '91', 10, 1 from communitysignup where id = @id;
+                    insert into citymst (communityid, cityname, country, countrycode, mobiledigit, isresident, issignup) select @community, cityname, 'India', '91', 10, 1, 1 from communitysignup where id = @id;
+                    insert into dashboard (communityid, id, sortorder, title, iconfile) select @community, id, sortorder, title, iconfile from dashboard where communityid = 1;
+                    insert into outbox (kind, emailid, title, txtmessage) select 'EMAIL', adminemail, 'Community registered', communityname || ' is registered' from communitysignup where id = @id;
+                    delete from communitysignup where id = @id", ("community", id));
+                return "Community created";
+            },
+            ["community/rejectsignup"] = c =>
+            {
+                c.Exec(@"insert into outbox (kind, emailid, title, txtmessage) select 'EMAIL', adminemail, 'Community request', communityname || ' was not accepted' from communitysignup where id = @id;
+                    delete from communitysignup where id = @id");
+                return "Request rejected";
+            },
+
+            // Family master
+            ["post family"] = c =>
+            {
+                if (c["familyid"] is null or "" or "0")
+                {
+                    var id = c.Text(@"insert into familymst (communityid, nativeid, nativearea, cityid, mobileno, emailid, adminpoint, hidecontacts, isblocked, createdby)
+                        values (@communityid, @nativeid, @nativearea, @cityid, @mobileno, @emailid, coalesce(@adminpoint, 0), @hidecontacts, @isblocked, @loginid)
+                        returning familyid");
+                    c.Exec(@"insert into familydetails (familyid, membername, fname, countrycode, mobileno, emailid, percityid, ismain, relation_id, relation, update_by)
+                        values (@id, @membername, @membername, (select countrycode from citymst where cityid = @cityid), @mobileno, @emailid, @cityid, 1, 1, 'Self', @loginid);
+                        update familydetails set profileid = printf('P%04d', personid) where familyid = @id", ("id", id));
+                    return "Saved Successfully";
+                }
+                c.Exec(@"update familymst set nativeid = @nativeid, nativearea = @nativearea, cityid = @cityid, mobileno = @mobileno, emailid = @emailid,
+                    adminpoint = coalesce(@adminpoint, 0), hidecontacts = @hidecontacts, isblocked = @isblocked where familyid = @familyid;
+                    update familydetails set membername = @membername where familyid = @familyid and ismain = 1");
+                return "Saved Successfully";
+            },
+            ["get family/delete"] = c =>
+            {
+                if (c.Text("select 1 from familydetails where familyid = @tid and isdeleted = 0") != "") return "Remove the members of this family first";
+                c.Exec("delete from familydetails where familyid = @tid; delete from familymst where familyid = @tid");
+                return "Deleted Successfully";
+            },
+            ["family/gettrashperson"] = c => c.Rows("select familyid, personid, membername, deleteon from familydetails where familyid = @familyid and isdeleted = 1 order by deleteon desc"),
+            ["family/restoreperson"] = c => { c.Exec("update familydetails set isdeleted = 0, deleteon = null where personid = @personid"); return ""; },
+            ["family/deletetrash"] = c => { c.Exec("delete from familydetails where personid = @personid and isdeleted = 1"); return ""; },
+
+            // Member sign-up requests
+            ["signup/getnewsignup"] = c => c.Rows(@"select row_number() over (order by s.createon desc) as recordno, s.signupid, s.communityid,
+                cm.communityname, cm.communityalias, s.fname, s.mname, s.lname, s.mobileno, s.countrycode, r.cityname, s.nativeid, s.nativearea,
+                s.percityid, n.cityname as nativename, s.createon, s.emailid, 'tel:+' || s.countrycode || s.mobileno as callingurl,
+                coalesce(v.usertype in (0, 2), 0) as iseditvisible
+                from signup s join community cm using (communityid) left join citymst r on r.cityid = s.percityid
+                left join citymst n on n.cityid = s.nativeid left join familydetails v on v.personid = @personid
+                where s.communityid = @communityid and s.isactivate = 0 order by recordno"),
+            ["signup/getsignupinfo"] = c => c.Rows(@"select s.signupid, s.communityid, s.fname, s.mname, s.lname, s.mobileno, s.emailid, s.nativeid,
+                s.familyid, s.isactivate, s.percityid, s.refid as createby, s.nativearea, n.cityname as nativename, r.cityname,
+                'tel:+' || s.countrycode || s.mobileno as callingurl from signup s left join citymst r on r.cityid = s.percityid
+                left join citymst n on n.cityid = s.nativeid where s.signupid = @signupid"),
+            // Accepting makes the request a new family headed by the member, who can then log in.
+            ["signup/active"] = c =>
+            {
+                if (c.Text("select 1 from signup where signupid = @signupid and isactivate = 0") == "") return "This request is already handled";
+                if (c.Text("select 1 from familydetails p join signup s on s.signupid = @signupid where p.isdeleted = 0 and p.mobileno = s.mobileno") != "")
+                    return "Mobile No. is already registered";
+                var family = c.Text(@"insert into familymst (communityid, nativeid, nativearea, cityid, mobileno, emailid, createdby)
+                    select communityid, nativeid, nativearea, percityid, mobileno, emailid, @loginid from signup where signupid = @signupid returning familyid");
+                var person = c.Text(@"insert into familydetails (familyid, fname, mname, lname, membername, countrycode, mobileno, emailid, percityid,
+                    ismain, relation_id, relation, update_by) select @family, fname, mname, lname, trim(fname || ' ' || coalesce(mname, '') || ' ' || coalesce(lname, '')),
+                    countrycode, mobileno, emailid, percityid, 1, 1, 'Self', @loginid from signup where signupid = @signupid returning personid", ("family", family));
+                c.Exec(@"update familydetails set profileid = printf('P%04d', personid) where personid = @person;
+                    update signup set isactivate = 1, familyid = @family, personid = @person where signupid = @signupid;
+                    insert into outbox (kind, countrycode, mobileno, txtmessage) select 'SMS', countrycode, mobileno,
+                    'Your registration is accepted: log in with this mobile number' from signup where signupid = @signupid",
+                    ("family", family), ("person", person));
+                return "Activated Successfully";
+            },
+            ["signup/reject"] = c => { c.Exec("update signup set isactivate = 2 where signupid = @signupid"); return "Rejected"; },
+
+            // Missing details, alert, adverts, city master
+            ["misc/getsinglename_v2"] = c => new[]
+            {
+                new Row
+                {
+                    ["msg"] = c.Text("select singlenamemsg from community where communityid = @communityid"),
+                    ["singlename"] = c.Rows(MemberRows + @" and (select count(*) from familydetails m where m.familyid = f.familyid and m.isdeleted = 0) = 1"),
+                }
+            },
+            ["misc/getinactivemembers"] = c => new[]
+            {
+                new Row
+                {
+                    ["msg"] = c.Text("select inactivemsg from community where communityid = @communityid"),
+                    ["inactive"] = c.Rows(MemberRows + " and p.logintime is null and p.ismain = 1"),
+                }
+            },
+            ["alert/edit"] = c => c.Rows("select id, communityid, alert, startdate, enddate from alert where communityid = @communityid order by id desc limit 1"),
+            ["post alert"] = c =>
+            {
+                foreach (var d in new[] { "startdate", "enddate" }) c.Args[d] = Iso(c[d]);
+                if (c.Exec("update alert set alert = @alert, startdate = @startdate, enddate = @enddate where id = coalesce(@id, (select max(id) from alert where communityid = @communityid))") == 0)
+                    c.Exec("insert into alert (communityid, alert, startdate, enddate) values (@communityid, @alert, @startdate, @enddate)");
+                return "Saved Successfully";
+            },
+            ["advertisment/getall"] = c => c.Rows(@"select advtid, advtid as setadvtid, communityid, communityid as setcommunityid, description, expdate,
+                tiny_advtimage, ondashboard, onfamilydetails, onmatrimonial, seconds from advertisment where communityid = @communityid order by expdate desc"),
+            ["advertisment/getadvtimage"] = c => c.Rows("select advtid, advtimage, seconds from advertisment where advtid = @advtid"),
+            ["post advertisment"] = c =>
+            {
+                c.Args["setexpdate"] = Iso(c["setexpdate"]);
+                if (c["setadvtid"] is null or "" or "0")
+                    c.Args["setadvtid"] = c.Text(@"insert into advertisment (communityid, description, expdate, ondashboard, onfamilydetails, onmatrimonial, seconds)
+                        values (coalesce(nullif(@setcommunityid, 0), @communityid), @description, @setexpdate, @ondashboard, @onfamilydetails,
+                        @onmatrimonial, @seconds) returning advtid");
+                else
+                    c.Exec(@"update advertisment set description = @description, expdate = @setexpdate, ondashboard = @ondashboard,
+                        onfamilydetails = @onfamilydetails, onmatrimonial = @onmatrimonial, seconds = @seconds where advtid = @setadvtid");
+                if (!string.IsNullOrEmpty(c["advtimage"]))
+                    c.Exec("update advertisment set advtimage = @advtimage, tiny_advtimage = @advtimage where advtid = @setadvtid");
+                return "Saved Successfully";
+            },
+            ["advertisment/delete"] = c => { c.Exec("delete from advertisment where advtid = @advtid"); return "Deleted Successfully"; },
+            ["city/citymasters"] = c => c.Rows(@"select usertype in (0, 2) as isaddedit, usertype = 0 as nativeedit, usertype = 0 as isdelete,
+                (select json_group_array(json_object('country', country, 'countrycode', countrycode, 'mobiledigit', cast(mobiledigit as text)))
+                from country) as countrys from familydetails where personid = @loginid")
+                .Select(r => { r["countrys"] = System.Text.Json.JsonDocument.Parse((string)r["countrys"]).RootElement.Clone(); return r; }).ToList(),
+            ["post city"] = c =>
+            {
+                if (c["cityid"] is null or "" or "0")
+                    c.Exec(@"insert into citymst (cityname, statename, country, countrycode, communityid, isnative, isresident, issignup, cityinfo, mobiledigit)
+                        values (@cityname, @statename, @country, @countrycode, @communityid, @isnative, @isresident, @issignup, @cityinfo, @mobiledigit)");
+                else
+                    c.Exec(@"update citymst set cityname = @cityname, statename = @statename, country = @country, countrycode = @countrycode,
+                        isnative = @isnative, isresident = @isresident, issignup = @issignup, cityinfo = @cityinfo, mobiledigit = @mobiledigit
+                        where cityid = @cityid");
+                return "Saved Successfully";
+            },
+            ["get city/delete"] = c =>
+            {
+                if (c.Text("select 1 from familymst where nativeid = @tid or cityid = @tid union select 1 from familydetails where percityid = @tid") != "")
+                    return "Families use this city";
+                c.Exec("delete from citymst where cityid = @tid");
+                return "Deleted Successfully";
+            },
+
+            // App users: rights, push, remote logout
+            ["appusers/getusers"] = c => c.Rows(@"select p.personid, f.communityid, p.familyid, p.membername, p.usertype, p.countrycode, p.mobileno,
+                p.deviceinfo, p.notification_id, p.logintime, n.cityname as nativename, r.cityname, u.usertypename,
+                (select count(*) from familydetails m where m.familyid = p.familyid and m.isdeleted = 0) as members, p.fullview,
+                v.usertype = 0 and p.personid <> v.personid as loginas, p.logintime is not null as logout
+                from familydetails p join familymst f using (familyid) left join citymst n on n.cityid = f.nativeid
+                left join citymst r on r.cityid = p.percityid left join usertypemst u on u.usertype = p.usertype
+                join familydetails v on v.personid = @loginid
+                where f.communityid = @communityid and p.isdeleted = 0 and (p.deviceinfo is not null or p.usertype <> 1)
+                order by p.usertype, p.membername"),
+            ["get notification/send"] = c =>
+            {
+                c.Exec(@"insert into outbox (kind, sendto, title, txtmessage, code) values ('PUSH', @to, @title, @body, @appcommand);
+                    insert into logs_notification (personid, title, body, appcommand) select personid, @title, @body, @appcommand
+                    from familydetails where notification_id = @to");
+                return "SUCCESS";
+            },
+            ["misc/sendlogout"] = c =>
+            {
+                c.Exec(@"insert into outbox (kind, sendto, title, code) select 'PUSH', notification_id, 'Logout', 'LOGOUT' from familydetails where personid = @personid;
+                    update familydetails set logintime = null where personid = @personid");
+                return "SUCCESS";
+            },
+            ["misc/sendbulklogout"] = c =>
+            {
+                var n = c.Exec($@"insert into outbox (kind, sendto, title, code) select 'PUSH', p.notification_id, 'Logout', 'LOGOUT'
+                    from familydetails p join familymst f using (familyid) where f.communityid = {PersonCommunity} and p.personid <> @personid
+                    and p.logintime < @logintime", ("logintime", Iso(c["logintime"])));
+                c.Exec($@"update familydetails set logintime = null where personid <> @personid and logintime < @logintime
+                    and familyid in (select familyid from familymst where communityid = {PersonCommunity})", ("logintime", Iso(c["logintime"])));
+                return $"SUCCESS: {n} logged out";
+            },
+
+            // Names, locations, OTP log, phone book
+            ["misc/getenglishname"] = c => RowsOrEmpty(c.Rows(@"select row_number() over (order by p.membername) as recordno, f.communityid, p.personid,
+                p.familyid, p.membername, n.cityname as nativename, r.cityname, cm.communityname || ', ' || cm.communityalias as communityfullname,
+                'MICROSOFT' as translateservice, cm.communitylanguage from familydetails p join familymst f using (familyid)
+                join community cm using (communityid) left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
+                where f.communityid = @communityid and p.isdeleted = 0 and p.membername glob '*[^ -~]*' order by recordno")),
+            ["misc/getgeolocation"] = c => RowsOrEmpty(c.Rows($@"select row_number() over (order by p.home_dt desc) as recordno, f.communityid,
+                cm.communityname, p.personid, p.membername, n.cityname as nativename, p.peraddr, p.perarea, r.cityname, p.perpin, p.countrycode,
+                p.mobileno, 1 as fullview, g.gender as gendername, p.relation, p.occupation, p.husbandname, p.inlaw_native,
+                p.gender = 1 and p.matstatus <> 1 as view_inlaw_native, 1 as updateinfo, p.home_dt as update_dt, u.membername as updateby,
+                s.statusname, p.latitude, p.longitude, 1 as viewprofile, p.home_featurename, p.home_locality, p.home_adminarea,
+                p.perpin as home_postalcode, p.home_countryname, p.home_countrycode
+                from familydetails p join familymst f using (familyid) join community cm using (communityid)
+                left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
+                left join gendermst g on g.genderid = p.gender left join matstatusmst s on s.statusid = p.matstatus
+                left join familydetails u on u.personid = p.update_by
+                where f.communityid = {PersonCommunity} and p.isdeleted = 0 and p.latitude <> 0 and p.home_dt >= @updatedate order by recordno",
+                ("updatedate", Iso(c["updatedate"])))),
+            ["misc/removehomelocation"] = c =>
+            {
+                c.Exec(@"update familydetails set latitude = 0, longitude = 0, home_featurename = null, home_locality = null, home_adminarea = null,
+                    home_countryname = null, home_countrycode = null, home_dt = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @personid");
+                return "Home location removed";
+            },
+            ["misc/getotplogs"] = c => c.Rows($@"select smsid, senton, countrycode, mobileno, txtmessage from outbox
+                where kind in ('OTP', 'SIGNUP', 'MOBILE', 'OPTOUT', 'SMS') and (mobileno in (select p.mobileno from familydetails p
+                join familymst f using (familyid) where f.communityid = {PersonCommunity.Replace("@personid", "@loginid")})
+                or mobileno in (select mobileno from signup where communityid = {PersonCommunity.Replace("@personid", "@loginid")}))
+                order by smsid desc limit 200"),
+            ["get phonebook/waphonebook"] = c => c.Rows(PhoneBook),
+            // The phone book goes by e-mail (kept in the outbox); the reply is the same list.
+            ["misc/exportdata"] = c =>
+            {
+                var rows = c.Rows(PhoneBook);
+                c.Exec("insert into outbox (kind, emailid, title, txtmessage) values ('EMAIL', @emailid, 'Phone book', @list)",
+                    ("list", string.Join("\n", rows.Select(r => $"{r["membername"]}, {r["nativename"]}, {r["cityname"]}, +{r["countrycode"]} {r["mobileno"]}"))));
+                return rows;
+            },
         };
 
         /// <summary>The viewer (v, from @personid) may edit family p: an administrator or one of the family.</summary>
@@ -1404,6 +1672,22 @@ namespace Community.Server
             from orders o join business b on b.id = o.orderfor join familydetails sp on sp.personid = b.personid
             join familydetails u on u.personid = o.buyerid left join citymst br on br.cityid = b.cityid
             left join citymst ur on ur.cityid = u.percityid left join orderstatusmst s on s.statusid = o.orderstatus";
+
+        /// <summary>Members of community @communityid (ModelSingleNames / ModelInActiveNames); callers add "and ..." conditions.</summary>
+        const string MemberRows = @"select row_number() over (order by n.cityname, p.membername) as recordno, f.communityid, p.familyid,
+            p.personid, cm.communityname, cm.communityalias, cm.communityname || ', ' || cm.communityalias as communityfullname, p.membername,
+            n.cityname as nativename, f.nativearea, r.cityname, p.countrycode, p.mobileno, p.alternateno, f.createdate, f.createdby,
+            p.logintime, p.deviceinfo, (select count(*) from familydetails m where m.familyid = f.familyid and m.isdeleted = 0) as counts, f.point
+            from familydetails p join familymst f using (familyid) join community cm using (communityid)
+            left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
+            where f.communityid = @communityid and p.isdeleted = 0 and f.isblocked = 0";
+
+        /// <summary>Members with a mobile number in community @communityid (ClsPhoneBook).</summary>
+        const string PhoneBook = @"select f.communityid, p.familyid, p.personid, p.membername, n.cityname as nativename, r.cityname,
+            p.countrycode, p.mobileno, p.alternateno, 1 as fullview from familydetails p join familymst f using (familyid)
+            left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
+            where f.communityid = @communityid and p.isdeleted = 0 and f.isblocked = 0 and coalesce(p.mobileno, '') <> ''
+            order by n.cityname, p.membername";
 
         /// <summary>Relation requests (x) to member t, from member q.</summary>
         const string RelationPending = @"select x.id, q.membername as requestfrom, t.membername as requestto, m.relation,

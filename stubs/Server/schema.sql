@@ -67,6 +67,7 @@ create table familydetails (
   longitude real default 0, last_latitude real, last_longitude real, last_logtime text,
   usertype integer default 1, fullview integer default 1, langcode text, deviceinfo text,
   notification_id text, logintime text, isdeleted integer default 0, deleteon text,
+  home_featurename text, home_locality text, home_adminarea text, home_countryname text, home_countrycode text, home_dt text,
   update_by integer, update_dt text);
 
 -- A member's own sign-up request (signup), and a request to add a new community.

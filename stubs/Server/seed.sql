@@ -167,3 +167,17 @@ insert into orderstatusmst values (1, 'New', 1), (2, 'Accepted', 1), (3, 'Dispat
 insert into orders (buyerid, orderfor, grossamount, netamount, orderstatus) values (3, 1, 599, 599, 1);
 insert into orderdtl (orderid, variantid, orderqty, sellingprice, itemamount) values (1, 1, 1, 599, 599);
 update familydetails set occupation_id = 2 where personid = 1;
+
+insert into familydetails (personid, familyid, profileid, fname, mname, lname, membername, dob, gender, matstatus, relation_id, relation,
+  percityid, countrycode, mobileno, ismain, usertype, langcode) values
+ (5, 2, 'P0005', 'Nita', 'J', 'Shah', 'નીતા જે શાહ', '1985-03-15T00:00:00', 1, 2, 9, 'Sister', 2, '91', '9800000005', 0, 1, 'gu');
+update familydetails set logintime = strftime('%Y-%m-%dT%H:%M:%S', 'now', '-1 day'), deviceinfo = 'Android 13', notification_id = 'device-token-1' where personid = 1;
+update familydetails set home_featurename = '12', home_locality = 'Navrangpura', home_adminarea = 'Gujarat', home_countryname = 'India',
+  home_countrycode = 'IN', home_dt = strftime('%Y-%m-%dT%H:%M:%S', 'now', '-3 days') where personid in (1, 3);
+insert into alert (communityid, alert, startdate, enddate) values (1, 'Annual general meeting on Sunday at the Samaj Hall.', date('now', '+10 days'), date('now', '+20 days'));
+insert into advertisment (communityid, description, expdate, ondashboard, seconds) values (1, 'Patel Provision Store: Diwali offers', date('now', '+30 days'), 1, 5);
+insert into signup (communityid, fname, mname, lname, countrycode, mobileno, emailid, nativeid, nativearea, percityid) values
+ (1, 'Kiran', 'P', 'Desai', '91', '9800000010', 'kiran@mail.example', 1, 'Bazar', 2);
+insert into communitysignup (communityname, contactperson, appsid, adminemail, custcareno, nativename, cityname, estddate) values
+ ('Example Mandal', 'Anil Joshi', 'com.zaldazo.x22gam', 'anil@mail.example', '+919800000020', 'Visnagar', 'Surat', '1990-01-01');
+insert into outbox (kind, countrycode, mobileno, code, txtmessage) values ('OTP', '91', '9800000003', '4321', '4321 is your OTP to log in');
