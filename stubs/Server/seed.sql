@@ -176,8 +176,34 @@ update familydetails set home_featurename = '12', home_locality = 'Navrangpura',
   home_countrycode = 'IN', home_dt = strftime('%Y-%m-%dT%H:%M:%S', 'now', '-3 days') where personid in (1, 3);
 insert into alert (communityid, alert, startdate, enddate) values (1, 'Annual general meeting on Sunday at the Samaj Hall.', date('now', '+10 days'), date('now', '+20 days'));
 insert into advertisment (communityid, description, expdate, ondashboard, seconds) values (1, 'Patel Provision Store: Diwali offers', date('now', '+30 days'), 1, 5);
-insert into signup (communityid, fname, mname, lname, countrycode, mobileno, emailid, nativeid, nativearea, percityid) values
- (1, 'Kiran', 'P', 'Desai', '91', '9800000010', 'kiran@mail.example', 1, 'Bazar', 2);
 insert into communitysignup (communityname, contactperson, appsid, adminemail, custcareno, nativename, cityname, estddate) values
  ('Example Mandal', 'Anil Joshi', 'com.zaldazo.x22gam', 'anil@mail.example', '+919800000020', 'Visnagar', 'Surat', '1990-01-01');
 insert into outbox (kind, countrycode, mobileno, code, txtmessage) values ('OTP', '91', '9800000003', '4321', '4321 is your OTP to log in');
+
+insert into webpage values
+ ('help/admin/alert', 'Alert', 'The alert is shown to every member when the app starts, between its start and end dates.'),
+ ('help/admin/appusers', 'App users', 'Set a member''s rights, send a message to his phone, log him out or log in as him.'),
+ ('help/admin/citymaster', 'City master', 'Native places and resident cities of the community.'),
+ ('help/admin/donation', 'Donation heads', 'The heads members can donate for, with their minimum amount.'),
+ ('help/admin/events', 'Events', 'Create an event, share its invitation, scan members at the door.'),
+ ('help/admin/matrimonialfair', 'Matrimonial fair', 'Fairs, registered members and their fees.'),
+ ('help/admin/meetings', 'Meetings', 'Schedule a meeting, show its QR code and see who attended.'),
+ ('help/admin/missingdetails', 'Missing details', 'Families with one member and members who never logged in.'),
+ ('help/admin/nativefamily', 'Families', 'Families of a native place: add, edit, move, restore deleted members.'),
+ ('help/admin/newsignup', 'New sign-ups', 'Accept or reject the members who asked to join.'),
+ ('help/businessinfo', 'Business', 'Businesses of the community by category.'),
+ ('help/committee', 'Committee', 'The committee members and their posts.'),
+ ('help/familyinfo', 'Family book', 'Families by native place and by resident city.'),
+ ('help/home/donation', 'Donation', 'Donate online or offline and see your donations.'),
+ ('help/jobs', 'Jobs', 'Job openings posted by members.'),
+ ('help/matrimonial', 'Matrimonial', 'Search profiles by age, education and place.'),
+ ('help/messages', 'Messages', 'Messages to and from your family.'),
+ ('help/myfamily', 'My family', 'Add and edit the members of your family.'),
+ ('help/myfavorites', 'Favourites', 'Profiles you marked as favourite.'),
+ ('help/profileview', 'Profile', 'A member''s profile: favourite, like, notes, comments and messages.'),
+ ('help/recipe', 'Recipes', 'Recipes shared by members.'),
+ ('help/relatives', 'Relatives', 'Your relatives in the community.'),
+ ('help/review', 'Reviews', 'What members say about the app.'),
+ ('help/storyboard', 'Story board', 'Stories with photos and videos.'),
+ ('help/traditional', 'Traditions', 'Customs of the community.'),
+ ('help/troubleshooting', 'Troubleshooting', 'Report a problem with the app and follow its notes.');

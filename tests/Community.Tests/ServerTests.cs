@@ -71,6 +71,23 @@ namespace Community.Tests
             Assert.Contains("\"menuids\":\"01,02,", Get("login/login_v2?id=1"));
         }
 
+        [Fact]
+        public void Event_servings_at_the_door_stop_at_the_family_booking()
+        {
+            Assert.Equal("SUCCESS", Post("events/AddEventPerson_V2", ("personid", "2"), ("eventid", "1"), ("noofperson", "2")));
+            Assert.DoesNotContain("SUCCESS", Post("events/AddEventPerson_V2", ("personid", "1"), ("eventid", "1"), ("noofperson", "1")));
+            Assert.Equal("", Post("events/GetEventPerson", ("personid", "1"), ("eventid", "1")));
+        }
+
+        [Fact]
+        public void Payment_callback_is_kept_and_marks_nothing_paid()
+        {
+            Post("Events/RegisterMatrimonialMember", ("fairid", "1"), ("personid", "3"), ("registerby", "3"), ("height", "170"), ("weight", "65"));
+            Post("paytm/MatrimonialCallBack?orderid=P0003-1&paidby=3", ("STATUS", "TXN_SUCCESS"), ("TXNAMOUNT", "500"));
+            Assert.Equal("P0003-1", Db("select orderid from paymentcallback"));
+            Assert.Equal("", Db("select paiddate from fairmember where fairid = 1 and personid = 3"));
+        }
+
         public void Dispose()
         {
             http.Dispose();
