@@ -155,9 +155,18 @@ namespace Community.Server
             if (reply is byte[] file) { http.Response.ContentType = "application/octet-stream"; await http.Response.Body.WriteAsync(file); return; }
             if (reply is Html page) { http.Response.ContentType = "text/html; charset=utf-8"; reply = page.Text; }
             else if (reply is string) http.Response.ContentType = "text/plain; charset=utf-8";
-            else { http.Response.ContentType = "application/json; charset=utf-8"; reply = JsonSerializer.Serialize(reply, Json); }
+            else { http.Response.ContentType = "application/json; charset=utf-8"; reply = JsonSerializer.Serialize(WithoutNulls(reply), Json); }
             await http.Response.WriteAsync((string)reply);
         }
+
+        /// <summary>Rows without their null columns: the app's models then keep their defaults, where a JSON
+        /// null fails to read into a DateTime or a number.</summary>
+        static object WithoutNulls(object reply) => reply switch
+        {
+            Row row => row.Where(kv => kv.Value != null).ToDictionary(kv => kv.Key, kv => WithoutNulls(kv.Value)),
+            IEnumerable<Row> rows => rows.Select(WithoutNulls).ToList(),
+            _ => reply
+        };
 
         static object Route(Call c, string method, string path)
         {
