@@ -1,6 +1,6 @@
 // Stands in for the community's web API: one handler per path the app calls (paths matched
 // case-insensitively), parameters from the query, the form or a JSON body, replies in the shape
-// each caller parses: a JSON array of rows, a bare string, or an empty body for "none".
+// each caller parses: a JSON array of rows, a bare string, a file it uploaded, or an empty body for "none".
 using System.Net;
 using System.Security.Cryptography;
 using System.Text.Encodings.Web;
@@ -104,6 +104,9 @@ namespace Community.Server
                     ?? (Args.TryGetValue(name, out var a) ? a : null);
                 if (v is string s && (s.Equals("true", StringComparison.OrdinalIgnoreCase) || s.Equals("false", StringComparison.OrdinalIgnoreCase)))
                     v = s.Length == 4 ? 1 : 0;
+                // A number sent as text binds as a number, so that it compares with computed values.
+                else if (v is string n && Regex.IsMatch(n, @"^-?(0|[1-9][0-9]{0,14})(\.[0-9]+)?$"))
+                    v = n.Contains('.') ? double.Parse(n, System.Globalization.CultureInfo.InvariantCulture) : (object)long.Parse(n);
                 cmd.Parameters.AddWithValue("@" + name, v ?? DBNull.Value);
             }
             return cmd;
@@ -149,11 +152,21 @@ namespace Community.Server
                 reply = ex.Message;
             }
             if (reply == null) { http.Response.StatusCode = 404; return; }
+            if (reply is byte[] file) { http.Response.ContentType = "application/octet-stream"; await http.Response.Body.WriteAsync(file); return; }
             if (reply is Html page) { http.Response.ContentType = "text/html; charset=utf-8"; reply = page.Text; }
             else if (reply is string) http.Response.ContentType = "text/plain; charset=utf-8";
-            else { http.Response.ContentType = "application/json; charset=utf-8"; reply = JsonSerializer.Serialize(reply, Json); }
+            else { http.Response.ContentType = "application/json; charset=utf-8"; reply = JsonSerializer.Serialize(WithoutNulls(reply), Json); }
             await http.Response.WriteAsync((string)reply);
         }
+
+        /// <summary>Rows without their null columns: the app's models then keep their defaults, where a JSON
+        /// null fails to read into a DateTime or a number.</summary>
+        static object WithoutNulls(object reply) => reply switch
+        {
+            Row row => row.Where(kv => kv.Value != null).ToDictionary(kv => kv.Key, kv => WithoutNulls(kv.Value)),
+            IEnumerable<Row> rows => rows.Select(WithoutNulls).ToList(),
+            _ => reply
+        };
 
         static object Route(Call c, string method, string path)
         {
@@ -161,6 +174,10 @@ namespace Community.Server
             var m = Regex.Match(path, @"^community/(\d+)$");
             if (m.Success) { c.Args["id"] = m.Groups[1].Value; return Handlers["community/{id}"](c); }
             if (path == "help" || path.StartsWith("help/") || path.StartsWith("home/")) return Page(c, path);
+            m = Regex.Match(path, @"^(storydata|productdata)/(.+)$");
+            if (m.Success)
+                return c.Rows("select data from media where folder = @folder and medianame = @name",
+                    ("folder", m.Groups[1].Value), ("name", m.Groups[2].Value)).Select(r => r["data"]).FirstOrDefault();
             return null;
         }
 

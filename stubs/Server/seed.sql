@@ -92,3 +92,118 @@ insert into businesscategory values (1, 1, 'Grocery', 'Retail'), (2, 1, 'Textile
 update familydetails set occupation_id = 2, occupation = 'Business', education_type = 'Graduate', bloodgroup = 'B+', residentid = 1 where personid = 1;
 update familydetails set occupation_id = 4, occupation = 'Housewife', education_type = 'Secondary', bloodgroup = 'O+', residentid = 1 where personid = 2;
 update familydetails set occupation_id = 1, occupation = 'Service', education_type = 'Graduate', bloodgroup = 'A+', residentid = 2 where personid in (3, 4);
+
+insert into favorite values (1, 3, 'SRH');
+insert into liking values (3, 1, 'LIKE', 1);
+insert into comments (commentsfor, commentsby, comments, ispublic) values (3, 1, 'Helpful and kind, always ready to help.', 1);
+insert into viewlogs (personid, viewby, viewfrom, viewcounts) values (3, 1, 'MAT', 2);
+insert into messages (sender, messagefor, messagetext) values
+ (3, 1, 'Namaste, the community hall is booked for Sunday.'), (1, 3, 'Thank you, see you there.');
+insert into relative (personid1, personid2, relationid) values (2, 3, 8);
+insert into matrimonialfair (communityid, startdate, enddate, fairdate, address, remarks, maleamount, femaleamount, organizedby) values
+ (1, date('now', '-5 days'), date('now', '+30 days'), datetime(date('now', '+35 days'), '+10 hours'), 'Samaj Hall, Navrangpura',
+  'Bring two photos.', 500, 300, 1);
+
+update community set birthdaymsg = 'Happy birthday {membername}! Best wishes from {sendername} ({sendermobile}), {appname}: {storeurl}',
+  inactivemsg = 'Dear {membername}, please install {appname}: {storeurl} - {sendername} {sendermobile}',
+  singlenamemsg = 'Dear {membername}, please add your family members in {appname}: {storeurl} - {sendername} {sendermobile}';
+update familydetails set donateblood = 1 where personid in (1, 3);
+update familydetails set latitude = 23.0225, longitude = 72.5714, perpin = '380009' where personid = 1;
+update familydetails set latitude = 23.0300, longitude = 72.5800, perpin = '380008' where personid = 3;
+update familydetails set dob = strftime('%Y', 'now', '-52 years') || strftime('-%m-%dT00:00:00', 'now', '+2 days') where personid = 2;
+insert into committeetype values (1, 1, 'President', 1), (2, 1, 'Secretary', 2), (3, 1, 'Treasurer', 3), (4, 1, 'Member', 4);
+insert into committee values (1, 1), (3, 2);
+
+insert into story (storyby, storydescription) values (1, 'Diwali get-together at the Samaj Hall: thank you all for coming!');
+insert into jobscategory values (1, 'Accounts'), (2, 'Sales'), (3, 'Engineering');
+insert into jobs (categoryid, createby, compname, compaddress, cityid, emailid, requirement, lastdate) values
+ (1, 1, 'Patel Traders', '12 Station Road, Ahmedabad', 2, 'jobs@patel.example', 'Accountant, 2 years experience', date('now', '+30 days'));
+insert into recipe (createby, recipename, ingredients, wayofrecipe, keywords) values
+ (2, 'Khaman', 'Gram flour, curd, lemon, mustard seeds', 'Mix, steam for 15 minutes, temper with mustard seeds.', 'snack steamed');
+insert into traditional (personid, communityid, title, traditionaldetails) values
+ (1, 1, 'Wedding: Mameru', 'The maternal uncle brings gifts for the bride before the wedding.');
+insert into review (personid, review) values (3, 'Very useful app to stay in touch with the Samaj.');
+insert into youtubeplaylist values ('PLexample1', 1, 'Samaj events', 'Videos of our events', '2024-01-10T00:00:00');
+insert into youtubevideo values ('dQw4w9WgXcQ', 'PLexample1', 'Annual meeting 2024', 'Highlights of the annual meeting.', 'Example Samaj', '2024-02-01T00:00:00', 120, 10);
+insert into trouble (personid, troublesubject, trouble) values (3, 'Photo not saved', 'My photo does not show after saving.');
+
+insert into meetingtype values (1, 'Committee meeting', 1), (2, 'General meeting', 0);
+insert into meetings (communityid, meetingtype, startdate, enddate, place, agenda, personid, latitude, longitude, rangeinmtr) values
+ (1, 2, datetime(date('now', '+1 day'), '+18 hours'), datetime(date('now', '+1 day'), '+20 hours'), 'Samaj Hall, Navrangpura',
+  'Annual accounts and the Diwali programme', 1, 23.0225, 72.5714, 200);
+insert into events (communityid, eventdate, startdate, enddate, title, notes, amountperpax, personid) values
+ (1, date('now', '+7 days'), date('now', '-1 day'), date('now', '+5 days'), 'Navratri dinner', 'Dinner at the Samaj Hall, 8 pm.', 0, 1);
+insert into eventpresent (eventid, familyid, noofpax, updateby) values (1, 1, 2, 1);
+insert into masswedding (communityid, startdate, enddate, details, weddingdate, organizedby) values
+ (1, date('now', '-10 days'), date('now', '+20 days'), 'Mass wedding at the Samaj grounds', date('now', '+60 days'), 'Example Samaj');
+
+update community set getdonation = 1, membershipfees = 1, income_expense = 1 where communityid = 1;
+insert into donationmst (communityid, donationname, donationname_en, minamount) values
+ (1, 'ભોજન દાન', 'Food donation', 101), (1, 'શિક્ષણ દાન', 'Education fund', 501);
+insert into donation (communityid, personid, donationfor, amount, paiddate, refno, rectype, ispaid) values
+ (1, 1, 2, 1001, date('now', '-20 days'), 'CASH-17', 'Cash', 1);
+insert into rectypemst values (1, 'Cash'), (2, 'Cheque'), (3, 'Bank transfer');
+insert into feesyear (communityid, startdate, enddate, feesamount, createby) values
+ (1, date('now', 'start of year'), date('now', 'start of year', '+1 year', '-1 day'), 250, 1);
+insert into feesreceipt (communityid, familyid, yearid, recdate, rectype, refno, recby, amount) values (1, 1, 1, date('now', '-30 days'), 1, 'R-1', 1, 250);
+insert into receiptfor values (1, 'Membership fees'), (2, 'Donation'), (3, 'Hall rent');
+insert into trantype values (1, 'Cash'), (2, 'Cheque'), (3, 'Bank transfer');
+insert into receipts (communityid, recfor, trantype, recfrom, recremarks, recamount, recby) values
+ (1, 3, 1, 'Mahesh J Shah', 'Hall for a birthday party', 2000, 'Ramesh K Patel');
+insert into payments (communityid, trantype, payto, payremarks, payamount, payby) values
+ (1, 1, 'Electricity board', 'Hall electricity bill', 850, 'Ramesh K Patel');
+
+insert into business (personid, categoryid, communityid, businessname, description, businessaddress, businessarea, cityid, pincode,
+  latitude, longitude, isselling, createby) values
+ (1, 1, 1, 'Patel Provision Store', 'Grains, spices and daily needs', '12 Station Road', 'Navrangpura', 2, '380009', 23.0226, 72.5715, 1, 1);
+insert into itemgroup values (1, 'Grains'), (2, 'Spices'), (3, 'Snacks');
+insert into unitmaster values (1, 'Weight'), (2, 'Count');
+insert into subunit values (1, 1, 'kg'), (2, 1, 'g'), (3, 2, 'pcs');
+insert into item (businessid, groupid, brandname, itemname, itemdescription, unitid) values
+ (1, 1, 'Farm Fresh', 'Basmati rice', 'Long grain rice', 1), (1, 2, 'Desi', 'Turmeric powder', 'Pure haldi', 1);
+insert into variant (itemid, variantname, subunitid, unitqty, mrp, sellingprice, updateby) values
+ (1, '5 kg bag', 1, 5, 650, 599, 1), (1, '1 kg pack', 1, 1, 140, 130, 1), (2, '200 g', 2, 200, 60, 55, 1);
+insert into orderstatusmst values (1, 'New', 1), (2, 'Accepted', 1), (3, 'Dispatched', 1), (4, 'Delivered', 0), (5, 'Cancelled', 0);
+insert into orders (buyerid, orderfor, grossamount, netamount, orderstatus) values (3, 1, 599, 599, 1);
+insert into orderdtl (orderid, variantid, orderqty, sellingprice, itemamount) values (1, 1, 1, 599, 599);
+update familydetails set occupation_id = 2 where personid = 1;
+
+insert into familydetails (personid, familyid, profileid, fname, mname, lname, membername, dob, gender, matstatus, relation_id, relation,
+  percityid, countrycode, mobileno, ismain, usertype, langcode) values
+ (5, 2, 'P0005', 'Nita', 'J', 'Shah', 'નીતા જે શાહ', '1985-03-15T00:00:00', 1, 2, 9, 'Sister', 2, '91', '9800000005', 0, 1, 'gu');
+update familydetails set logintime = strftime('%Y-%m-%dT%H:%M:%S', 'now', '-1 day'), deviceinfo = 'Android 13', notification_id = 'device-token-1' where personid = 1;
+update familydetails set home_featurename = '12', home_locality = 'Navrangpura', home_adminarea = 'Gujarat', home_countryname = 'India',
+  home_countrycode = 'IN', home_dt = strftime('%Y-%m-%dT%H:%M:%S', 'now', '-3 days') where personid in (1, 3);
+insert into alert (communityid, alert, startdate, enddate) values (1, 'Annual general meeting on Sunday at the Samaj Hall.', date('now', '+10 days'), date('now', '+20 days'));
+insert into advertisment (communityid, description, expdate, ondashboard, seconds) values (1, 'Patel Provision Store: Diwali offers', date('now', '+30 days'), 1, 5);
+insert into communitysignup (communityname, contactperson, appsid, adminemail, custcareno, nativename, cityname, estddate) values
+ ('Example Mandal', 'Anil Joshi', 'com.zaldazo.x22gam', 'anil@mail.example', '+919800000020', 'Visnagar', 'Surat', '1990-01-01');
+insert into outbox (kind, countrycode, mobileno, code, txtmessage) values ('OTP', '91', '9800000003', '4321', '4321 is your OTP to log in');
+
+insert into webpage values
+ ('help/admin/alert', 'Alert', 'The alert is shown to every member when the app starts, between its start and end dates.'),
+ ('help/admin/appusers', 'App users', 'Set a member''s rights, send a message to his phone, log him out or log in as him.'),
+ ('help/admin/citymaster', 'City master', 'Native places and resident cities of the community.'),
+ ('help/admin/donation', 'Donation heads', 'The heads members can donate for, with their minimum amount.'),
+ ('help/admin/events', 'Events', 'Create an event, share its invitation, scan members at the door.'),
+ ('help/admin/matrimonialfair', 'Matrimonial fair', 'Fairs, registered members and their fees.'),
+ ('help/admin/meetings', 'Meetings', 'Schedule a meeting, show its QR code and see who attended.'),
+ ('help/admin/missingdetails', 'Missing details', 'Families with one member and members who never logged in.'),
+ ('help/admin/nativefamily', 'Families', 'Families of a native place: add, edit, move, restore deleted members.'),
+ ('help/admin/newsignup', 'New sign-ups', 'Accept or reject the members who asked to join.'),
+ ('help/businessinfo', 'Business', 'Businesses of the community by category.'),
+ ('help/committee', 'Committee', 'The committee members and their posts.'),
+ ('help/familyinfo', 'Family book', 'Families by native place and by resident city.'),
+ ('help/home/donation', 'Donation', 'Donate online or offline and see your donations.'),
+ ('help/jobs', 'Jobs', 'Job openings posted by members.'),
+ ('help/matrimonial', 'Matrimonial', 'Search profiles by age, education and place.'),
+ ('help/messages', 'Messages', 'Messages to and from your family.'),
+ ('help/myfamily', 'My family', 'Add and edit the members of your family.'),
+ ('help/myfavorites', 'Favourites', 'Profiles you marked as favourite.'),
+ ('help/profileview', 'Profile', 'A member''s profile: favourite, like, notes, comments and messages.'),
+ ('help/recipe', 'Recipes', 'Recipes shared by members.'),
+ ('help/relatives', 'Relatives', 'Your relatives in the community.'),
+ ('help/review', 'Reviews', 'What members say about the app.'),
+ ('help/storyboard', 'Story board', 'Stories with photos and videos.'),
+ ('help/traditional', 'Traditions', 'Customs of the community.'),
+ ('help/troubleshooting', 'Troubleshooting', 'Report a problem with the app and follow its notes.');
