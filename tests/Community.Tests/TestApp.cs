@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using Community.Server;
+using Launcher;
+using Microsoft.Data.Sqlite;
+using Xunit;
+
+namespace Community.Tests
+{
+    // One app on one phone against the backend stand-in with a fresh database, started through
+    // MainActivity as the launcher does. loginId > 0: the phone has logged in before (its saved
+    // Properties hold "LoginID"), so the app starts at the dashboard of that person.
+    sealed class TestApp : IDisposable
+    {
+        public readonly string Data = Path.Combine(Path.GetTempPath(), "community-test-" + Guid.NewGuid().ToString("N"));
+        public readonly BackendServer Server;
+        public readonly Phone Phone;
+
+        public TestApp(int loginId = 0)
+        {
+            Directory.CreateDirectory(Data);
+            Android.Phone.StorageDir = Data;
+            Environment.SetEnvironmentVariable("COMMUNITY_DATA", Data);
+            NewProcess(typeof(InitData));
+            Server = BackendServer.Start(Data);
+            if (loginId > 0)
+                using (var stream = File.Create(Path.Combine(Data, "PropertyStore.forms")))
+                    new DataContractSerializer(typeof(Dictionary<string, object>)).WriteObject(stream, new Dictionary<string, object> { ["LoginID"] = loginId });
+            Phone = Program.StartApp(Server.Url);
+        }
+
+        // A phone starts the app in a new process: InitData's statics start again from the values
+        // they had before the first app ran (a new object where that value was an object).
+        static Dictionary<FieldInfo, object> initial;
+
+        static void NewProcess(Type type)
+        {
+            var fields = type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            initial ??= fields.Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
+            foreach (var (field, value) in initial)
+                field.SetValue(null, value is string || value is ValueType || value == null ? value
+                    : value is Array array ? array.Clone() : Activator.CreateInstance(value.GetType()));
+        }
+
+        // Waits for a page of type T to be the current page and returns it.
+        public T Page<T>(int seconds = 30) where T : Xamarin.Forms.Page
+        {
+            Assert.True(Phone.WaitFor(() => Phone.CurrentPage is T, seconds), "expected " + typeof(T).Name + ", the screen shows:\n" + Phone.Screen());
+            return (T)Phone.CurrentPage;
+        }
+
+        // Types a command as on the launcher, and returns the settled screen.
+        public string Do(string command)
+        {
+            var answer = Phone.Do(command);
+            return (answer == null ? "" : answer + "\n") + Phone.Settle();
+        }
+
+        // The first column of the first row of a query on the backend's database.
+        public string Sql(string query, params (string, object)[] args)
+        {
+            using var connection = new SqliteConnection("Data Source=" + Server.DatabasePath);
+            connection.Open();
+            using var command = connection.CreateCommand();
+            command.CommandText = query;
+            foreach (var (name, value) in args) command.Parameters.AddWithValue(name, value);
+            return command.ExecuteScalar()?.ToString();
+        }
+
+        public void Dispose()
+        {
+            Phone.Quit();
+            Server.Dispose();
+        }
+    }
+}
