@@ -24,7 +24,8 @@ namespace Launcher
 
         static string Setting(string name) => string.IsNullOrEmpty(Environment.GetEnvironmentVariable(name)) ? null : Environment.GetEnvironmentVariable(name);
 
-        public static int Main()
+        /// <summary>Sets the phone up from the settings; returns the data folder (COMMUNITY_DATA, else a folder under the temp folder).</summary>
+        public static string Configure()
         {
             var data = Setting("COMMUNITY_DATA") ?? Path.Combine(Path.GetTempPath(), "community-phone");
             Environment.SetEnvironmentVariable("COMMUNITY_DATA", data);
@@ -32,6 +33,12 @@ namespace Launcher
             Android.Phone.StorageDir = data;
             Android.Phone.Sims = (Setting("COMMUNITY_SIM") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ToList();
             Android.Phone.Position = Setting("COMMUNITY_POSITION")?.Split(',').Select(p => double.Parse(p, CultureInfo.InvariantCulture)).ToArray();
+            return data;
+        }
+
+        public static int Main()
+        {
+            var data = Configure();
             BackendServer server = null;
             var url = Setting("COMMUNITY_SERVER");
             if (url == null) url = (server = BackendServer.Start(data)).Url;

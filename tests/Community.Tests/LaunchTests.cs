@@ -14,9 +14,8 @@ namespace Community.Tests
         [Fact]
         public void First_start_through_MainActivity_shows_the_language_page()
         {
-            var data = Path.Combine(Path.GetTempPath(), "community-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            Android.Phone.StorageDir = data;
+            Environment.SetEnvironmentVariable("COMMUNITY_DATA", Path.Combine(Path.GetTempPath(), "community-test-" + Guid.NewGuid().ToString("N")));
+            var data = Program.Configure();
             using var server = BackendServer.Start(data);
             var phone = Program.StartApp(server.Url);
             try
