@@ -20,6 +20,17 @@ namespace Community.Server
             ["sp_getnativeidfromMobileNo"] = (new[] { "mobileno", "nativeid", "cityid", "communityid" },
                 @"select f.nativeid, p.percityid, p.personid, f.communityid from familydetails p join familymst f using (familyid)
                   where p.isdeleted = 0 and (p.mobileno = @mobileno or p.alternateno = @mobileno) and f.communityid = @communityid limit 1"),
+            ["GET_FamilyCountCityWise"] = (new[] { "communityid" },
+                @"select m.cityid, m.cityname, m.cityid as nativeid, m.cityname as nativename, m.cityinfo,
+                  (select count(*) from familymst f where f.cityid = m.cityid and f.isblocked = 0) as familys,
+                  (select count(*) from familymst f where f.cityid = m.cityid and f.isblocked = 0) as counts,
+                  (select count(*) from familydetails p join familymst f using (familyid) where p.percityid = m.cityid and p.isdeleted = 0 and f.isblocked = 0) as population
+                  from citymst m where m.communityid = @communityid and m.isresident = 1 order by m.cityname"),
+            ["move_to_anothercommunity"] = (new[] { "familyid", "communityid", "nativeid", "cityid" },
+                "update familymst set communityid = @communityid, nativeid = @nativeid, cityid = @cityid where familyid = @familyid"),
+            ["GETMatrimonialStatus"] = (new[] { "lang" }, "select statusid, statusname, detailsrequired from matstatusmst order by statusid"),
+            ["GetCommunityArea"] = (new[] { "loginid" },
+                "select distinct communityarea from community where isactive = 1 and communityarea is not null order by communityarea"),
             ["GetUserTypeMst"] = (new[] { "loginid" },
                 "select usertype, usertypename from usertypemst where usertype >= (select usertype from familydetails where personid = @loginid) order by usertype"),
         };
@@ -72,8 +83,14 @@ namespace Community.Server
                         where p.personid = @personid and date('now') between date(e.startdate) and date(e.enddate)
                         and not exists (select 1 from eventpresent x where x.eventid = e.eventid and x.familyid = p.familyid)
                         order by e.eventdate"),
-                    ["pendingrelations"] = new List<Row>(),
-                    ["matrimonialfairs"] = new List<Row>(),
+                    ["pendingrelations"] = c.Rows(RelationPending + @" join familydetails me on me.personid = @personid
+                        where t.familyid = me.familyid and x.status = 'PENDING'"),
+                    // Open fairs of the community while the family has an unmarried member of age not registered.
+                    ["matrimonialfairs"] = c.Rows($@"select x.*, cm.communityname from matrimonialfair x join community cm using (communityid)
+                        where x.communityid = {PersonCommunity} and date('now') between date(x.startdate) and date(x.enddate)
+                        and exists (select 1 from familydetails me join familydetails p on p.familyid = me.familyid and p.isdeleted = 0
+                          and p.matstatus = 1 where me.personid = @personid and {Age} >= 18
+                          and not exists (select 1 from fairmember m where m.fairid = x.fairid and m.personid = p.personid))"),
                     // Open mass weddings for the family's unmarried members of age (girls 18, boys 21) not yet asked.
                     ["masswedding"] = c.Rows($@"select null as id, p.personid, w.weddingid, w.weddingdate, w.details, w.organizedby,
                         p.membername, 'Will ' || p.membername || ' take part in this mass wedding?' as msg
@@ -241,7 +258,9 @@ namespace Community.Server
                 f.nativearea, coalesce(v.fullview, 1) as fullview, cm.communitylanguage, 'MICROSOFT' as translateservice,
                 1 as showicard, 1 as editcityid, coalesce({CanEdit} and p.ismain = 0 and coalesce(p.deletelock, 0) = 0, 0) as btndelete,
                 coalesce({CanEdit} and p.ismain = 0, 0) as issetmain, coalesce(v.usertype in (0, 2), 0) as ismove,
-                coalesce({CanEdit} and p.ismain = 0, 0) as isseperate, 0 as addinfair
+                coalesce({CanEdit} and p.ismain = 0, 0) as isseperate,
+                coalesce({CanEdit} and p.matstatus <> 2 and exists (select 1 from matrimonialfair x where x.communityid = f.communityid
+                  and date('now') between date(x.startdate) and date(x.enddate)), 0) as addinfair
                 from familydetails p join familymst f using (familyid) join community cm using (communityid)
                 left join gendermst g on g.genderid = p.gender left join matstatusmst s on s.statusid = p.matstatus
                 left join citymst r on r.cityid = p.percityid left join familydetails v on v.personid = @personid
@@ -266,12 +285,28 @@ namespace Community.Server
             },
             ["familydetails"] = SavePerson,
             // A profile as the viewer (@viewby) sees it; an empty list when the person or the family is blocked.
-            ["familydetails/person"] = c => c.Rows($@"select p.*, p.mobileno as mobileno_actual, p.countrycode as countrycoderesi,
+            ["familydetails/person"] = c =>
+            {
+                c.Exec(@"insert into viewlogs (personid, viewby, viewfrom) select @personid, @viewby, @viewfrom
+                    where (select familyid from familydetails where personid = @viewby) <> (select familyid from familydetails where personid = @personid)
+                    on conflict (personid, viewby) do update set viewcounts = viewcounts + 1, viewfrom = excluded.viewfrom, lastview = excluded.lastview");
+                return c.Rows($@"select p.*, p.mobileno as mobileno_actual, p.countrycode as countrycoderesi,
                 f.nativearea, f.hidecontacts, n.cityname as nativename, r.cityname, cm.communityid, cm.communityname,
                 h.membername as headperson, g.gender as gendername, s.statusname, rs.residenttype, {Age} as age,
                 coalesce(o.isbusiness, 0) as isbusiness, cm.communitylanguage, 'MICROSOFT' as translateservice,
                 'tel:+' || p.countrycode || p.mobileno as callingurl,
-                case when p.alternateno <> '' then 'tel:' || p.alternateno end as callingurl2, 0 as isfavorite, 0 as viewcounts,
+                case when p.alternateno <> '' then 'tel:' || p.alternateno end as callingurl2,
+                exists (select 1 from favorite x where x.personid = @viewby and x.favorite = p.personid) as isfavorite,
+                (select coalesce(sum(viewcounts), 0) from viewlogs x where x.personid = p.personid) as viewcounts,
+                coalesce((select likingstatus from liking x where x.personid = p.personid and x.likingfamilyid = v.familyid), '') as likingstatus,
+                (select profilenotesid from profilenotes x where x.personid = p.personid and x.notesfamilyid = v.familyid) as profilenotesid,
+                (select profilenotes from profilenotes x where x.personid = p.personid and x.notesfamilyid = v.familyid) as profilenotes,
+                (select json_group_array(json_object('id', x.id, 'commentsfor', x.commentsfor, 'commentsby', x.commentsby,
+                  'commentson', x.commentson, 'ispublic', json(iif(x.ispublic, 'true', 'false')), 'comments', x.comments,
+                  'comments_by', b.membername, 'display', b.membername || ', ' || substr(x.commentson, 1, 10),
+                  'canpublish', json(iif({CanEdit}, 'true', 'false'))))
+                  from comments x join familydetails b on b.personid = x.commentsby
+                  where x.commentsfor = p.personid and (x.ispublic = 1 or x.commentsby = @viewby or {CanEdit})) as comments,
                 coalesce({CanEdit}, 0) as isedit, 1 as viewprofile, 1 as btnqrcode, coalesce(v.usertype = 0, 0) as btnsettings,
                 coalesce(v.usertype in (0, 2), 0) as btnaddcommittee, coalesce(v.usertype = 0, 0) as btnchangecommunity,
                 coalesce(v.usertype = 0, 0) as btnchangerights, coalesce({CanEdit}, 0) as updateinfo, 1 as canaddcomments,
@@ -288,7 +323,8 @@ namespace Community.Server
                 left join gendermst g on g.genderid = p.gender left join matstatusmst s on s.statusid = p.matstatus
                 left join residentmst rs on rs.residentid = p.residentid left join occupationmst o on o.occuid = p.occupation_id
                 left join familydetails v on v.personid = @viewby
-                where p.personid = @personid and p.isdeleted = 0 and f.isblocked = 0"),
+                where p.personid = @personid and p.isdeleted = 0 and f.isblocked = 0");
+            },
             ["familydetails/saveimage"] = c =>
             {
                 c.Exec("update familydetails set photoimage = @photoimage, tiny_photoimage = @photoimage, update_by = @update_by, update_dt = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @personid");
@@ -364,10 +400,655 @@ namespace Community.Server
                 c.Exec("update familydetails set latitude = @latitude, longitude = @longitude, perpin = coalesce(@perpin, '') where personid = @loginid");
                 return "SUCCESS";
             },
+
+            // Profile: views, favourites, likes, notes, comments, messages
+            ["matrimonial/viewlogs"] = c => c.Rows(@"select v.personid as viewerid, p.personid, p.membername as viewby_membername, p.familyid,
+                n.cityname as nativename, r.cityname, cm.communityname, cm.communityalias, v.viewcounts, v.lastview
+                from viewlogs v join familydetails p on p.personid = v.viewby join familymst f on f.familyid = p.familyid
+                join community cm on cm.communityid = f.communityid left join citymst n on n.cityid = f.nativeid
+                left join citymst r on r.cityid = p.percityid where v.personid = @personid order by v.lastview desc"),
+            // Toggles: a second tap removes the favourite.
+            ["familydetails/addupdatefavorite"] = c =>
+            {
+                if (c.Exec("delete from favorite where personid = @personid and favorite = @favorite") == 0)
+                    c.Exec("insert into favorite (personid, favorite, favoritefrom) values (@personid, @favorite, @favoritefrom)");
+                return "";
+            },
+            ["familydetails/getmyfavorite"] = c => c.Rows($@"select l.*, x.favoritefrom from ({PersonList}) l
+                join favorite x on x.favorite = l.personid and x.personid = @personid order by l.membername"),
+            ["familydetails/addupdateliking"] = c =>
+            {
+                c.Exec(@"insert into liking (personid, likingfamilyid, likingstatus, loginid) values (@personid, @likingfamilyid, @likingstatus, @loginid)
+                    on conflict (personid, likingfamilyid) do update set likingstatus = excluded.likingstatus, loginid = excluded.loginid");
+                return "";
+            },
+            ["familydetails/saveprofilenotes"] = c =>
+            {
+                c.Exec(@"insert into profilenotes (personid, notesfamilyid, profilenotes) values (@personid, @notesfamilyid, @profilenotes)
+                    on conflict (personid, notesfamilyid) do update set profilenotes = excluded.profilenotes");
+                return "";
+            },
+            ["familydetails/savecomments"] = c =>
+            {
+                c.Exec("insert into comments (commentsfor, commentsby, comments) values (@personid, @commentsby, @comments)");
+                return "";
+            },
+            ["familydetails/publiccomments"] = c => { c.Exec("update comments set ispublic = 1 where id = @id"); return ""; },
+            ["familydetails/savemessage"] = c =>
+            {
+                c.Exec(@"insert into messages (sender, messagefor, messagetext) values (@sender, @messagefor, @messagetext);
+                    insert into outbox (kind, sendto, title, txtmessage) select 'PUSH', r.notification_id, 'Message from ' || s.membername, @messagetext
+                    from familydetails r join familydetails s on s.personid = @sender where r.personid = @messagefor");
+                return "";
+            },
+            // Messages to or from anyone of the viewer's family; "Received" when sent to the family.
+            ["messages/getlist"] = c => c.Rows(@"select cast(m.messageid as text) as messageid, m.messagedate, t.familyid,
+                case when t.familyid = me.familyid then 'Received' else 'Sent' end as messagetype, m.sender, m.messagefor, m.messagetext,
+                m.readby, m.readon, s.membername as sendby, s.gender as sendgender, t.membername as toname, t.gender as togender,
+                case when t.familyid = me.familyid then s.membername else t.membername end as displayname,
+                case when t.familyid = me.familyid then s.gender else t.gender end as displaygender,
+                rb.membername as read_membername, rb.gender as readgender, cm.communityname, n.cityname as nativename
+                from messages m join familydetails s on s.personid = m.sender join familydetails t on t.personid = m.messagefor
+                join familydetails me on me.personid = @personid join familymst sf on sf.familyid = s.familyid
+                join community cm on cm.communityid = sf.communityid left join citymst n on n.cityid = sf.nativeid
+                left join familydetails rb on rb.personid = m.readby
+                where t.familyid = me.familyid or s.familyid = me.familyid order by m.messagedate desc, m.messageid desc"),
+            ["messages/addreadmark"] = c =>
+            {
+                c.Exec("update messages set readby = @readby, readon = strftime('%Y-%m-%dT%H:%M:%S','now') where messageid = @messageid and readby is null");
+                return "";
+            },
+            // Photos are stored as sent; this stand-in decodes no images, so it cannot turn one.
+            ["familydetails/rotateimage"] = c => "Turning a photo is not available on this server",
+
+            // Relations, family book
+            ["relation/getrelationmst"] = c => c.Rows("select relationid as id, relation from relationmst order by relationid"),
+            ["relation/getpending"] = c => c.Rows(RelationPending + " where t.familyid = @familyid and x.status = 'PENDING' order by x.id"),
+            ["relation/acceptrelation"] = c =>
+            {
+                c.Exec("update relative set status = 'ACCEPTED', relationid = @relationid where id = @id");
+                return "";
+            },
+            ["relation/rejectrelation"] = c => { c.Exec("update relative set status = 'REJECTED' where id = @id"); return ""; },
+            ["city/getcityinfo"] = c => c.Rows(@"select cityid as nativeid, cityname as nativename, cityid, cityname, cityinfo
+                from citymst where cityid = @cityid"),
+            ["searchparivar/native"] = c => c.Rows(PersonList + $@" and f.nativeid = @nativeid and f.communityid = {PersonCommunity}
+                order by h.membername, p.familyid, p.ismain desc, p.dob"),
+            ["searchparivar/city"] = c => c.Rows(PersonList + @" and p.percityid = @cityid and f.communityid = @communityid
+                order by h.membername, p.familyid, p.ismain desc, p.dob"),
+
+            // Matrimonial fair: a family registers its unmarried members
+            ["events/getmymatrimonialmember"] = c => c.Rows($@"select p.personid, p.membername, p.profileid, p.birthtime, {Age} as age,
+                p.education, n.cityname as nativename, p.maternalhome, p.gender, g.gender as gendername, p.relation,
+                case when m.paiddate is not null then 'Paid' when m.fairid is not null then 'Registered' else 'Not registered' end as status,
+                p.occupation, s.statusname, coalesce(cast(coalesce(m.height, p.height) as real), 0) as height,
+                coalesce(cast(coalesce(m.weight, p.weight) as real), 0) as weight, p.photoimage, p.tiny_photoimage,
+                coalesce(m.fairid, 0) as fairid, m.amount, m.refno, m.paiddate,
+                case when p.gender = 1 then x.femaleamount else x.maleamount end as fairamount, x.organizedby,
+                cm.merchantid, cm.merchantkey, cm.industrytype, cm.transactionurl, cm.transactionwebsite, cm.transactionstatusurl
+                from familydetails p join familymst f using (familyid) join community cm using (communityid)
+                join matrimonialfair x on x.fairid = @fairid left join fairmember m on m.fairid = x.fairid and m.personid = p.personid
+                left join citymst n on n.cityid = f.nativeid left join gendermst g on g.genderid = p.gender
+                left join matstatusmst s on s.statusid = p.matstatus
+                where p.familyid = @familyid and p.isdeleted = 0 and p.matstatus <> 2 order by p.dob"),
+            // fairid 0: the open fair of the member's community.
+            ["events/registermatrimonialmember"] = c =>
+            {
+                var fair = c.Text($@"select fairid from matrimonialfair where (fairid = @fairid or (coalesce(@fairid, '0') = '0'
+                    and communityid = {PersonCommunity} and date('now') between date(startdate) and date(enddate))) order by fairdate limit 1");
+                if (fair == "") return "No matrimonial fair is open for registration";
+                if (c.Text("select 1 from fairmember where fairid = @fair and personid = @personid", ("fair", fair)) != "") return "Already registered";
+                c.Exec(@"insert into fairmember (fairid, personid, height, weight, registerby) values (@fair, @personid, @height, @weight, @registerby);
+                    update familydetails set height = @height, weight = @weight where personid = @personid", ("fair", fair));
+                return "";
+            },
+
+            // Near me, blood donors
+            ["misc/getnearme"] = c => RowsOrEmpty(c.Rows($@"select l.*, distance(@latitude, @longitude, l.latitude, l.longitude) as distance_mtr,
+                coalesce(v.usertype in (0, 2) or v.familyid = l.familyid, 0) as showclear from ({PersonList}) l
+                join familydetails v on v.personid = @loginid where l.latitude <> 0 and l.longitude <> 0
+                and distance(@latitude, @longitude, l.latitude, l.longitude) <= @distance order by distance_mtr")),
+            // Members whose live location was logged within the last @min minutes and @distance km.
+            ["misc/getmembernearme"] = c => RowsOrEmpty(c.Rows($@"select l.*, l.last_latitude as latitude, l.last_longitude as longitude,
+                distance(@latitude, @longitude, l.last_latitude, l.last_longitude) as distance_mtr from ({PersonList}) l
+                where l.personid <> @loginid and l.last_latitude is not null
+                and l.last_logtime >= strftime('%Y-%m-%dT%H:%M:%S', 'now', '-' || @min || ' minutes')
+                and distance(@latitude, @longitude, l.last_latitude, l.last_longitude) <= @distance * 1000 order by distance_mtr")),
+            ["misc/getblooddonergroup"] = c => c.Rows($@"select distinct p.bloodgroup from familydetails p join familymst f using (familyid)
+                join bloodgroupmst b on b.bloodgroup = p.bloodgroup where p.donateblood = 1 and p.isdeleted = 0 and f.isblocked = 0
+                and f.communityid = {PersonCommunity} order by b.sortorder"),
+            ["misc/getblooddonercity"] = c => c.Rows($@"select distinct r.cityname from familydetails p join familymst f using (familyid)
+                join citymst r on r.cityid = p.percityid where p.donateblood = 1 and p.isdeleted = 0 and f.isblocked = 0
+                and f.communityid = {PersonCommunity} and p.bloodgroup = @bloodgroup order by r.cityname", ("bloodgroup", BloodGroup(c))),
+            // CityName NA: all the donors, nearest first when a position is given.
+            ["misc/getblooddonerlist"] = c => RowsOrEmpty(c.Rows($@"select l.*, case when @latitude is not null and l.latitude <> 0
+                then distance(@latitude, @longitude, l.latitude, l.longitude) end as distance_mtr from ({PersonList}) l
+                where l.donateblood = 1 and l.bloodgroup = @bloodgroup and l.communityid = {PersonCommunity}
+                and (@cityname = 'NA' or l.cityname = @cityname) order by distance_mtr, l.membername",
+                ("bloodgroup", BloodGroup(c)))),
+
+            // Matrimonial search
+            ["matrimonial/getmarriageable"] = c => RowsOrEmpty(c.Rows($@"select p.personid, p.membername, {Age} as age, p.gender,
+                case when p.gender = 1 then 18 else 21 end as minage, 65 as maxage, 5 as agerange, p.matstatus, p.preferredcountry,
+                cm.communityarea, p.education_type from familydetails me join familydetails p on p.familyid = me.familyid and p.isdeleted = 0
+                join familymst f on f.familyid = p.familyid join community cm on cm.communityid = f.communityid
+                where me.personid = @loginid and p.matstatus <> 2 and {Age} >= case when p.gender = 1 then 18 else 21 end order by p.dob")),
+            // Members of the other sex than the one searched for (srhMFType), within the filters; empty filters match all.
+            ["matrimonial/getmatrimoniallist"] = c => RowsOrEmpty(c.Rows($@"select p.personid, f.communityid, p.profileid, p.familyid,
+                p.membername, p.maternalhome, r.cityname, p.dob, {Age} as age, p.gender, p.education, n.cityname as nativename,
+                'MAT' as viewfrom, p.photoimage, (select coalesce(sum(viewcounts), 0) from viewlogs x where x.personid = p.personid) as viewcounts,
+                coalesce(cast(p.height as real), 0) as height, coalesce(cast(p.weight as real), 0) as weight, 1 as viewprofile,
+                coalesce((select likingstatus from liking x where x.personid = p.personid and x.likingfamilyid = v.familyid), '') as likingstatus
+                from familydetails p join familymst f using (familyid) join communityview cm using (communityid)
+                join familydetails v on v.personid = @personid left join citymst r on r.cityid = p.percityid
+                left join citymst n on n.cityid = f.nativeid left join residentmst rs on rs.residentid = p.residentid
+                where p.isdeleted = 0 and f.isblocked = 0 and p.matrimonialhide = 0 and p.familyid <> v.familyid
+                and p.gender <> @srhmftype and p.matstatus = @statusid and {Age} between @minage and @maxage
+                and (coalesce(@edutype, '') = '' or instr(@edutype, p.education_type) > 0)
+                and (coalesce(@country, 'All') = 'All' or r.country = @country)
+                and (coalesce(@communityarea, '') = '' or instr(@communityarea, cm.communityarea) > 0)
+                and (coalesce(@residenttype, '') = '' or instr(@residenttype, rs.residenttype) > 0)
+                and (coalesce(@communitygrouptitle, '') = '' or instr(@communitygrouptitle, cm.communitygrouptitle) > 0)
+                order by age")),
+            ["get matrimonial/allcountry"] = c => c.Rows(@"select 'All' as country, '' as countrycode
+                union all select * from (select distinct country, countrycode from citymst where communityid = @communityid order by country)"),
+            ["matrimonial/getcommunityareagroup"] = c => c.Rows(@"select distinct communitygrouptitle from communityview
+                where isactive = 1 and (coalesce(@communityarea, '') = '' or instr(@communityarea, communityarea) > 0) order by communitygrouptitle"),
+
+            // Updated records, names
+            ["misc/updatedrecords"] = c => RowsOrEmpty(c.Rows(PersonList + $@" and f.communityid = {PersonCommunity}
+                and p.update_dt >= @date order by p.update_dt desc", ("date", Iso(c["date"])))),
+            ["misc/searchrecords"] = c => RowsOrEmpty(c.Rows(PersonList + $@" and f.communityid = {PersonCommunity}
+                and (p.membername like '%' || @search || '%' or p.mobileno like '%' || @search || '%' or p.profileid = @search)
+                order by p.membername")),
+            // Translation is an outside service: the request is kept and the text comes back as it is.
+            ["microsoftapi/translate"] = c =>
+            {
+                c.Exec("insert into outbox (kind, code, txtmessage) values ('TRANSLATE', @translate_to, @text)");
+                return c["text"] ?? "";
+            },
+            ["familydetails/updatemembername"] = c =>
+            {
+                c.Exec(@"update familydetails set membername = @membername, update_by = @update_by,
+                    update_dt = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @personid");
+                return "";
+            },
+
+            // Committee, birthdays, rights
+            ["committee/getcommittee"] = c => c.Rows(Committee + " order by t.sortorder, p.membername"),
+            ["committee/getnewcommittee"] = c => c.Rows($@"select row_number() over (order by n.cityname, t.sortorder, p.membername) as recordno,
+                l.*, 1 as iswamsg, (select count(*) from familydetails m where m.familyid = p.familyid and m.logintime is not null) as activation_count
+                from ({Committee}) l join familydetails p using (personid) join committeetype t using (membertypeid)
+                join familymst f on f.familyid = p.familyid left join citymst n on n.cityid = f.nativeid order by recordno"),
+            ["committee/getcommitteetype"] = c => c.Rows("select membertypeid, membertypename from committeetype where communityid = @communityid order by sortorder"),
+            ["committee/setcommitteetype"] = c => { c.Exec("update committee set membertypeid = @membertypeid where personid = @personid"); return ""; },
+            ["committee/deletecommitteemember"] = c => { c.Exec("delete from committee where personid = @personid"); return ""; },
+            ["committee/addmembers"] = c =>
+            {
+                c.Exec($@"insert or ignore into committee (personid, membertypeid) select @personid, membertypeid from committeetype
+                    where communityid = {PersonCommunity} order by sortorder desc limit 1");
+                return "";
+            },
+            ["misc/getbirthdate"] = c => new[]
+            {
+                new Row
+                {
+                    ["msg"] = c.Text("select birthdaymsg from community where communityid = @communityid"),
+                    // Birthdays of the coming week.
+                    ["birthdays"] = c.Rows($@"select row_number() over (order by (strftime('%j', p.dob) - strftime('%j', 'now') + 366) % 366) as recordno,
+                        f.communityid, p.familyid, p.personid, p.membername, {Age} + 1 as age, n.cityname as nativename, r.cityname,
+                        p.countrycode, p.mobileno, f.createdate from familydetails p join familymst f using (familyid)
+                        left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
+                        where f.communityid = @communityid and p.isdeleted = 0 and f.isblocked = 0 and p.dob is not null
+                        and (strftime('%j', p.dob) - strftime('%j', 'now') + 366) % 366 < 7 order by recordno"),
+                }
+            },
+            ["post appusers"] = c =>
+            {
+                c.Exec("update familydetails set usertype = @usertype where personid = @personid");
+                return "Rights updated";
+            },
+
+            // Story board
+            ["storyboard/getstory"] = c =>
+            {
+                var rows = c.Rows(@"select s.storyid, s.storyby, s.storydescription, s.countlike,
+                    (select count(*) from media m where m.storyid = s.storyid) as noofmedia, s.storydate, p.membername, cm.communityname,
+                    p.tiny_photoimage, coalesce(s.storyby = v.personid or v.usertype in (0, 2), 0) as isedit, 1 as isadd,
+                    s.communityarea, s.communityareagroup from story s join familydetails p on p.personid = s.storyby
+                    join familymst f on f.familyid = p.familyid join community cm on cm.communityid = f.communityid
+                    join familydetails v on v.personid = @personid join familymst vf on vf.familyid = v.familyid
+                    join communityview vc on vc.communityid = vf.communityid
+                    where (coalesce(@storyid, 0) = 0 or s.storyid = @storyid)
+                    and (s.communityarea = '' or instr(s.communityarea, vc.communityarea) > 0 or s.storyby = v.personid)
+                    and (s.communityareagroup = '' or instr(s.communityareagroup, vc.communitygrouptitle) > 0 or s.storyby = v.personid)
+                    order by s.storydate desc, s.storyid desc");
+                foreach (var row in rows)
+                    row["media"] = c.Rows(@"select mediaid, medianame,
+                        medialocation, 0 as isdeleted from media where storyid = @id order by mediaid", ("id", row["storyid"]));
+                return rows;
+            },
+            // The reply is the story's id, which the app sends with its media.
+            ["storyboard/addeditstory"] = c =>
+            {
+                if (c["storyid"] is null or "0")
+                    return c.Text(@"insert into story (storyby, storydescription, communityarea, communityareagroup)
+                        values (@storyby, @storydescription, coalesce(@communityarea, ''), coalesce(@communityareagroup, '')) returning storyid");
+                c.Exec(@"update story set storydescription = @storydescription, communityarea = coalesce(@communityarea, ''),
+                    communityareagroup = coalesce(@communityareagroup, '') where storyid = @storyid");
+                return c["storyid"];
+            },
+            // A link found in the text is kept as the story's YouTube media.
+            ["storyboard/addyoutubemedia"] = c =>
+            {
+                var link = System.Text.RegularExpressions.Regex.Match(c["medianame"] ?? "", @"https?://\S*youtu\S*").Value;
+                if (link != "") c.Exec("insert into media (folder, medianame, storyid, medialocation) values ('youtube', @link, @storyid, 'YouTube')", ("link", link));
+                return "";
+            },
+            ["storyboard/addmedia"] = c => SaveFile(c, "storydata", ("storyid", c["storyid"]), ("variantid", null)) + " saved",
+            ["storyboard/deletestory"] = c =>
+            {
+                c.Exec("delete from media where storyid = @storyid; delete from story where storyid = @storyid");
+                return "SUCCESS";
+            },
+
+            // Jobs, recipes, traditions, reviews
+            ["jobs/getlist"] = c => c.Rows($@"select cast(j.jobsid as text) as jobsid, cast(j.categoryid as text) as categoryid, j.createby,
+                j.createdate, j.compname, j.compaddress, j.cityid, j.emailid, j.requirement, j.lastdate, k.categoryname, f.communityid,
+                cm.communityname, n.cityname as nativename, p.membername, r.cityname, p.countrycode, p.mobileno, p.alternateno,
+                (select count(*) from jobsviewlogs x where x.jobsid = j.jobsid) as viewcount
+                from jobs j join familydetails p on p.personid = j.createby join familymst f on f.familyid = p.familyid
+                join community cm on cm.communityid = f.communityid left join jobscategory k on k.categoryid = j.categoryid
+                left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = j.cityid
+                where f.communityid = {PersonCommunity} and (date(j.lastdate) >= date('now') or j.createby = @personid)
+                order by j.createdate desc"),
+            ["jobs/category"] = c => c.Rows("select cast(categoryid as text) as categoryid, categoryname from jobscategory order by categoryname"),
+            ["jobs/addedit"] = c =>
+            {
+                c.Args["lastdate"] = Iso(c["lastdate"]);
+                if (string.IsNullOrEmpty(c["jobsid"]) || c["jobsid"] == "0")
+                    c.Exec(@"insert into jobs (categoryid, createby, compname, compaddress, cityid, emailid, requirement, lastdate)
+                        values (@categoryid, @createby, @compname, @compaddress, @cityid, @emailid, @requirement, @lastdate)");
+                else
+                    c.Exec(@"update jobs set categoryid = @categoryid, compname = @compname, compaddress = @compaddress, cityid = @cityid,
+                        emailid = @emailid, requirement = @requirement, lastdate = @lastdate where jobsid = @jobsid");
+                return "Saved Successfully";
+            },
+            ["jobs/deletejobs"] = c => { c.Exec("delete from jobs where jobsid = @jobsid"); return "Deleted Successfully"; },
+            ["jobs/addjobsviewlogs"] = c => { c.Exec("insert or ignore into jobsviewlogs values (@jobsid, @personid)"); return ""; },
+            ["recipe/getlist"] = c => RowsOrEmpty(c.Rows(@"select cast(r.recipeid as text) as recipeid, r.createby, p.membername, r.updatedt,
+                r.recipename, r.ingredients, r.wayofrecipe, r.keywords, p.gender, r.viewcount
+                from recipe r join familydetails p on p.personid = r.createby
+                where coalesce(@keywords, '') = '' or r.recipename like '%' || @keywords || '%' or r.keywords like '%' || @keywords || '%'
+                or r.ingredients like '%' || @keywords || '%' order by r.updatedt desc")),
+            ["recipe/addviewcouter"] = c => { c.Exec("update recipe set viewcount = viewcount + 1 where recipeid = @recipeid"); return ""; },
+            ["recipe/save"] = c =>
+            {
+                if (string.IsNullOrEmpty(c["recipeid"]) || c["recipeid"] == "0")
+                    c.Exec(@"insert into recipe (createby, recipename, ingredients, wayofrecipe, keywords)
+                        values (@personid, @recipename, @ingredients, @wayofrecipe, @keywords)");
+                else
+                    c.Exec(@"update recipe set recipename = @recipename, ingredients = @ingredients, wayofrecipe = @wayofrecipe,
+                        keywords = @keywords, updatedt = strftime('%Y-%m-%dT%H:%M:%S','now') where recipeid = @recipeid");
+                return "Saved Successfully";
+            },
+            ["recipe/delete"] = c => { c.Exec("delete from recipe where recipeid = @recipeid"); return "Deleted Successfully"; },
+            // Administrators add and edit the community's traditions.
+            ["traditional/getnewlist"] = c =>
+            {
+                var admin = c.Text("select usertype in (0, 2) from familydetails where personid = @personid") == "1";
+                return new[] { new Row { ["addedit"] = admin, ["traditional"] = c.Rows(@"select t.id, t.title, t.traditionaldetails,
+                    g.communitygrouptitle, @admin as addedit from traditional t left join communityview g on g.communityid = t.communityid
+                    where t.communityid = @communityid order by t.title", ("admin", admin ? 1 : 0)) } };
+            },
+            ["traditional/save"] = c =>
+            {
+                if (c["id"] is null or "" or "0")
+                    c.Exec("insert into traditional (personid, communityid, title, traditionaldetails) values (@personid, @communityid, @title, @traditionaldetails)");
+                else
+                    c.Exec("update traditional set title = @title, traditionaldetails = @traditionaldetails, personid = @personid where id = @id");
+                return "Saved Successfully";
+            },
+            ["traditional/delete"] = c => { c.Exec("delete from traditional where id = @id"); return "Deleted Successfully"; },
+            ["misc/getreview"] = c => c.Rows($@"select cast(r.id as text) as id, r.review, r.reviewdate, r.personid, cm.communityname, p.membername,
+                p.gender, p.countrycode, p.mobileno from review r join familydetails p using (personid) join familymst f on f.familyid = p.familyid
+                join community cm on cm.communityid = f.communityid where f.communityid = {PersonCommunity} order by r.reviewdate desc"),
+            ["misc/savereview"] = c =>
+            {
+                if (string.IsNullOrEmpty(c["id"]) || c["id"] == "0")
+                    c.Exec("insert into review (personid, review) values (@personid, @review)");
+                else
+                    c.Exec("update review set review = @review, reviewdate = strftime('%Y-%m-%dT%H:%M:%S','now') where id = @id");
+                return "Saved Successfully";
+            },
+            ["misc/deletereview"] = c => { c.Exec("delete from review where id = @id"); return "Deleted Successfully"; },
+
+            // YouTube playlists of the community
+            ["get youtube/getplaylist"] = c => c.Rows(@"select playlistid, title, description, publishedat from youtubeplaylist
+                where communityid = @communityid order by publishedat"),
+            ["youtube/getvideoidsfromplaylistidasync"] = c => c.Rows(@"select videoid as videoId, title as Title, description as Description,
+                channeltitle as ChannelTitle, 'https://i.ytimg.com/vi/' || videoid || '/default.jpg' as DefaultThumbnailUrl,
+                'https://i.ytimg.com/vi/' || videoid || '/mqdefault.jpg' as MediumThumbnailUrl,
+                'https://i.ytimg.com/vi/' || videoid || '/hqdefault.jpg' as HighThumnailUrl, publishedat as PublishedAt,
+                viewcount as ViewCount, likecount as LikeCount, 'https://i.ytimg.com/vi/' || videoid || '/hqdefault.jpg' as ThumbnailURL
+                from youtubevideo where playlistid = @playlistid order by publishedat desc"),
+
+            // Troubleshooting: a member sees his own tickets, an administrator all of the community's
+            ["troubleshooting/getlist"] = c =>
+            {
+                var admin = c.Text("select usertype = 0 from familydetails where personid = @personid") == "1";
+                return new[] { new Row { ["heading"] = admin ? "Problems reported by members" : "My reported problems", ["isadmin"] = admin,
+                    ["troubleshooting"] = c.Rows($@"select t.id, t.personid, t.troublesubject, t.trouble, t.createdate,
+                    l.readby, l.readdatetime, t.resolved, t.resolvedate, p.membername, p.gender, rb.membername as membername_readby,
+                    p.countrycode, p.mobileno, (select notes from troublenotes n where n.troubleid = t.id order by notesid desc limit 1) as lastnotes,
+                    (select count(*) from troublereadlogs x where x.id = t.id) as viewcounts,
+                    (select count(*) from troublenotes n where n.troubleid = t.id) as notescount, t.personid = @personid as isedit
+                    from trouble t join familydetails p on p.personid = t.personid join familymst f on f.familyid = p.familyid
+                    left join troublereadlogs l on l.logs_id = (select min(logs_id) from troublereadlogs x where x.id = t.id and x.readby <> t.personid)
+                    left join familydetails rb on rb.personid = l.readby
+                    where (t.personid = @personid or (@admin = 1 and f.communityid = {PersonCommunity})) order by t.resolved, t.createdate desc",
+                    ("admin", admin ? 1 : 0)) } };
+            },
+            ["troubleshooting/addreadmark"] = c => { c.Exec("insert into troublereadlogs (id, readby) values (@id, @readby)"); return ""; },
+            ["troubleshooting/save"] = c =>
+            {
+                if (c["id"] is null or "" or "0")
+                    c.Exec("insert into trouble (personid, troublesubject, trouble) values (@personid, @troublesubject, @trouble)");
+                else
+                    c.Exec("update trouble set troublesubject = @troublesubject, trouble = @trouble where id = @id");
+                return "Saved Successfully";
+            },
+            ["troubleshooting/delete"] = c =>
+            {
+                c.Exec("delete from troublenotes where troubleid = @id; delete from troublereadlogs where id = @id; delete from trouble where id = @id");
+                return "Deleted Successfully";
+            },
+            ["troubleshooting/getreadlogs"] = c => c.Rows(@"select l.logs_id, l.id, l.readby, l.readdatetime, p.membername, n.cityname as nativename,
+                r.cityname from troublereadlogs l join familydetails p on p.personid = l.readby join familymst f on f.familyid = p.familyid
+                left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid where l.id = @id order by l.logs_id desc"),
+            ["troubleshooting/savenotes"] = c =>
+            {
+                c.Exec(@"insert into troublenotes (troubleid, notesby, notes) values (@troubleid, @notesby, @notes);
+                    update trouble set resolved = @resolved, resolvedate = case when @resolved = 1 then strftime('%Y-%m-%dT%H:%M:%S','now') end
+                    where id = @troubleid");
+                return "Saved Successfully";
+            },
+            ["troubleshooting/getnotes"] = c => c.Rows(@"select n.notesid, n.troubleid, n.notesdate, n.notesby, n.notes, p.membername,
+                nn.cityname as nativename, r.cityname from troublenotes n join familydetails p on p.personid = n.notesby
+                join familymst f on f.familyid = p.familyid left join citymst nn on nn.cityid = f.nativeid
+                left join citymst r on r.cityid = p.percityid where n.troubleid = @id order by n.notesid"),
+
+            // Meetings
+            ["meeting/getmeetings"] = c => new[]
+            {
+                new Row
+                {
+                    ["addmeetings"] = c.Text("select usertype in (0, 2) from familydetails where personid = @personid") == "1",
+                    ["meetings"] = c.Rows(@"select cast(m.meetingid as text) as meetingid, t.meetingname, m.startdate, m.enddate, m.place,
+                        m.agenda, coalesce(v.usertype in (0, 2) and datetime('now', 'localtime') < datetime(m.startdate), 0) as agendaedit,
+                        m.minutesinfo, m.meetingtype, (select count(*) from meetingpresent x where x.meetingid = m.meetingid) as present,
+                        coalesce(v.usertype in (0, 2) and datetime('now', 'localtime') >= datetime(m.startdate), 0) as minutesinfoedit,
+                        m.personid, m.startdate as createdate,
+                        datetime('now', 'localtime') between datetime(m.startdate) and datetime(m.enddate) as ismeetinglive,
+                        m.latitude, m.longitude, m.rangeinmtr
+                        from meetings m left join meetingtype t using (meetingtype) left join familydetails v on v.personid = @personid
+                        where m.communityid = @communityid order by m.startdate desc"),
+                }
+            },
+            ["get meeting/meetingtype"] = c => c.Rows("select meetingtype, meetingname, selectedmember from meetingtype order by meetingtype"),
+            ["meeting/save"] = c =>
+            {
+                c.Args["startdate"] = Iso(c["startdate"]);
+                c.Args["enddate"] = Iso(c["enddate"]);
+                if (string.IsNullOrEmpty(c["meetingid"]) || c["meetingid"] == "0")
+                    c.Args["meetingid"] = c.Text(@"insert into meetings (communityid, meetingtype, startdate, enddate, place, minutesinfo, personid,
+                        agenda, latitude, longitude, rangeinmtr, sendnotification) values (@communityid, @meetingtype, @startdate, @enddate,
+                        @place, @minutesinfo, @personid, @agenda, @latitude, @longitude, @rangeinmtr, @sendnotification) returning meetingid");
+                else
+                    c.Exec(@"update meetings set meetingtype = @meetingtype, startdate = @startdate, enddate = @enddate, place = @place,
+                        minutesinfo = @minutesinfo, agenda = @agenda, latitude = @latitude, longitude = @longitude, rangeinmtr = @rangeinmtr
+                        where meetingid = @meetingid");
+                if (c["sendnotification"] == "True")
+                    c.Exec(@"insert into outbox (kind, sendto, title, txtmessage) select 'PUSH', notificationgroup, 'Meeting on ' || @startdate,
+                        @place || ': ' || @agenda from community where communityid = @communityid");
+                return "Saved Successfully";
+            },
+            ["meeting/deletemeeting"] = c =>
+            {
+                c.Exec("delete from meetingpresent where meetingid = @meetingid; delete from meetings where meetingid = @meetingid");
+                return "SUCCESS";
+            },
+            ["meeting/getmeetingspresent"] = c => c.Rows(@"select x.id as presentid, cast(x.meetingid as text) as meetingid, x.presenton as presenttime,
+                x.personid, f.communityid, cm.communityname, p.membername, r.cityname, n.cityname as nativename,
+                count(*) over (partition by f.nativeid) as nativecount
+                from meetingpresent x join familydetails p using (personid) join familymst f on f.familyid = p.familyid
+                join community cm on cm.communityid = f.communityid left join citymst n on n.cityid = f.nativeid
+                left join citymst r on r.cityid = p.percityid where x.meetingid = @meetingid order by n.cityname, p.membername"),
+
+            // Events: registration window startdate..enddate, the event itself on eventdate
+            ["events/getall"] = c =>
+            {
+                var admin = c.Text("select usertype in (0, 2) from familydetails where personid = @personid") == "1";
+                return new[] { new Row { ["isadmin"] = admin, ["eventsmst"] = c.Rows(@"select e.eventid, e.communityid, cm.communityname,
+                    cm.communityalias, e.startdate, e.title, e.notes, e.enddate, e.eventdate,
+                    (select coalesce(sum(noofpax), 0) from eventpresent x where x.eventid = e.eventid) as paxcount,
+                    (select coalesce(sum(presents), 0) from eventpresent x where x.eventid = e.eventid) as presentcount, e.amountperpax,
+                    @admin as addguest, @admin and date(e.eventdate) >= date('now') as isedit, @admin as isadmin, @admin as showconfirmation,
+                    @admin as showpending, @admin and date(e.eventdate) = date('now') as startpresent,
+                    date(e.eventdate) = date('now') as showqrcode, date('now') between date(e.startdate) and date(e.enddate) as showinvitation,
+                    @admin as showopen, @admin as showcounts
+                    from events e join community cm using (communityid) where e.communityid = @communityid order by e.eventdate desc",
+                    ("admin", admin ? 1 : 0)) } };
+            },
+            ["events/addupdateevent"] = c =>
+            {
+                foreach (var d in new[] { "eventdate", "startdate", "enddate" }) c.Args[d] = Iso(c[d]);
+                if (c["eventid"] is null or "" or "0")
+                    c.Exec(@"insert into events (communityid, eventdate, startdate, enddate, title, notes, amountperpax, personid)
+                        values (@communityid, @eventdate, @startdate, @enddate, @title, @notes, @amountperpax, @personid)");
+                else
+                    c.Exec(@"update events set eventdate = @eventdate, startdate = @startdate, enddate = @enddate, title = @title, notes = @notes,
+                        amountperpax = @amountperpax where eventid = @eventid");
+                return "Saved Successfully";
+            },
+            ["events/delete"] = c =>
+            {
+                c.Exec("delete from eventpresent where eventid = @tid; delete from events where eventid = @tid");
+                return "Deleted Successfully";
+            },
+            // The scanned member's family: its booked servings (noofpax) and those served (presents); none left: "".
+            ["events/geteventperson"] = c => RowsOrEmpty(c.Rows(@"select p.personid, p.membername, n.cityname as nativename, x.noofpax, x.presents
+                from familydetails p join familymst f using (familyid) join eventpresent x on x.familyid = p.familyid and x.eventid = @eventid
+                left join citymst n on n.cityid = f.nativeid where p.personid = @personid and x.presents < x.noofpax")),
+            ["events/addeventperson_v2"] = c => c.Exec(@"update eventpresent set presents = presents + @noofperson, updatedt = strftime('%Y-%m-%dT%H:%M:%S','now')
+                where eventid = @eventid and familyid = (select familyid from familydetails where personid = @personid)
+                and presents + @noofperson <= noofpax") == 1 ? "SUCCESS" : "No more servings are booked for this family",
+            ["events/geteventpending"] = c => c.Rows(@"select f.communityid, n.cityname as nativename, r.cityname, h.membername, f.familyid,
+                (select count(*) from familydetails m where m.familyid = f.familyid and m.isdeleted = 0) as personcount, h.logintime,
+                h.countrycode, h.mobileno, h.alternateno, 1 as fullview, coalesce(v.usertype in (0, 2), 0) as showsetperson
+                from events e join familymst f on f.communityid = e.communityid and f.isblocked = 0
+                join familydetails h on h.familyid = f.familyid and h.ismain = 1 and h.isdeleted = 0
+                left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = f.cityid
+                left join familydetails v on v.personid = @personid
+                where e.eventid = @eventid and not exists (select 1 from eventpresent x where x.eventid = e.eventid and x.familyid = f.familyid)
+                order by n.cityname, h.membername"),
+            ["events/geteventpresents_v2"] = c => c.Rows(EventFamilies + " and x.noofpax > 0 order by n.cityname, h.membername"),
+            ["events/geteventnotpresents"] = c => c.Rows(EventFamilies + " and x.noofpax = 0 order by n.cityname, h.membername"),
+            // After the event: families that booked more servings than were served.
+            ["events/geteventabsent"] = c => c.Rows($@"select l.*, l.noofpax as noofperson, l.noofpax - l.presents as absents
+                from ({EventFamilies}) l join events e using (eventid) where l.presents < l.noofpax and date(e.eventdate) <= date('now')"),
+            ["events/deleteeventpresent"] = c => { c.Exec("delete from eventpresent where presentid = @tid"); return "Deleted Successfully"; },
+
+            // Mass wedding administration
+            ["events/getmassweddingmst"] = c =>
+            {
+                var admin = c.Text("select usertype in (0, 2) from familydetails where personid = @personid") == "1";
+                return new[] { new Row { ["addedit"] = admin,
+                    ["issuperadmin"] = c.Text("select usertype = 0 from familydetails where personid = @personid") == "1",
+                    ["massweddingmst"] = c.Rows(@"select w.weddingid, w.weddingdate, w.communityid, w.startdate, w.enddate, w.details,
+                    cm.communityname, w.allow_girls, w.allow_boys, 0 as organizedby, w.organizedby as organized, @admin as addedit,
+                    (select count(*) from massweddingmember m where m.weddingid = w.weddingid and m.status = 'NEW') as newmembers,
+                    (select count(*) from massweddingmember m where m.weddingid = w.weddingid and m.status = 'NOINTEREST') as nointerest,
+                    (select count(*) from massweddingmember m where m.weddingid = w.weddingid and m.status = 'APPROVED') as approvedmembers
+                    from masswedding w join community cm using (communityid) where w.communityid = @communityid order by w.weddingdate desc",
+                    ("admin", admin ? 1 : 0)) } };
+            },
+            ["events/savemassweddingmst"] = c =>
+            {
+                foreach (var d in new[] { "weddingdate", "startdate", "enddate" }) c.Args[d] = Iso(c[d]);
+                if (c["weddingid"] is null or "" or "0")
+                    c.Exec(@"insert into masswedding (communityid, startdate, enddate, details, weddingdate, allow_girls, allow_boys, organizedby)
+                        values (@communityid, @startdate, @enddate, @details, @weddingdate, @allow_girls, @allow_boys, @organizedby)");
+                else
+                    c.Exec(@"update masswedding set startdate = @startdate, enddate = @enddate, details = @details, weddingdate = @weddingdate,
+                        allow_girls = @allow_girls, allow_boys = @allow_boys, organizedby = @organizedby where weddingid = @weddingid");
+                return "Saved Successfully";
+            },
+            ["events/deletemassweddingmst"] = c =>
+            {
+                c.Exec("delete from massweddingmember where weddingid = @tid; delete from masswedding where weddingid = @tid");
+                return "Deleted Successfully";
+            },
+            ["events/getmassweddingnew"] = c => c.Rows(WeddingMembers, ("status", "NEW")),
+            ["events/getmassweddingapproved"] = c => c.Rows(WeddingMembers, ("status", "APPROVED")),
+            ["events/getmassweddingnointerest"] = c => c.Rows(WeddingMembers, ("status", "NOINTEREST")),
+            ["events/massweddingaproved"] = c =>
+            {
+                c.Exec(@"update massweddingmember set status = 'APPROVED', approvedby = @approvedby, updatedt = strftime('%Y-%m-%dT%H:%M:%S','now')
+                    where weddingid = @weddingid and personid = @personid");
+                return "";
+            },
+            ["events/massweddingdeleteperson"] = c =>
+            {
+                c.Exec("delete from massweddingmember where weddingid = @weddingid and personid = @personid");
+                return "";
+            },
+
+            // Matrimonial fair administration
+            ["events/getallmatrimonialfair"] = c => c.Rows(@"select x.fairid, x.communityid, cm.communityname, o.membername as organized,
+                x.startdate, x.remarks, x.enddate, x.fairdate, x.address,
+                (select count(*) from fairmember m where m.fairid = x.fairid and m.paiddate is null) as count_unpaid,
+                (select count(*) from fairmember m where m.fairid = x.fairid and m.paiddate is not null) as count_paid,
+                x.maleamount, x.femaleamount, coalesce(v.usertype in (0, 2), 0) as canedit, x.organizedby
+                from matrimonialfair x join community cm using (communityid) left join familydetails o on o.personid = x.organizedby
+                left join familydetails v on v.personid = @personid where x.communityid = @communityid order by x.fairdate desc"),
+            ["events/savematrimonialfair"] = c =>
+            {
+                foreach (var d in new[] { "fairdate", "startdate", "enddate" }) c.Args[d] = Iso(c[d]);
+                if (c["fairid"] is null or "" or "0")
+                    c.Exec(@"insert into matrimonialfair (communityid, startdate, enddate, fairdate, address, remarks, maleamount, femaleamount, organizedby)
+                        values (@communityid, @startdate, @enddate, @fairdate, @address, @remarks, @maleamount, @femaleamount, @organizedby)");
+                else
+                    c.Exec(@"update matrimonialfair set startdate = @startdate, enddate = @enddate, fairdate = @fairdate, address = @address,
+                        remarks = @remarks, maleamount = @maleamount, femaleamount = @femaleamount, organizedby = @organizedby where fairid = @fairid");
+                return "Saved Successfully";
+            },
+            ["get events/deletematrimonialfair"] = c =>
+            {
+                if (c.Text("select 1 from fairmember where fairid = @tid") != "") return "Members are registered for this fair";
+                c.Exec("delete from matrimonialfair where fairid = @tid");
+                return "Deleted Successfully";
+            },
+            ["events/getmatrimonialfairpaid"] = c => c.Rows(FairMembers + " and m.paiddate is not null order by p.gender, p.membername"),
+            ["events/getmatrimonialfairpending"] = c => c.Rows(FairMembers + " and m.paiddate is null order by p.gender, p.membername"),
+            // A fee the organiser received (cash, cheque) and records by hand.
+            ["events/savematrimonialfees"] = c =>
+            {
+                c.Exec(@"update fairmember set paiddate = @paiddate, refno = @refno, amount = @amount, remarks = @remarks, recdby = @recdby
+                    where fairid = @fairid and personid = @personid", ("paiddate", Iso(c["paiddate"])));
+                return "Saved Successfully";
+            },
+            ["events/matrimonialfairfeesremove"] = c =>
+            {
+                c.Exec("update fairmember set paiddate = null, refno = null, amount = null where fairid = @fairid and personid = @personid");
+                return "";
+            },
+            ["events/deletematrimonialfairmember"] = c =>
+            {
+                c.Exec("delete from fairmember where fairid = @fairid and personid = @personid");
+                return "Deleted Successfully";
+            },
+
+            // What the payment gateway posts back: kept as it came, nothing is marked paid here.
+            ["paytm/eventcallback"] = PaymentCallback,
+            ["paytm/eventpaymentcallback"] = PaymentCallback,
+            ["paytm/matrimonialcallback"] = PaymentCallback,
+            ["paytm/donationcallback"] = PaymentCallback,
+            ["paytm/memberfeescallback"] = PaymentCallback,
         };
 
         /// <summary>The viewer (v, from @personid) may edit family p: an administrator or one of the family.</summary>
         const string CanEdit = "(v.usertype in (0, 2) or v.familyid = p.familyid)";
+
+        /// <summary>Members (ClsPrivar rows) of unblocked families; callers add "and ..." conditions.</summary>
+        const string PersonList = $@"select p.personid, p.familyid, p.profileid, p.fname, p.mname, p.lname, p.membername, p.dob,
+            p.birthplace, p.gender, g.gender as gendername, p.matstatus, s.statusname, p.relation, p.education, p.education_type,
+            p.occupation, p.occupation_id, p.jobcompany, p.jobdesignation, p.maternalhome, p.husbandname, p.inlaw_native, p.height,
+            p.weight, p.bloodgroup, p.donateblood, p.countrycode, p.countrycode as countrycoderesi, p.mobileno, p.alternateno,
+            p.emailid, p.peraddr, p.perarea, p.perpin, p.percityid, p.ismain, p.notes, p.photoimage, p.tiny_photoimage, p.latitude,
+            p.longitude, p.last_latitude, p.last_longitude, p.last_logtime, p.update_dt, p.logintime, p.deviceinfo, p.usertype,
+            p.matrimonialhide, p.preferredcountry, p.gotra, f.nativearea, f.hidecontacts, n.cityname as nativename, r.cityname,
+            cm.communityid, cm.communityname, cm.communityalias, h.membername as headperson, {Age} as age,
+            'tel:+' || p.countrycode || p.mobileno as callingurl, case when p.alternateno <> '' then 'tel:' || p.alternateno end as callingurl2,
+            1 as viewprofile, 1 as fullview, co.mapcountrycode
+            from familydetails p join familymst f using (familyid) join community cm using (communityid)
+            left join familydetails h on h.familyid = p.familyid and h.ismain = 1 and h.isdeleted = 0
+            left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
+            left join gendermst g on g.genderid = p.gender left join matstatusmst s on s.statusid = p.matstatus
+            left join country co on co.countrycode = p.countrycode
+            where p.isdeleted = 0 and f.isblocked = 0";
+
+        /// <summary>Committee members of a community (@communityid) as the viewer (@personid) sees them.</summary>
+        const string Committee = @"select p.personid, f.communityid, p.familyid, p.membername, p.countrycode, p.mobileno, f.nativearea,
+            n.cityname as nativename, r.cityname, t.membertypename, t.membertypeid, p.gender, coalesce(v.usertype in (0, 2), 0) as isedit,
+            p.tiny_photoimage from committee x join familydetails p using (personid) join familymst f on f.familyid = p.familyid
+            join committeetype t on t.membertypeid = x.membertypeid left join citymst n on n.cityid = f.nativeid
+            left join citymst r on r.cityid = p.percityid left join familydetails v on v.personid = @personid
+            where f.communityid = @communityid and p.isdeleted = 0";
+
+        /// <summary>Families that answered event @eventid (x), with their head (h); callers add "and ..." conditions.</summary>
+        const string EventFamilies = @"select x.presentid, n.cityname as nativename, r.cityname, h.personid, h.membername, x.eventid,
+            x.familyid, (select count(*) from familydetails m where m.familyid = x.familyid and m.isdeleted = 0) as personcount,
+            (select count(*) from familydetails m where m.familyid = x.familyid and m.isdeleted = 0) as totalperson, x.noofpax,
+            x.presents, e.amountperpax, x.paidamount, x.remarks, x.updatedt, coalesce(v.usertype in (0, 2), 0) as isdelete,
+            coalesce(v.usertype in (0, 2), 0) as isedit, x.paiddate is not null as ispaid, x.noofpax > 0 as showdigitalpass,
+            h.countrycode, h.mobileno, u.membername as updateby_member, 1 as fullview
+            from eventpresent x join events e using (eventid) join familymst f on f.familyid = x.familyid
+            left join familydetails h on h.familyid = x.familyid and h.ismain = 1 and h.isdeleted = 0
+            left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = f.cityid
+            left join familydetails u on u.personid = x.updateby left join familydetails v on v.personid = @personid
+            where x.eventid = @eventid";
+
+        /// <summary>Members who answered mass wedding @weddingid with @status.</summary>
+        const string WeddingMembers = @"select m.weddingid, m.personid, p.membername, n.cityname as nativename, r.cityname, m.approvedby,
+            case when m.status = 'APPROVED' then m.updatedt end as approvedon, a.membername as ap_membername,
+            an.cityname as ap_nativename, ar.cityname as ap_cityname
+            from massweddingmember m join familydetails p using (personid) join familymst f on f.familyid = p.familyid
+            left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
+            left join familydetails a on a.personid = m.approvedby left join familymst af on af.familyid = a.familyid
+            left join citymst an on an.cityid = af.nativeid left join citymst ar on ar.cityid = a.percityid
+            where m.weddingid = @weddingid and m.status = @status order by p.membername";
+
+        /// <summary>Members registered for fair @fairid; callers add "and ..." conditions.</summary>
+        const string FairMembers = $@"select p.personid, p.membername, p.profileid, p.birthtime, {Age} as age, p.education,
+            n.cityname as nativename, p.maternalhome, p.gender, g.gender as gendername, p.relation, 'Registered' as status, p.occupation,
+            s.statusname, p.countrycode, p.mobileno, p.alternateno, p.photoimage, p.tiny_photoimage, m.fairid,
+            coalesce(v.usertype in (0, 2), 0) as canpay, case when p.gender = 1 then x.femaleamount else x.maleamount end as fairamount,
+            m.amount, m.refno, m.remarks, m.registeron, m.paiddate, cm.merchantid, cm.merchantkey, cm.industrytype, cm.transactionurl,
+            cm.transactionwebsite, cm.transactionstatusurl
+            from fairmember m join matrimonialfair x using (fairid) join familydetails p on p.personid = m.personid
+            join familymst f on f.familyid = p.familyid join community cm on cm.communityid = x.communityid
+            left join citymst n on n.cityid = f.nativeid left join gendermst g on g.genderid = p.gender
+            left join matstatusmst s on s.statusid = p.matstatus left join familydetails v on v.personid = @personid
+            where m.fairid = @fairid";
+
+        /// <summary>Relation requests (x) to member t, from member q.</summary>
+        const string RelationPending = @"select x.id, q.membername as requestfrom, t.membername as requestto, m.relation,
+            n.cityname as nativename, r.cityname, cm.communityname, q.tiny_photoimage
+            from relative x join familydetails q on q.personid = x.personid1 join familydetails t on t.personid = x.personid2
+            join familymst qf on qf.familyid = q.familyid join community cm on cm.communityid = qf.communityid
+            left join relationmst m on m.relationid = x.relationid left join citymst n on n.cityid = qf.nativeid
+            left join citymst r on r.cityid = q.percityid";
 
         /// <summary>Families of a native place in the viewer's (@loginid) community, with their head.</summary>
         const string FamilyList = @"select f.*, h.personid, h.membername, n.cityname as nativename, r.cityname,
@@ -405,6 +1086,33 @@ namespace Community.Server
             if (!string.IsNullOrEmpty(c["photoimage"]))
                 c.Exec("update familydetails set photoimage = @photoimage, tiny_photoimage = @photoimage where personid = @id", ("id", id));
             return "SUCCESS";
+        }
+
+        /// <summary>A date the app sent (e.g. "05-Mar-2024") as ISO text; other text as it is.</summary>
+        static string Iso(string s) => DateTime.TryParse(s, System.Globalization.CultureInfo.InvariantCulture,
+            System.Globalization.DateTimeStyles.None, out var d) ? d.ToString("yyyy-MM-dd'T'HH:mm:ss") : s;
+
+        /// <summary>The blood group from the query, where an unescaped "+" arrives as a space.</summary>
+        static string BloodGroup(Call c) => c["bloodgroup"]?.Replace(' ', '+').Trim();
+
+        /// <summary>Keeps the uploaded part "File" under folder (served again as folder/name); returns the name.</summary>
+        static string SaveFile(Call c, string folder, params (string name, object value)[] owner)
+        {
+            var file = c.Http.Request.Form.Files.GetFile("File");
+            using var bytes = new MemoryStream();
+            file.CopyTo(bytes);
+            var name = $"{c["prefix"]}_{Guid.NewGuid():N}{Path.GetExtension(file.FileName)}".ToLowerInvariant();
+            c.Exec("insert into media (folder, medianame, data, storyid, variantid) values (@folder, @name, @data, @storyid, @variantid)",
+                owner.Concat(new (string, object)[] { ("folder", folder), ("name", name), ("data", bytes.ToArray()) }).ToArray());
+            return name;
+        }
+
+        /// <summary>paytm/*CallBack: keeps what the gateway posted (query and form) for the billing side.</summary>
+        static object PaymentCallback(Call c)
+        {
+            c.Exec("insert into paymentcallback (path, orderid, posted) values (@path, @orderid, @posted)",
+                ("path", c.Http.Request.Path.Value), ("posted", System.Text.Json.JsonSerializer.Serialize(c.Args.Where(a => a.Key != "baseurl"))));
+            return "";
         }
 
         static object SignupRow(Call c, string signupid) => c.Rows(@"select s.signupid, s.communityid as samajid, s.communityid, s.fname,

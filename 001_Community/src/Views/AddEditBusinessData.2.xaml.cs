@@ -8,8 +8,27 @@ namespace Community.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AddEditBusinessData : ContentPage
     {
+        private ScrollView Stk_AddEdit;
+        private CustomPicker PicCategory;
+        private CustomEntry businessname;
+        private CustomEditor description;
+        private CustomEditor businessaddress;
+        private CustomEntry businessarea;
+        private CustomPicker PicCity;
+        private CustomEntry txtGSTNO;
+        private MultiSelectionPicker PicSellingArea;
+        private Button BtnSave;
+        private Button BtnDelete;
+        private Button BtnClose;
+        private ScrollView Stk_View;
+        private Label LBLbusinesscategory;
+        private Label LBLdescription;
+        private Label LBLbusinessaddress;
+        private Button BtnCloseView;
+        private ContentView overlay;
+
         /// <summary>
-        /// Builds the page in code; add/edit form and view start hidden until shown.
+        /// Builds the page in code; the add/edit form shows, the view starts hidden until shown.
         /// </summary>
         private void InitializeComponent()
         {
@@ -22,7 +41,7 @@ namespace Community.Views
             AbsoluteLayout.SetLayoutFlags(mainStack, AbsoluteLayoutFlags.All);
 
             // Add / edit form
-            Stk_AddEdit = new ScrollView { Orientation = ScrollOrientation.Vertical, IsVisible = false };
+            Stk_AddEdit = new ScrollView { Orientation = ScrollOrientation.Vertical, IsVisible = true };
             var addEditStack = new StackLayout
             {
                 Padding = new Thickness(10d),

@@ -10,6 +10,7 @@ using Community.Controls;
 
 namespace Community.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PersonDetails : ContentPage
     {       
         public PersonDetails()
@@ -119,7 +120,7 @@ namespace Community.Views
         /// </summary>
         private void lblEventDate_SizeChanged(object sender, EventArgs e)
         {
-            if (lblEventDate!=null)
+            if (sender is Label lblEventDate)
             {
                 // The sender is the label that was resized, so each row adjusts its own date text
                 // and not a shared one.
