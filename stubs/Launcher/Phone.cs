@@ -234,7 +234,7 @@ namespace Launcher
             }
             var leaf = chain.Last();
             var back = leaf.Parent is NavigationPage nav && nav.Navigation.NavigationStack.Count > 1 ? "< " : "";
-            nodes.Insert(0, new Node { Line = "== " + back + (leaf.Title ?? "") + " == (" + leaf.GetType().FullName + ")" });
+            nodes.Insert(0, new Node { Line = "== " + back + (string.IsNullOrEmpty(leaf.Title) ? "" : leaf.Title + " == ") + "(" + leaf.GetType().FullName + ")" });
             var toolbar = chain.SelectMany(p => p.ToolbarItems).ToList();
             if (toolbar.Count > 0)
             {
@@ -306,7 +306,9 @@ namespace Launcher
                         nodes.Add(new Node { Element = content, Item = (iv, item), Line = Indent(depth + 1) + index++ + ". " + string.Join(" | ", Texts(content)) });
                     }
                     return;
-                case Image _: return;
+                case Image im:
+                    if (im.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) Add(name, "[" + (name ?? (im.Source as FileImageSource)?.File ?? "image") + "]");
+                    return;
             }
             int before = nodes.Count;
             foreach (var child in ((IElementController)e).LogicalChildren) Walk(child, depth, nodes, names);
