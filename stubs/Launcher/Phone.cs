@@ -234,16 +234,36 @@ namespace Launcher
             }
             var leaf = chain.Last();
             var back = leaf.Parent is NavigationPage nav && nav.Navigation.NavigationStack.Count > 1 ? "< " : "";
+            if (back != "") nodes.Add(new Node { Element = leaf.Parent, Text = "<" });
             nodes.Insert(0, new Node { Line = "== " + back + (string.IsNullOrEmpty(leaf.Title) ? "" : leaf.Title + " == ") + "(" + leaf.GetType().FullName + ")" });
+            foreach (var p in chain) Name(p, names);
             var toolbar = chain.SelectMany(p => p.ToolbarItems).ToList();
+            string Label(ToolbarItem t) => !string.IsNullOrEmpty(t.Text) ? t.Text : names.TryGetValue(t, out var n) ? n : Icon(t.IconImageSource);
             if (toolbar.Count > 0)
             {
-                nodes.Add(new Node { Line = "Toolbar: " + string.Join(" ", toolbar.Select(t => "[" + (string.IsNullOrEmpty(t.Text) ? (t.IconImageSource as FileImageSource)?.File ?? "icon" : t.Text) + "]")) });
-                foreach (var t in toolbar) nodes.Add(new Node { Element = t, Text = t.Text });
+                nodes.Add(new Node { Line = "Toolbar: " + string.Join(" ", toolbar.Select(t => "[" + Label(t) + "]")) });
+                foreach (var t in toolbar) nodes.Add(new Node { Element = t, Name = names.TryGetValue(t, out var n) ? n : null, Text = Label(t) });
             }
             Walk(leaf, 0, nodes, names);
             return nodes;
         }
+
+        /// <summary>A name for a picture: its file, the last part of its URI, its glyph, or the file part of its resource name.</summary>
+        static string Icon(ImageSource source)
+        {
+            switch (source)
+            {
+                case FileImageSource f: return f.File;
+                case UriImageSource u: return u.Uri?.Segments.LastOrDefault();
+                case FontImageSource g: return g.Glyph;
+                case StreamImageSource s when Captured(s.Stream) is string resource: return string.Join(".", resource.Split('.').TakeLast(2));
+                default: return "image";
+            }
+        }
+
+        /// <summary>The string a stream's lambda (ImageSource.FromResource) captured: the resource name.</summary>
+        static string Captured(Delegate d) => d?.Target == null ? null : d.Target.GetType().GetFields().Select(f => f.GetValue(d.Target))
+            .Select(v => v as string ?? Captured(v as Delegate)).FirstOrDefault(v => v != null);
 
         static string Indent(int depth) => new string(' ', 2 * Math.Max(0, depth));
 
@@ -269,7 +289,7 @@ namespace Launcher
                     if (!string.IsNullOrWhiteSpace(text) || name != null) Add(text, text);
                     return;
                 case Button b: Add(b.Text, "[" + b.Text + "]" + (name != null ? " (" + name + ")" : "") + (b.IsEnabled ? "" : " (disabled)")); return;
-                case ImageButton ib: Add(name, "[" + (name ?? (ib.Source as FileImageSource)?.File ?? "image") + "]"); return;
+                case ImageButton ib: Add(name ?? Icon(ib.Source), "[" + (name ?? Icon(ib.Source)) + "]"); return;
                 case Entry en: Add(en.Text, n + "\"" + (en.IsPassword ? new string('•', en.Text?.Length ?? 0) : en.Text) + "\"" + (string.IsNullOrEmpty(en.Placeholder) ? "" : " (" + en.Placeholder + ")")); return;
                 case Editor ed: Add(ed.Text, n + "\"" + ed.Text + "\"" + (string.IsNullOrEmpty(ed.Placeholder) ? "" : " (" + ed.Placeholder + ")")); return;
                 case SearchBar sb: Add(sb.Text, n + "\"" + sb.Text + "\" (search" + (string.IsNullOrEmpty(sb.Placeholder) ? "" : ": " + sb.Placeholder) + ")"); return;
@@ -281,6 +301,7 @@ namespace Launcher
                 case Switch sw: Add(name, n + (sw.IsToggled ? "(on)" : "(off)")); return;
                 case CheckBox cb: Add(name, (cb.IsChecked ? "[x] " : "[ ] ") + name); return;
                 case RadioButton rb: Add(rb.Content?.ToString(), (rb.IsChecked ? "(•) " : "( ) ") + rb.Content); return;
+                case WebView web: Add(null, "(web page: " + ((web.Source as UrlWebViewSource)?.Url ?? "html") + ")"); return;
                 case ActivityIndicator ai: if (ai.IsRunning) Add(null, "(busy…)"); return;
                 case ListView lv:
                     Add(null, n + "list");
@@ -307,7 +328,7 @@ namespace Launcher
                     }
                     return;
                 case Image im:
-                    if (im.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) Add(name, "[" + (name ?? (im.Source as FileImageSource)?.File ?? "image") + "]");
+                    if (im.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) Add(name ?? Icon(im.Source), "[" + (name ?? Icon(im.Source)) + "]");
                     return;
             }
             int before = nodes.Count;
@@ -413,6 +434,7 @@ namespace Launcher
             switch (node.Element)
             {
                 case FlyoutPage f: f.IsPresented = true; return true;
+                case NavigationPage nav: nav.PopAsync(); return true;
                 case Page p when p.Parent is MultiPage<Page> tabs: tabs.CurrentPage = p; return true;
                 case ToolbarItem t: ((IMenuItemController)t).Activate(); return true;
                 case Button b: ((IButtonController)b).SendClicked(); return true;

@@ -59,9 +59,14 @@ namespace Xamarin.Forms.Platform.Android
             shown = now;
         }
 
-        /// <summary>The back button: the top page may handle it, else a modal page is popped; false when the activity is to finish.</summary>
+        /// <summary>The back button: an open flyout drawer closes; else the top page may handle it, else a modal page is popped; false when the activity is to finish.</summary>
         public bool SendBackButtonPressed()
         {
+            if (Shown(Top).OfType<FlyoutPage>().FirstOrDefault(f => f.IsPresented) is FlyoutPage drawer)
+            {
+                drawer.IsPresented = false;
+                return true;
+            }
             if (Top.SendBackButtonPressed()) return true;
             if (modals.Count == 0) return false;
             application.NavigationProxy.PopModalAsync();
