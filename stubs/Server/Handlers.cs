@@ -31,6 +31,16 @@ namespace Community.Server
             ["GETMatrimonialStatus"] = (new[] { "lang" }, "select statusid, statusname, detailsrequired from matstatusmst order by statusid"),
             ["GetCommunityArea"] = (new[] { "loginid" },
                 "select distinct communityarea from community where isactive = 1 and communityarea is not null order by communityarea"),
+            ["GetVariantPicker"] = (new[] { "itemid" },
+                @"select (select json_group_array(json_object('subunitid', s.subunitid, 'unitid', s.unitid, 'subunitname', s.subunitname))
+                  from subunit s join item i on i.unitid = s.unitid where i.itemid = @itemid) as subunit"),
+            ["GetItemMasterPicker"] = (new string[0],
+                @"select (select json_group_array(json_object('groupid', groupid, 'groupname', groupname)) from itemgroup) as itemgroupmaster,
+                  (select json_group_array(json_object('unitid', unitid, 'unitname', unitname)) from unitmaster) as unitmaster"),
+            ["GetBusinessCategoryPicker"] = (new string[0],
+                @"select json_array(json_object('categorytype', 'Retail'), json_object('categorytype', 'Wholesale'),
+                  json_object('categorytype', 'Service'), json_object('categorytype', 'Manufacturing')) as businesscategory"),
+            ["GetOrderStatusMst"] = (new string[0], "select statusid, statusname from orderstatusmst order by statusid"),
             ["GetUserTypeMst"] = (new[] { "loginid" },
                 "select usertype, usertypename from usertypemst where usertype >= (select usertype from familydetails where personid = @loginid) order by usertype"),
         };
@@ -307,6 +317,12 @@ namespace Community.Server
                   'canpublish', json(iif({CanEdit}, 'true', 'false'))))
                   from comments x join familydetails b on b.personid = x.commentsby
                   where x.commentsfor = p.personid and (x.ispublic = 1 or x.commentsby = @viewby or {CanEdit})) as comments,
+                (select json_group_array(json_object('categoryname', k.categoryname, 'businessname', b.businessname,
+                  'description', b.description, 'businessaddress', b.businessaddress, 'businessarea', b.businessarea,
+                  'cityname', bc.cityname, 'latitude', b.latitude, 'longitude', b.longitude)) from business b
+                  left join businesscategory k on k.categoryid = b.categoryid left join citymst bc on bc.cityid = b.cityid
+                  where b.personid = p.personid) as businessinfo,
+                exists (select 1 from business b where b.personid = p.personid) as isbusinessvalid,
                 coalesce({CanEdit}, 0) as isedit, 1 as viewprofile, 1 as btnqrcode, coalesce(v.usertype = 0, 0) as btnsettings,
                 coalesce(v.usertype in (0, 2), 0) as btnaddcommittee, coalesce(v.usertype = 0, 0) as btnchangecommunity,
                 coalesce(v.usertype = 0, 0) as btnchangerights, coalesce({CanEdit}, 0) as updateinfo, 1 as canaddcomments,
@@ -397,7 +413,9 @@ namespace Community.Server
             },
             ["misc/sethomelocation"] = c =>
             {
-                c.Exec("update familydetails set latitude = @latitude, longitude = @longitude, perpin = coalesce(@perpin, '') where personid = @loginid");
+                c.Exec(@"update familydetails set latitude = @latitude, longitude = @longitude, perpin = coalesce(@perpin, ''),
+                    home_featurename = @featurename, home_locality = @locality, home_adminarea = @adminarea, home_countryname = @countryname,
+                    home_countrycode = @countrycode, home_dt = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @loginid");
                 return "SUCCESS";
             },
 
@@ -975,6 +993,590 @@ namespace Community.Server
             ["paytm/matrimonialcallback"] = PaymentCallback,
             ["paytm/donationcallback"] = PaymentCallback,
             ["paytm/memberfeescallback"] = PaymentCallback,
+
+            // Donations: a pledge stays unpaid until the community records its receipt
+            ["donation/getdonationmst"] = c => c.Rows(@"select id, communityid, case when @lang = 'en' then donationname_en else donationname end
+                as donationname, donationname_en, minamount, isactive from donationmst where communityid = @communityid and isactive = 1 order by id"),
+            ["donation/getdonations"] = c => c.Rows("select * from donationmst where communityid = @communityid order by id"),
+            ["donation/savedonations"] = c =>
+            {
+                if (c["id"] is null or "" or "0")
+                    c.Exec(@"insert into donationmst (communityid, donationname, donationname_en, minamount, isactive)
+                        values (@communityid, @donationname, @donationname_en, @minamount, @isactive)");
+                else
+                    c.Exec(@"update donationmst set donationname = @donationname, donationname_en = @donationname_en, minamount = @minamount,
+                        isactive = @isactive where id = @id");
+                return "Saved Successfully";
+            },
+            ["donation/deletedonations"] = c =>
+            {
+                if (c.Text("select 1 from donation where donationfor = @id") != "") c.Exec("update donationmst set isactive = 0 where id = @id");
+                else c.Exec("delete from donationmst where id = @id");
+                return "";
+            },
+            // The family's donations; a treasurer or administrator sees the community's.
+            ["donation/getdonationlist"] = c => c.Rows(@"select d.communityid, d.personid, p.membername, n.cityname as nativename, r.cityname,
+                d.donationid, cast(d.donationfor as text) as donationfor,
+                case when @lang = 'en' then m.donationname_en else m.donationname end as donationname, d.amount, d.donationdate,
+                d.paiddate, d.refno, d.remarks, d.rectype, d.ispaid, p.tiny_photoimage
+                from donation d join familydetails p using (personid) join familymst f on f.familyid = p.familyid
+                left join donationmst m on m.id = d.donationfor left join citymst n on n.cityid = f.nativeid
+                left join citymst r on r.cityid = p.percityid join familydetails v on v.personid = @personid
+                where d.communityid = @communityid and (p.familyid = v.familyid or v.usertype in (0, 2, 3, 4))
+                order by d.donationdate desc"),
+            ["donation/offlinebymembers"] = c =>
+            {
+                var min = c.Text("select minamount from donationmst where id = @donationfor");
+                if (double.TryParse(c["amount"], System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var a)
+                    && double.TryParse(min, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var m) && a < m)
+                    return "The minimum amount is " + min;
+                c.Exec("insert into donation (communityid, personid, donationfor, amount) values (@communityid, @personid, @donationfor, @amount)");
+                return "";
+            },
+            ["donation/offlinereceipt"] = c =>
+            {
+                c.Exec(@"update donation set refno = @refno, remarks = @remarks, rectype = 'Cash', ispaid = 1,
+                    paiddate = strftime('%Y-%m-%dT%H:%M:%S','now') where donationid = @id");
+                return "";
+            },
+            ["donation/deleteunpaid"] = c => { c.Exec("delete from donation where donationid = @id and ispaid = 0"); return ""; },
+            ["relation/getmyfamily"] = c => c.Rows("select personid, membername from familydetails where familyid = @familyid and isdeleted = 0 order by ismain desc, dob"),
+
+            // Membership fees
+            ["memberfees/getyears"] = c => c.Rows("select yearid, communityid, startdate, enddate, feesamount from feesyear where communityid = @communityid order by startdate desc"),
+            ["memberfees/saveyear"] = c =>
+            {
+                c.Args["startdate"] = Iso(c["startdate"]);
+                c.Args["enddate"] = Iso(c["enddate"]);
+                if (c["yearid"] is null or "" or "0")
+                    c.Exec("insert into feesyear (communityid, startdate, enddate, feesamount, createby) values (@communityid, @startdate, @enddate, @feesamount, @createby)");
+                else
+                    c.Exec("update feesyear set startdate = @startdate, enddate = @enddate, feesamount = @feesamount where yearid = @yearid");
+                return "Saved Successfully";
+            },
+            ["memberfees/listfeesreceipt"] = c => c.Rows(@"select r.recid, r.familyid, substr(y.startdate, 1, 4) || '-' || substr(y.enddate, 1, 4) as feesyear,
+                r.recdate, t.rectype as rectypename, r.refno, r.remarks, h.membername, r.amount
+                from feesreceipt r join feesyear y using (yearid) left join rectypemst t on t.rectypeid = r.rectype
+                left join familydetails h on h.familyid = r.familyid and h.ismain = 1 and h.isdeleted = 0
+                where r.communityid = @communityid and r.yearid = @yearid order by r.recdate desc"),
+            ["memberfees/listmymembershipfees"] = c => c.Rows(@"select f.communityid, f.familyid, h.membername, h.countrycode, h.mobileno,
+                h.alternateno, n.cityname as nativename, y.yearid, y.startdate, y.enddate, y.feesamount, coalesce(r.recid, 0) as recid,
+                r.recdate, r.rectype, r.refno, r.remarks, h.membername as headperson, r.amount, cm.currencysymbol
+                from familymst f join community cm using (communityid) join feesyear y on y.communityid = f.communityid
+                left join feesreceipt r on r.familyid = f.familyid and r.yearid = y.yearid
+                left join familydetails h on h.familyid = f.familyid and h.ismain = 1 and h.isdeleted = 0
+                left join citymst n on n.cityid = f.nativeid where f.familyid = @familyid order by y.startdate desc"),
+            ["memberfees/getpending"] = c => c.Rows(@"select f.communityid, f.familyid, y.yearid, h.membername, y.startdate, y.enddate, y.feesamount,
+                n.cityname as nativename, h.countrycode, h.mobileno, h.alternateno
+                from familymst f join feesyear y on y.communityid = f.communityid
+                join familydetails h on h.familyid = f.familyid and h.ismain = 1 and h.isdeleted = 0 left join citymst n on n.cityid = f.nativeid
+                where f.communityid = @communityid and f.isblocked = 0 and date(y.startdate) <= date('now')
+                and not exists (select 1 from feesreceipt r where r.familyid = f.familyid and r.yearid = y.yearid) order by n.cityname, h.membername"),
+            ["memberfees/getrectype"] = c => c.Rows("select rectypeid, rectype from rectypemst order by rectypeid"),
+            // A receipt the community's collector wrote out.
+            ["post memberfees"] = c =>
+            {
+                if (c.Text("select 1 from feesreceipt where familyid = @familyid and yearid = @yearid") != "") return "The fees of this year are already received";
+                c.Exec(@"insert into feesreceipt (communityid, familyid, yearid, recdate, rectype, refno, remarks, recby, amount)
+                    values (@communityid, @familyid, @yearid, @recdate, @rectype, @refno, @remarks, @recby, @amount)", ("recdate", Iso(c["recdate"])));
+                return "Saved Successfully";
+            },
+
+            // Income and expenses
+            ["recexp/getrecexp"] = c => c.Rows(@"select 10 as recexpid, 'Receipts' as recexptype, coalesce(sum(recamount), 0) as netamount
+                from receipts where communityid = @communityid
+                union all select 11, 'Payments', coalesce(sum(payamount), 0) from payments where communityid = @communityid"),
+            ["recexp/receipts"] = c => c.Rows(@"select r.id, r.recdate, r.recfor, f.recfor as recfor_name, r.trantype, t.trantype as trantype_name,
+                r.recfrom, r.recremarks, r.recamount from receipts r left join receiptfor f on f.id = r.recfor
+                left join trantype t on t.id = r.trantype where r.communityid = @communityid order by r.recdate desc"),
+            ["get recexp/receiptfor"] = c => c.Rows("select id, recfor from receiptfor order by id"),
+            ["get recexp/rectype"] = c => c.Rows("select id, trantype from trantype order by id"),
+            ["recexp/recsave"] = c =>
+            {
+                if (c["id"] is null or "" or "0")
+                    c.Exec(@"insert into receipts (communityid, recfor, trantype, recfrom, recremarks, recamount, recby)
+                        values (@communityid, @recfor, @trantype, @recfrom, @recremarks, @recamount, @recby)");
+                else
+                    c.Exec(@"update receipts set recfor = @recfor, trantype = @trantype, recfrom = @recfrom, recremarks = @recremarks,
+                        recamount = @recamount, recby = @recby where id = @id");
+                return "Saved Successfully";
+            },
+            ["recexp/recdelete"] = c => { c.Exec("delete from receipts where id = @id"); return "Deleted Successfully"; },
+            ["recexp/payments"] = c => c.Rows(@"select p.id, p.paydate, p.trantype, t.trantype as trantype_name, p.payto, p.payremarks, p.payamount
+                from payments p left join trantype t on t.id = p.trantype where p.communityid = @communityid order by p.paydate desc"),
+            ["recexp/paysave"] = c =>
+            {
+                if (c["id"] is null or "" or "0")
+                    c.Exec(@"insert into payments (communityid, trantype, payto, payremarks, payamount, payby)
+                        values (@communityid, @trantype, @payto, @payremarks, @payamount, @payby)");
+                else
+                    c.Exec(@"update payments set trantype = @trantype, payto = @payto, payremarks = @payremarks, payamount = @payamount,
+                        payby = @payby where id = @id");
+                return "Saved Successfully";
+            },
+            ["recexp/paydelete"] = c => { c.Exec("delete from payments where id = @id"); return "Deleted Successfully"; },
+
+            // Business directory
+            ["business"] = c => c.Rows(@"select k.categoryid, k.categoryname, k.categorytype,
+                (select count(*) from business b where b.categoryid = k.categoryid and b.communityid = @communityid) as counts
+                from businesscategory k where k.communityid = @communityid or k.communityid is null order by k.categoryname"),
+            // A new category has no community in the request, so it is offered to all of them.
+            ["business/category"] = c =>
+            {
+                if (c["categoryid"] is null or "" or "0")
+                    c.Exec("insert into businesscategory (categoryname, categorytype) values (@categoryname, @categorytype)");
+                else
+                    c.Exec("update businesscategory set categoryname = @categoryname, categorytype = @categorytype where categoryid = @categoryid");
+                return "Saved Successfully";
+            },
+            ["business/category/delete"] = c =>
+            {
+                if (c.Text("select 1 from business where categoryid = @tid") != "") return "Businesses use this category";
+                c.Exec("delete from businesscategory where categoryid = @tid");
+                return "Deleted Successfully";
+            },
+            // With a form: saves a business; with the query only: the businesses of a category.
+            ["business/data"] = c =>
+            {
+                if (c["businessname"] == null)
+                    return c.Rows(BusinessList + " where b.communityid = @communityid and b.categoryid = @categoryid order by b.businessname");
+                if (c["id"] is null or "" or "0")
+                    c.Exec(@"insert into business (personid, categoryid, communityid, businessname, description, businessaddress, businessarea,
+                        gstno, sellingarea, cityid, createby) values (@personid, @categoryid, @communityid, @businessname, @description,
+                        @businessaddress, @businessarea, @gstno, @sellingarea, @cityid, @createby)");
+                else
+                    c.Exec(@"update business set categoryid = @categoryid, businessname = @businessname, description = @description,
+                        businessaddress = @businessaddress, businessarea = @businessarea, gstno = @gstno, sellingarea = @sellingarea,
+                        cityid = @cityid, updatedt = strftime('%Y-%m-%dT%H:%M:%S','now') where id = @id");
+                return "Saved Successfully";
+            },
+            ["business/datadelete"] = c =>
+            {
+                if (c.Text("select 1 from item where businessid = @tid") != "") return "Remove the products of this business first";
+                c.Exec("delete from business where id = @tid");
+                return "Deleted Successfully";
+            },
+            ["searchparivar/getbusiness"] = c => c.Rows(BusinessList + " where b.personid = @personid order by b.businessname"),
+            ["city/resident"] = c => c.Rows(@"select cityid, communityid, communityid as communiyid, isnative, cityname, statename, country,
+                countrycode, mobiledigit, isresident, issignup, smsenable, cityinfo from citymst
+                where communityid = @communityid and isresident = 1 order by cityname"),
+            ["business/getbusinesscitynames"] = c => c.Rows($@"select 'All' as cityname union all select * from (select cityname from citymst
+                where communityid = {PersonCommunity} and isresident = 1 order by cityname)"),
+
+            // My shop
+            ["business/getbusinessinfo"] = c => RowsOrEmpty(c.Rows("select id, businessname, isselling, communityid from business where personid = @personid order by id limit 1")),
+            ["business/changebusinessstatus"] = c => { c.Exec("update business set isselling = @status where personid = @personid"); return ""; },
+            ["business/getitemmaster"] = c => RowsOrEmpty(c.Rows(@"select i.*, (select count(*) from variant v where v.itemid = i.itemid) as variantcount
+                from item i where i.businessid = @businessid order by i.itemname")),
+            // "" when saved.
+            ["business/addedititem"] = c =>
+            {
+                if (c["itemid"] is null or "" or "0")
+                    c.Exec(@"insert into item (businessid, groupid, brandname, itemname, itemdescription, unitid)
+                        values (@businessid, @groupid, @brandname, @itemname, @itemdescription, @unitid)");
+                else
+                    c.Exec(@"update item set groupid = @groupid, brandname = @brandname, itemname = @itemname, itemdescription = @itemdescription,
+                        unitid = @unitid where itemid = @itemid");
+                return "";
+            },
+            ["business/deleteitem"] = c =>
+            {
+                if (c.Text("select 1 from variant where itemid = @itemid") != "") return "Remove the variants of this product first";
+                c.Exec("delete from item where itemid = @itemid");
+                return "SUCCESS";
+            },
+            ["business/getitemvariant"] = c =>
+            {
+                var rows = c.Rows("select variantid, itemid, variantname, subunitid, unitqty, mrp, sellingprice, instock from variant where itemid = @itemid order by variantid");
+                foreach (var row in rows)
+                    row["itemimages"] = c.Rows(@"select mediaid as imageid, variantid, medianame as imagename, medialocation, 0 as isdeleted
+                        from media where folder = 'productdata' and variantid = @id order by mediaid", ("id", row["variantid"]));
+                return RowsOrEmpty(rows);
+            },
+            // The reply is the variant's id, which the app sends with its images.
+            ["business/addeditvariant"] = c =>
+            {
+                if (c["variantid"] is null or "" or "0")
+                    return c.Text(@"insert into variant (itemid, variantname, subunitid, unitqty, mrp, sellingprice, instock, updateby)
+                        values (@itemid, @variantname, @subunitid, @unitqty, @mrp, @sellingprice, @instock, @updateby) returning variantid");
+                c.Exec(@"update variant set variantname = @variantname, subunitid = @subunitid, unitqty = @unitqty, mrp = @mrp,
+                    sellingprice = @sellingprice, instock = @instock, updateby = @updateby, updatedt = strftime('%Y-%m-%dT%H:%M:%S','now')
+                    where variantid = @variantid");
+                return c["variantid"];
+            },
+            ["business/deletevariant"] = c =>
+            {
+                if (c.Text("select 1 from orderdtl where variantid = @variantid") != "")
+                {
+                    c.Exec("update variant set instock = 0 where variantid = @variantid");
+                    return "Ordered before: marked out of stock - SUCCESS";
+                }
+                c.Exec("delete from media where folder = 'productdata' and variantid = @variantid; delete from variant where variantid = @variantid");
+                return "SUCCESS";
+            },
+            ["business/addmedia"] = c => "SUCCESS " + SaveFile(c, "productdata", ("storyid", null), ("variantid", c["variantid"])),
+            ["business/deleteitemimage"] = c => { c.Exec("delete from media where folder = 'productdata' and mediaid = @imageid"); return ""; },
+            ["business/getshops"] = c => RowsOrEmpty(c.Rows($@"select cm.communitygroup, b.communityid, p.familyid, p.personid, p.membername,
+                n.cityname as nativename, r.cityname, p.countrycode, p.mobileno, b.id as businessid, b.businessname, b.isselling,
+                (select count(*) from item i where i.businessid = b.id) as noofitems,
+                (select count(*) from variant v join item i using (itemid) where i.businessid = b.id) as noofvariants,
+                (select max(v.updatedt) from variant v join item i using (itemid) where i.businessid = b.id) as lastupdateon,
+                (select count(*) from orders o where o.orderfor = b.id and o.orderstatus = 1) as neworders,
+                (select max(o.orderdate) from orders o where o.orderfor = b.id) as lastorderdate,
+                (select count(*) from orders o where o.orderfor = b.id and o.orderstatus = 4) as deliveredorders
+                from business b join familydetails p using (personid) join familymst f on f.familyid = p.familyid
+                join community cm on cm.communityid = b.communityid left join citymst n on n.cityid = f.nativeid
+                left join citymst r on r.cityid = b.cityid where b.communityid = {PersonCommunity} and exists
+                (select 1 from item i where i.businessid = b.id) order by b.businessname")),
+
+            // Shopping: products of open shops that sell in the buyer's city
+            ["business/getshoppingdashboard"] = c => new[]
+            {
+                new Row
+                {
+                    ["lastorders"] = c.Text($@"select json_group_array(json(o)) from (select {DashboardItem} as o from ({Products}) l
+                        where l.variantid in (select d.variantid from orderdtl d join orders x using (orderid) where x.buyerid = @personid)
+                        order by l.variantid desc limit 10)"),
+                    ["onsale"] = c.Text($@"select json_group_array(json(o)) from (select {DashboardItem} as o from ({Products}) l
+                        where l.sellingprice < l.mrp order by (l.mrp - l.sellingprice) / l.mrp desc limit 10)"),
+                    ["newitems"] = c.Text($"select json_group_array(json(o)) from (select {DashboardItem} as o from ({Products}) l order by l.updatedt desc limit 10)"),
+                    ["topsales"] = c.Text($@"select json_group_array(json(o)) from (select {DashboardItem} as o from ({Products}) l
+                        order by (select coalesce(sum(orderqty), 0) from orderdtl d where d.variantid = l.variantid) desc limit 10)"),
+                    ["topviews"] = c.Text($"select json_group_array(json(o)) from (select {DashboardItem} as o from ({Products}) l order by l.viewcount desc limit 10)"),
+                }
+            },
+            ["business/getvariantdetails"] = c =>
+            {
+                c.Exec("update variant set viewcount = viewcount + 1 where variantid = @variantid");
+                var rows = c.Rows($"select * from ({Products.Replace("where b.isselling = 1", "where 1")}) l where l.variantid = @variantid");
+                foreach (var row in rows)
+                    row["images"] = c.Rows("select medianame as imagename from media where folder = 'productdata' and variantid = @variantid order by mediaid");
+                return rows;
+            },
+            ["shopping/searchproducts"] = c => RowsOrEmpty(c.Rows($@"select * from ({Products}) l where l.itemname like '%' || @searchword || '%'
+                or l.brandname like '%' || @searchword || '%' or l.itemdescription like '%' || @searchword || '%' or l.variantname like '%' || @searchword || '%'
+                order by l.itemname, l.sellingprice")),
+            // The cart (JSON list): one order for each shop, at the shop's present prices.
+            ["orders/saveneworder"] = c =>
+            {
+                var cart = System.Text.Json.JsonDocument.Parse(c["body"]).RootElement.EnumerateArray()
+                    .Select(i => (shop: i.GetProperty("orderfor").GetInt32(), buyer: i.GetProperty("buyerid").GetInt32(),
+                        variant: i.GetProperty("variantid").GetInt32(), qty: i.GetProperty("orderqty").GetInt32())).ToList();
+                if (cart.Count == 0) return "The cart is empty";
+                foreach (var shop in cart.GroupBy(i => (i.shop, i.buyer)))
+                {
+                    var id = c.Text("insert into orders (buyerid, orderfor) values (@buyer, @shop) returning orderid", ("buyer", shop.Key.buyer), ("shop", shop.Key.shop));
+                    foreach (var i in shop)
+                        c.Exec(@"insert into orderdtl (orderid, variantid, orderqty, sellingprice, itemamount)
+                            select @id, variantid, @qty, sellingprice, sellingprice * @qty from variant where variantid = @variant",
+                            ("id", id), ("qty", i.qty), ("variant", i.variant));
+                    c.Exec(@"update orders set grossamount = (select sum(itemamount) from orderdtl where orderid = @id),
+                        netamount = (select sum(itemamount) from orderdtl where orderid = @id) where orderid = @id;
+                        insert into outbox (kind, sendto, title, txtmessage) select 'PUSH', p.notification_id, 'New order',
+                        'Order ' || @id || ' for ' || b.businessname from business b join familydetails p using (personid) where b.id = @shop",
+                        ("id", id), ("shop", shop.Key.shop));
+                }
+                return "SUCCESS";
+            },
+            ["orders/getcustomerorders"] = c => RowsOrEmpty(c.Rows(OrderList + " where o.buyerid = @personid order by o.orderdate desc")),
+            ["orders/getbusinessorders"] = c => RowsOrEmpty(c.Rows(OrderList + " where o.orderfor = @businessid and o.orderstatus = @orderstatus order by o.orderdate desc")),
+            ["orders/getorderview"] = c =>
+            {
+                var rows = c.Rows(@"select o.orderid, o.orderdate, o.grossamount, o.shippingcharges, o.netamount, o.deliverytypename, o.paymenttype,
+                    o.orderstatus, s.statusname, s.goahead from orders o left join orderstatusmst s on s.statusid = o.orderstatus where o.orderid = @orderid");
+                foreach (var row in rows)
+                {
+                    row["orderdetails"] = c.Rows(@"select d.orderdtlid, d.orderid, i.brandname, i.itemname, v.variantname,
+                        i.itemname || ' ' || v.variantname as _itemname, d.orderqty, d.sellingprice, d.itemamount, d.isdelete
+                        from orderdtl d join variant v using (variantid) join item i using (itemid) where d.orderid = @orderid and d.isdelete = 0");
+                    row["orderstatusmst"] = c.Rows("select statusid, statusname, goahead from orderstatusmst order by statusid");
+                }
+                return rows;
+            },
+            // "" when saved.
+            ["orders/updateorder"] = c =>
+            {
+                c.Exec(@"update orders set shippingcharges = @shippingcharges, orderstatus = @orderstatus,
+                    netamount = grossamount + @shippingcharges where orderid = @orderid;
+                    insert into outbox (kind, sendto, title, txtmessage) select 'PUSH', p.notification_id, 'Your order ' || o.orderid,
+                    s.statusname from orders o join familydetails p on p.personid = o.buyerid join orderstatusmst s on s.statusid = o.orderstatus
+                    where o.orderid = @orderid");
+                return "";
+            },
+            ["orders/deleteitem"] = c =>
+            {
+                c.Exec(@"update orderdtl set isdelete = 1 where orderdtlid = @orderdtlid;
+                    update orders set grossamount = (select coalesce(sum(itemamount), 0) from orderdtl d where d.orderid = orders.orderid and d.isdelete = 0),
+                    netamount = shippingcharges + (select coalesce(sum(itemamount), 0) from orderdtl d where d.orderid = orders.orderid and d.isdelete = 0)
+                    where orderid = (select orderid from orderdtl where orderdtlid = @orderdtlid)");
+                return "";
+            },
+
+            // Community administration
+            ["post community"] = c =>
+            {
+                if (c["communitygroup"] is { } g && g != "" && g != "0" && c.Text("select 1 from communitygroup where communitygroup = @communitygroup") != "")
+                    c.Exec(@"update communitygroup set communitygrouparea = @communitygrouparea, communitygroupname = @communitygroupname,
+                        communitygrouptitle = @communitygrouptitle where communitygroup = @communitygroup");
+                else
+                    c.Args["communitygroup"] = c.Text(@"insert into communitygroup (communitygrouparea, communitygroupname, communitygrouptitle)
+                        values (@communitygrouparea, @communitygroupname, @communitygrouptitle) returning communitygroup");
+                if (c["communityid"] is null or "" or "0")
+                    c.Exec(@"insert into community (communitygroup, communityname, communityalias, appsid, adminemail, custcareno, notificationgroup,
+                        storeurl, isactive, sharelinktitle, merchantid, merchantkey, transactionwebsite, industrytype, communityarea, issignup,
+                        usegroupcity, defaultlang, abouturl, aboutappurl, isgotra) values (@communitygroup, @communityname, @communityalias, @appsid,
+                        @adminemail, @custcareno, @notificationgroup, @storeurl, @isactive, @sharelinktitle, coalesce(@merchantid, ''),
+                        coalesce(@merchantkey, ''), coalesce(@transactionwebsite, ''), coalesce(@industrytype, ''), @communityarea, @issignup,
+                        @usegroupcity, @defaultlang, coalesce(@abouturl, ''), coalesce(@aboutappurl, ''), @isgotra)");
+                else
+                    c.Exec(@"update community set communitygroup = @communitygroup, communityname = @communityname, communityalias = @communityalias,
+                        appsid = @appsid, adminemail = @adminemail, custcareno = @custcareno, notificationgroup = @notificationgroup,
+                        storeurl = @storeurl, isactive = @isactive, sharelinktitle = @sharelinktitle, merchantid = coalesce(@merchantid, ''),
+                        merchantkey = coalesce(@merchantkey, ''), transactionwebsite = coalesce(@transactionwebsite, ''),
+                        industrytype = coalesce(@industrytype, ''), communityarea = @communityarea, issignup = @issignup,
+                        usegroupcity = @usegroupcity, defaultlang = @defaultlang, abouturl = coalesce(@abouturl, ''),
+                        aboutappurl = coalesce(@aboutappurl, ''), isgotra = @isgotra where communityid = @communityid");
+                return "Saved Successfully";
+            },
+            ["community/getcommunityinfo"] = c => c.Text("select coalesce(communityinfo, '') from community where communityid = @communityid"),
+            ["community/getcommunitygroupinfo"] = c => c.Text("select coalesce(groupinfo, '') from communitygroup where communitygrouptitle = @communitygrouptitle"),
+            ["community/getnotificationcounter"] = c => c.Rows(@"select f.communityid,
+                count(case when p.notification_id is not null and p.deviceinfo not like '%iOS%' and p.deviceinfo not like '%iPhone%' then 1 end) as android,
+                count(case when p.notification_id is not null and (p.deviceinfo like '%iOS%' or p.deviceinfo like '%iPhone%') then 1 end) as iphone
+                from familydetails p join familymst f using (familyid) where f.communityid = @communityid and p.isdeleted = 0"),
+            ["community/sendnotification"] = c =>
+            {
+                c.Exec(@"insert into outbox (kind, sendto, title, txtmessage) select 'PUSH', notificationgroup, @title, trim(@body || ' ' || coalesce(@url, ''))
+                    from community where communityid = @communityid;
+                    insert into logs_notification (personid, title, body, appcommand) select p.personid, @title, @body, nullif(@url, '')
+                    from familydetails p join familymst f using (familyid) where f.communityid = @communityid and p.isdeleted = 0 and f.isblocked = 0");
+                return "";
+            },
+            ["community/deletecommunity"] = c =>
+            {
+                if (c.Text("select 1 from familymst where communityid = @communityid") != "") return "Families are registered in this community";
+                c.Exec("delete from dashboard where communityid = @communityid; delete from citymst where communityid = @communityid; delete from community where communityid = @communityid");
+                return "SUCCESS";
+            },
+            ["community/getsignuplist"] = c => c.Rows("select id, communityname, contactperson, custcareno, signupon, nativename, cityname from communitysignup order by signupon desc"),
+            // A confirmed request becomes a community of its app, with its native and resident city.
+            ["community/confirmsignup"] = c =>
+            {
+                var id = c.Text(@"insert into community (communitygroup, communityname, communityalias, appsid, adminemail, custcareno, defaultlang, communitylanguage)
+                    select (select min(communitygroup) from communitygroup), communityname, cityname, appsid, adminemail, custcareno, 'en', 'en'
+                    from communitysignup where id = @id returning communityid");
+                if (id == "") return "Request not found";
+                c.Exec(@"insert into citymst (communityid, cityname, country, countrycode, mobiledigit, isnative) select @community, nativename, 'India', '91', 10, 1 from communitysignup where id = @id;
+                    insert into citymst (communityid, cityname, country, countrycode, mobiledigit, isresident, issignup) select @community, cityname, 'India', '91', 10, 1, 1 from communitysignup where id = @id;
+                    insert into dashboard (communityid, id, sortorder, title, iconfile) select @community, id, sortorder, title, iconfile from dashboard where communityid = 1;
+                    insert into outbox (kind, emailid, title, txtmessage) select 'EMAIL', adminemail, 'Community registered', communityname || ' is registered' from communitysignup where id = @id;
+                    delete from communitysignup where id = @id", ("community", id));
+                return "Community created";
+            },
+            ["community/rejectsignup"] = c =>
+            {
+                c.Exec(@"insert into outbox (kind, emailid, title, txtmessage) select 'EMAIL', adminemail, 'Community request', communityname || ' was not accepted' from communitysignup where id = @id;
+                    delete from communitysignup where id = @id");
+                return "Request rejected";
+            },
+
+            // Family master
+            ["post family"] = c =>
+            {
+                if (c["familyid"] is null or "" or "0")
+                {
+                    var id = c.Text(@"insert into familymst (communityid, nativeid, nativearea, cityid, mobileno, emailid, adminpoint, hidecontacts, isblocked, createdby)
+                        values (@communityid, @nativeid, @nativearea, @cityid, @mobileno, @emailid, coalesce(@adminpoint, 0), @hidecontacts, @isblocked, @loginid)
+                        returning familyid");
+                    c.Exec(@"insert into familydetails (familyid, membername, fname, countrycode, mobileno, emailid, percityid, ismain, relation_id, relation, update_by)
+                        values (@id, @membername, @membername, (select countrycode from citymst where cityid = @cityid), @mobileno, @emailid, @cityid, 1, 1, 'Self', @loginid);
+                        update familydetails set profileid = printf('P%04d', personid) where familyid = @id", ("id", id));
+                    return "Saved Successfully";
+                }
+                c.Exec(@"update familymst set nativeid = @nativeid, nativearea = @nativearea, cityid = @cityid, mobileno = @mobileno, emailid = @emailid,
+                    adminpoint = coalesce(@adminpoint, 0), hidecontacts = @hidecontacts, isblocked = @isblocked where familyid = @familyid;
+                    update familydetails set membername = @membername where familyid = @familyid and ismain = 1");
+                return "Saved Successfully";
+            },
+            ["get family/delete"] = c =>
+            {
+                if (c.Text("select 1 from familydetails where familyid = @tid and isdeleted = 0") != "") return "Remove the members of this family first";
+                c.Exec("delete from familydetails where familyid = @tid; delete from familymst where familyid = @tid");
+                return "Deleted Successfully";
+            },
+            ["family/gettrashperson"] = c => c.Rows("select familyid, personid, membername, deleteon from familydetails where familyid = @familyid and isdeleted = 1 order by deleteon desc"),
+            ["family/restoreperson"] = c => { c.Exec("update familydetails set isdeleted = 0, deleteon = null where personid = @personid"); return ""; },
+            ["family/deletetrash"] = c => { c.Exec("delete from familydetails where personid = @personid and isdeleted = 1"); return ""; },
+
+            // Member sign-up requests
+            ["signup/getnewsignup"] = c => c.Rows(@"select row_number() over (order by s.createon desc) as recordno, s.signupid, s.communityid,
+                cm.communityname, cm.communityalias, s.fname, s.mname, s.lname, s.mobileno, s.countrycode, r.cityname, s.nativeid, s.nativearea,
+                s.percityid, n.cityname as nativename, s.createon, s.emailid, 'tel:+' || s.countrycode || s.mobileno as callingurl,
+                coalesce(v.usertype in (0, 2), 0) as iseditvisible
+                from signup s join community cm using (communityid) left join citymst r on r.cityid = s.percityid
+                left join citymst n on n.cityid = s.nativeid left join familydetails v on v.personid = @personid
+                where s.communityid = @communityid and s.isactivate = 0 order by recordno"),
+            ["signup/getsignupinfo"] = c => c.Rows(@"select s.signupid, s.communityid, s.fname, s.mname, s.lname, s.mobileno, s.emailid, s.nativeid,
+                s.familyid, s.isactivate, s.percityid, s.refid as createby, s.nativearea, n.cityname as nativename, r.cityname,
+                'tel:+' || s.countrycode || s.mobileno as callingurl from signup s left join citymst r on r.cityid = s.percityid
+                left join citymst n on n.cityid = s.nativeid where s.signupid = @signupid"),
+            // Accepting makes the request a new family headed by the member, who can then log in.
+            ["signup/active"] = c =>
+            {
+                if (c.Text("select 1 from signup where signupid = @signupid and isactivate = 0") == "") return "This request is already handled";
+                if (c.Text("select 1 from familydetails p join signup s on s.signupid = @signupid where p.isdeleted = 0 and p.mobileno = s.mobileno") != "")
+                    return "Mobile No. is already registered";
+                var family = c.Text(@"insert into familymst (communityid, nativeid, nativearea, cityid, mobileno, emailid, createdby)
+                    select communityid, nativeid, nativearea, percityid, mobileno, emailid, @loginid from signup where signupid = @signupid returning familyid");
+                var person = c.Text(@"insert into familydetails (familyid, fname, mname, lname, membername, countrycode, mobileno, emailid, percityid,
+                    ismain, relation_id, relation, update_by) select @family, fname, mname, lname, trim(fname || ' ' || coalesce(mname, '') || ' ' || coalesce(lname, '')),
+                    countrycode, mobileno, emailid, percityid, 1, 1, 'Self', @loginid from signup where signupid = @signupid returning personid", ("family", family));
+                c.Exec(@"update familydetails set profileid = printf('P%04d', personid) where personid = @person;
+                    update signup set isactivate = 1, familyid = @family, personid = @person where signupid = @signupid;
+                    insert into outbox (kind, countrycode, mobileno, txtmessage) select 'SMS', countrycode, mobileno,
+                    'Your registration is accepted: log in with this mobile number' from signup where signupid = @signupid",
+                    ("family", family), ("person", person));
+                return "Activated Successfully";
+            },
+            ["signup/reject"] = c => { c.Exec("update signup set isactivate = 2 where signupid = @signupid"); return "Rejected"; },
+
+            // Missing details, alert, adverts, city master
+            ["misc/getsinglename_v2"] = c => new[]
+            {
+                new Row
+                {
+                    ["msg"] = c.Text("select singlenamemsg from community where communityid = @communityid"),
+                    ["singlename"] = c.Rows(MemberRows + @" and (select count(*) from familydetails m where m.familyid = f.familyid and m.isdeleted = 0) = 1"),
+                }
+            },
+            ["misc/getinactivemembers"] = c => new[]
+            {
+                new Row
+                {
+                    ["msg"] = c.Text("select inactivemsg from community where communityid = @communityid"),
+                    ["inactive"] = c.Rows(MemberRows + " and p.logintime is null and p.ismain = 1"),
+                }
+            },
+            ["alert/edit"] = c => c.Rows("select id, communityid, alert, startdate, enddate from alert where communityid = @communityid order by id desc limit 1"),
+            ["post alert"] = c =>
+            {
+                foreach (var d in new[] { "startdate", "enddate" }) c.Args[d] = Iso(c[d]);
+                if (c.Exec("update alert set alert = @alert, startdate = @startdate, enddate = @enddate where id = coalesce(@id, (select max(id) from alert where communityid = @communityid))") == 0)
+                    c.Exec("insert into alert (communityid, alert, startdate, enddate) values (@communityid, @alert, @startdate, @enddate)");
+                return "Saved Successfully";
+            },
+            ["advertisment/getall"] = c => c.Rows(@"select advtid, advtid as setadvtid, communityid, communityid as setcommunityid, description, expdate,
+                tiny_advtimage, ondashboard, onfamilydetails, onmatrimonial, seconds from advertisment where communityid = @communityid order by expdate desc"),
+            ["advertisment/getadvtimage"] = c => c.Rows("select advtid, advtimage, seconds from advertisment where advtid = @advtid"),
+            ["post advertisment"] = c =>
+            {
+                c.Args["setexpdate"] = Iso(c["setexpdate"]);
+                if (c["setadvtid"] is null or "" or "0")
+                    c.Args["setadvtid"] = c.Text(@"insert into advertisment (communityid, description, expdate, ondashboard, onfamilydetails, onmatrimonial, seconds)
+                        values (coalesce(nullif(@setcommunityid, 0), @communityid), @description, @setexpdate, @ondashboard, @onfamilydetails,
+                        @onmatrimonial, @seconds) returning advtid");
+                else
+                    c.Exec(@"update advertisment set description = @description, expdate = @setexpdate, ondashboard = @ondashboard,
+                        onfamilydetails = @onfamilydetails, onmatrimonial = @onmatrimonial, seconds = @seconds where advtid = @setadvtid");
+                if (!string.IsNullOrEmpty(c["advtimage"]))
+                    c.Exec("update advertisment set advtimage = @advtimage, tiny_advtimage = @advtimage where advtid = @setadvtid");
+                return "Saved Successfully";
+            },
+            ["advertisment/delete"] = c => { c.Exec("delete from advertisment where advtid = @advtid"); return "Deleted Successfully"; },
+            ["city/citymasters"] = c => c.Rows(@"select usertype in (0, 2) as isaddedit, usertype = 0 as nativeedit, usertype = 0 as isdelete,
+                (select json_group_array(json_object('country', country, 'countrycode', countrycode, 'mobiledigit', cast(mobiledigit as text)))
+                from country) as countrys from familydetails where personid = @loginid")
+                .Select(r => { r["countrys"] = System.Text.Json.JsonDocument.Parse((string)r["countrys"]).RootElement.Clone(); return r; }).ToList(),
+            ["post city"] = c =>
+            {
+                if (c["cityid"] is null or "" or "0")
+                    c.Exec(@"insert into citymst (cityname, statename, country, countrycode, communityid, isnative, isresident, issignup, cityinfo, mobiledigit)
+                        values (@cityname, @statename, @country, @countrycode, @communityid, @isnative, @isresident, @issignup, @cityinfo, @mobiledigit)");
+                else
+                    c.Exec(@"update citymst set cityname = @cityname, statename = @statename, country = @country, countrycode = @countrycode,
+                        isnative = @isnative, isresident = @isresident, issignup = @issignup, cityinfo = @cityinfo, mobiledigit = @mobiledigit
+                        where cityid = @cityid");
+                return "Saved Successfully";
+            },
+            ["get city/delete"] = c =>
+            {
+                if (c.Text("select 1 from familymst where nativeid = @tid or cityid = @tid union select 1 from familydetails where percityid = @tid") != "")
+                    return "Families use this city";
+                c.Exec("delete from citymst where cityid = @tid");
+                return "Deleted Successfully";
+            },
+
+            // App users: rights, push, remote logout
+            ["appusers/getusers"] = c => c.Rows(@"select p.personid, f.communityid, p.familyid, p.membername, p.usertype, p.countrycode, p.mobileno,
+                p.deviceinfo, p.notification_id, p.logintime, n.cityname as nativename, r.cityname, u.usertypename,
+                (select count(*) from familydetails m where m.familyid = p.familyid and m.isdeleted = 0) as members, p.fullview,
+                v.usertype = 0 and p.personid <> v.personid as loginas, p.logintime is not null as logout
+                from familydetails p join familymst f using (familyid) left join citymst n on n.cityid = f.nativeid
+                left join citymst r on r.cityid = p.percityid left join usertypemst u on u.usertype = p.usertype
+                join familydetails v on v.personid = @loginid
+                where f.communityid = @communityid and p.isdeleted = 0 and (p.deviceinfo is not null or p.usertype <> 1)
+                order by p.usertype, p.membername"),
+            ["get notification/send"] = c =>
+            {
+                c.Exec(@"insert into outbox (kind, sendto, title, txtmessage, code) values ('PUSH', @to, @title, @body, @appcommand);
+                    insert into logs_notification (personid, title, body, appcommand) select personid, @title, @body, @appcommand
+                    from familydetails where notification_id = @to");
+                return "SUCCESS";
+            },
+            ["misc/sendlogout"] = c =>
+            {
+                c.Exec(@"insert into outbox (kind, sendto, title, code) select 'PUSH', notification_id, 'Logout', 'LOGOUT' from familydetails where personid = @personid;
+                    update familydetails set logintime = null where personid = @personid");
+                return "SUCCESS";
+            },
+            ["misc/sendbulklogout"] = c =>
+            {
+                var n = c.Exec($@"insert into outbox (kind, sendto, title, code) select 'PUSH', p.notification_id, 'Logout', 'LOGOUT'
+                    from familydetails p join familymst f using (familyid) where f.communityid = {PersonCommunity} and p.personid <> @personid
+                    and p.logintime < @logintime", ("logintime", Iso(c["logintime"])));
+                c.Exec($@"update familydetails set logintime = null where personid <> @personid and logintime < @logintime
+                    and familyid in (select familyid from familymst where communityid = {PersonCommunity})", ("logintime", Iso(c["logintime"])));
+                return $"SUCCESS: {n} logged out";
+            },
+
+            // Names, locations, OTP log, phone book
+            ["misc/getenglishname"] = c => RowsOrEmpty(c.Rows(@"select row_number() over (order by p.membername) as recordno, f.communityid, p.personid,
+                p.familyid, p.membername, n.cityname as nativename, r.cityname, cm.communityname || ', ' || cm.communityalias as communityfullname,
+                'MICROSOFT' as translateservice, cm.communitylanguage from familydetails p join familymst f using (familyid)
+                join community cm using (communityid) left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
+                where f.communityid = @communityid and p.isdeleted = 0 and p.membername glob '*[^ -~]*' order by recordno")),
+            ["misc/getgeolocation"] = c => RowsOrEmpty(c.Rows($@"select row_number() over (order by p.home_dt desc) as recordno, f.communityid,
+                cm.communityname, p.personid, p.membername, n.cityname as nativename, p.peraddr, p.perarea, r.cityname, p.perpin, p.countrycode,
+                p.mobileno, 1 as fullview, g.gender as gendername, p.relation, p.occupation, p.husbandname, p.inlaw_native,
+                p.gender = 1 and p.matstatus <> 1 as view_inlaw_native, 1 as updateinfo, p.home_dt as update_dt, u.membername as updateby,
+                s.statusname, p.latitude, p.longitude, 1 as viewprofile, p.home_featurename, p.home_locality, p.home_adminarea,
+                p.perpin as home_postalcode, p.home_countryname, p.home_countrycode
+                from familydetails p join familymst f using (familyid) join community cm using (communityid)
+                left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
+                left join gendermst g on g.genderid = p.gender left join matstatusmst s on s.statusid = p.matstatus
+                left join familydetails u on u.personid = p.update_by
+                where f.communityid = {PersonCommunity} and p.isdeleted = 0 and p.latitude <> 0 and p.home_dt >= @updatedate order by recordno",
+                ("updatedate", Iso(c["updatedate"])))),
+            ["misc/removehomelocation"] = c =>
+            {
+                c.Exec(@"update familydetails set latitude = 0, longitude = 0, home_featurename = null, home_locality = null, home_adminarea = null,
+                    home_countryname = null, home_countrycode = null, home_dt = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @personid");
+                return "Home location removed";
+            },
+            ["misc/getotplogs"] = c => c.Rows($@"select smsid, senton, countrycode, mobileno, txtmessage from outbox
+                where kind in ('OTP', 'SIGNUP', 'MOBILE', 'OPTOUT', 'SMS') and (mobileno in (select p.mobileno from familydetails p
+                join familymst f using (familyid) where f.communityid = {PersonCommunity.Replace("@personid", "@loginid")})
+                or mobileno in (select mobileno from signup where communityid = {PersonCommunity.Replace("@personid", "@loginid")}))
+                order by smsid desc limit 200"),
+            ["get phonebook/waphonebook"] = c => c.Rows(PhoneBook),
+            // The phone book goes by e-mail (kept in the outbox); the reply is the same list.
+            ["misc/exportdata"] = c =>
+            {
+                var rows = c.Rows(PhoneBook);
+                c.Exec("insert into outbox (kind, emailid, title, txtmessage) values ('EMAIL', @emailid, 'Phone book', @list)",
+                    ("list", string.Join("\n", rows.Select(r => $"{r["membername"]}, {r["nativename"]}, {r["cityname"]}, +{r["countrycode"]} {r["mobileno"]}"))));
+                return rows;
+            },
         };
 
         /// <summary>The viewer (v, from @personid) may edit family p: an administrator or one of the family.</summary>
@@ -1042,6 +1644,51 @@ namespace Community.Server
             left join matstatusmst s on s.statusid = p.matstatus left join familydetails v on v.personid = @personid
             where m.fairid = @fairid";
 
+        /// <summary>Businesses (b) with their owner (ModelBusinessData); callers add the where clause.</summary>
+        const string BusinessList = @"select row_number() over (order by b.businessname) as recordno, b.id, b.categoryid, b.communityid,
+            b.personid, p.familyid, p.membername, b.businessname, b.description, b.businessaddress, b.businessarea, b.cityid, r.cityname,
+            p.countrycode, b.latitude, b.longitude, p.mobileno, b.createby, b.id as businessid, b.gstno, b.pincode, b.sellingarea,
+            b.isselling, exists (select 1 from item i where i.businessid = b.id) as isshop, 1 as isedit
+            from business b join familydetails p using (personid) left join citymst r on r.cityid = b.cityid";
+
+        /// <summary>In-stock variants of open shops of the buyer's (@personid) community selling in the buyer's city.</summary>
+        const string Products = $@"select b.id as businessid, b.businessname, i.itemid, v.variantid, i.itemname, i.brandname, i.itemdescription,
+            v.variantname, s.subunitname, v.mrp, v.sellingprice, v.viewcount, v.updatedt,
+            (select medianame from media m where m.folder = 'productdata' and m.variantid = v.variantid order by mediaid limit 1) as imagename
+            from variant v join item i using (itemid) join business b on b.id = i.businessid left join subunit s on s.subunitid = v.subunitid
+            where b.isselling = 1 and v.instock = 1 and b.communityid = {PersonCommunity}
+            and (coalesce(b.sellingarea, 'All') like '%All%' or instr(b.sellingarea, (select r.cityname from familydetails p
+              join citymst r on r.cityid = p.percityid where p.personid = @personid)) > 0)";
+
+        const string DashboardItem = @"json_object('businessid', l.businessid, 'variantid', l.variantid, 'brandname', l.brandname,
+            'itemname', l.itemname, 'itemdescription', l.itemdescription, 'variantname', l.variantname, 'mrp', l.mrp,
+            'sellingprice', l.sellingprice, 'imagename', l.imagename)";
+
+        /// <summary>Orders (o) with the shop's and the buyer's details, for either side's list.</summary>
+        const string OrderList = @"select o.orderid, o.orderdate, o.buyerid, o.orderfor, o.grossamount, o.shippingcharges, o.netamount,
+            o.orderstatus, s.statusname, b.personid, b.businessname, br.cityname as sellercity, sp.countrycode as seller_countrycode,
+            sp.mobileno as seller_mobileno, sp.mobileno as _mobileno, u.membername as buyername, ur.cityname as buyercity,
+            u.countrycode as buyer_countrycode, u.mobileno as buyer_mobileno, 1 as callvisible
+            from orders o join business b on b.id = o.orderfor join familydetails sp on sp.personid = b.personid
+            join familydetails u on u.personid = o.buyerid left join citymst br on br.cityid = b.cityid
+            left join citymst ur on ur.cityid = u.percityid left join orderstatusmst s on s.statusid = o.orderstatus";
+
+        /// <summary>Members of community @communityid (ModelSingleNames / ModelInActiveNames); callers add "and ..." conditions.</summary>
+        const string MemberRows = @"select row_number() over (order by n.cityname, p.membername) as recordno, f.communityid, p.familyid,
+            p.personid, cm.communityname, cm.communityalias, cm.communityname || ', ' || cm.communityalias as communityfullname, p.membername,
+            n.cityname as nativename, f.nativearea, r.cityname, p.countrycode, p.mobileno, p.alternateno, f.createdate, f.createdby,
+            p.logintime, p.deviceinfo, (select count(*) from familydetails m where m.familyid = f.familyid and m.isdeleted = 0) as counts, f.point
+            from familydetails p join familymst f using (familyid) join community cm using (communityid)
+            left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
+            where f.communityid = @communityid and p.isdeleted = 0 and f.isblocked = 0";
+
+        /// <summary>Members with a mobile number in community @communityid (ClsPhoneBook).</summary>
+        const string PhoneBook = @"select f.communityid, p.familyid, p.personid, p.membername, n.cityname as nativename, r.cityname,
+            p.countrycode, p.mobileno, p.alternateno, 1 as fullview from familydetails p join familymst f using (familyid)
+            left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
+            where f.communityid = @communityid and p.isdeleted = 0 and f.isblocked = 0 and coalesce(p.mobileno, '') <> ''
+            order by n.cityname, p.membername";
+
         /// <summary>Relation requests (x) to member t, from member q.</summary>
         const string RelationPending = @"select x.id, q.membername as requestfrom, t.membername as requestto, m.relation,
             n.cityname as nativename, r.cityname, cm.communityname, q.tiny_photoimage
@@ -1085,6 +1732,18 @@ namespace Community.Server
             c.Exec("update familydetails set profileid = coalesce(profileid, printf('P%04d', personid)), update_dt = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @id", ("id", id));
             if (!string.IsNullOrEmpty(c["photoimage"]))
                 c.Exec("update familydetails set photoimage = @photoimage, tiny_photoimage = @photoimage where personid = @id", ("id", id));
+            // The member's business, entered on the same form.
+            if (c["isbusiness"] == "True" && !string.IsNullOrEmpty(c["businessname"]))
+            {
+                var b = c.Text("select id from business where personid = @id order by id limit 1", ("id", id));
+                c.Exec(b == "" ? @"insert into business (personid, categoryid, communityid, businessname, description, businessaddress,
+                        businessarea, gstno, sellingarea, cityid, latitude, longitude, createby) values (@id, @categoryid,
+                        (select communityid from familymst where familyid = @familyid), @businessname, @description, @businessaddress,
+                        @businessarea, @gstno, coalesce(@sellingarea, 'All'), @businesscityid, @blatitude, @blongitude, @update_by)"
+                    : @"update business set categoryid = @categoryid, businessname = @businessname, description = @description,
+                        businessaddress = @businessaddress, businessarea = @businessarea, gstno = @gstno, sellingarea = coalesce(@sellingarea, 'All'),
+                        cityid = @businesscityid, latitude = @blatitude, longitude = @blongitude where id = @b", ("id", id), ("b", b));
+            }
             return "SUCCESS";
         }
 
@@ -1111,7 +1770,7 @@ namespace Community.Server
         static object PaymentCallback(Call c)
         {
             c.Exec("insert into paymentcallback (path, orderid, posted) values (@path, @orderid, @posted)",
-                ("path", c.Http.Request.Path.Value), ("posted", System.Text.Json.JsonSerializer.Serialize(c.Args.Where(a => a.Key != "baseurl"))));
+                ("path", c.Http.Request.Path.Value), ("posted", System.Text.Json.JsonSerializer.Serialize(c.Args.Where(a => a.Key != "baseurl").ToDictionary())));
             return "";
         }
 

@@ -67,6 +67,7 @@ create table familydetails (
   longitude real default 0, last_latitude real, last_longitude real, last_logtime text,
   usertype integer default 1, fullview integer default 1, langcode text, deviceinfo text,
   notification_id text, logintime text, isdeleted integer default 0, deleteon text,
+  home_featurename text, home_locality text, home_adminarea text, home_countryname text, home_countrycode text, home_dt text,
   update_by integer, update_dt text);
 
 -- A member's own sign-up request (signup), and a request to add a new community.
@@ -243,3 +244,52 @@ create table meetingtype (meetingtype integer primary key, meetingname text, sel
 create table paymentcallback (
   id integer primary key, path text, orderid text, posted text,
   receivedon text default (strftime('%Y-%m-%dT%H:%M:%S','now')));
+
+-- Donation heads, and donations: ispaid is set from a receipt the community recorded.
+create table donationmst (
+  id integer primary key, communityid integer, donationname text, donationname_en text, minamount real default 0, isactive integer default 1);
+create table donation (
+  donationid integer primary key, communityid integer, personid integer, donationfor integer, amount real,
+  donationdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), paiddate text, refno text, remarks text, rectype text,
+  ispaid integer default 0);
+
+-- Membership fee years and the receipts of each family.
+create table feesyear (yearid integer primary key, communityid integer, startdate text, enddate text, feesamount real, createby integer);
+create table rectypemst (rectypeid integer primary key, rectype text);
+create table feesreceipt (
+  recid integer primary key, communityid integer, familyid integer, yearid integer, recdate text, rectype integer, refno text,
+  remarks text, recby integer, amount real, unique (familyid, yearid));
+
+-- The community's income (receipts) and expenses (payments).
+create table receiptfor (id integer primary key, recfor text);
+create table trantype (id integer primary key, trantype text);
+create table receipts (
+  id integer primary key, communityid integer, recdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), recfor integer,
+  trantype integer, recfrom text, recremarks text, recamount real, recby text);
+create table payments (
+  id integer primary key, communityid integer, paydate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), trantype integer,
+  payto text, payremarks text, payamount real, payby text);
+
+-- Businesses (shops when isselling), their products (items with variants) and orders.
+create table business (
+  id integer primary key, personid integer, categoryid integer, communityid integer, businessname text, description text,
+  businessaddress text, businessarea text, gstno text, sellingarea text default 'All', cityid integer, pincode text,
+  latitude real default 0, longitude real default 0, isselling integer default 0, createby integer,
+  updatedt text default (strftime('%Y-%m-%dT%H:%M:%S','now')));
+create table itemgroup (groupid integer primary key, groupname text);
+create table unitmaster (unitid integer primary key, unitname text);
+create table subunit (subunitid integer primary key, unitid integer, subunitname text);
+create table item (
+  itemid integer primary key, businessid integer, groupid integer, brandname text, itemname text, itemdescription text, unitid integer);
+create table variant (
+  variantid integer primary key, itemid integer, variantname text, subunitid integer, unitqty integer, mrp real, sellingprice real,
+  instock integer default 1, updateby integer, viewcount integer default 0,
+  updatedt text default (strftime('%Y-%m-%dT%H:%M:%S','now')));
+create table orderstatusmst (statusid integer primary key, statusname text, goahead integer default 1);
+create table orders (
+  orderid integer primary key, orderdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), buyerid integer, orderfor integer,
+  grossamount real default 0, shippingcharges real default 0, netamount real default 0, orderstatus integer default 1,
+  deliverytypename text default 'Home delivery', paymenttype text default 'Cash on delivery');
+create table orderdtl (
+  orderdtlid integer primary key, orderid integer, variantid integer, orderqty integer, sellingprice real, itemamount real,
+  isdelete integer default 0);
