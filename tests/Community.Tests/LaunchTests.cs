@@ -10,7 +10,6 @@ namespace Community.Tests
         [Fact]
         public void First_start_through_MainActivity_shows_the_language_page()
         {
-<<<<<<< HEAD
             using var app = new TestApp();
             app.Page<Community.Views.Launchers.Language>();
         }
@@ -20,20 +19,6 @@ namespace Community.Tests
         {
             using var app = new TestApp(loginId: 1);
             app.Page<Community.Views.DashBoard>();
-=======
-            Environment.SetEnvironmentVariable("COMMUNITY_DATA", Path.Combine(Path.GetTempPath(), "community-test-" + Guid.NewGuid().ToString("N")));
-            var data = Program.Configure();
-            using var server = BackendServer.Start(data);
-            var phone = Program.StartApp(server.Url);
-            try
-            {
-                Assert.True(phone.WaitFor(() => phone.CurrentPage is Community.Views.Launchers.Language), phone.Screen());
-            }
-            finally
-            {
-                phone.Quit();
-            }
->>>>>>> android
         }
     }
 }

@@ -22,9 +22,8 @@ namespace Community.Tests
 
         public TestApp(int loginId = 0)
         {
-            Directory.CreateDirectory(Data);
-            Android.Phone.StorageDir = Data;
             Environment.SetEnvironmentVariable("COMMUNITY_DATA", Data);
+            Program.Configure();
             NewProcess(typeof(InitData));
             Server = BackendServer.Start(Data);
             if (loginId > 0)
