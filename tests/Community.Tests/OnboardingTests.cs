@@ -79,5 +79,41 @@ namespace Community.Tests
             app.Do("tap BtnSubmit");
             app.Page<BlockedUser>();
         }
+
+        // Login with an unknown number, then the community in the Signup pickers.
+        static TestApp SignupPage(int community)
+        {
+            var app = LoginPage("9811111111");
+            app.Page<Signup>();
+            app.Phone.Settle();
+            app.Do("pick PicCommunity " + community);
+            return app;
+        }
+
+        [Fact]
+        public void J04_Sign_up_as_a_new_member_waits_for_approval()
+        {
+            using var app = SignupPage(0);
+            foreach (var command in new[] { "pick picNative 0", "type nativearea Station Road", "pick picCity 0", "type FName Kiran",
+                "type MName Ramesh", "type LName Patel", "type EmailID kiran@mail.example", "tap SW_Agree", "tap BtnSave" })
+                app.Do(command);
+            app.Do("type txtOTP " + Otp(app, "SIGNUP", "9811111111"));
+            app.Page<UnderProcess>();
+            Assert.Equal("Kiran Patel 1 2", app.Sql("select fname || ' ' || lname || ' ' || nativeid || ' ' || percityid from signup where mobileno = '9811111111'"));
+        }
+
+        [Fact]
+        public void J05_Request_a_new_community_from_sign_up()
+        {
+            using var app = SignupPage(1);
+            app.Page<SignUpCommunity>();
+            foreach (var command in new[] { "type communityname Example Samaj of Surat", "type contactperson Kiran Patel", "type nativename Navsari",
+                "type cityname Surat", "type emailid kiran@mail.example", "tap SW_Agree" })
+                app.Do(command);
+            Assert.Contains("Successfully", app.Do("tap BtnSave"));
+            app.Do("answer Ok");
+            app.Page<Login>();
+            Assert.Equal("Kiran Patel 9811111111", app.Sql("select contactperson || ' ' || custcareno from communitysignup where communityname = 'Example Samaj of Surat'"));
+        }
     }
 }
