@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Community.Views;
 using Xunit;
 
@@ -114,6 +115,17 @@ namespace Community.Tests
             app.Do("answer Ok");
             app.Page<Login>();
             Assert.Equal("Kiran Patel 9811111111", app.Sql("select contactperson || ' ' || custcareno from communitysignup where communityname = 'Example Samaj of Surat'"));
+        }
+
+        [Fact]
+        public void A_duplicate_mobile_is_refused_at_sign_up()
+        {
+            // A phone with a sign-up waiting for approval opens at the Signup page, its number open to change.
+            using var app = new TestApp(properties: new Dictionary<string, object> { ["SignupID"] = 1, ["Lang"] = "en" });
+            app.Page<Signup>();
+            Assert.Contains("Mobile No. is already registered", app.Do("type MobileNo 9800000001"));
+            app.Do("answer Ok");
+            Assert.Contains("MobileNo: \"\"", app.Phone.Screen());
         }
     }
 }

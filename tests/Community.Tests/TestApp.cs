@@ -13,22 +13,24 @@ namespace Community.Tests
 {
     // One app on one phone against the backend stand-in with a fresh database, started through
     // MainActivity as the launcher does. loginId > 0: the phone has logged in before (its saved
-    // Properties hold "LoginID"), so the app starts at the dashboard of that person.
+    // Properties hold "LoginID"), so the app starts at the dashboard of that person;
+    // properties: what else the phone saved before (e.g. a pending "SignupID").
     sealed class TestApp : IDisposable
     {
         public readonly string Data = Path.Combine(Path.GetTempPath(), "community-test-" + Guid.NewGuid().ToString("N"));
         public readonly BackendServer Server;
         public readonly Phone Phone;
 
-        public TestApp(int loginId = 0)
+        public TestApp(int loginId = 0, Dictionary<string, object> properties = null)
         {
             Environment.SetEnvironmentVariable("COMMUNITY_DATA", Data);
             Program.Configure();
             NewProcess(typeof(InitData));
             Server = BackendServer.Start(Data);
-            if (loginId > 0)
+            if (loginId > 0) (properties ??= new Dictionary<string, object>())["LoginID"] = loginId;
+            if (properties != null)
                 using (var stream = File.Create(Path.Combine(Data, "PropertyStore.forms")))
-                    new DataContractSerializer(typeof(Dictionary<string, object>)).WriteObject(stream, new Dictionary<string, object> { ["LoginID"] = loginId });
+                    new DataContractSerializer(typeof(Dictionary<string, object>)).WriteObject(stream, properties);
             Phone = Program.StartApp(Server.Url);
         }
 
