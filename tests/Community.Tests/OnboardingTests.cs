@@ -127,5 +127,16 @@ namespace Community.Tests
             app.Do("answer Ok");
             Assert.Contains("MobileNo: \"\"", app.Phone.Screen());
         }
+
+        [Fact]
+        public void J06_A_newer_store_version_requires_the_update()
+        {
+            using var app = new TestApp(loginId: 1);
+            app.Page<DashBoard>();
+            app.Sql("update theme set ver_android = '1.5', verdiff = 10");
+            app.Restart();
+            app.Page<UpdateAppsRequired>();
+            Assert.Contains("New Version 1.5 is available on Store", app.Phone.Settle());
+        }
     }
 }

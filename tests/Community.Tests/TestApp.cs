@@ -19,7 +19,7 @@ namespace Community.Tests
     {
         public readonly string Data = Path.Combine(Path.GetTempPath(), "community-test-" + Guid.NewGuid().ToString("N"));
         public readonly BackendServer Server;
-        public readonly Phone Phone;
+        public Phone Phone { get; private set; }
 
         public TestApp(int loginId = 0, Dictionary<string, object> properties = null)
         {
@@ -45,6 +45,14 @@ namespace Community.Tests
             foreach (var (field, value) in initial)
                 field.SetValue(null, value is string || value is ValueType || value == null ? value
                     : value is Array array ? array.Clone() : Activator.CreateInstance(value.GetType()));
+        }
+
+        // The user closes the app and opens it again (a new process, the same phone and backend).
+        public void Restart()
+        {
+            Phone.Quit();
+            NewProcess(typeof(InitData));
+            Phone = Program.StartApp(Server.Url);
         }
 
         // Waits for a page of type T to be the current page and returns it.
