@@ -1,4 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Text;
+using System.Threading;
+using Microsoft.Data.Sqlite;
 using Community.Views;
 using Xunit;
 
@@ -137,6 +144,91 @@ namespace Community.Tests
             app.Restart();
             app.Page<UpdateAppsRequired>();
             Assert.Contains("New Version 1.5 is available on Store", app.Phone.Settle());
+        }
+
+        [Fact]
+        public void J07_Change_language_from_the_menu()
+        {
+            using var app = new TestApp(loginId: 1);
+            app.Page<DashBoard>();
+            app.Do("tap ≡");
+            app.Do("tap Language");
+            app.Page<ChangeLanguage>();
+            Assert.Contains("मोबाइल नंबर +919800000001", app.Do("item ListDetail 1"));
+            Assert.Equal("hi", app.Sql("select langcode from familydetails where personid = 1"));
+        }
+
+        [Fact]
+        public void J08_Opt_out_blocks_the_family_and_closes_the_app()
+        {
+            // The app ends its own process when the family has opted out: this phone is the launcher in a process of its own,
+            // with the saved login of Ramesh, head of family 1.
+            var data = Path.Combine(Path.GetTempPath(), "community-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            using (var stream = File.Create(Path.Combine(data, "PropertyStore.forms")))
+                new DataContractSerializer(typeof(Dictionary<string, object>)).WriteObject(stream, new Dictionary<string, object> { ["LoginID"] = 1 });
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Launcher.dll")) { RedirectStandardInput = true, RedirectStandardOutput = true };
+            start.Environment["COMMUNITY_DATA"] = data;
+            var screen = new StringBuilder();
+            using var phone = Process.Start(start);
+            phone.OutputDataReceived += (s, e) => { lock (screen) screen.AppendLine(e.Data); };
+            phone.BeginOutputReadLine();
+            string Sql(string query)
+            {
+                using var connection = new SqliteConnection("Data Source=" + Path.Combine(data, "community.db") + ";Pooling=False");
+                connection.Open();
+                using var command = connection.CreateCommand();
+                command.CommandText = query;
+                return command.ExecuteScalar()?.ToString();
+            }
+            try
+            {
+                foreach (var command in new[] { "tap ≡", "tap Opt Out", "tap BtnSubmit1" }) phone.StandardInput.WriteLine(command);
+                string code = null;
+                for (var watch = Stopwatch.StartNew(); code == null && watch.Elapsed.TotalSeconds < 30; Thread.Sleep(100))
+                    code = File.Exists(Path.Combine(data, "community.db")) ? Sql("select code from outbox where kind = 'OPTOUT'") : null;
+                foreach (var command in new[] { "answer Ok", "type txtOTP " + code, "tap BtnSubmit" }) phone.StandardInput.WriteLine(command);
+                Assert.True(phone.WaitForExit(30000), "the app did not close:\n" + screen);
+                Assert.Equal(0, phone.ExitCode);
+                Assert.Equal("1", Sql("select isblocked from familymst where familyid = 1"));
+            }
+            finally
+            {
+                if (!phone.HasExited) phone.Kill(true);
+            }
+        }
+
+        [Fact]
+        public void J10_Help_and_about_pages_open_in_the_web_view()
+        {
+            using var app = new TestApp(loginId: 1);
+            app.Page<DashBoard>();
+            Assert.Contains("/help/?language=en)", app.Do("tap icon_info.png"));
+            app.Do("tap ≡");
+            Assert.Contains("/help/aboutapp?language=en)", app.Do("tap About App"));
+            app.Page<OpenWebView>();
+        }
+
+        [Fact]
+        public void J11_Dashboard_shows_me_my_tiles_and_saves_my_home_location()
+        {
+            Environment.SetEnvironmentVariable("COMMUNITY_POSITION", "23.0225,72.5714");
+            try
+            {
+                // Sita has no home location yet: the dashboard asks whether she is at home.
+                using var app = new TestApp(loginId: 2);
+                app.Page<DashBoard>();
+                var screen = app.Phone.Settle();
+                Assert.Contains("Sita R Patel ( Native : Vadnagar )", screen);
+                Assert.Contains("1. Family Book", screen);
+                Assert.Contains("Save this place as your home location?", screen);
+                app.Do("answer Yes");
+                Assert.Equal("23.0225", app.Sql("select latitude from familydetails where personid = 2"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("COMMUNITY_POSITION", null);
+            }
         }
     }
 }
