@@ -303,7 +303,8 @@ namespace Launcher
                     foreach (var item in iv.ItemsSource ?? new object[0])
                     {
                         var content = ItemView(iv, item);
-                        nodes.Add(new Node { Element = content, Item = (iv, item), Line = Indent(depth + 1) + index++ + ". " + string.Join(" | ", Texts(content)) });
+                        var texts = string.Join(" | ", Texts(content));
+                        nodes.Add(new Node { Element = content, Text = texts, Item = (iv, item), Line = Indent(depth + 1) + index++ + ". " + texts });
                     }
                     return;
                 case Image _: return;

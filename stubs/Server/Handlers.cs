@@ -317,11 +317,11 @@ namespace Community.Server
                   'canpublish', json(iif({CanEdit}, 'true', 'false'))))
                   from comments x join familydetails b on b.personid = x.commentsby
                   where x.commentsfor = p.personid and (x.ispublic = 1 or x.commentsby = @viewby or {CanEdit})) as comments,
-                (select json_group_array(json_object('categoryname', k.categoryname, 'businessname', b.businessname,
+                nullif((select json_group_array(json_object('categoryname', k.categoryname, 'businessname', b.businessname,
                   'description', b.description, 'businessaddress', b.businessaddress, 'businessarea', b.businessarea,
                   'cityname', bc.cityname, 'latitude', b.latitude, 'longitude', b.longitude)) from business b
                   left join businesscategory k on k.categoryid = b.categoryid left join citymst bc on bc.cityid = b.cityid
-                  where b.personid = p.personid) as businessinfo,
+                  where b.personid = p.personid), '[]') as businessinfo,
                 exists (select 1 from business b where b.personid = p.personid) as isbusinessvalid,
                 coalesce({CanEdit}, 0) as isedit, 1 as viewprofile, 1 as btnqrcode, coalesce(v.usertype = 0, 0) as btnsettings,
                 coalesce(v.usertype in (0, 2), 0) as btnaddcommittee, coalesce(v.usertype = 0, 0) as btnchangecommunity,
@@ -330,9 +330,9 @@ namespace Community.Server
                 (select json_group_array(json_object('personid', m.personid, 'familyid', m.familyid, 'membername', m.membername,
                   'relation', m.relation, 'gender', m.gender, 'mobileno', m.mobileno, 'countrycode', m.countrycode))
                   from familydetails m where m.familyid = p.familyid and m.isdeleted = 0 and m.personid <> p.personid) as familypersons,
-                (select json_group_array(json_object('presentid', x.presentid, 'eventid', e.eventid, 'noofpax', x.noofpax,
+                nullif((select json_group_array(json_object('presentid', x.presentid, 'eventid', e.eventid, 'noofpax', x.noofpax,
                   'presents', x.presents, 'updatedt', x.updatedt, 'eventdate', e.eventdate, 'title', e.title, 'communityname', cm.communityname))
-                  from eventpresent x join events e using (eventid) where x.familyid = p.familyid) as eventhistory
+                  from eventpresent x join events e using (eventid) where x.familyid = p.familyid), '[]') as eventhistory
                 from familydetails p join familymst f using (familyid) join community cm using (communityid)
                 left join familydetails h on h.familyid = p.familyid and h.ismain = 1 and h.isdeleted = 0
                 left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid

@@ -207,3 +207,5 @@ insert into webpage values
  ('help/storyboard', 'Story board', 'Stories with photos and videos.'),
  ('help/traditional', 'Traditions', 'Customs of the community.'),
  ('help/troubleshooting', 'Troubleshooting', 'Report a problem with the app and follow its notes.');
+
+update familydetails set update_dt = strftime('%Y-%m-%dT%H:%M:%S', 'now', '-10 days'), update_by = 1 where update_dt is null;
