@@ -288,7 +288,9 @@ namespace Launcher
                     var text = l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text;
                     if (!string.IsNullOrWhiteSpace(text) || name != null) Add(text, text);
                     return;
-                case Button b: Add(b.Text, "[" + b.Text + "]" + (name != null ? " (" + name + ")" : "") + (b.IsEnabled ? "" : " (disabled)")); return;
+                case Button b:
+                    var label = string.IsNullOrEmpty(b.Text) ? Icon(b.ImageSource) : b.Text;
+                    Add(label, "[" + label + "]" + (name != null ? " (" + name + ")" : "") + (b.IsEnabled ? "" : " (disabled)")); return;
                 case ImageButton ib: Add(name ?? Icon(ib.Source), "[" + (name ?? Icon(ib.Source)) + "]"); return;
                 case Entry en: Add(en.Text, n + "\"" + (en.IsPassword ? new string('•', en.Text?.Length ?? 0) : en.Text) + "\"" + (string.IsNullOrEmpty(en.Placeholder) ? "" : " (" + en.Placeholder + ")")); return;
                 case Editor ed: Add(ed.Text, n + "\"" + ed.Text + "\"" + (string.IsNullOrEmpty(ed.Placeholder) ? "" : " (" + ed.Placeholder + ")")); return;
