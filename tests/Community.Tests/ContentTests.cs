@@ -119,5 +119,43 @@ namespace Community.Tests
             Assert.Contains("Ramesh K Patel | The birthday list is very handy.", screen);
             Assert.Equal("The birthday list is very handy.", app.Sql("select review from review where personid = 1"));
         }
+
+        [Fact]
+        public void J41_YouTube_lists_the_playlist_and_a_video_opens_its_watch_page()
+        {
+            using var app = Tile(16);
+            Assert.Contains("0. Annual meeting 2024 | Highlights of the annual meeting.", app.Phone.Settle());
+            app.Do("tap Highlights of the annual meeting.");
+            app.Page<OpenWebView>();
+            Assert.Contains("(web page: https://www.youtube.com/watch?v=dQw4w9WgXcQ)", app.Phone.Settle());
+        }
+
+        [Fact]
+        public void J42_Troubleshooting_a_member_reports_a_problem()
+        {
+            using var app = Tile(19, loginId: 2);
+            app.Page<Troubleshooting>();
+            app.Do("tap +");
+            app.Do("type troublesubject Cannot see events");
+            app.Do("type trouble The events page stays empty after login.");
+            Assert.Contains("Saved Successfully", app.Do("tap BtnSendMessage"));
+            var screen = app.Do("answer Ok");
+            Assert.Contains("My reported problems", screen);
+            Assert.Contains("0. Cannot see events", screen);
+            Assert.Equal("2", app.Sql("select personid from trouble where troublesubject = 'Cannot see events'"));
+        }
+
+        [Fact]
+        public void Troubleshooting_the_administrator_reading_a_ticket_marks_it_read_and_notes_it()
+        {
+            using var app = Tile(19);
+            app.Page<Troubleshooting>();
+            Assert.Contains("My photo does not show after saving.", app.Do("item ListDetail 0"));
+            app.Do("tap btnMyNotes");
+            app.Do("type troubleshootingnotes Fixed on the server, please save the photo again.");
+            Assert.Contains("Saved Successfully", app.Do("tap BtnSaveNotes"));
+            Assert.Equal("1", app.Sql("select readby from troublereadlogs where id = 1"));
+            Assert.Equal("Fixed on the server, please save the photo again.", app.Sql("select notes from troublenotes where troubleid = 1 and notesby = 1"));
+        }
     }
 }
