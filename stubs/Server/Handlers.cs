@@ -62,7 +62,8 @@ namespace Community.Server
                     c.sharelinktitle, c.sharelinktext, coalesce(nullif(p.langcode, ''), c.defaultlang) as defaultlang, p.fullview,
                     c.getdonation, c.membershipfees, c.merchantid, c.merchantkey, c.transactionurl, c.transactionstatusurl,
                     c.transactionwebsite, c.industrytype, c.abouturl, c.aboutappurl, c.income_expense, c.allrelation, c.youtubelink,
-                    0 as notification, p.deviceinfo, p.notification_id, c.communitylanguage, 0 as isselling, c.isgotra,
+                    0 as notification, p.deviceinfo, p.notification_id, c.communitylanguage,
+                    exists (select 1 from business b where b.personid = p.personid and b.isselling = 1) as isselling, c.isgotra,
                     p.latitude, p.longitude, p.perpin
                     from familydetails p join familymst f using (familyid) join community c using (communityid)
                     left join citymst n on n.cityid = f.nativeid left join usertypemst u on u.usertype = p.usertype
