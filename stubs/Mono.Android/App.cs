@@ -31,8 +31,12 @@ namespace Android.App
         public virtual void OnBackPressed() => Finish();
         public void Finish() => IsFinishing = true;
 
-        /// <summary>No native views are made here, so there is no view to find.</summary>
-        public View FindViewById(int id) => null;
+        View content;
+
+        public void SetContentView(View view) => content = view;
+
+        /// <summary>The content view when it has this id (the stand-in's views have no children).</summary>
+        public View FindViewById(int id) => content != null && content.Id == id ? content : null;
 
         /// <summary>The system's permission dialog, answered Allow; the result comes back through the main looper as on a phone.</summary>
         public void RequestPermissions(string[] permissions, int requestCode)

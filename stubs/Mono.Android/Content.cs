@@ -140,14 +140,23 @@ namespace Android.Content.Res
     {
         public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
 
+        /// <summary>The ids of the app's Resource class of that kind (String, Id, Layout...).</summary>
+        static IEnumerable<FieldInfo> Ids(string type) => AppDomain.CurrentDomain.GetAssemblies()
+            .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException) { return new Type[0]; } })
+            .Where(t => string.Equals(t.Name, type, StringComparison.OrdinalIgnoreCase) && t.DeclaringType?.Name == "Resource")
+            .SelectMany(t => t.GetFields(BindingFlags.Public | BindingFlags.Static))
+            .Where(f => f.IsLiteral && f.FieldType == typeof(int));
+
+        public string GetResourceEntryName(int id) => Ids("Layout").Concat(Ids("Id")).Concat(Ids("String"))
+            .FirstOrDefault(f => (int)f.GetRawConstantValue() == id)?.Name ?? throw new NotFoundException("Resource ID #0x" + id.ToString("x"));
+
+        public int GetIdentifier(string name, string defType, string defPackage) =>
+            (int?)Ids(defType).FirstOrDefault(f => f.Name == name)?.GetRawConstantValue() ?? 0;
+
         /// <summary>The string whose name the app's Resource.String class gives this id, from Resources/values/strings.xml.</summary>
         public string GetString(int id)
         {
-            var name = AppDomain.CurrentDomain.GetAssemblies()
-                .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException) { return new Type[0]; } })
-                .Where(t => t.Name == "String" && t.DeclaringType?.Name == "Resource")
-                .SelectMany(t => t.GetFields(BindingFlags.Public | BindingFlags.Static))
-                .FirstOrDefault(f => f.IsLiteral && f.FieldType == typeof(int) && (int)f.GetRawConstantValue() == id)?.Name
+            var name = Ids("String").FirstOrDefault(f => (int)f.GetRawConstantValue() == id)?.Name
                 ?? throw new NotFoundException("String resource ID #0x" + id.ToString("x"));
             var strings = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "values", "strings.xml")).Root;
             return strings.Elements("string").FirstOrDefault(e => (string)e.Attribute("name") == name)?.Value

@@ -12,7 +12,10 @@ namespace Android.Graphics.Drawables
 
 namespace Android.Views
 {
-    public class View { }
+    public class View
+    {
+        public int Id { get; set; }
+    }
 
     public interface IMenuItem
     {

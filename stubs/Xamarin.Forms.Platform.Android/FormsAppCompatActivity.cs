@@ -1,7 +1,10 @@
 // Stands in for Xamarin.Forms.Platform.Android.FormsAppCompatActivity: the activity that hosts a
 // Forms application. It makes the app current, sends its Start/Sleep/Resume with the activity's
-// lifecycle as on Android, and hands the back button to the pages.
+// lifecycle as on Android, hands the back button to the pages, and inflates the toolbar layout.
 using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using Android.OS;
 using AndroidX.AppCompat.App;
 
@@ -25,6 +28,15 @@ namespace Xamarin.Forms.Platform.Android
             this.application = application ?? throw new ArgumentNullException(nameof(application));
             Xamarin.Forms.Application.SetCurrentApplication(application);
             Platform = new Platform(application);
+            if (ToolbarResource != 0) SetContentView(InflateToolbar());
+        }
+
+        /// <summary>The toolbar layout (Resources/layout) as Forms inflates it: a toolbar with the layout's id whose menu holds the toolbar items on screen.</summary>
+        AndroidX.AppCompat.Widget.Toolbar InflateToolbar()
+        {
+            var layout = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "layout", Resources.GetResourceEntryName(ToolbarResource) + ".xml")).Root;
+            var id = ((string)layout.Attribute(XNamespace.Get("http://schemas.android.com/apk/res/android") + "id"))?.Split('/').Last();
+            return new AndroidX.AppCompat.Widget.Toolbar { Id = Resources.GetIdentifier(id, "id", PackageName), Menu = Platform };
         }
 
         protected override void OnStart()

@@ -1,17 +1,19 @@
 // Stands in for Xamarin.Forms.Platform.Android.Platform (the renderers' side of Forms), without
 // views: it keeps the modal stack, sends Appearing/Disappearing to the pages that come on or leave
 // the screen (checked every frame, 50 ms, on the main looper), and keeps the alerts, action sheets
-// and prompts the pages ask for until they are answered.
+// and prompts the pages ask for until they are answered; it is also the toolbar's menu.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Android.Graphics.Drawables;
 using Android.OS;
+using Android.Views;
 using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Platform.Android
 {
-    public class Platform : INavigation
+    public class Platform : INavigation, IMenu
     {
         readonly Application application;
         readonly List<Page> modals = new List<Page>();
@@ -66,6 +68,19 @@ namespace Xamarin.Forms.Platform.Android
             if (modals.Count == 0) return false;
             application.NavigationProxy.PopModalAsync();
             return true;
+        }
+
+        // The toolbar's menu: the toolbar items of the pages on screen; a menu item keeps the icon set on it (a badge).
+        readonly System.Runtime.CompilerServices.ConditionalWeakTable<ToolbarItem, MenuItem> menuItems = new System.Runtime.CompilerServices.ConditionalWeakTable<ToolbarItem, MenuItem>();
+        List<ToolbarItem> ToolbarItems => Shown(Top).SelectMany(p => p.ToolbarItems).ToList();
+        public IMenuItem MenuItemOf(ToolbarItem item) => menuItems.GetValue(item, _ => new MenuItem());
+        int IMenu.Size() => ToolbarItems.Count;
+        IMenuItem IMenu.GetItem(int index) => MenuItemOf(ToolbarItems[index]);
+
+        sealed class MenuItem : IMenuItem
+        {
+            public Drawable Icon { get; private set; }
+            public IMenuItem SetIcon(Drawable icon) { Icon = icon; return this; }
         }
 
         IReadOnlyList<Page> INavigation.ModalStack => modals;

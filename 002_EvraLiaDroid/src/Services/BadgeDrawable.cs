@@ -22,5 +22,7 @@ namespace EvraLia.Droid.Services
             badge.TextColor = textColor;
             item.SetIcon(badge);
         }
+
+        public override string ToString() => Text;
     }
 }
