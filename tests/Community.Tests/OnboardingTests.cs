@@ -103,8 +103,10 @@ namespace Community.Tests
         {
             using var app = SignupPage(0);
             foreach (var command in new[] { "pick picNative 0", "type nativearea Station Road", "pick picCity 0", "type FName Kiran",
-                "type MName Ramesh", "type LName Patel", "type EmailID kiran@mail.example", "tap SW_Agree", "tap BtnSave" })
-                app.Do(command);
+                "type MName Ramesh", "type LName Patel", "type EmailID kiran@mail.example" })
+                Assert.Null(app.Phone.Do(command));
+            app.Do("tap SW_Agree");
+            app.Do("tap BtnSave");
             app.Do("type txtOTP " + Otp(app, "SIGNUP", "9811111111"));
             app.Page<UnderProcess>();
             Assert.Equal("Kiran Patel 1 2", app.Sql("select fname || ' ' || lname || ' ' || nativeid || ' ' || percityid from signup where mobileno = '9811111111'"));
@@ -117,7 +119,7 @@ namespace Community.Tests
             app.Page<SignUpCommunity>();
             foreach (var command in new[] { "type communityname Example Samaj of Surat", "type contactperson Kiran Patel", "type nativename Navsari",
                 "type cityname Surat", "type emailid kiran@mail.example", "tap SW_Agree" })
-                app.Do(command);
+                Assert.Null(app.Phone.Do(command));
             Assert.Contains("Successfully", app.Do("tap BtnSave"));
             app.Do("answer Ok");
             app.Page<Login>();
@@ -196,6 +198,20 @@ namespace Community.Tests
             {
                 if (!phone.HasExited) phone.Kill(true);
             }
+        }
+
+        [Fact]
+        public void J09_Return_from_login_as_another_member_to_my_own_account()
+        {
+            using var app = new TestApp(loginId: 1);
+            app.Page<DashBoard>();
+            app.Sql("update familydetails set deviceinfo = 'Phone' where personid = 2");
+            app.Do("tap ≡");
+            app.Do("tap App Users");
+            Assert.Contains("Sita R Patel ( Native : Vadnagar )", app.Do("swipe ListDetail 1 icon_loginas.png"));
+            app.Do("tap ≡");
+            Assert.Contains("Ramesh K Patel ( Native : Vadnagar )", app.Do("tap Logout"));
+            Assert.DoesNotContain("Logout", app.Do("tap ≡"));
         }
 
         [Fact]
