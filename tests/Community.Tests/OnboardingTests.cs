@@ -175,9 +175,10 @@ namespace Community.Tests
             using var phone = Process.Start(start);
             phone.OutputDataReceived += (s, e) => { lock (screen) screen.AppendLine(e.Data); };
             phone.BeginOutputReadLine();
+            bool Shows(string text) { lock (screen) return screen.ToString().Contains(text); }
             string Sql(string query)
             {
-                using var connection = new SqliteConnection("Data Source=" + Path.Combine(data, "community.db") + ";Pooling=False");
+                using var connection = new SqliteConnection("Data Source=" + Path.Combine(data, "community.db") + ";Mode=ReadOnly;Pooling=False");
                 connection.Open();
                 using var command = connection.CreateCommand();
                 command.CommandText = query;
@@ -185,10 +186,13 @@ namespace Community.Tests
             }
             try
             {
+                // The screen is printed once settled; a cold start may settle on the splash: look again until the dashboard is up.
+                for (var watch = Stopwatch.StartNew(); !Shows("(Community.Views.DashBoard)") && watch.Elapsed.TotalSeconds < 30; Thread.Sleep(300))
+                    phone.StandardInput.WriteLine("show");
                 foreach (var command in new[] { "tap ≡", "tap Opt Out", "tap BtnSubmit1" }) phone.StandardInput.WriteLine(command);
                 string code = null;
                 for (var watch = Stopwatch.StartNew(); code == null && watch.Elapsed.TotalSeconds < 30; Thread.Sleep(100))
-                    code = File.Exists(Path.Combine(data, "community.db")) ? Sql("select code from outbox where kind = 'OPTOUT'") : null;
+                    try { code = Sql("select code from outbox where kind = 'OPTOUT'"); } catch (SqliteException) { } // not made yet
                 foreach (var command in new[] { "answer Ok", "type txtOTP " + code, "tap BtnSubmit" }) phone.StandardInput.WriteLine(command);
                 Assert.True(phone.WaitForExit(30000), "the app did not close:\n" + screen);
                 Assert.Equal(0, phone.ExitCode);
