@@ -238,12 +238,18 @@ namespace Launcher
             var toolbar = chain.SelectMany(p => p.ToolbarItems).ToList();
             if (toolbar.Count > 0)
             {
-                nodes.Add(new Node { Line = "Toolbar: " + string.Join(" ", toolbar.Select(t => "[" + (string.IsNullOrEmpty(t.Text) ? (t.IconImageSource as FileImageSource)?.File ?? "icon" : t.Text) + "]")) });
-                foreach (var t in toolbar) nodes.Add(new Node { Element = t, Text = t.Text });
+                nodes.Add(new Node { Line = "Toolbar: " + string.Join(" ", toolbar.Select(t => "[" + (string.IsNullOrEmpty(t.Text) ? ImageName(t.IconImageSource) ?? "icon" : t.Text) + "]")) });
+                foreach (var t in toolbar) nodes.Add(new Node { Element = t, Text = string.IsNullOrEmpty(t.Text) ? ImageName(t.IconImageSource) : t.Text });
             }
             Walk(leaf, 0, nodes, names);
             return nodes;
         }
+
+        /// <summary>The file an image comes from: a file image's name, or the resource an ImageSource.FromResource stream reads.</summary>
+        static string ImageName(ImageSource source) => source is FileImageSource f ? f.File : Captured((source as StreamImageSource)?.Stream);
+
+        static string Captured(Delegate d) => d?.Target is object closure ? closure.GetType().GetFields().Select(x => x.GetValue(closure))
+            .Select(v => v as string ?? Captured(v as Delegate)).FirstOrDefault(v => v != null) : null;
 
         static string Indent(int depth) => new string(' ', 2 * Math.Max(0, depth));
 
@@ -491,7 +497,8 @@ namespace Launcher
         bool Answer(string button)
         {
             bool Is(string b) => string.Equals(b, button, StringComparison.OrdinalIgnoreCase);
-            switch (Platform.Dialogs.LastOrDefault())
+            var dialog = Platform.Dialogs.LastOrDefault();
+            switch (dialog)
             {
                 case AlertArguments a when Is(a.Accept) || Is(a.Cancel): a.SetResult(Is(a.Accept)); break;
                 case ActionSheetArguments s when s.Buttons.Append(s.Cancel).Append(s.Destruction).Any(Is): s.SetResult(s.Buttons.Append(s.Cancel).Append(s.Destruction).First(Is)); break;
@@ -499,7 +506,7 @@ namespace Launcher
                 case null: throw new CommandException("no dialog is open");
                 default: throw new CommandException("the dialog has no button \"" + button + "\"");
             }
-            Platform.Dialogs.RemoveAt(Platform.Dialogs.Count - 1);
+            Platform.Dialogs.Remove(dialog); // the answer may have opened the next dialog already
             return true;
         }
 

@@ -457,7 +457,7 @@ namespace Community.Server
                 c.Exec(@"insert into messages (sender, messagefor, messagetext) values (@sender, @messagefor, @messagetext);
                     insert into outbox (kind, sendto, title, txtmessage) select 'PUSH', r.notification_id, 'Message from ' || s.membername, @messagetext
                     from familydetails r join familydetails s on s.personid = @sender where r.personid = @messagefor");
-                return "";
+                return "Message sent"; // both callers show the reply, and the list reloads only on one
             },
             // Messages to or from anyone of the viewer's family; "Received" when sent to the family.
             ["messages/getlist"] = c => c.Rows(@"select cast(m.messageid as text) as messageid, m.messagedate, t.familyid,
@@ -498,7 +498,7 @@ namespace Community.Server
             // Matrimonial fair: a family registers its unmarried members
             ["events/getmymatrimonialmember"] = c => c.Rows($@"select p.personid, p.membername, p.profileid, p.birthtime, {Age} as age,
                 p.education, n.cityname as nativename, p.maternalhome, p.gender, g.gender as gendername, p.relation,
-                case when m.paiddate is not null then 'Paid' when m.fairid is not null then 'Registered' else 'Not registered' end as status,
+                case when m.paiddate is not null then 'Paid' when m.fairid is not null then 'Registered' else 'Unregistered' end as status,
                 p.occupation, s.statusname, coalesce(cast(coalesce(m.height, p.height) as real), 0) as height,
                 coalesce(cast(coalesce(m.weight, p.weight) as real), 0) as weight, p.photoimage, p.tiny_photoimage,
                 coalesce(m.fairid, 0) as fairid, m.amount, m.refno, m.paiddate,

@@ -209,3 +209,4 @@ insert into webpage values
  ('help/troubleshooting', 'Troubleshooting', 'Report a problem with the app and follow its notes.');
 
 update familydetails set update_dt = strftime('%Y-%m-%dT%H:%M:%S', 'now', '-10 days'), update_by = 1 where update_dt is null;
+insert into logs_notification (personid, title, body, appcommand) values (1, 'New member', 'Mahesh J Shah has updated his profile.', 'PROFILE:3');

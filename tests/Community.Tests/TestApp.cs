@@ -20,13 +20,15 @@ namespace Community.Tests
         public readonly BackendServer Server;
         public readonly Phone Phone;
 
-        public TestApp(int loginId = 0)
+        // sql: run on the fresh database before the phone starts (the state the phone finds).
+        public TestApp(int loginId = 0, string sql = null)
         {
             Directory.CreateDirectory(Data);
             Android.Phone.StorageDir = Data;
             Environment.SetEnvironmentVariable("COMMUNITY_DATA", Data);
             NewProcess(typeof(InitData));
             Server = BackendServer.Start(Data);
+            if (sql != null) Sql(sql);
             if (loginId > 0)
                 using (var stream = File.Create(Path.Combine(Data, "PropertyStore.forms")))
                     new DataContractSerializer(typeof(Dictionary<string, object>)).WriteObject(stream, new Dictionary<string, object> { ["LoginID"] = loginId });
