@@ -162,10 +162,11 @@ namespace Launcher
                     case "type": { var a = Args(2); Run(() => Type(a[0], a[1])); return null; }
                     case "pick": { var a = Args(2); Run(() => Pick(a[0], Index(a[1]))); return null; }
                     case "item": { var a = Args(2); Run(() => Item(a[0], Index(a[1]))); return null; }
+                    case "swipe": { var a = Args(3); Run(() => Swipe(a[0], Index(a[1]), a[2])); return null; }
                     case "back": Run(() => Activity.OnBackPressed()); return null;
                     case "answer": Args(1); Run(() => Answer(rest)); return null;
                     case "quit": Quit(); return null;
-                    default: return "commands: show, tap <x:Name or text>, type <x:Name> <text>, pick <x:Name> <index>, item <list x:Name> <index>, back, answer <button>, quit";
+                    default: return "commands: show, tap <x:Name or text>, type <x:Name> <text>, pick <x:Name> <index>, item <list x:Name> <index>, swipe <list x:Name> <index> <swipe item>, back, answer <button>, quit";
                 }
             }
             catch (CommandException e) { return e.Message; }
@@ -234,22 +235,36 @@ namespace Launcher
             }
             var leaf = chain.Last();
             var back = leaf.Parent is NavigationPage nav && nav.Navigation.NavigationStack.Count > 1 ? "< " : "";
-            nodes.Insert(0, new Node { Line = "== " + back + (leaf.Title ?? "") + " == (" + leaf.GetType().FullName + ")" });
+            if (back != "") nodes.Add(new Node { Element = leaf.Parent, Text = "<" });
+            nodes.Insert(0, new Node { Line = "== " + back + (string.IsNullOrEmpty(leaf.Title) ? "" : leaf.Title + " == ") + "(" + leaf.GetType().FullName + ")" });
+            foreach (var p in chain) Name(p, names);
             var toolbar = chain.SelectMany(p => p.ToolbarItems).ToList();
+            string Label(ToolbarItem t) => !string.IsNullOrEmpty(t.Text) ? t.Text : names.TryGetValue(t, out var n) ? n : Icon(t.IconImageSource);
             if (toolbar.Count > 0)
             {
-                nodes.Add(new Node { Line = "Toolbar: " + string.Join(" ", toolbar.Select(t => "[" + (string.IsNullOrEmpty(t.Text) ? ImageName(t.IconImageSource) ?? "icon" : t.Text) + "]")) });
-                foreach (var t in toolbar) nodes.Add(new Node { Element = t, Text = string.IsNullOrEmpty(t.Text) ? ImageName(t.IconImageSource) : t.Text });
+                nodes.Add(new Node { Line = "Toolbar: " + string.Join(" ", toolbar.Select(t => "[" + Label(t) + (Platform.MenuItemOf(t).Icon is object badge ? " (" + badge + ")" : "") + "]")) });
+                foreach (var t in toolbar) nodes.Add(new Node { Element = t, Name = names.TryGetValue(t, out var n) ? n : null, Text = Label(t) });
             }
             Walk(leaf, 0, nodes, names);
             return nodes;
         }
 
-        /// <summary>The file an image comes from: a file image's name, or the resource an ImageSource.FromResource stream reads.</summary>
-        static string ImageName(ImageSource source) => source is FileImageSource f ? f.File : Captured((source as StreamImageSource)?.Stream);
+        /// <summary>A name for a picture: its file, the last part of its URI, its glyph, or the file part of its resource name.</summary>
+        static string Icon(ImageSource source)
+        {
+            switch (source)
+            {
+                case FileImageSource f: return f.File;
+                case UriImageSource u: return u.Uri?.Segments.LastOrDefault();
+                case FontImageSource g: return g.Glyph;
+                case StreamImageSource s when Captured(s.Stream) is string resource: return string.Join(".", resource.Split('.').TakeLast(2));
+                default: return "image";
+            }
+        }
 
-        static string Captured(Delegate d) => d?.Target is object closure ? closure.GetType().GetFields().Select(x => x.GetValue(closure))
-            .Select(v => v as string ?? Captured(v as Delegate)).FirstOrDefault(v => v != null) : null;
+        /// <summary>The string a stream's lambda (ImageSource.FromResource) captured: the resource name.</summary>
+        static string Captured(Delegate d) => d?.Target == null ? null : d.Target.GetType().GetFields().Select(f => f.GetValue(d.Target))
+            .Select(v => v as string ?? Captured(v as Delegate)).FirstOrDefault(v => v != null);
 
         static string Indent(int depth) => new string(' ', 2 * Math.Max(0, depth));
 
@@ -274,8 +289,10 @@ namespace Launcher
                     var text = l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text;
                     if (!string.IsNullOrWhiteSpace(text) || name != null) Add(text, text);
                     return;
-                case Button b: Add(b.Text, "[" + b.Text + "]" + (name != null ? " (" + name + ")" : "") + (b.IsEnabled ? "" : " (disabled)")); return;
-                case ImageButton ib: Add(name, "[" + (name ?? (ib.Source as FileImageSource)?.File ?? "image") + "]"); return;
+                case Button b:
+                    var label = string.IsNullOrEmpty(b.Text) ? Icon(b.ImageSource) : b.Text;
+                    Add(label, "[" + label + "]" + (name != null ? " (" + name + ")" : "") + (b.IsEnabled ? "" : " (disabled)")); return;
+                case ImageButton ib: Add(name ?? Icon(ib.Source), "[" + (name ?? Icon(ib.Source)) + "]"); return;
                 case Entry en: Add(en.Text, n + "\"" + (en.IsPassword ? new string('•', en.Text?.Length ?? 0) : en.Text) + "\"" + (string.IsNullOrEmpty(en.Placeholder) ? "" : " (" + en.Placeholder + ")")); return;
                 case Editor ed: Add(ed.Text, n + "\"" + ed.Text + "\"" + (string.IsNullOrEmpty(ed.Placeholder) ? "" : " (" + ed.Placeholder + ")")); return;
                 case SearchBar sb: Add(sb.Text, n + "\"" + sb.Text + "\" (search" + (string.IsNullOrEmpty(sb.Placeholder) ? "" : ": " + sb.Placeholder) + ")"); return;
@@ -287,6 +304,7 @@ namespace Launcher
                 case Switch sw: Add(name, n + (sw.IsToggled ? "(on)" : "(off)")); return;
                 case CheckBox cb: Add(name, (cb.IsChecked ? "[x] " : "[ ] ") + name); return;
                 case RadioButton rb: Add(rb.Content?.ToString(), (rb.IsChecked ? "(•) " : "( ) ") + rb.Content); return;
+                case WebView web: Add(null, "(web page: " + ((web.Source as UrlWebViewSource)?.Url ?? "html") + ")"); return;
                 case ActivityIndicator ai: if (ai.IsRunning) Add(null, "(busy…)"); return;
                 case ListView lv:
                     Add(null, n + "list");
@@ -313,7 +331,9 @@ namespace Launcher
                         nodes.Add(new Node { Element = content, Text = texts, Item = (iv, item), Line = Indent(depth + 1) + index++ + ". " + texts });
                     }
                     return;
-                case Image _: return;
+                case Image im:
+                    if (im.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) Add(name ?? Icon(im.Source), "[" + (name ?? Icon(im.Source)) + "]");
+                    return;
             }
             int before = nodes.Count;
             foreach (var child in ((IElementController)e).LogicalChildren) Walk(child, depth, nodes, names);
@@ -418,6 +438,7 @@ namespace Launcher
             switch (node.Element)
             {
                 case FlyoutPage f: f.IsPresented = true; return true;
+                case NavigationPage nav: nav.PopAsync(); return true;
                 case Page p when p.Parent is MultiPage<Page> tabs: tabs.CurrentPage = p; return true;
                 case ToolbarItem t: ((IMenuItemController)t).Activate(); return true;
                 case Button b: ((IButtonController)b).SendClicked(); return true;
@@ -463,12 +484,19 @@ namespace Launcher
 
         Element Named(string name) => Find(name, x => x.Name == name).Element;
 
+        static readonly BindablePropertyKey IsFocused = (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+
         bool Type(string name, string text)
         {
             NoDialog();
             switch (Named(name))
             {
-                case InputView input: input.Text = text; return true;
+                case InputView input:
+                    // The user taps into the field, types, and leaves it.
+                    input.SetValueFromRenderer(IsFocused, true);
+                    input.Text = text;
+                    input.SetValueFromRenderer(IsFocused, false);
+                    return true;
                 case DatePicker dp: dp.Date = DateTime.Parse(text); return true;
                 case TimePicker tp: tp.Time = TimeSpan.Parse(text); return true;
                 default: throw new CommandException(name + " takes no text");
@@ -484,14 +512,33 @@ namespace Launcher
             return true;
         }
 
-        bool Item(string name, int index)
+        Node Row(string name, int index)
         {
             NoDialog();
             var rows = Nodes().SkipWhile(x => x.Element == null || x.Name != name).Where(x => x.Item != null && x.Line != null).ToList();
             var list = Named(name);
             rows = rows.Where(x => x.Item is ValueTuple<ListView, Cell, (int, int)> r ? r.Item1 == list : x.Item is ValueTuple<ItemsView, object> i && i.Item1 == list).ToList();
             if (index < 0 || index >= rows.Count) throw new CommandException(name + " has rows 0 to " + (rows.Count - 1));
-            return rows[index].Item is ValueTuple<ListView, Cell, (int, int)> row ? TapRow(row.Item1, row.Item2) : SelectItem(((ValueTuple<ItemsView, object>)rows[index].Item).Item1, ((ValueTuple<ItemsView, object>)rows[index].Item).Item2);
+            return rows[index];
+        }
+
+        bool Item(string name, int index)
+        {
+            var node = Row(name, index);
+            return node.Item is ValueTuple<ListView, Cell, (int, int)> row ? TapRow(row.Item1, row.Item2) : SelectItem(((ValueTuple<ItemsView, object>)node.Item).Item1, ((ValueTuple<ItemsView, object>)node.Item).Item2);
+        }
+
+        /// <summary>Swipes a row open and taps the swipe item of that text.</summary>
+        bool Swipe(string name, int index, string text)
+        {
+            var node = Row(name, index);
+            Element view = node.Element is ViewCell vc ? vc.View : node.Element;
+            IEnumerable<Element> Tree(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Tree));
+            var item = Tree(view).OfType<SwipeView>().SelectMany(sv => sv.LeftItems.Concat(sv.RightItems).Concat(sv.TopItems).Concat(sv.BottomItems))
+                .OfType<SwipeItem>().FirstOrDefault(si => si.IsVisible && string.Equals(si.Text?.Trim(), text, StringComparison.OrdinalIgnoreCase))
+                ?? throw new CommandException("row " + index + " of " + name + " has no swipe item \"" + text + "\"");
+            ((ISwipeItem)item).OnInvoked();
+            return true;
         }
 
         bool Answer(string button)

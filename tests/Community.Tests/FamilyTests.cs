@@ -14,7 +14,7 @@ namespace Community.Tests
 
         static TestApp Dashboard(int loginId = 1, string sql = null)
         {
-            var app = new TestApp(loginId, sql);
+            var app = new TestApp(loginId, sql: sql);
             app.Page<DashBoard>();
             app.Phone.Settle();
             return app;
