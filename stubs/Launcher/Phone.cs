@@ -544,7 +544,8 @@ namespace Launcher
         bool Answer(string button)
         {
             bool Is(string b) => string.Equals(b, button, StringComparison.OrdinalIgnoreCase);
-            switch (Platform.Dialogs.LastOrDefault())
+            var dialog = Platform.Dialogs.LastOrDefault();
+            switch (dialog)
             {
                 case AlertArguments a when Is(a.Accept) || Is(a.Cancel): a.SetResult(Is(a.Accept)); break;
                 case ActionSheetArguments s when s.Buttons.Append(s.Cancel).Append(s.Destruction).Any(Is): s.SetResult(s.Buttons.Append(s.Cancel).Append(s.Destruction).First(Is)); break;
@@ -552,7 +553,7 @@ namespace Launcher
                 case null: throw new CommandException("no dialog is open");
                 default: throw new CommandException("the dialog has no button \"" + button + "\"");
             }
-            Platform.Dialogs.RemoveAt(Platform.Dialogs.Count - 1);
+            Platform.Dialogs.Remove(dialog); // the answer may have opened the next dialog already
             return true;
         }
 
