@@ -162,10 +162,11 @@ namespace Launcher
                     case "type": { var a = Args(2); Run(() => Type(a[0], a[1])); return null; }
                     case "pick": { var a = Args(2); Run(() => Pick(a[0], Index(a[1]))); return null; }
                     case "item": { var a = Args(2); Run(() => Item(a[0], Index(a[1]))); return null; }
+                    case "swipe": { var a = Args(3); Run(() => Swipe(a[0], Index(a[1]), a[2])); return null; }
                     case "back": Run(() => Activity.OnBackPressed()); return null;
                     case "answer": Args(1); Run(() => Answer(rest)); return null;
                     case "quit": Quit(); return null;
-                    default: return "commands: show, tap <x:Name or text>, type <x:Name> <text>, pick <x:Name> <index>, item <list x:Name> <index>, back, answer <button>, quit";
+                    default: return "commands: show, tap <x:Name or text>, type <x:Name> <text>, pick <x:Name> <index>, item <list x:Name> <index>, swipe <list x:Name> <index> <swipe item>, back, answer <button>, quit";
                 }
             }
             catch (CommandException e) { return e.Message; }
@@ -503,14 +504,33 @@ namespace Launcher
             return true;
         }
 
-        bool Item(string name, int index)
+        Node Row(string name, int index)
         {
             NoDialog();
             var rows = Nodes().SkipWhile(x => x.Element == null || x.Name != name).Where(x => x.Item != null && x.Line != null).ToList();
             var list = Named(name);
             rows = rows.Where(x => x.Item is ValueTuple<ListView, Cell, (int, int)> r ? r.Item1 == list : x.Item is ValueTuple<ItemsView, object> i && i.Item1 == list).ToList();
             if (index < 0 || index >= rows.Count) throw new CommandException(name + " has rows 0 to " + (rows.Count - 1));
-            return rows[index].Item is ValueTuple<ListView, Cell, (int, int)> row ? TapRow(row.Item1, row.Item2) : SelectItem(((ValueTuple<ItemsView, object>)rows[index].Item).Item1, ((ValueTuple<ItemsView, object>)rows[index].Item).Item2);
+            return rows[index];
+        }
+
+        bool Item(string name, int index)
+        {
+            var node = Row(name, index);
+            return node.Item is ValueTuple<ListView, Cell, (int, int)> row ? TapRow(row.Item1, row.Item2) : SelectItem(((ValueTuple<ItemsView, object>)node.Item).Item1, ((ValueTuple<ItemsView, object>)node.Item).Item2);
+        }
+
+        /// <summary>Swipes a row open and taps the swipe item of that text.</summary>
+        bool Swipe(string name, int index, string text)
+        {
+            var node = Row(name, index);
+            Element view = node.Element is ViewCell vc ? vc.View : node.Element;
+            IEnumerable<Element> Tree(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Tree));
+            var item = Tree(view).OfType<SwipeView>().SelectMany(sv => sv.LeftItems.Concat(sv.RightItems).Concat(sv.TopItems).Concat(sv.BottomItems))
+                .OfType<SwipeItem>().FirstOrDefault(si => si.IsVisible && string.Equals(si.Text?.Trim(), text, StringComparison.OrdinalIgnoreCase))
+                ?? throw new CommandException("row " + index + " of " + name + " has no swipe item \"" + text + "\"");
+            ((ISwipeItem)item).OnInvoked();
+            return true;
         }
 
         bool Answer(string button)
