@@ -17,6 +17,77 @@ namespace Community.Tests
             return app;
         }
 
+        // The menu of the flyout, then the item of that text.
+        static TestApp Menu(string item, int loginId = 1)
+        {
+            var app = new TestApp(loginId);
+            app.Page<DashBoard>();
+            app.Do("tap ≡");
+            app.Do("tap " + item);
+            return app;
+        }
+
+        // A member's profile QR code as his card shows it (MyQR).
+        static string ProfileQR(int personId) => InitData.DataScheme + "://profile/" + InitData.Encrypt("0" + personId);
+
+        // The camera is held over a QR code.
+        static string ShowToCamera(TestApp app, string text)
+        {
+            var scanner = app.Page<ZXing.Net.Mobile.Forms.ZXingScannerPage>();
+            app.Phone.Run(() => scanner.ShowToCamera(text));
+            return app.Phone.Settle();
+        }
+
+        [Fact]
+        public void J43_Meetings_scan_a_member_in_and_see_who_attended()
+        {
+            using var app = Menu("Meetings");
+            app.Page<Meetings>();
+            app.Do("swipe ListDetail 0 Scan");
+            Assert.Contains("Present: Mahesh J Shah", ShowToCamera(app, ProfileQR(3)));
+            app.Do("answer Ok");
+            var screen = app.Do("swipe ListDetail 0 Present");
+            Assert.Contains("Mahesh J Shah,", screen);
+            Assert.Equal("3", app.Sql("select personid from meetingpresent where meetingid = 1"));
+        }
+
+        [Fact]
+        public void J44_Events_on_the_event_day_a_scanned_member_is_served_his_family_booking()
+        {
+            using var app = Menu("Events");
+            app.Page<Community.Views.Events.Events>();
+            app.Do("swipe ListDetail 0 Edit");
+            app.Do("type eventdate " + System.DateTime.Today.ToString("yyyy-MM-dd"));
+            Assert.Contains("Saved Successfully", app.Do("tap Save"));
+            app.Do("answer Ok");
+            app.Do("item ListDetail 0");
+            var screen = ShowToCamera(app, ProfileQR(2));
+            Assert.Contains("Sita R Patel( Vadnagar )", screen);
+            app.Do("type txtNoOfPax 2");
+            app.Do("tap Save");
+            app.Page<ZXing.Net.Mobile.Forms.ZXingScannerPage>();
+            Assert.Equal("2", app.Sql("select presents from eventpresent where eventid = 1 and familyid = 1"));
+        }
+
+        [Fact]
+        public void Events_RSVP_tabs_the_administrator_books_a_pending_family_up_to_its_members()
+        {
+            using var app = Menu("Events");
+            app.Page<Community.Views.Events.Events>();
+            app.Do("swipe ListDetail 0 Open");
+            app.Page<Community.Views.Events.EventPending>();
+            Assert.Contains("0. Mahesh J Shah |", app.Phone.Settle());
+            app.Do("swipe ListDetail 0 Set Person");
+            app.Do("type noofpax 3");
+            app.Do("tap BtnSave");
+            Assert.Null(app.Sql("select noofpax from eventpresent where familyid = 2"));
+            app.Do("type noofpax 2");
+            var screen = app.Do("tap BtnSave");
+            Assert.Contains("Records 0", screen);
+            Assert.DoesNotContain("Mahesh J Shah", screen);
+            Assert.Equal("2", app.Sql("select noofpax from eventpresent where familyid = 2"));
+        }
+
         [Fact]
         public void J36_Story_board_posts_a_story_with_its_YouTube_link()
         {
