@@ -242,7 +242,7 @@ namespace Launcher
             string Label(ToolbarItem t) => !string.IsNullOrEmpty(t.Text) ? t.Text : names.TryGetValue(t, out var n) ? n : Icon(t.IconImageSource);
             if (toolbar.Count > 0)
             {
-                nodes.Add(new Node { Line = "Toolbar: " + string.Join(" ", toolbar.Select(t => "[" + Label(t) + "]")) });
+                nodes.Add(new Node { Line = "Toolbar: " + string.Join(" ", toolbar.Select(t => "[" + Label(t) + (Platform.MenuItemOf(t).Icon is object badge ? " (" + badge + ")" : "") + "]")) });
                 foreach (var t in toolbar) nodes.Add(new Node { Element = t, Name = names.TryGetValue(t, out var n) ? n : null, Text = Label(t) });
             }
             Walk(leaf, 0, nodes, names);
@@ -327,7 +327,8 @@ namespace Launcher
                     foreach (var item in iv.ItemsSource ?? new object[0])
                     {
                         var content = ItemView(iv, item);
-                        nodes.Add(new Node { Element = content, Item = (iv, item), Line = Indent(depth + 1) + index++ + ". " + string.Join(" | ", Texts(content)) });
+                        var texts = string.Join(" | ", Texts(content));
+                        nodes.Add(new Node { Element = content, Text = texts, Item = (iv, item), Line = Indent(depth + 1) + index++ + ". " + texts });
                     }
                     return;
                 case Image im:
@@ -483,12 +484,19 @@ namespace Launcher
 
         Element Named(string name) => Find(name, x => x.Name == name).Element;
 
+        static readonly BindablePropertyKey IsFocused = (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+
         bool Type(string name, string text)
         {
             NoDialog();
             switch (Named(name))
             {
-                case InputView input: input.Text = text; return true;
+                case InputView input:
+                    // The user taps into the field, types, and leaves it.
+                    input.SetValueFromRenderer(IsFocused, true);
+                    input.Text = text;
+                    input.SetValueFromRenderer(IsFocused, false);
+                    return true;
                 case DatePicker dp: dp.Date = DateTime.Parse(text); return true;
                 case TimePicker tp: tp.Time = TimeSpan.Parse(text); return true;
                 default: throw new CommandException(name + " takes no text");
