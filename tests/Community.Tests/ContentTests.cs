@@ -6,14 +6,13 @@ namespace Community.Tests
     // Community content, events and meetings, money: jobs J36-J52 driven from the program's start.
     public class ContentTests
     {
-        // The dashboard of a member who logged in before, then the tile at that place (the tiles
-        // are in the seed's sort order: 0 My Family ... 21 Near Me).
-        static TestApp Tile(int index, int loginId = 1)
+        // The dashboard of a member who logged in before, then the tile of that title.
+        static TestApp Tile(string title, int loginId = 1)
         {
             var app = new TestApp(loginId);
             app.Page<DashBoard>();
             app.Phone.Settle();
-            app.Do("item CollectionView_Dashboard " + index);
+            app.Do("tap " + title);
             return app;
         }
 
@@ -91,7 +90,7 @@ namespace Community.Tests
         [Fact]
         public void J36_Story_board_posts_a_story_with_its_YouTube_link()
         {
-            using var app = Tile(11);
+            using var app = Tile("Story Board");
             app.Page<StoryBoard>();
             app.Do("tap icon_add.png");
             app.Do("type txtStoryDescription Holi at the Samaj Hall https://youtu.be/abc123");
@@ -104,7 +103,7 @@ namespace Community.Tests
         [Fact]
         public void J37_Jobs_board_posts_an_opening()
         {
-            using var app = Tile(7);
+            using var app = Tile("Jobs");
             app.Page<Jobs>();
             app.Do("tap icon_add.png");
             app.Do("pick categoryname 2");
@@ -121,7 +120,7 @@ namespace Community.Tests
         [Fact]
         public void Jobs_board_refuses_an_opening_with_short_details()
         {
-            using var app = Tile(7);
+            using var app = Tile("Jobs");
             app.Page<Jobs>();
             app.Do("tap icon_add.png");
             app.Do("type txtcompname Shah");
@@ -138,7 +137,7 @@ namespace Community.Tests
         [Fact]
         public void J38_Recipes_share_a_recipe_and_open_it()
         {
-            using var app = Tile(8);
+            using var app = Tile("Recipe");
             app.Page<Recipe>();
             app.Do("tap icon_add.png");
             app.Do("type recipename Dhokla");
@@ -155,7 +154,7 @@ namespace Community.Tests
         [Fact]
         public void J39_Traditions_add_a_custom()
         {
-            using var app = Tile(15);
+            using var app = Tile("Traditional");
             app.Page<Traditional>();
             app.Do("tap icon_add.png");
             app.Do("type title Wedding: Pithi");
@@ -169,7 +168,7 @@ namespace Community.Tests
         [Fact]
         public void Traditions_refuse_short_details()
         {
-            using var app = Tile(15);
+            using var app = Tile("Traditional");
             app.Page<Traditional>();
             app.Do("tap icon_add.png");
             app.Do("type title Pithi");
@@ -181,7 +180,7 @@ namespace Community.Tests
         [Fact]
         public void J40_Reviews_send_a_review()
         {
-            using var app = Tile(12);
+            using var app = Tile("My Review");
             app.Page<MyReview>();
             app.Do("tap icon_add.png");
             app.Do("type review The birthday list is very handy.");
@@ -194,7 +193,7 @@ namespace Community.Tests
         [Fact]
         public void J41_YouTube_lists_the_playlist_and_a_video_opens_its_watch_page()
         {
-            using var app = Tile(16);
+            using var app = Tile("YouTube");
             Assert.Contains("0. Annual meeting 2024 | Highlights of the annual meeting.", app.Phone.Settle());
             app.Do("tap Highlights of the annual meeting.");
             app.Page<OpenWebView>();
@@ -204,7 +203,7 @@ namespace Community.Tests
         [Fact]
         public void J42_Troubleshooting_a_member_reports_a_problem()
         {
-            using var app = Tile(19, loginId: 2);
+            using var app = Tile("Troubleshooting", loginId: 2);
             app.Page<Troubleshooting>();
             app.Do("tap +");
             app.Do("type troublesubject Cannot see events");
@@ -219,7 +218,7 @@ namespace Community.Tests
         [Fact]
         public void Troubleshooting_the_administrator_reading_a_ticket_marks_it_read_and_notes_it()
         {
-            using var app = Tile(19);
+            using var app = Tile("Troubleshooting");
             app.Page<Troubleshooting>();
             Assert.Contains("My photo does not show after saving.", app.Do("item ListDetail 0"));
             app.Do("tap btnMyNotes");
