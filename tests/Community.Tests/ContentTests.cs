@@ -17,9 +17,10 @@ namespace Community.Tests
         }
 
         // The menu of the flyout, then the item of that text.
-        static TestApp Menu(string item, int loginId = 1)
+        static TestApp Menu(string item, int loginId = 1) => Menu(new TestApp(loginId), item);
+
+        static TestApp Menu(TestApp app, string item)
         {
-            var app = new TestApp(loginId);
             app.Page<DashBoard>();
             app.Do("tap ≡");
             app.Do("tap " + item);
@@ -85,6 +86,39 @@ namespace Community.Tests
             Assert.Contains("Records 0", screen);
             Assert.DoesNotContain("Mahesh J Shah", screen);
             Assert.Equal("2", app.Sql("select noofpax from eventpresent where familyid = 2"));
+        }
+
+        [Fact]
+        public void J45_Mass_wedding_the_organiser_approves_a_new_participant()
+        {
+            using var app = new TestApp(loginId: 1);
+            // Mahesh said yes to the mass wedding on his phone (J12).
+            app.Sql("insert into massweddingmember (weddingid, personid, status, confirmby) values (1, 3, 'NEW', 3)");
+            Menu(app, "Mass Wedding");
+            app.Page<Community.Views.MassWedding.MassWeddingMst>();
+            Assert.Contains("Approved : 0 | New : 1", app.Phone.Settle());
+            Assert.Contains("Mahesh J Shah", app.Do("swipe ListDetail 0 New"));
+            var screen = app.Do("swipe ListNew 0 Approve");
+            Assert.Contains("Approved : 1 | New : 0", screen);
+            Assert.Equal("APPROVED 1", app.Sql("select status || ' ' || approvedby from massweddingmember where personid = 3"));
+        }
+
+        [Fact]
+        public void J46_Matrimonial_fair_the_organiser_records_a_registrant_s_fee_paid_in_cash()
+        {
+            using var app = new TestApp(loginId: 1);
+            // Mahesh registered for the fair on his phone (J12).
+            app.Sql("insert into fairmember (fairid, personid, registerby) values (1, 3, 3)");
+            Menu(app, "Matrimonial Fair");
+            app.Page<MatrimonialFair>();
+            Assert.Contains("Paid : 0 | Unpaid : 1", app.Phone.Settle());
+            app.Do("swipe ListDetail 0 UnPaid");
+            app.Page<MatrimonialFairPending>();
+            var screen = app.Do("item ListDetail 0");
+            Assert.Contains("amount: \"500\"", screen);
+            app.Do("type refno CASH-21");
+            Assert.Contains("Saved Successfully", app.Do("tap BtnSave"));
+            Assert.Equal("500.0 CASH-21 1", app.Sql("select amount || ' ' || refno || ' ' || recdby from fairmember where personid = 3"));
         }
 
         [Fact]
