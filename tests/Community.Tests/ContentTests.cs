@@ -122,6 +122,60 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void J47_Donate_offline_for_a_family_member_and_the_administrator_records_the_receipt()
+        {
+            using var app = new TestApp(loginId: 1);
+            app.Page<DashBoard>();
+            app.Do("tap Donation");
+            app.Page<Donation>();
+            app.Do("tap icon_add.png");
+            app.Do("pick personid1 1");
+            app.Do("type Amount 251");
+            Assert.Contains("0. Sita R Patel | Food donation |", app.Do("tap Next"));
+            Assert.Contains("Sita R Patel", app.Do("item ListDetail 0"));
+            app.Do("type RefNo CHQ-4411");
+            app.Do("tap BtnSave");
+            Assert.Equal("251.0 CHQ-4411 1", app.Sql("select amount || ' ' || refno || ' ' || ispaid from donation where personid = 2"));
+        }
+
+        [Fact]
+        public void Donate_online_stops_at_the_payment_gateway_with_the_amount()
+        {
+            using var app = new TestApp(loginId: 1);
+            // The community has a payment gateway account.
+            app.Sql("update community set merchantid = 'MID-1', transactionurl = 'https://pay.example/process' where communityid = 1");
+            app.Restart();
+            app.Page<DashBoard>();
+            app.Do("tap Donation");
+            app.Page<Donation>();
+            app.Do("tap icon_add.png");
+            app.Do("pick personid1 0");
+            app.Do("pick PicDonationMst 1");
+            app.Do("type Amount 501");
+            Assert.Contains("Do you want to pay online ?", app.Do("tap Next"));
+            app.Do("answer Yes");
+            var page = app.Page<PaymentPaytm>();
+            var html = app.Phone.Run(() => ((Xamarin.Forms.HtmlWebViewSource)((Xamarin.Forms.WebView)page.Content).Source).Html);
+            Assert.Contains("name=\"TXN_AMOUNT\" value=\"501\"", html);
+            Assert.Contains("action=\"https://pay.example/process\"", html);
+            Assert.Null(app.Sql("select donationid from donation where personid = 1 and amount = 501"));
+        }
+
+        [Fact]
+        public void Donate_refuses_less_than_the_head_s_minimum()
+        {
+            using var app = new TestApp(loginId: 1);
+            app.Page<DashBoard>();
+            app.Do("tap Donation");
+            app.Page<Donation>();
+            app.Do("tap icon_add.png");
+            app.Do("pick personid1 0");
+            app.Do("type Amount 50");
+            Assert.Contains("Minimum Amount 101", app.Do("tap Next"));
+            Assert.Equal("1", app.Sql("select count(*) from donation"));
+        }
+
+        [Fact]
         public void J36_Story_board_posts_a_story_with_its_YouTube_link()
         {
             using var app = Tile("Story Board");
