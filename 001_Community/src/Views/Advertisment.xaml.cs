@@ -67,6 +67,7 @@ namespace Community.Views
             {
                 get { return expdate.ToString("dd-MMM-yyyy"); }
             }
+            [JsonIgnore]
             public ImageSource pImg
             {
                 get
