@@ -273,7 +273,7 @@ namespace Launcher
                 case Button b:
                     var caption = string.IsNullOrEmpty(b.Text) ? (b.ImageSource as FileImageSource)?.File : b.Text;
                     Add(caption, "[" + caption + "]" + (name != null ? " (" + name + ")" : "") + (b.IsEnabled ? "" : " (disabled)")); return;
-                case ImageButton ib: Add(name, "[" + (name ?? (ib.Source as FileImageSource)?.File ?? "image") + "]"); return;
+                case ImageButton ib: var image = name ?? (ib.Source as FileImageSource)?.File ?? "image"; Add(image, "[" + image + "]"); return;
                 case Entry en: Add(en.Text, n + "\"" + (en.IsPassword ? new string('•', en.Text?.Length ?? 0) : en.Text) + "\"" + (string.IsNullOrEmpty(en.Placeholder) ? "" : " (" + en.Placeholder + ")")); return;
                 case Editor ed: Add(ed.Text, n + "\"" + ed.Text + "\"" + (string.IsNullOrEmpty(ed.Placeholder) ? "" : " (" + ed.Placeholder + ")")); return;
                 case SearchBar sb: Add(sb.Text, n + "\"" + sb.Text + "\" (search" + (string.IsNullOrEmpty(sb.Placeholder) ? "" : ": " + sb.Placeholder) + ")"); return;
@@ -504,14 +504,14 @@ namespace Launcher
             return node.Item is ValueTuple<ListView, Cell, (int, int)> row ? TapRow(row.Item1, row.Item2) : SelectItem(((ValueTuple<ItemsView, object>)node.Item).Item1, ((ValueTuple<ItemsView, object>)node.Item).Item2);
         }
 
-        /// <summary>Swipes a row open and taps the swipe item of that text.</summary>
+        /// <summary>Swipes a row open and taps the swipe item of that text (or icon).</summary>
         bool Swipe(string name, int index, string text)
         {
             var node = Row(name, index);
             Element view = node.Element is ViewCell vc ? vc.View : node.Element;
             IEnumerable<Element> Tree(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Tree));
             var item = Tree(view).OfType<SwipeView>().SelectMany(sv => sv.LeftItems.Concat(sv.RightItems).Concat(sv.TopItems).Concat(sv.BottomItems))
-                .OfType<SwipeItem>().FirstOrDefault(si => si.IsVisible && string.Equals(si.Text?.Trim(), text, StringComparison.OrdinalIgnoreCase))
+                .OfType<SwipeItem>().FirstOrDefault(si => si.IsVisible && string.Equals((string.IsNullOrEmpty(si.Text) ? (si.IconImageSource as FileImageSource)?.File : si.Text)?.Trim(), text, StringComparison.OrdinalIgnoreCase))
                 ?? throw new CommandException("row " + index + " of " + name + " has no swipe item \"" + text + "\"");
             ((ISwipeItem)item).OnInvoked();
             return true;
