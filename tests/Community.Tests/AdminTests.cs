@@ -1,0 +1,234 @@
+using Community.Views;
+using Xunit;
+
+namespace Community.Tests
+{
+    // Business, shopping and the administration menu (jobs J53-J69), driven from the program's
+    // start as a user does. Person 1 (Ramesh) is the administrator and the seller of the seed's
+    // shop; person 2 (Sita) is a member.
+    public class AdminTests
+    {
+        static TestApp Admin(string menu)
+        {
+            var app = new TestApp(loginId: 1);
+            app.Page<DashBoard>();
+            app.Do("tap ≡");
+            Do(app, menu.StartsWith("item ") ? menu : "tap " + menu);
+            return app;
+        }
+
+        // The dashboard with its tiles, as a member who logged in before starts the app.
+        static TestApp Dashboard(int loginId)
+        {
+            var app = new TestApp(loginId);
+            app.Page<DashBoard>();
+            Assert.True(app.Phone.WaitFor(() => app.Phone.Screen().Contains("  21. ")), app.Phone.Screen());
+            return app;
+        }
+
+        // Does one command, which must be possible on the screen, and returns the settled screen.
+        static string Do(TestApp app, string command)
+        {
+            var answer = app.Phone.Do(command);
+            Assert.True(answer == null, command + ": " + answer + "\n" + app.Phone.Screen());
+            return app.Phone.Settle();
+        }
+
+        [Fact]
+        public void J53_Business_directory_lists_the_businesses_of_a_category()
+        {
+            using var app = Dashboard(2);
+            Do(app, "item CollectionView_Dashboard 2");
+            app.Page<Business>();
+            Assert.Contains("Patel Provision Store", Do(app, "item ListDetail 0"));
+            app.Page<BusinessData>();
+        }
+
+        [Fact]
+        public void J54_My_shop_closes_the_shop_and_adds_a_product()
+        {
+            using var app = Admin("My Shop");
+            app.Page<BusinessDashboard>();
+            Do(app, "tap Chk_BusinessOnOff");
+            Assert.True(app.Phone.WaitFor(() => app.Sql("select isselling from business where id = 1") == "0"));
+            Do(app, "tap Product Master");
+            app.Page<ProductMang>();
+            Do(app, "tap icon_add.png");
+            Do(app, "type txtItemName Chana dal");
+            Do(app, "type txtBrand Desi");
+            Assert.Contains("Chana dal", Do(app, "tap Save"));
+            Assert.Equal("Desi", app.Sql("select brandname from item where itemname = 'Chana dal' and businessid = 1"));
+        }
+
+        [Fact]
+        public void J55_A_member_orders_from_a_seller_through_the_cart()
+        {
+            using var app = Dashboard(2);
+            Do(app, "item CollectionView_Dashboard 9");
+            app.Page<ShoppingDashboard>();
+            Do(app, "item CollectionView_OnSale 1");
+            app.Page<ProductDetails>();
+            Do(app, "type txtQTY 2");
+            Do(app, "tap Add");
+            Assert.True(app.Phone.WaitFor(() => app.Phone.Screen().Contains("[CartItems (1)]")), app.Phone.Screen());
+            Do(app, "tap CartItems");
+            Assert.Contains("1198.00", Do(app, "tap BTNNext"));
+            Assert.Contains("Thank You for Order.", Do(app, "tap Checkout"));
+            Do(app, "answer Close");
+            app.Page<DashBoard>();
+            Assert.Equal("1198", app.Sql("select netamount from orders where buyerid = 2 and orderfor = 1"));
+        }
+
+        [Fact]
+        public void J56_Shops_list_opens_a_shop()
+        {
+            using var app = Admin("Shops");
+            Assert.Contains("Pending Orders 1", Do(app, "show"));
+            Do(app, "item ListDetail 0");
+            Assert.Contains("Patel Provision Store", app.Phone.Screen());
+            app.Page<BusinessDashboard>();
+        }
+
+        [Fact]
+        public void J57_A_new_community_request_is_confirmed()
+        {
+            using var app = Dashboard(1);
+            Do(app, "item CollectionView_Dashboard 17");
+            app.Page<ChangeCommunity>();
+            Do(app, "swipe ListDetail 0 View New");
+            app.Page<ListCommunitySignUp>();
+            Do(app, "item ListDetail 0");
+            Assert.Contains("Community created", Do(app, "tap BtnActive"));
+            Assert.Equal("Visnagar", app.Sql("select cityname from citymst join community c using (communityid) where c.communityname = 'Example Mandal' and isnative = 1"));
+        }
+
+        [Fact]
+        public void J58_Family_master_adds_a_family_after_the_mobile_OTP()
+        {
+            using var app = Admin("item ListViewMenu 5");
+            app.Page<FamilyMst>();
+            Do(app, "tap icon_add.png");
+            Do(app, "type membername Kiran Bhailal Desai");
+            Do(app, "type nativearea Tower Road");
+            Do(app, "type mobileno 9800000031");
+            Do(app, "tap Save");
+            Do(app, "answer Close");
+            var otp = app.Sql("select code from outbox where kind = 'MOBILE' and mobileno = '9800000031'");
+            Assert.Contains("Kiran Bhailal Desai", Do(app, "type txtOTP " + otp));
+            Assert.Equal("Tower Road", app.Sql("select nativearea from familymst where mobileno = '9800000031'"));
+        }
+
+        [Fact]
+        public void J59_A_new_member_sign_up_is_accepted()
+        {
+            using var app = new TestApp(loginId: 1);
+            app.Sql("insert into signup (communityid, fname, mname, lname, countrycode, mobileno, nativeid, nativearea, percityid) values (1, 'Hetal', 'P', 'Joshi', '91', '9800000041', 1, 'Tower Road', 2)");
+            app.Page<DashBoard>();
+            Do(app, "tap ≡");
+            Assert.Contains("Hetal", Do(app, "tap New Sign-ups"));
+            Do(app, "swipe ListDetail 0 View");
+            app.Page<SignupInfo>();
+            Do(app, "tap BTN_Yes");
+            Assert.Contains("Activated Successfully", Do(app, "answer Yes"));
+            Assert.Equal("1", app.Sql("select ismain from familydetails where mobileno = '9800000041'"));
+        }
+
+        [Fact]
+        public void J60_Inactive_members_are_listed_for_a_reminder()
+        {
+            using var app = Admin("Missing Details");
+            Assert.Contains("Mahesh J Shah", Do(app, "tap Inactive Members"));
+            Do(app, "swipe ListDetail 0 icon_whatsapp.png");
+            Assert.Contains("(the phone opened: whatsapp://", app.Phone.Screen());
+        }
+
+        [Fact]
+        public void J61_The_community_alert_is_changed()
+        {
+            using var app = Admin("Alerts");
+            Do(app, "type alert Hall closed for repairs this week.");
+            Do(app, "tap BtnSave");
+            Assert.Equal("Hall closed for repairs this week.", app.Sql("select alert from alert where communityid = 1"));
+        }
+
+        [Fact]
+        public void J62_An_advert_is_added()
+        {
+            using var app = Admin("Advertisements");
+            Do(app, "tap icon_add.png");
+            Do(app, "type description Shah Textiles: wedding sale");
+            Do(app, "tap BtnSave");
+            Assert.Equal("1", app.Sql("select ondashboard from advertisment where description = 'Shah Textiles: wedding sale'"));
+        }
+
+        [Fact]
+        public void J63_City_master_adds_a_resident_city_abroad()
+        {
+            using var app = Admin("Cities");
+            Do(app, "tap icon_add.png");
+            Do(app, "pick country 1");
+            Do(app, "type statename Greater London");
+            Do(app, "type cityname London");
+            Do(app, "tap isResident");
+            Do(app, "tap BtnSave");
+            Assert.Equal("1", app.Sql("select isresident from citymst where cityname = 'London' and communityid = 1"));
+        }
+
+        [Fact]
+        public void J64_App_users_gives_a_member_new_rights()
+        {
+            using var app = Admin("App Users");
+            Do(app, "item ListDetail 0");
+            Do(app, "pick usertype 2");
+            Do(app, "tap BtnSave");
+            Assert.Equal("2", app.Sql("select usertype from familydetails where personid = 1"));
+        }
+
+        [Fact]
+        public void J65_A_member_name_is_saved_in_English()
+        {
+            using var app = Admin("Names in English");
+            Do(app, "item ListDetail 0");
+            Do(app, "type firstname Nita");
+            Do(app, "type midname Jayantilal");
+            Do(app, "type lastname Shah");
+            Do(app, "tap BtnSave");
+            Assert.Equal("Nita Jayantilal Shah", app.Sql("select membername from familydetails where personid = 5"));
+        }
+
+        [Fact]
+        public void J66_Geo_location_records_since_a_date()
+        {
+            using var app = Admin("GeoLocation Records");
+            Do(app, "type PicDate " + System.DateTime.Today.AddDays(-7).ToString("yyyy-MM-dd"));
+            var screen = Do(app, "tap image");
+            Assert.Contains("Ramesh K Patel", screen);
+            Assert.Contains("Mahesh J Shah", screen);
+        }
+
+        [Fact]
+        public void J67_OTP_logs_resend_an_OTP_by_SMS()
+        {
+            using var app = Admin("OTP Logs");
+            Do(app, "swipe ListDetail 0 SMS");
+            Assert.Contains("(the phone opened: smsto:+919800000003?body=4321", app.Phone.Screen());
+        }
+
+        [Fact]
+        public void J68_WhatsApp_message_to_a_member()
+        {
+            using var app = Admin("WhatsApp Message");
+            Do(app, "type WAMessage Meeting on Sunday");
+            Assert.Contains("(the phone opened: whatsapp://send/?phone=+919800000003&text=Meeting%20on%20Sunday)", Do(app, "item ListDetail 0"));
+        }
+
+        [Fact]
+        public void J69_The_phone_book_is_exported_by_email()
+        {
+            using var app = Admin("Export Data");
+            Do(app, "type txtEmailID office@samaj.example");
+            Do(app, "tap BtnSend");
+            Assert.Contains("Mahesh J Shah", app.Sql("select txtmessage from outbox where kind = 'EMAIL' and emailid = 'office@samaj.example'"));
+        }
+    }
+}
