@@ -201,7 +201,7 @@ namespace Community.Tests
         {
             using var app = Admin("GeoLocation Records");
             Do(app, "type PicDate " + System.DateTime.Today.AddDays(-7).ToString("yyyy-MM-dd"));
-            var screen = Do(app, "tap image");
+            var screen = Do(app, "tap icon_dashboard_search.png");
             Assert.Contains("Ramesh K Patel", screen);
             Assert.Contains("Mahesh J Shah", screen);
         }
