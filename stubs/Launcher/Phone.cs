@@ -528,14 +528,14 @@ namespace Launcher
             return node.Item is ValueTuple<ListView, Cell, (int, int)> row ? TapRow(row.Item1, row.Item2) : SelectItem(((ValueTuple<ItemsView, object>)node.Item).Item1, ((ValueTuple<ItemsView, object>)node.Item).Item2);
         }
 
-        /// <summary>Swipes a row open and taps the swipe item of that text (or, without text, of that icon).</summary>
+        /// <summary>Swipes a row open and taps the swipe item of that text (or icon).</summary>
         bool Swipe(string name, int index, string text)
         {
             var node = Row(name, index);
             Element view = node.Element is ViewCell vc ? vc.View : node.Element;
             IEnumerable<Element> Tree(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Tree));
             var item = Tree(view).OfType<SwipeView>().SelectMany(sv => sv.LeftItems.Concat(sv.RightItems).Concat(sv.TopItems).Concat(sv.BottomItems))
-                .OfType<SwipeItem>().FirstOrDefault(si => si.IsVisible && string.Equals((string.IsNullOrEmpty(si.Text) ? Icon(si.IconImageSource) : si.Text).Trim(), text, StringComparison.OrdinalIgnoreCase))
+                .OfType<SwipeItem>().FirstOrDefault(si => si.IsVisible && string.Equals((string.IsNullOrEmpty(si.Text) ? Icon(si.IconImageSource) : si.Text)?.Trim(), text, StringComparison.OrdinalIgnoreCase))
                 ?? throw new CommandException("row " + index + " of " + name + " has no swipe item \"" + text + "\"");
             ((ISwipeItem)item).OnInvoked();
             return true;
@@ -544,7 +544,8 @@ namespace Launcher
         bool Answer(string button)
         {
             bool Is(string b) => string.Equals(b, button, StringComparison.OrdinalIgnoreCase);
-            switch (Platform.Dialogs.LastOrDefault())
+            var dialog = Platform.Dialogs.LastOrDefault();
+            switch (dialog)
             {
                 case AlertArguments a when Is(a.Accept) || Is(a.Cancel): a.SetResult(Is(a.Accept)); break;
                 case ActionSheetArguments s when s.Buttons.Append(s.Cancel).Append(s.Destruction).Any(Is): s.SetResult(s.Buttons.Append(s.Cancel).Append(s.Destruction).First(Is)); break;
@@ -552,7 +553,7 @@ namespace Launcher
                 case null: throw new CommandException("no dialog is open");
                 default: throw new CommandException("the dialog has no button \"" + button + "\"");
             }
-            Platform.Dialogs.RemoveAt(Platform.Dialogs.Count - 1);
+            Platform.Dialogs.Remove(dialog); // the answer may have opened the next dialog already
             return true;
         }
 

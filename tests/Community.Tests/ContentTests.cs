@@ -6,21 +6,179 @@ namespace Community.Tests
     // Community content, events and meetings, money: jobs J36-J52 driven from the program's start.
     public class ContentTests
     {
-        // The dashboard of a member who logged in before, then the tile at that place (the tiles
-        // are in the seed's sort order: 0 My Family ... 21 Near Me).
-        static TestApp Tile(int index, int loginId = 1)
+        // The dashboard of a member who logged in before, then the tile of that title.
+        static TestApp Tile(string title, int loginId = 1)
         {
             var app = new TestApp(loginId);
             app.Page<DashBoard>();
             app.Phone.Settle();
-            app.Do("item CollectionView_Dashboard " + index);
+            app.Do("tap " + title);
             return app;
+        }
+
+        // The menu of the flyout, then the item of that text.
+        static TestApp Menu(string item, int loginId = 1) => Menu(new TestApp(loginId), item);
+
+        static TestApp Menu(TestApp app, string item)
+        {
+            app.Page<DashBoard>();
+            app.Do("tap ≡");
+            app.Do("tap " + item);
+            return app;
+        }
+
+        // A member's profile QR code as his card shows it (MyQR).
+        static string ProfileQR(int personId) => InitData.DataScheme + "://profile/" + InitData.Encrypt("0" + personId);
+
+        // The camera is held over a QR code.
+        static string ShowToCamera(TestApp app, string text)
+        {
+            var scanner = app.Page<ZXing.Net.Mobile.Forms.ZXingScannerPage>();
+            app.Phone.Run(() => scanner.ShowToCamera(text));
+            return app.Phone.Settle();
+        }
+
+        [Fact]
+        public void J43_Meetings_scan_a_member_in_and_see_who_attended()
+        {
+            using var app = Menu("Meetings");
+            app.Page<Meetings>();
+            app.Do("swipe ListDetail 0 Scan");
+            Assert.Contains("Present: Mahesh J Shah", ShowToCamera(app, ProfileQR(3)));
+            app.Do("answer Ok");
+            var screen = app.Do("swipe ListDetail 0 Present");
+            Assert.Contains("Mahesh J Shah,", screen);
+            Assert.Equal("3", app.Sql("select personid from meetingpresent where meetingid = 1"));
+        }
+
+        [Fact]
+        public void J44_Events_on_the_event_day_a_scanned_member_is_served_his_family_booking()
+        {
+            using var app = Menu("Events");
+            app.Page<Community.Views.Events.Events>();
+            app.Do("swipe ListDetail 0 Edit");
+            app.Do("type eventdate " + System.DateTime.Today.ToString("yyyy-MM-dd"));
+            Assert.Contains("Saved Successfully", app.Do("tap Save"));
+            app.Do("answer Ok");
+            app.Do("item ListDetail 0");
+            var screen = ShowToCamera(app, ProfileQR(2));
+            Assert.Contains("Sita R Patel( Vadnagar )", screen);
+            app.Do("type txtNoOfPax 2");
+            app.Do("tap Save");
+            app.Page<ZXing.Net.Mobile.Forms.ZXingScannerPage>();
+            Assert.Equal("2", app.Sql("select presents from eventpresent where eventid = 1 and familyid = 1"));
+        }
+
+        [Fact]
+        public void Events_RSVP_tabs_the_administrator_books_a_pending_family_up_to_its_members()
+        {
+            using var app = Menu("Events");
+            app.Page<Community.Views.Events.Events>();
+            app.Do("swipe ListDetail 0 Open");
+            app.Page<Community.Views.Events.EventPending>();
+            Assert.Contains("0. Mahesh J Shah |", app.Phone.Settle());
+            app.Do("swipe ListDetail 0 Set Person");
+            app.Do("type noofpax 3");
+            app.Do("tap BtnSave");
+            Assert.Null(app.Sql("select noofpax from eventpresent where familyid = 2"));
+            app.Do("type noofpax 2");
+            var screen = app.Do("tap BtnSave");
+            Assert.Contains("Records 0", screen);
+            Assert.DoesNotContain("Mahesh J Shah", screen);
+            Assert.Equal("2", app.Sql("select noofpax from eventpresent where familyid = 2"));
+        }
+
+        [Fact]
+        public void J45_Mass_wedding_the_organiser_approves_a_new_participant()
+        {
+            using var app = new TestApp(loginId: 1);
+            // Mahesh said yes to the mass wedding on his phone (J12).
+            app.Sql("insert into massweddingmember (weddingid, personid, status, confirmby) values (1, 3, 'NEW', 3)");
+            Menu(app, "Mass Wedding");
+            app.Page<Community.Views.MassWedding.MassWeddingMst>();
+            Assert.Contains("Approved : 0 | New : 1", app.Phone.Settle());
+            Assert.Contains("Mahesh J Shah", app.Do("swipe ListDetail 0 New"));
+            var screen = app.Do("swipe ListNew 0 Approve");
+            Assert.Contains("Approved : 1 | New : 0", screen);
+            Assert.Equal("APPROVED 1", app.Sql("select status || ' ' || approvedby from massweddingmember where personid = 3"));
+        }
+
+        [Fact]
+        public void J46_Matrimonial_fair_the_organiser_records_a_registrant_s_fee_paid_in_cash()
+        {
+            using var app = new TestApp(loginId: 1);
+            // Mahesh registered for the fair on his phone (J12).
+            app.Sql("insert into fairmember (fairid, personid, registerby) values (1, 3, 3)");
+            Menu(app, "Matrimonial Fair");
+            app.Page<MatrimonialFair>();
+            Assert.Contains("Paid : 0 | Unpaid : 1", app.Phone.Settle());
+            app.Do("swipe ListDetail 0 UnPaid");
+            app.Page<MatrimonialFairPending>();
+            var screen = app.Do("item ListDetail 0");
+            Assert.Contains("amount: \"500\"", screen);
+            app.Do("type refno CASH-21");
+            Assert.Contains("Saved Successfully", app.Do("tap BtnSave"));
+            Assert.Equal("500.0 CASH-21 1", app.Sql("select amount || ' ' || refno || ' ' || recdby from fairmember where personid = 3"));
+        }
+
+        [Fact]
+        public void J47_Donate_offline_for_a_family_member_and_the_administrator_records_the_receipt()
+        {
+            using var app = new TestApp(loginId: 1);
+            app.Page<DashBoard>();
+            app.Do("tap Donation");
+            app.Page<Donation>();
+            app.Do("tap icon_add.png");
+            app.Do("pick personid1 1");
+            app.Do("type Amount 251");
+            Assert.Contains("0. Sita R Patel | Food donation |", app.Do("tap Next"));
+            Assert.Contains("Sita R Patel", app.Do("item ListDetail 0"));
+            app.Do("type RefNo CHQ-4411");
+            app.Do("tap BtnSave");
+            Assert.Equal("251.0 CHQ-4411 1", app.Sql("select amount || ' ' || refno || ' ' || ispaid from donation where personid = 2"));
+        }
+
+        [Fact]
+        public void Donate_online_stops_at_the_payment_gateway_with_the_amount()
+        {
+            using var app = new TestApp(loginId: 1);
+            // The community has a payment gateway account.
+            app.Sql("update community set merchantid = 'MID-1', transactionurl = 'https://pay.example/process' where communityid = 1");
+            app.Restart();
+            app.Page<DashBoard>();
+            app.Do("tap Donation");
+            app.Page<Donation>();
+            app.Do("tap icon_add.png");
+            app.Do("pick personid1 0");
+            app.Do("pick PicDonationMst 1");
+            app.Do("type Amount 501");
+            Assert.Contains("Do you want to pay online ?", app.Do("tap Next"));
+            app.Do("answer Yes");
+            var page = app.Page<PaymentPaytm>();
+            var html = app.Phone.Run(() => ((Xamarin.Forms.HtmlWebViewSource)((Xamarin.Forms.WebView)page.Content).Source).Html);
+            Assert.Contains("name=\"TXN_AMOUNT\" value=\"501\"", html);
+            Assert.Contains("action=\"https://pay.example/process\"", html);
+            Assert.Null(app.Sql("select donationid from donation where personid = 1 and amount = 501"));
+        }
+
+        [Fact]
+        public void Donate_refuses_less_than_the_head_s_minimum()
+        {
+            using var app = new TestApp(loginId: 1);
+            app.Page<DashBoard>();
+            app.Do("tap Donation");
+            app.Page<Donation>();
+            app.Do("tap icon_add.png");
+            app.Do("pick personid1 0");
+            app.Do("type Amount 50");
+            Assert.Contains("Minimum Amount 101", app.Do("tap Next"));
+            Assert.Equal("1", app.Sql("select count(*) from donation"));
         }
 
         [Fact]
         public void J36_Story_board_posts_a_story_with_its_YouTube_link()
         {
-            using var app = Tile(11);
+            using var app = Tile("Story Board");
             app.Page<StoryBoard>();
             app.Do("tap icon_add.png");
             app.Do("type txtStoryDescription Holi at the Samaj Hall https://youtu.be/abc123");
@@ -33,7 +191,7 @@ namespace Community.Tests
         [Fact]
         public void J37_Jobs_board_posts_an_opening()
         {
-            using var app = Tile(7);
+            using var app = Tile("Jobs");
             app.Page<Jobs>();
             app.Do("tap icon_add.png");
             app.Do("pick categoryname 2");
@@ -50,7 +208,7 @@ namespace Community.Tests
         [Fact]
         public void Jobs_board_refuses_an_opening_with_short_details()
         {
-            using var app = Tile(7);
+            using var app = Tile("Jobs");
             app.Page<Jobs>();
             app.Do("tap icon_add.png");
             app.Do("type txtcompname Shah");
@@ -67,7 +225,7 @@ namespace Community.Tests
         [Fact]
         public void J38_Recipes_share_a_recipe_and_open_it()
         {
-            using var app = Tile(8);
+            using var app = Tile("Recipe");
             app.Page<Recipe>();
             app.Do("tap icon_add.png");
             app.Do("type recipename Dhokla");
@@ -84,7 +242,7 @@ namespace Community.Tests
         [Fact]
         public void J39_Traditions_add_a_custom()
         {
-            using var app = Tile(15);
+            using var app = Tile("Traditional");
             app.Page<Traditional>();
             app.Do("tap icon_add.png");
             app.Do("type title Wedding: Pithi");
@@ -98,7 +256,7 @@ namespace Community.Tests
         [Fact]
         public void Traditions_refuse_short_details()
         {
-            using var app = Tile(15);
+            using var app = Tile("Traditional");
             app.Page<Traditional>();
             app.Do("tap icon_add.png");
             app.Do("type title Pithi");
@@ -110,7 +268,7 @@ namespace Community.Tests
         [Fact]
         public void J40_Reviews_send_a_review()
         {
-            using var app = Tile(12);
+            using var app = Tile("My Review");
             app.Page<MyReview>();
             app.Do("tap icon_add.png");
             app.Do("type review The birthday list is very handy.");
@@ -123,7 +281,7 @@ namespace Community.Tests
         [Fact]
         public void J41_YouTube_lists_the_playlist_and_a_video_opens_its_watch_page()
         {
-            using var app = Tile(16);
+            using var app = Tile("YouTube");
             Assert.Contains("0. Annual meeting 2024 | Highlights of the annual meeting.", app.Phone.Settle());
             app.Do("tap Highlights of the annual meeting.");
             app.Page<OpenWebView>();
@@ -133,7 +291,7 @@ namespace Community.Tests
         [Fact]
         public void J42_Troubleshooting_a_member_reports_a_problem()
         {
-            using var app = Tile(19, loginId: 2);
+            using var app = Tile("Troubleshooting", loginId: 2);
             app.Page<Troubleshooting>();
             app.Do("tap +");
             app.Do("type troublesubject Cannot see events");
@@ -148,7 +306,7 @@ namespace Community.Tests
         [Fact]
         public void Troubleshooting_the_administrator_reading_a_ticket_marks_it_read_and_notes_it()
         {
-            using var app = Tile(19);
+            using var app = Tile("Troubleshooting");
             app.Page<Troubleshooting>();
             Assert.Contains("My photo does not show after saving.", app.Do("item ListDetail 0"));
             app.Do("tap btnMyNotes");
