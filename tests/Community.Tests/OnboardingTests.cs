@@ -140,10 +140,7 @@ namespace Community.Tests
         [Fact]
         public void J06_A_newer_store_version_requires_the_update()
         {
-            using var app = new TestApp(loginId: 1);
-            app.Page<DashBoard>();
-            app.Sql("update theme set ver_android = '1.5', verdiff = 10");
-            app.Restart();
+            using var app = new TestApp(loginId: 1, sql: "update theme set ver_android = '1.5', verdiff = 10");
             app.Page<UpdateAppsRequired>();
             Assert.Contains("New Version 1.5 is available on Store", app.Phone.Settle());
         }
