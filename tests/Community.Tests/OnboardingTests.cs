@@ -67,7 +67,7 @@ namespace Community.Tests
         public void J03_Call_customer_care_from_Login_dials_the_community()
         {
             using var app = LoginPage();
-            app.Do("tap CallUS");
+            Assert.Contains("0. Example Samaj, Ahmedabad | +919800000099", app.Do("tap CallUS"));
             Assert.Contains("tel:+919800000099", app.Do("item ListCallUs 0"));
         }
 
