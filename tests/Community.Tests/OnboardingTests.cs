@@ -130,8 +130,10 @@ namespace Community.Tests
         public void A_duplicate_mobile_is_refused_at_sign_up()
         {
             // A phone with a sign-up waiting for approval opens at the Signup page, its number open to change.
-            using var app = new TestApp(properties: new Dictionary<string, object> { ["SignupID"] = 1, ["Lang"] = "en" });
+            using var app = new TestApp(properties: new Dictionary<string, object> { ["SignupID"] = 1, ["Lang"] = "en" },
+                sql: "insert into signup (signupid, communityid, fname, mname, lname, countrycode, mobileno, nativeid, percityid) values (1, 1, 'Kiran', 'Ramesh', 'Patel', '91', '9811111111', 1, 2)");
             app.Page<Signup>();
+            Assert.Contains("MobileNo: \"9811111111\"", app.Phone.Settle());
             Assert.Contains("Mobile No. is already registered", app.Do("type MobileNo 9800000001"));
             app.Do("answer Ok");
             Assert.Contains("MobileNo: \"\"", app.Phone.Screen());
