@@ -1,6 +1,6 @@
 // The phone: runs the app's main looper on its own thread, creates the activity and drives its
 // lifecycle as Android does, shows the screen as text and takes the user's touches as commands
-// (show, tap, type, pick, item, back, answer, quit). The launcher and the tests drive the app
+// (show, tap, type, pick, item, back, answer, wait, quit). The launcher and the tests drive the app
 // through it.
 using System;
 using System.Collections;
@@ -164,9 +164,10 @@ namespace Launcher
                     case "item": { var a = Args(2); Run(() => Item(a[0], Index(a[1]))); return null; }
                     case "swipe": { var a = Args(3); Run(() => Swipe(a[0], Index(a[1]), a[2])); return null; }
                     case "back": Run(() => Activity.OnBackPressed()); return null;
+                    case "wait": Args(1); Android.Phone.Wait(TimeSpan.FromSeconds(Index(rest))); return null;
                     case "answer": Args(1); Run(() => Answer(rest)); return null;
                     case "quit": Quit(); return null;
-                    default: return "commands: show, tap <x:Name or text>, type <x:Name> <text>, pick <x:Name> <index>, item <list x:Name> <index>, swipe <list x:Name> <index> <swipe item>, back, answer <button>, quit";
+                    default: return "commands: show, tap <x:Name or text>, type <x:Name> <text>, pick <x:Name> <index>, item <list x:Name> <index>, swipe <list x:Name> <index> <swipe item>, back, answer <button>, wait <seconds>, quit";
                 }
             }
             catch (CommandException e) { return e.Message; }

@@ -31,6 +31,8 @@ namespace Launcher
             Environment.SetEnvironmentVariable("COMMUNITY_DATA", data);
             Directory.CreateDirectory(data);
             Android.Phone.StorageDir = data;
+            // The app's own files folder (on Android, what Environment's MyDocuments gives the app).
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Directory.CreateDirectory(Path.Combine(data, "files")).FullName);
             Android.Phone.Sims = (Setting("COMMUNITY_SIM") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ToList();
             Android.Phone.Position = Setting("COMMUNITY_POSITION")?.Split(',').Select(p => double.Parse(p, CultureInfo.InvariantCulture)).ToArray();
             return data;

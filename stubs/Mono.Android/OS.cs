@@ -2,6 +2,7 @@
 // Build and the public storage folders.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 
 namespace Android.OS
@@ -14,6 +15,20 @@ namespace Android.OS
         bool quit;
         [ThreadStatic] static Looper current;
         static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        static long skipped;
+        static long Now => clock.ElapsedMilliseconds + Interlocked.Read(ref skipped);
+
+        /// <summary>Time passes at once, a second at a time: the main thread runs what falls due in each second before the next.</summary>
+        internal static void Skip(long millis)
+        {
+            var looper = MainLooper;
+            for (long step; millis > 0 && !looper.quit; millis -= step)
+            {
+                step = Math.Min(millis, 1000);
+                lock (looper.queue) { Interlocked.Add(ref skipped, step); Monitor.PulseAll(looper.queue); }
+                while (!looper.quit) lock (looper.queue) { if (looper.queue.Count == 0 || looper.queue.Keys.First().due > Now) break; else Monitor.Wait(looper.queue, 1); }
+            }
+        }
 
         public static Looper MainLooper { get; private set; }
         public static Looper MyLooper() => current;
@@ -46,7 +61,7 @@ namespace Android.OS
                         long wait = -1;
                         foreach (var first in looper.queue)
                         {
-                            wait = Math.Max(0, first.Key.due - clock.ElapsedMilliseconds);
+                            wait = Math.Max(0, first.Key.due - Now);
                             if (wait == 0) { action = first.Value; looper.queue.Remove(first.Key); goto run; }
                             break;
                         }
@@ -68,7 +83,7 @@ namespace Android.OS
             lock (queue)
             {
                 if (quit) return false;
-                queue.Add((clock.ElapsedMilliseconds + delayMillis, seq++), action);
+                queue.Add((Now + delayMillis, seq++), action);
                 Monitor.PulseAll(queue);
             }
             return true;

@@ -22,6 +22,9 @@ namespace Android
         /// <summary>Notifications in the tray by id.</summary>
         public static Dictionary<int, Notification> Notifications = new Dictionary<int, Notification>();
 
+        /// <summary>Time passes on the phone: the timers of the main thread that fall due in it go off.</summary>
+        public static void Wait(TimeSpan time) => Android.OS.Looper.Skip((long)time.TotalMilliseconds);
+
         /// <summary>A push message arrives: Google Play services starts the app's service that is declared for
         /// com.google.firebase.MESSAGING_EVENT and calls its OnMessageReceived (on this thread, not the main one).</summary>
         public static void ReceivePush(string title, string body, IDictionary<string, string> data)

@@ -2,6 +2,7 @@ using System.Linq;
 using Community.Views;
 using Xamarin.Forms;
 using Xunit;
+using ZXing.Net.Mobile.Forms;
 
 namespace Community.Tests
 {
@@ -16,6 +17,7 @@ namespace Community.Tests
         {
             var app = new TestApp(loginId, sql: sql);
             app.Page<DashBoard>();
+            Assert.True(app.Phone.WaitFor(() => app.Phone.Screen().Contains("Near Me")), app.Phone.Screen());
             app.Phone.Settle();
             return app;
         }
@@ -53,6 +55,82 @@ namespace Community.Tests
             app.Do("item ListDetail 0");
             Assert.Equal("Mahesh J Shah", app.Page<PersonDetails>().Title);
             Assert.Equal("1", app.Sql("select isread from logs_notification where personid = 1"));
+        }
+
+        // The camera of the phone sees a QR code with this text.
+        static string ShowToCamera(TestApp app, string text)
+        {
+            app.Phone.Run(() => app.Page<ZXingScannerPage>().ShowToCamera(text));
+            return app.Phone.Settle();
+        }
+
+        [Fact]
+        public void J14_Scanning_a_member_QR_card_opens_his_profile()
+        {
+            using var app = Dashboard();
+            app.Do("tap ≡");
+            app.Do("tap ProfileQRCode");
+            var card = app.Phone.Run(() => app.Page<MyQR>().FindByName<ZXingBarcodeImageView>("MyQRCode1").BarcodeValue);
+            app.Do("tap ≡");
+            app.Do("tap Dashboard");
+            app.Do("tap QR Scan");
+            ShowToCamera(app, card);
+            Assert.Equal("Ramesh K Patel", app.Page<PersonDetails>().Title);
+        }
+
+        [Fact]
+        public void J14_Scanning_a_meeting_QR_marks_me_present()
+        {
+            using var app = Dashboard(sql: "update meetings set startdate = datetime('now', 'localtime', '-1 hour'), enddate = datetime('now', 'localtime', '+1 hour')");
+            app.Do("tap QR Scan");
+            Assert.Contains("Present: Ramesh K Patel", ShowToCamera(app, "MeetingID:1"));
+            Assert.Equal("1", app.Sql("select count(*) from meetingpresent where meetingid = 1 and personid = 1"));
+        }
+
+        [Fact]
+        public void J14_A_meeting_that_is_not_running_takes_no_attendance()
+        {
+            using var app = Dashboard();
+            app.Do("tap QR Scan");
+            Assert.Contains("The meeting is not running now", ShowToCamera(app, "MeetingID:1"));
+            Assert.Equal("0", app.Sql("select count(*) from meetingpresent"));
+        }
+
+        [Fact]
+        public void J14_A_QR_code_that_is_no_command_is_refused()
+        {
+            using var app = Dashboard();
+            app.Do("tap QR Scan");
+            Assert.Contains("Wrong QR Code", ShowToCamera(app, "hello"));
+        }
+
+        [Fact]
+        public void J15_My_QR_card_shows_my_name_and_is_shared_as_a_picture()
+        {
+            using var app = Dashboard();
+            app.Do("tap ≡");
+            Assert.Contains("Name: Ramesh K Patel", app.Do("tap ProfileQRCode"));
+            Assert.Contains("QRCode_1.png", app.Do("tap icon_toolbar_forward.png"));
+        }
+
+        [Fact]
+        public void J16_Sharing_the_app_sends_the_invitation_with_my_name()
+        {
+            using var app = Dashboard();
+            var screen = app.Do("tap Share App");
+            Assert.Contains("(the phone opened: share:Join Example Samaj: https://play.google.com/store/apps/details?id=com.zaldazo.x22gam", screen);
+            Assert.Contains("from Ramesh K Patel +919800000001", screen);
+        }
+
+        [Fact]
+        public void J17_The_advertisement_pops_up_at_start_and_every_five_minutes_for_its_seconds()
+        {
+            using var app = new TestApp(1, sql: "update advertisment set advtimage = 'iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=='");
+            app.Page<AdvertismentViewV2>();
+            app.Do("wait 5");
+            app.Page<DashBoard>();
+            app.Do("wait 300");
+            app.Page<AdvertismentViewV2>();
         }
 
         [Fact]
