@@ -528,16 +528,18 @@ namespace Launcher
             return node.Item is ValueTuple<ListView, Cell, (int, int)> row ? TapRow(row.Item1, row.Item2) : SelectItem(((ValueTuple<ItemsView, object>)node.Item).Item1, ((ValueTuple<ItemsView, object>)node.Item).Item2);
         }
 
-        /// <summary>Swipes a row open and taps the swipe item of that text.</summary>
+        /// <summary>Swipes a row open (or long-presses it) and taps the swipe item (or context action) of that text.</summary>
         bool Swipe(string name, int index, string text)
         {
             var node = Row(name, index);
             Element view = node.Element is ViewCell vc ? vc.View : node.Element;
             IEnumerable<Element> Tree(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Tree));
             var item = Tree(view).OfType<SwipeView>().SelectMany(sv => sv.LeftItems.Concat(sv.RightItems).Concat(sv.TopItems).Concat(sv.BottomItems))
-                .OfType<SwipeItem>().FirstOrDefault(si => si.IsVisible && string.Equals(si.Text?.Trim(), text, StringComparison.OrdinalIgnoreCase))
-                ?? throw new CommandException("row " + index + " of " + name + " has no swipe item \"" + text + "\"");
-            ((ISwipeItem)item).OnInvoked();
+                .OfType<SwipeItem>().Where(si => si.IsVisible).Concat((node.Element as Cell)?.ContextActions ?? Enumerable.Empty<MenuItem>())
+                .FirstOrDefault(si => string.Equals(si.Text?.Trim(), text, StringComparison.OrdinalIgnoreCase))
+                ?? throw new CommandException("row " + index + " of " + name + " has no swipe item or context action \"" + text + "\"");
+            if (item is ISwipeItem swipe) swipe.OnInvoked();
+            else ((IMenuItemController)item).Activate();
             return true;
         }
 

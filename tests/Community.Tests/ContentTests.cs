@@ -22,6 +22,7 @@ namespace Community.Tests
         static TestApp Menu(TestApp app, string item)
         {
             app.Page<DashBoard>();
+            app.Phone.Settle();
             app.Do("tap ≡");
             app.Do("tap " + item);
             return app;
@@ -126,6 +127,7 @@ namespace Community.Tests
         {
             using var app = new TestApp(loginId: 1);
             app.Page<DashBoard>();
+            app.Phone.Settle();
             app.Do("tap Donation");
             app.Page<Donation>();
             app.Do("tap icon_add.png");
@@ -146,6 +148,7 @@ namespace Community.Tests
             app.Sql("update community set merchantid = 'MID-1', transactionurl = 'https://pay.example/process' where communityid = 1");
             app.Restart();
             app.Page<DashBoard>();
+            app.Phone.Settle();
             app.Do("tap Donation");
             app.Page<Donation>();
             app.Do("tap icon_add.png");
@@ -154,8 +157,7 @@ namespace Community.Tests
             app.Do("type Amount 501");
             Assert.Contains("Do you want to pay online ?", app.Do("tap Next"));
             app.Do("answer Yes");
-            var page = app.Page<PaymentPaytm>();
-            var html = app.Phone.Run(() => ((Xamarin.Forms.HtmlWebViewSource)((Xamarin.Forms.WebView)page.Content).Source).Html);
+            var html = PaymentForm(app);
             Assert.Contains("name=\"TXN_AMOUNT\" value=\"501\"", html);
             Assert.Contains("action=\"https://pay.example/process\"", html);
             Assert.Null(app.Sql("select donationid from donation where personid = 1 and amount = 501"));
@@ -166,6 +168,7 @@ namespace Community.Tests
         {
             using var app = new TestApp(loginId: 1);
             app.Page<DashBoard>();
+            app.Phone.Settle();
             app.Do("tap Donation");
             app.Page<Donation>();
             app.Do("tap icon_add.png");
@@ -173,6 +176,78 @@ namespace Community.Tests
             app.Do("type Amount 50");
             Assert.Contains("Minimum Amount 101", app.Do("tap Next"));
             Assert.Equal("1", app.Sql("select count(*) from donation"));
+        }
+
+        // The payment form the gateway page posts.
+        static string PaymentForm(TestApp app)
+        {
+            var page = app.Page<PaymentPaytm>();
+            return app.Phone.Run(() => ((Xamarin.Forms.HtmlWebViewSource)((Xamarin.Forms.WebView)page.Content).Source).Html);
+        }
+
+        [Fact]
+        public void J48_Donation_heads_add_a_head()
+        {
+            using var app = Menu("Donation Types");
+            app.Page<DonationMst>();
+            app.Do("tap icon_add.png");
+            app.Do("type donationname શિષ્યવૃતિ");
+            app.Do("type donationname_en Scholarship");
+            app.Do("type minamount 1001");
+            app.Do("tap BtnSave");
+            Assert.Contains("2. શિષ્યવૃતિ | 1001", app.Do("answer Ok"));
+            Assert.Equal("Scholarship 1001.0 1", app.Sql("select donationname_en || ' ' || minamount || ' ' || isactive from donationmst where id = 3"));
+        }
+
+        [Fact]
+        public void J49_My_membership_fees_show_the_paid_year_and_an_unpaid_year_opens_the_gateway()
+        {
+            using var app = new TestApp(loginId: 1);
+            // The committee set the fees of last year too (J50).
+            app.Sql("insert into feesyear (communityid, startdate, enddate, feesamount, createby) values (1, date('now', 'start of year', '-1 year'), date('now', 'start of year', '-1 day'), 200, 1)");
+            Menu(app, "Membership Fees");
+            app.Page<ListMyMembershipFees>();
+            var screen = app.Phone.Settle();
+            Assert.Contains("| PAID | Rec. Date |", screen);
+            Assert.Contains("| R-1 |", screen);
+            app.Do("item ListDetail 1");
+            var form = PaymentForm(app);
+            Assert.Contains("name=\"TXN_AMOUNT\" value=\"200\"", form);
+            Assert.Contains("name=\"ORDER_ID\" value=\"1-2\"", form);
+            Assert.Equal("1", app.Sql("select count(*) from feesreceipt"));
+        }
+
+        [Fact]
+        public void J50_Fee_years_define_a_year_and_see_a_year_s_receipts()
+        {
+            using var app = Menu("Member Fees Duration");
+            app.Page<ListMemberFeesDuration>();
+            app.Do("tap icon_add.png");
+            var year = System.DateTime.Today.Year + 1;
+            app.Do($"type startdate {year}-01-01");
+            app.Do($"type enddate {year}-12-31");
+            app.Do("type feesamount 300");
+            app.Do("tap BtnSave");
+            Assert.Contains($"01-Jan-{year} to 31-Dec-{year}", app.Do("answer Ok"));
+            Assert.Equal("300", app.Sql("select feesamount from feesyear where yearid = 2"));
+            app.Do($"tap 01-Jan-{year - 1} to 31-Dec-{year - 1}");
+            app.Page<ListFeesReceiptFY>();
+            Assert.Contains("0. Ramesh K Patel |", app.Phone.Settle());
+        }
+
+        [Fact]
+        public void J51_Pending_fees_the_collector_writes_a_receipt()
+        {
+            using var app = Menu("Pending Member Fees");
+            app.Page<PendingMemberFees>();
+            Assert.Contains("0. Mahesh J Shah |", app.Phone.Settle());
+            app.Do("swipe ListDetail 0 Pay Offline");
+            app.Do("pick rectype 1");
+            app.Do("type refno CHQ-778");
+            app.Do("tap BtnSave");
+            var screen = app.Phone.Settle();
+            Assert.Contains("Records 0", screen);
+            Assert.Equal("2 2 CHQ-778 250.0", app.Sql("select familyid || ' ' || rectype || ' ' || refno || ' ' || amount from feesreceipt where familyid = 2"));
         }
 
         [Fact]

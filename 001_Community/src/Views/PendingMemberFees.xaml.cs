@@ -23,6 +23,7 @@ namespace Community.Views
         public PendingMemberFees()
         {
             InitializeComponent();
+            ListDetail.ItemTemplate = LoadDataTemplate();
             this.Appearing += _Appring;
             if (Device.RuntimePlatform == "Android")
                 SearchinListView.HeightRequest = 40;
