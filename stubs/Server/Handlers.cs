@@ -1084,7 +1084,7 @@ namespace Community.Server
             },
 
             // Income and expenses
-            ["recexp/getrecexp"] = c => c.Rows(@"select 10 as recexpid, 'Receipts' as recexptype, coalesce(sum(recamount), 0) as netamount
+            ["recexp/getrecexp"] = c => c.Rows(@"select 1 as recexpid, 'Receipts' as recexptype, coalesce(sum(recamount), 0) as netamount
                 from receipts where communityid = @communityid
                 union all select 11, 'Payments', coalesce(sum(payamount), 0) from payments where communityid = @communityid"),
             ["recexp/receipts"] = c => c.Rows(@"select r.id, r.recdate, r.recfor, f.recfor as recfor_name, r.trantype, t.trantype as trantype_name,
