@@ -251,6 +251,29 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void J52_Income_and_expenses_enter_a_receipt()
+        {
+            using var app = Menu("Receipts and Expenses");
+            app.Page<ReceiptExpenses>();
+            app.Do("item ListDetail 0");
+            app.Page<Receipts>();
+            app.Do("tap icon_add.png");
+            app.Do("type recfrom Sita R Patel");
+            app.Do("pick picRecFor 1");
+            app.Do("pick picRecType 0");
+            app.Do("type recremarks Annadaan for Navratri");
+            app.Do("type recamount 1100");
+            Assert.Contains("Saved Successfully", app.Do("tap BtnSave"));
+            var screen = app.Do("answer Ok");
+            Assert.Contains("2 રેકોર્ડ", screen);
+            Assert.Contains("Sita R Patel |", screen);
+            Assert.Equal("2 1 1100.0 Ramesh K Patel", app.Sql("select recfor || ' ' || trantype || ' ' || recamount || ' ' || recby from receipts where recfrom = 'Sita R Patel'"));
+            app.Do("tap <");
+            app.Page<ReceiptExpenses>();
+            Assert.Contains("0. Receipts | 3100", app.Phone.Settle());
+        }
+
+        [Fact]
         public void J36_Story_board_posts_a_story_with_its_YouTube_link()
         {
             using var app = Tile("Story Board");
