@@ -21,12 +21,14 @@ namespace Community.Tests
         public readonly BackendServer Server;
         public Phone Phone { get; private set; }
 
-        public TestApp(int loginId = 0, Dictionary<string, object> properties = null)
+        // sql: run on the fresh database before the phone starts (the state the phone finds).
+        public TestApp(int loginId = 0, Dictionary<string, object> properties = null, string sql = null)
         {
             Environment.SetEnvironmentVariable("COMMUNITY_DATA", Data);
             Program.Configure();
             NewProcess(typeof(InitData));
             Server = BackendServer.Start(Data);
+            if (sql != null) Sql(sql);
             if (loginId > 0) (properties ??= new Dictionary<string, object>())["LoginID"] = loginId;
             if (properties != null)
                 using (var stream = File.Create(Path.Combine(Data, "PropertyStore.forms")))
