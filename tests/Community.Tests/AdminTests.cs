@@ -230,5 +230,146 @@ namespace Community.Tests
             Do(app, "tap BtnSend");
             Assert.Contains("Mahesh J Shah", app.Sql("select txtmessage from outbox where kind = 'EMAIL' and emailid = 'office@samaj.example'"));
         }
+
+        // ---- the rules and error paths these jobs rest on ----
+
+        [Fact]
+        public void A_member_without_rights_has_no_administration_menu()
+        {
+            using var app = new TestApp(loginId: 2);
+            app.Page<DashBoard>();
+            var menu = app.Do("tap ≡");
+            Assert.Contains("Language", menu);
+            foreach (var item in new[] { "My Shop", "Family Register", "New Sign-ups", "Alerts", "Cities", "App Users", "Shops", "OTP Logs", "Export Data" })
+                Assert.DoesNotContain(item, menu);
+        }
+
+        [Fact]
+        public void A_seller_moves_an_order_to_the_status_he_sets()
+        {
+            using var app = Admin("My Shop");
+            Do(app, "tap Orders");
+            Do(app, "item ListDetail 0");
+            Do(app, "item ListDetail 0");
+            Do(app, "pick pic_orderstatus 1");
+            Assert.Contains("Records 0", Do(app, "tap Update"));
+            Assert.Equal("2", app.Sql("select orderstatus from orders where orderid = 1"));
+        }
+
+        [Fact]
+        public void A_product_needs_a_name_of_three_letters()
+        {
+            using var app = Admin("My Shop");
+            Do(app, "tap Product Master");
+            Do(app, "tap icon_add.png");
+            Do(app, "type txtItemName Da");
+            Assert.Contains("Item Name minimum 3 character required", Do(app, "tap Save"));
+            Assert.Equal("2", app.Sql("select count(*) from item where businessid = 1"));
+        }
+
+        [Fact]
+        public void A_product_gets_a_variant_with_its_prices()
+        {
+            using var app = Admin("My Shop");
+            Do(app, "tap Product Master");
+            Do(app, "item ListDetail 1");
+            app.Page<AddEditVariants>();
+            Do(app, "tap icon_add.png");
+            Do(app, "type txtVariantName 500 g");
+            Do(app, "type txtUnitQty 500");
+            Do(app, "pick PicSubUnit 1");
+            Do(app, "type txtMRP 140");
+            Do(app, "type txtSellingPrice 125");
+            Do(app, "tap Save");
+            Assert.True(app.Phone.WaitFor(() => app.Sql("select sellingprice from variant where itemid = 2 and variantname = '500 g'") == "125"));
+        }
+
+        [Fact]
+        public void Shopping_search_finds_the_products_of_a_word()
+        {
+            using var app = Dashboard(2);
+            Do(app, "item CollectionView_Dashboard 9");
+            Do(app, "type SearchinListView turmeric");
+            app.Page<Community.Views.Shopping.SearchProduct>();
+            var found = app.Phone.Settle();
+            Assert.Contains("Turmeric powder 200 g", found);
+            Assert.DoesNotContain("Basmati", found);
+        }
+
+        [Fact]
+        public void A_new_community_request_can_be_rejected()
+        {
+            using var app = Dashboard(1);
+            Do(app, "item CollectionView_Dashboard 17");
+            Do(app, "swipe ListDetail 0 View New");
+            Do(app, "item ListDetail 0");
+            Assert.Contains("Request rejected", Do(app, "tap BtnDelete"));
+            Assert.Equal("Example Mandal was not accepted", app.Sql("select txtmessage from outbox where kind = 'EMAIL' and emailid = 'anil@mail.example'"));
+            Assert.Null(app.Sql("select 1 from community where communityname = 'Example Mandal'"));
+        }
+
+        [Fact]
+        public void Family_master_refuses_a_wrong_OTP()
+        {
+            using var app = Admin("item ListViewMenu 5");
+            Do(app, "tap icon_add.png");
+            Do(app, "type membername Kiran Bhailal Desai");
+            Do(app, "type nativearea Tower Road");
+            Do(app, "type mobileno 9800000031");
+            Do(app, "tap Save");
+            Do(app, "answer Close");
+            var wrong = app.Sql("select code from outbox where kind = 'MOBILE' and mobileno = '9800000031'") == "1111" ? "2222" : "1111";
+            Assert.Contains("Wrong OTP", Do(app, "type txtOTP " + wrong));
+            Assert.Null(app.Sql("select 1 from familymst where mobileno = '9800000031'"));
+        }
+
+        [Fact]
+        public void Family_master_refuses_a_mobile_number_already_registered()
+        {
+            using var app = Admin("item ListViewMenu 5");
+            Do(app, "tap icon_add.png");
+            Assert.Contains("Duplicate Mobile No.", Do(app, "type mobileno 9800000002"));
+        }
+
+        [Fact]
+        public void A_rejected_sign_up_makes_no_member()
+        {
+            using var app = new TestApp(loginId: 1);
+            app.Sql("insert into signup (communityid, fname, mname, lname, countrycode, mobileno, nativeid, nativearea, percityid) values (1, 'Hetal', 'P', 'Joshi', '91', '9800000041', 1, 'Tower Road', 2)");
+            app.Page<DashBoard>();
+            app.Do("tap ≡");
+            Do(app, "tap New Sign-ups");
+            Do(app, "swipe ListDetail 0 View");
+            Do(app, "tap BTN_No");
+            Assert.Contains("Rejected", Do(app, "answer Yes"));
+            Assert.Equal("2", app.Sql("select isactivate from signup where mobileno = '9800000041'"));
+            Assert.Null(app.Sql("select 1 from familydetails where mobileno = '9800000041'"));
+        }
+
+        [Fact]
+        public void An_English_name_needs_a_middle_name_of_five_letters()
+        {
+            using var app = Admin("Names in English");
+            Do(app, "item ListDetail 0");
+            Do(app, "type firstname Nita");
+            Do(app, "type midname J");
+            Do(app, "type lastname Shah");
+            Assert.Contains("Atleast 5 Character Mid Name Required", Do(app, "tap BtnSave"));
+            Assert.Equal("નીતા જે શાહ", app.Sql("select membername from familydetails where personid = 5"));
+        }
+
+        [Fact]
+        public void App_users_sends_a_push_message_and_logs_a_phone_out()
+        {
+            using var app = Admin("App Users");
+            Do(app, "swipe ListDetail 0 icon_notification.png");
+            Do(app, "type noti_title Meeting");
+            Do(app, "type noti_body Samaj Hall at 6 pm");
+            Assert.Contains("Send Success", Do(app, "tap BtnSend"));
+            Assert.Equal("Samaj Hall at 6 pm", app.Sql("select txtmessage from outbox where kind = 'PUSH' and sendto = (select notification_id from familydetails where personid = 1) and title = 'Meeting'"));
+            Do(app, "answer Ok");
+            Do(app, "swipe ListDetail 0 icon_logout.png");
+            Assert.Equal("LOGOUT", app.Sql("select code from outbox where kind = 'PUSH' and sendto = (select notification_id from familydetails where personid = 1) and title = 'Logout'"));
+        }
     }
 }
