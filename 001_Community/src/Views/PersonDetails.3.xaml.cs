@@ -69,20 +69,6 @@ namespace Community.Views
         /// </summary>
         static ForceSoftwareUpdate SoftwareUpdate = new ForceSoftwareUpdate();
 
-        /// <summary>
-        /// Holds one member's business details; latitude and longitude are doubles.
-        /// </summary>
-        class businessinfo
-        {
-            public string categoryname { get; set; }
-            public string businessname { get; set; }
-            public string description { get; set; }
-            public string businessaddress { get; set; }
-            public string businessarea { get; set; }
-            public string cityname { get; set; }
-            public double latitude { get; set; }
-            public double longitude { get; set; }
-        }
 
         // === EVENT HISTORIES === 
         int presentid;
@@ -111,26 +97,6 @@ namespace Community.Views
         }
 
 
-        /// <summary>
-        /// One row of a member's event attendance history, with counts per event and the dates it
-        /// was updated and paid.
-        /// </summary>
-        class EventHistory
-        {
-            public int presentid { get; set; }
-            public int eventid { get; set; }
-
-            public int noofpax { get; set; }
-            public int presents { get; set; }
-            public int absent { get; set; }
-            public DateTime updatedt { get; set; }
-            public DateTime paiddate { get; set; }
-
-            public DateTime eventdate { get; set; }
-            public string title { get; set; }
-
-            public string communityname { get; set; }
-        }
 
         public static PersonDetails Current;
 

@@ -20,6 +20,9 @@ namespace Community.Views
         ObservableCollection<ClassCityMst> PickerNative, PickerCity;
         ObservableCollection<ModelUserType> PickerUserType;
 
+        /// <summary>
+        /// Holds one member's business details; latitude and longitude are doubles.
+        /// </summary>
         class businessinfo
         {
             public string categoryname { get; set; }
@@ -31,6 +34,10 @@ namespace Community.Views
             public double latitude { get; set; }
             public double longitude { get; set; }
         }
+        /// <summary>
+        /// One row of a member's event attendance history, with counts per event and the dates it
+        /// was updated and paid.
+        /// </summary>
         class EventHistory
         {
             public int presentid { get; set; }
