@@ -265,7 +265,7 @@ namespace Community.Server
                 left join idcard i on i.communityid = c.communityid where p.personid = @personid"),
 
             // Family and people
-            ["familydetails/getfamilydetails"] = c => c.Rows($@"select p.*, g.gender as gendername, s.statusname, r.cityname,
+            ["familydetails/getfamilydetails"] = c => c.Rows($@"select p.*, coalesce(p.maternalhome, '') as maternalhome, g.gender as gendername, s.statusname, r.cityname,
                 f.nativearea, coalesce(v.fullview, 1) as fullview, cm.communitylanguage, 'MICROSOFT' as translateservice,
                 1 as showicard, 1 as editcityid, coalesce({CanEdit} and p.ismain = 0 and coalesce(p.deletelock, 0) = 0, 0) as btndelete,
                 coalesce({CanEdit} and p.ismain = 0, 0) as issetmain, coalesce(v.usertype in (0, 2), 0) as ismove,
@@ -548,10 +548,11 @@ namespace Community.Server
 
             // Matrimonial search
             ["matrimonial/getmarriageable"] = c => RowsOrEmpty(c.Rows($@"select p.personid, p.membername, {Age} as age, p.gender,
-                case when p.gender = 1 then 18 else 21 end as minage, 65 as maxage, 5 as agerange, p.matstatus, p.preferredcountry,
+                case when p.gender = 1 then 18 else 21 end as minage, 65 as maxage, min({Age} + 5, 65) as agerange, p.matstatus, p.preferredcountry,
                 cm.communityarea, p.education_type from familydetails me join familydetails p on p.familyid = me.familyid and p.isdeleted = 0
                 join familymst f on f.familyid = p.familyid join community cm on cm.communityid = f.communityid
                 where me.personid = @loginid and p.matstatus <> 2 and {Age} >= case when p.gender = 1 then 18 else 21 end order by p.dob")),
+            // agerange: the upper age the search starts with (the slider's value; its lower end is minage).
             // Members of the other sex than the one searched for (srhMFType), within the filters; empty filters match all.
             ["matrimonial/getmatrimoniallist"] = c => RowsOrEmpty(c.Rows($@"select p.personid, f.communityid, p.profileid, p.familyid,
                 p.membername, p.maternalhome, r.cityname, p.dob, {Age} as age, p.gender, p.education, n.cityname as nativename,

@@ -74,7 +74,9 @@ insert into webpage values
  ('home/about', 'About the Samaj', 'Example Samaj, Ahmedabad.'),
  ('home/appeula', 'End user licence agreement', 'Use of the app is subject to the rules of the community.');
 
-insert into matstatusmst values (1, 'Unmarried', 0), (2, 'Married', 1), (3, 'Widowed', 1), (4, 'Divorced', 1);
+-- The family form saves a status picker's index as its id (the ids start at 0), and asks for the
+-- matrimonial details (birth, height, weight) where detailsrequired is set.
+insert into matstatusmst values (0, 'Engaged', 0), (1, 'Unmarried', 1), (2, 'Married', 0), (3, 'Widowed', 0), (4, 'Divorced', 0);
 update familydetails set matstatus = 2 where personid in (1, 2);
 update familydetails set matstatus = 1 where personid in (3, 4);
 
@@ -210,3 +212,4 @@ insert into webpage values
 
 update familydetails set update_dt = strftime('%Y-%m-%dT%H:%M:%S', 'now', '-10 days'), update_by = 1 where update_dt is null;
 insert into logs_notification (personid, title, body, appcommand) values (1, 'New member', 'Mahesh J Shah has updated his profile.', 'PROFILE:3');
+update familydetails set maternalhome = 'Unjha' where personid = 1;

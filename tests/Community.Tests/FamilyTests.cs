@@ -12,6 +12,10 @@ namespace Community.Tests
     public class FamilyTests
     {
         const string NoRelationRequest = "update relative set status = 'ACCEPTED'";
+        // Kavya, Ramesh's unmarried daughter of 26.
+        const string Kavya = @"insert into familydetails (personid, familyid, profileid, fname, mname, lname, membername, dob, gender, matstatus,
+            relation_id, relation, percityid, countrycode, mobileno, ismain, usertype, langcode, education_type, residentid, update_dt)
+            values (6, 1, 'P0006', 'Kavya', 'R', 'Patel', 'Kavya R Patel', '2000-04-10T00:00:00', 1, 1, 5, 'Daughter', 2, '91', '9800000006', 0, 1, 'en', 'Graduate', 1, '2026-01-01T00:00:00')";
 
         static TestApp Dashboard(int loginId = 1, string sql = null)
         {
@@ -134,6 +138,90 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void J18_Adding_a_member_to_my_family_saves_her()
+        {
+            using var app = Dashboard();
+            app.Do("tap My Family");
+            app.Do("tap icon_add.png");
+            app.Do("type firstname Priya");
+            app.Do("type midname Ramesh");
+            app.Do("type lastname Patel");
+            app.Do("pick PicRelation 9");
+            app.Do("pick PicGender 1");
+            app.Do("type PicDOB 1998-01-01");
+            app.Do("pick PicMatStatus 2");
+            app.Do("type maternalhome Mehsana");
+            Assert.Contains("Priya Ramesh Patel | Married ( Service ) | Maternal Home | : Mehsana | Female ( Daughter-in-law )", app.Do("tap BtnSave"));
+            Assert.Equal("1 2 Mehsana", app.Sql("select familyid || ' ' || matstatus || ' ' || maternalhome from familydetails where fname = 'Priya'"));
+        }
+
+        [Fact]
+        public void J18_A_member_with_too_short_a_middle_name_is_not_saved()
+        {
+            using var app = Dashboard();
+            app.Do("tap My Family");
+            app.Do("tap icon_add.png");
+            app.Do("type firstname Priya");
+            app.Do("type midname Ram");
+            app.Do("type lastname Patel");
+            app.Do("pick PicRelation 9");
+            app.Do("pick PicMatStatus 2");
+            app.Do("type maternalhome Mehsana");
+            app.Do("tap BtnSave");
+            Assert.Equal("0", app.Sql("select count(*) from familydetails where fname = 'Priya'"));
+        }
+
+        [Fact]
+        public void J20_A_matrimonial_profile_takes_a_message_and_a_favourite()
+        {
+            using var app = Dashboard(3, NoRelationRequest + ";" + Kavya);
+            app.Do("answer Close");
+            app.Do("answer No");
+            app.Do("tap EventClose");
+            app.Do("tap Matrimonial");
+            app.Do("tap BtnSearch");
+            app.Do("item ListDetail 0");
+            Assert.Equal("Kavya R Patel", app.Page<PersonDetails>().Title);
+            app.Phone.Settle();
+            app.Do("tap btnMessage");
+            app.Do("type txtMessage Namaste, may our families meet?");
+            Assert.Contains("Message sent", app.Do("tap Send Message"));
+            Assert.Equal("Namaste, may our families meet?", app.Sql("select messagetext from messages where sender = 3 and messagefor = 6"));
+            app.Do("answer Ok");
+            app.Do("tap btnFavorite");
+            Assert.Equal("MAT", app.Sql("select favoritefrom from favorite where personid = 3 and favorite = 6"));
+            Assert.Equal("MAT", app.Sql("select viewfrom from viewlogs where personid = 6 and viewby = 3"));
+        }
+
+        [Fact]
+        public void J20_Liking_a_profile_is_recorded_for_my_family()
+        {
+            using var app = Dashboard();
+            app.Do("tap Family Book");
+            app.Do("tap Vadnagar");
+            app.Do("item ListDetail 1");
+            app.Page<PersonDetails>();
+            Assert.Contains("[Like] (BTNLike)", app.Phone.Settle());
+            Assert.Contains("[Liked] (BTNLiked)", app.Do("tap BTNLike"));
+            Assert.Equal("LIKE", app.Sql("select likingstatus from liking where personid = 5 and likingfamilyid = 1"));
+        }
+
+        [Fact]
+        public void J21_A_profile_opens_its_whole_family()
+        {
+            using var app = Dashboard();
+            app.Do("tap Favorites");
+            app.Do("item ListDetail 0");
+            app.Page<PersonDetails>();
+            app.Phone.Settle();
+            app.Do("tap btnFamilyTreeIcon");
+            app.Page<ViewFamilyDetails>();
+            var screen = app.Phone.Settle();
+            Assert.Contains("Mahesh J Shah", screen);
+            Assert.Contains("નીતા જે શાહ", screen);
+        }
+
+        [Fact]
         public void J22_Accepting_a_relation_request_records_the_relation()
         {
             using var app = new TestApp(loginId: 3);
@@ -219,6 +307,55 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void J27_Residents_near_me_are_listed_by_distance()
+        {
+            System.Environment.SetEnvironmentVariable("COMMUNITY_POSITION", "23.03,72.58");
+            try
+            {
+                using var app = Dashboard();
+                app.Do("answer No");
+                var screen = app.Do("tap Near Me");
+                Assert.Contains("2 Records", screen);
+                Assert.Contains("Ramesh K Patel | Native : Vadnagar | Married ( Business ) | Ahmedabad | Distance | 1212.45 mtr", screen);
+                app.Do("item ListDetail 0");
+                Assert.Equal("Mahesh J Shah", app.Page<PersonDetails>().Title);
+            }
+            finally { System.Environment.SetEnvironmentVariable("COMMUNITY_POSITION", null); }
+        }
+
+        [Fact]
+        public void J28_Blood_donors_of_a_group_in_a_city()
+        {
+            using var app = Dashboard();
+            var screen = app.Do("tap Blood Donor");
+            Assert.Contains("0. A+", screen);
+            Assert.Contains("1. B+", screen);
+            app.Do("item ListDetail 1");
+            Assert.Contains("0. Ahmedabad", app.Do("tap Residents"));
+            Assert.Contains("Ramesh K Patel | Example Samaj", app.Do("item ListDetail 0"));
+            app.Do("item ListDetail 0");
+            Assert.Equal("Ramesh K Patel", app.Page<PersonDetails>().Title);
+        }
+
+        [Fact]
+        public void J29_Matrimonial_search_finds_profiles_for_my_unmarried_member()
+        {
+            using var app = Dashboard(3, NoRelationRequest + ";" + Kavya);
+            app.Do("answer Close");
+            app.Do("answer No");
+            app.Do("tap EventClose");
+            Assert.Contains("PicViewFor: Mahesh J Shah", app.Do("tap Matrimonial"));
+            Assert.Contains("Kavya R Patel | 10-Apr-2000", app.Do("tap BtnSearch"));
+        }
+
+        [Fact]
+        public void J29_A_family_with_no_one_to_marry_cannot_search()
+        {
+            using var app = Dashboard();
+            Assert.Contains("Character declaration is required", app.Do("tap Matrimonial"));
+        }
+
+        [Fact]
         public void J30_Registering_for_the_fair_leads_to_paying_its_fee()
         {
             using var app = Dashboard(3, NoRelationRequest + "; update community set merchantid = 'EXAMPLE01', transactionurl = 'https://pay.example/order'");
@@ -246,6 +383,57 @@ namespace Community.Tests
             app.Do("item ListDetail 0");
             Assert.Contains("Wrong Height or Weight", app.Do("tap BtnRegister"));
             Assert.Equal("0", app.Sql("select count(*) from fairmember"));
+        }
+    
+
+        [Fact]
+        public void J31_Updated_records_since_a_date()
+        {
+            using var app = Dashboard();
+            app.Do("tap Updated Records");
+            app.Do("type PicDate " + System.DateTime.Today.AddDays(-30).ToString("yyyy-MM-dd"));
+            var screen = app.Do("tap icon_dashboard_search.png");
+            Assert.Contains("4 Records", screen);
+            Assert.Contains("Mahesh J Shah | Male ( Self )", screen);
+        }
+
+        [Fact]
+        public void J32_Committee_members_by_post_and_a_call()
+        {
+            using var app = Dashboard();
+            var screen = app.Do("tap Committee");
+            Assert.Contains("-- Secretary", screen);
+            Assert.Contains("(the phone opened: tel:+919800000003)", app.Do("item ListDetail 1"));
+        }
+
+        [Fact]
+        public void J33_New_committee_grouped_by_native_place()
+        {
+            using var app = Dashboard();
+            var screen = app.Do("tap New Committee");
+            Assert.Contains("-- Vadnagar", screen);
+            Assert.Contains("Mahesh J Shah | Bazar | Resident |  : Ahmedabad | Secretary", screen);
+        }
+
+        [Fact]
+        public void J34_Birthdays_are_greeted_on_WhatsApp()
+        {
+            using var app = Dashboard();
+            app.Do("tap ≡");
+            Assert.Contains("Sita R Patel | Ahmedabad", app.Do("tap Birthdays"));
+            Assert.Contains("whatsapp://send/?phone=+919800000002&text=Happy%20birthday%20Sita%20R%20Patel", app.Do("swipe ListDetail 0 icon_whatsapp.png"));
+        }
+
+        [Fact]
+        public void J35_Switching_community_shows_its_dashboard()
+        {
+            using var app = Dashboard(sql: @"insert into community (communityid, communitygroup, communityname, communityalias, appsid, defaultlang, communitylanguage, communityarea, languages, appsids)
+                values (2, 1, 'Example Mandal', 'Surat', 'com.zaldazo.x22gam', 'en', 'gu', 'Gujarat', '[]', '[]');
+                insert into dashboard (communityid, id, sortorder, title, iconfile) values (2, 2, 1, 'Mandal Book', 'familybook.png')");
+            Assert.Contains("Example Mandal | Surat", app.Do("tap Change Community"));
+            app.Do("item ListDetail 0");
+            app.Page<DashBoard>();
+            Assert.True(app.Phone.WaitFor(() => app.Phone.Screen().Contains("Mandal Book")), app.Phone.Screen());
         }
     }
 }
