@@ -1,6 +1,6 @@
 // The phone: runs the app's main looper on its own thread, creates the activity and drives its
 // lifecycle as Android does, shows the screen as text and takes the user's touches as commands
-// (show, tap, type, pick, item, back, answer, quit). The launcher and the tests drive the app
+// (show, tap, type, pick, item, back, answer, wait, quit). The launcher and the tests drive the app
 // through it.
 using System;
 using System.Collections;
@@ -164,9 +164,10 @@ namespace Launcher
                     case "item": { var a = Args(2); Run(() => Item(a[0], Index(a[1]))); return null; }
                     case "swipe": { var a = Args(3); Run(() => Swipe(a[0], Index(a[1]), a[2])); return null; }
                     case "back": Run(() => Activity.OnBackPressed()); return null;
+                    case "wait": Args(1); Android.Phone.Wait(TimeSpan.FromSeconds(Index(rest))); return null;
                     case "answer": Args(1); Run(() => Answer(rest)); return null;
                     case "quit": Quit(); return null;
-                    default: return "commands: show, tap <x:Name or text>, type <x:Name> <text>, pick <x:Name> <index>, item <list x:Name> <index>, swipe <list x:Name> <index> <swipe item>, back, answer <button>, quit";
+                    default: return "commands: show, tap <x:Name or text>, type <x:Name> <text>, pick <x:Name> <index>, item <list x:Name> <index>, swipe <list x:Name> <index> <swipe item>, back, answer <button>, wait <seconds>, quit";
                 }
             }
             catch (CommandException e) { return e.Message; }
@@ -528,16 +529,18 @@ namespace Launcher
             return node.Item is ValueTuple<ListView, Cell, (int, int)> row ? TapRow(row.Item1, row.Item2) : SelectItem(((ValueTuple<ItemsView, object>)node.Item).Item1, ((ValueTuple<ItemsView, object>)node.Item).Item2);
         }
 
-        /// <summary>Swipes a row open and taps the swipe item of that text (or icon).</summary>
+        /// <summary>Swipes a row open (or long-presses it) and taps the swipe item (or context action) of that text (or icon).</summary>
         bool Swipe(string name, int index, string text)
         {
             var node = Row(name, index);
             Element view = node.Element is ViewCell vc ? vc.View : node.Element;
             IEnumerable<Element> Tree(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Tree));
             var item = Tree(view).OfType<SwipeView>().SelectMany(sv => sv.LeftItems.Concat(sv.RightItems).Concat(sv.TopItems).Concat(sv.BottomItems))
-                .OfType<SwipeItem>().FirstOrDefault(si => si.IsVisible && string.Equals((string.IsNullOrEmpty(si.Text) ? Icon(si.IconImageSource) : si.Text)?.Trim(), text, StringComparison.OrdinalIgnoreCase))
-                ?? throw new CommandException("row " + index + " of " + name + " has no swipe item \"" + text + "\"");
-            ((ISwipeItem)item).OnInvoked();
+                .OfType<SwipeItem>().Where(si => si.IsVisible).Concat((node.Element as Cell)?.ContextActions ?? Enumerable.Empty<MenuItem>())
+                .FirstOrDefault(si => string.Equals((string.IsNullOrEmpty(si.Text) ? Icon(si.IconImageSource) : si.Text)?.Trim(), text, StringComparison.OrdinalIgnoreCase))
+                ?? throw new CommandException("row " + index + " of " + name + " has no swipe item or context action \"" + text + "\"");
+            if (item is ISwipeItem swipe) swipe.OnInvoked();
+            else ((IMenuItemController)item).Activate();
             return true;
         }
 
