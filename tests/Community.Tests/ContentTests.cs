@@ -127,7 +127,8 @@ namespace Community.Tests
         {
             using var app = new TestApp(loginId: 1);
             app.Page<DashBoard>();
-            app.Phone.Settle();
+            // The dashboard adds its Donation item once the community's settings have loaded.
+            Assert.True(app.Phone.WaitFor(() => app.Phone.Screen().Contains("[Donation]")), app.Phone.Screen());
             app.Do("tap Donation");
             app.Page<Donation>();
             app.Do("tap icon_add.png");
@@ -148,7 +149,8 @@ namespace Community.Tests
             app.Sql("update community set merchantid = 'MID-1', transactionurl = 'https://pay.example/process' where communityid = 1");
             app.Restart();
             app.Page<DashBoard>();
-            app.Phone.Settle();
+            // The dashboard adds its Donation item once the community's settings have loaded.
+            Assert.True(app.Phone.WaitFor(() => app.Phone.Screen().Contains("[Donation]")), app.Phone.Screen());
             app.Do("tap Donation");
             app.Page<Donation>();
             app.Do("tap icon_add.png");
@@ -168,7 +170,8 @@ namespace Community.Tests
         {
             using var app = new TestApp(loginId: 1);
             app.Page<DashBoard>();
-            app.Phone.Settle();
+            // The dashboard adds its Donation item once the community's settings have loaded.
+            Assert.True(app.Phone.WaitFor(() => app.Phone.Screen().Contains("[Donation]")), app.Phone.Screen());
             app.Do("tap Donation");
             app.Page<Donation>();
             app.Do("tap icon_add.png");
