@@ -146,7 +146,7 @@ namespace Community.Views
                             // the advert load from running again on later appearances.
                             InitData.isLoad = false;
                         }
-                        if (await this.DisplayAlert("Confirmation", string.Format("New Version {0} is available on Store\nDo you update it", InitData.AppsVersion), "Yes", "No"))
+                        if (await this.DisplayAlert("Confirmation", string.Format("New Version {0} is available on Store\nDo you update it", InitData.StoreVersion), "Yes", "No"))
                         {
                             if (Device.RuntimePlatform == "iOS") //for iOS
                             {
@@ -651,7 +651,7 @@ namespace Community.Views
         private void ToolBarUpdate_Clicked(object sender, EventArgs e)
         {
             // Replaces the whole page stack with the update page.
-            Application.Current.MainPage = new UpdateAppsRequired(InitData.AppsVersion);
+            Application.Current.MainPage = new UpdateAppsRequired(InitData.StoreVersion);
         }
         private void ToolBarDonation_Clicked(object sender, EventArgs e)
         {
