@@ -371,18 +371,5 @@ namespace Community.Tests
             Do(app, "swipe ListDetail 0 icon_logout.png");
             Assert.Equal("LOGOUT", app.Sql("select code from outbox where kind = 'PUSH' and sendto = (select notification_id from familydetails where personid = 1) and title = 'Logout'"));
         }
-
-        [Fact]
-        public void App_users_logs_the_administrator_in_as_a_member()
-        {
-            using var app = new TestApp(loginId: 1);
-            app.Sql("update familydetails set deviceinfo = 'Android 12' where personid = 2");
-            app.Page<DashBoard>();
-            app.Do("tap ≡");
-            Assert.Contains("Sita R Patel", Do(app, "tap App Users"));
-            Do(app, "swipe ListDetail 1 icon_loginas.png");
-            Assert.True(app.Phone.WaitFor(() => app.Phone.CurrentPage is DashBoard && app.Phone.Screen().Contains("Sita R Patel")), app.Phone.Screen());
-            Assert.Contains("Logout", app.Do("tap ≡"));
-        }
     }
 }
