@@ -17,15 +17,6 @@ namespace Community.Tests
             return app;
         }
 
-        // The dashboard with its tiles, as a member who logged in before starts the app.
-        static TestApp Dashboard(int loginId)
-        {
-            var app = new TestApp(loginId);
-            app.Page<DashBoard>();
-            Assert.True(app.Phone.WaitFor(() => app.Phone.Screen().Contains("  21. ")), app.Phone.Screen());
-            return app;
-        }
-
         // Does one command, which must be possible on the screen, and returns the settled screen.
         static string Do(TestApp app, string command)
         {
@@ -37,7 +28,7 @@ namespace Community.Tests
         [Fact]
         public void J53_Business_directory_lists_the_businesses_of_a_category()
         {
-            using var app = Dashboard(2);
+            using var app = TestApp.Dashboard(2);
             Do(app, "item CollectionView_Dashboard 2");
             app.Page<Business>();
             Assert.Contains("Patel Provision Store", Do(app, "item ListDetail 0"));
@@ -63,7 +54,7 @@ namespace Community.Tests
         [Fact]
         public void J55_A_member_orders_from_a_seller_through_the_cart()
         {
-            using var app = Dashboard(2);
+            using var app = TestApp.Dashboard(2);
             Do(app, "item CollectionView_Dashboard 9");
             app.Page<ShoppingDashboard>();
             Do(app, "item CollectionView_OnSale 1");
@@ -92,7 +83,7 @@ namespace Community.Tests
         [Fact]
         public void J57_A_new_community_request_is_confirmed()
         {
-            using var app = Dashboard(1);
+            using var app = TestApp.Dashboard(1);
             Do(app, "item CollectionView_Dashboard 17");
             app.Page<ChangeCommunity>();
             Do(app, "swipe ListDetail 0 View New");
@@ -287,7 +278,7 @@ namespace Community.Tests
         [Fact]
         public void Shopping_search_finds_the_products_of_a_word()
         {
-            using var app = Dashboard(2);
+            using var app = TestApp.Dashboard(2);
             Do(app, "item CollectionView_Dashboard 9");
             Do(app, "type SearchinListView turmeric");
             app.Page<Community.Views.Shopping.SearchProduct>();
@@ -299,7 +290,7 @@ namespace Community.Tests
         [Fact]
         public void A_new_community_request_can_be_rejected()
         {
-            using var app = Dashboard(1);
+            using var app = TestApp.Dashboard(1);
             Do(app, "item CollectionView_Dashboard 17");
             Do(app, "swipe ListDetail 0 View New");
             Do(app, "item ListDetail 0");

@@ -9,9 +9,7 @@ namespace Community.Tests
         // The dashboard of a member who logged in before, then the tile of that title.
         static TestApp Tile(string title, int loginId = 1)
         {
-            var app = new TestApp(loginId);
-            app.Page<DashBoard>();
-            app.Phone.Settle();
+            var app = TestApp.Dashboard(loginId);
             app.Do("tap " + title);
             return app;
         }
@@ -31,21 +29,13 @@ namespace Community.Tests
         // A member's profile QR code as his card shows it (MyQR).
         static string ProfileQR(int personId) => InitData.DataScheme + "://profile/" + InitData.Encrypt("0" + personId);
 
-        // The camera is held over a QR code.
-        static string ShowToCamera(TestApp app, string text)
-        {
-            var scanner = app.Page<ZXing.Net.Mobile.Forms.ZXingScannerPage>();
-            app.Phone.Run(() => scanner.ShowToCamera(text));
-            return app.Phone.Settle();
-        }
-
         [Fact]
         public void J43_Meetings_scan_a_member_in_and_see_who_attended()
         {
             using var app = Menu("Meetings");
             app.Page<Meetings>();
             app.Do("swipe ListDetail 0 Scan");
-            Assert.Contains("Present: Mahesh J Shah", ShowToCamera(app, ProfileQR(3)));
+            Assert.Contains("Present: Mahesh J Shah", app.ShowToCamera(ProfileQR(3)));
             app.Do("answer Ok");
             var screen = app.Do("swipe ListDetail 0 Present");
             Assert.Contains("Mahesh J Shah,", screen);
@@ -62,7 +52,7 @@ namespace Community.Tests
             Assert.Contains("Saved Successfully", app.Do("tap Save"));
             app.Do("answer Ok");
             app.Do("item ListDetail 0");
-            var screen = ShowToCamera(app, ProfileQR(2));
+            var screen = app.ShowToCamera(ProfileQR(2));
             Assert.Contains("Sita R Patel( Vadnagar )", screen);
             app.Do("type txtNoOfPax 2");
             app.Do("tap Save");

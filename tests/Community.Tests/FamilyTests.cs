@@ -17,19 +17,10 @@ namespace Community.Tests
             relation_id, relation, percityid, countrycode, mobileno, ismain, usertype, langcode, education_type, residentid, update_dt)
             values (6, 1, 'P0006', 'Kavya', 'R', 'Patel', 'Kavya R Patel', '2000-04-10T00:00:00', 1, 1, 5, 'Daughter', 2, '91', '9800000006', 0, 1, 'en', 'Graduate', 1, '2026-01-01T00:00:00')";
 
-        static TestApp Dashboard(int loginId = 1, string sql = null)
-        {
-            var app = new TestApp(loginId, sql: sql);
-            app.Page<DashBoard>();
-            Assert.True(app.Phone.WaitFor(() => app.Phone.Screen().Contains("Near Me")), app.Phone.Screen());
-            app.Phone.Settle();
-            return app;
-        }
-
         [Fact]
         public void J12_Start_up_notices_take_the_event_booking_and_the_mass_wedding_answer()
         {
-            using var app = Dashboard(3, NoRelationRequest);
+            using var app = TestApp.Dashboard(3, NoRelationRequest);
             Assert.Contains("Samaj Hall, Navrangpura", app.Phone.Screen());
             app.Do("answer Close");
             Assert.Contains("Thank you for registering", app.Do("answer Yes"));
@@ -54,64 +45,57 @@ namespace Community.Tests
         [Fact]
         public void J13_A_notification_opens_its_profile_and_is_marked_read()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             Assert.Contains("has updated his profile", app.Do("tap icon_notification_bw.png"));
             app.Do("item ListDetail 0");
             Assert.Equal("Mahesh J Shah", app.Page<PersonDetails>().Title);
             Assert.Equal("1", app.Sql("select isread from logs_notification where personid = 1"));
         }
 
-        // The camera of the phone sees a QR code with this text.
-        static string ShowToCamera(TestApp app, string text)
-        {
-            app.Phone.Run(() => app.Page<ZXingScannerPage>().ShowToCamera(text));
-            return app.Phone.Settle();
-        }
-
         [Fact]
         public void J14_Scanning_a_member_QR_card_opens_his_profile()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             app.Do("tap ≡");
             app.Do("tap ProfileQRCode");
             var card = app.Phone.Run(() => app.Page<MyQR>().FindByName<ZXingBarcodeImageView>("MyQRCode1").BarcodeValue);
             app.Do("tap ≡");
             app.Do("tap Dashboard");
             app.Do("tap QR Scan");
-            ShowToCamera(app, card);
+            app.ShowToCamera(card);
             Assert.Equal("Ramesh K Patel", app.Page<PersonDetails>().Title);
         }
 
         [Fact]
         public void J14_Scanning_a_meeting_QR_marks_me_present()
         {
-            using var app = Dashboard(sql: "update meetings set startdate = datetime('now', 'localtime', '-1 hour'), enddate = datetime('now', 'localtime', '+1 hour')");
+            using var app = TestApp.Dashboard(sql: "update meetings set startdate = datetime('now', 'localtime', '-1 hour'), enddate = datetime('now', 'localtime', '+1 hour')");
             app.Do("tap QR Scan");
-            Assert.Contains("Present: Ramesh K Patel", ShowToCamera(app, "MeetingID:1"));
+            Assert.Contains("Present: Ramesh K Patel", app.ShowToCamera("MeetingID:1"));
             Assert.Equal("1", app.Sql("select count(*) from meetingpresent where meetingid = 1 and personid = 1"));
         }
 
         [Fact]
         public void J14_A_meeting_that_is_not_running_takes_no_attendance()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             app.Do("tap QR Scan");
-            Assert.Contains("The meeting is not running now", ShowToCamera(app, "MeetingID:1"));
+            Assert.Contains("The meeting is not running now", app.ShowToCamera("MeetingID:1"));
             Assert.Equal("0", app.Sql("select count(*) from meetingpresent"));
         }
 
         [Fact]
         public void J14_A_QR_code_that_is_no_command_is_refused()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             app.Do("tap QR Scan");
-            Assert.Contains("Wrong QR Code", ShowToCamera(app, "hello"));
+            Assert.Contains("Wrong QR Code", app.ShowToCamera("hello"));
         }
 
         [Fact]
         public void J15_My_QR_card_shows_my_name_and_is_shared_as_a_picture()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             app.Do("tap ≡");
             Assert.Contains("Name: Ramesh K Patel", app.Do("tap ProfileQRCode"));
             Assert.Contains("QRCode_1.png", app.Do("tap icon_toolbar_forward.png"));
@@ -120,7 +104,7 @@ namespace Community.Tests
         [Fact]
         public void J16_Sharing_the_app_sends_the_invitation_with_my_name()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             var screen = app.Do("tap Share App");
             Assert.Contains("(the phone opened: share:Join Example Samaj: https://play.google.com/store/apps/details?id=com.zaldazo.x22gam", screen);
             Assert.Contains("from Ramesh K Patel +919800000001", screen);
@@ -140,7 +124,7 @@ namespace Community.Tests
         [Fact]
         public void J18_Adding_a_member_to_my_family_saves_her()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             app.Do("tap My Family");
             app.Do("tap icon_add.png");
             app.Do("type firstname Priya");
@@ -158,7 +142,7 @@ namespace Community.Tests
         [Fact]
         public void J18_A_member_with_too_short_a_middle_name_is_not_saved()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             app.Do("tap My Family");
             app.Do("tap icon_add.png");
             app.Do("type firstname Priya");
@@ -174,7 +158,7 @@ namespace Community.Tests
         [Fact]
         public void J20_A_matrimonial_profile_takes_a_message_and_a_favourite()
         {
-            using var app = Dashboard(3, NoRelationRequest + ";" + Kavya);
+            using var app = TestApp.Dashboard(3, NoRelationRequest + ";" + Kavya);
             app.Do("answer Close");
             app.Do("answer No");
             app.Do("tap EventClose");
@@ -196,7 +180,7 @@ namespace Community.Tests
         [Fact]
         public void J20_Liking_a_profile_is_recorded_for_my_family()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             app.Do("tap Family Book");
             app.Do("tap Vadnagar");
             app.Do("item ListDetail 1");
@@ -209,7 +193,7 @@ namespace Community.Tests
         [Fact]
         public void J21_A_profile_opens_its_whole_family()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             app.Do("tap Favorites");
             app.Do("item ListDetail 0");
             app.Page<PersonDetails>();
@@ -252,7 +236,7 @@ namespace Community.Tests
         [Fact]
         public void J23_Family_book_by_native_place_lists_its_families()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             Assert.Contains("Vadnagar | Families : 2 | Population : 5", app.Do("tap Family Book"));
             var screen = app.Do("tap Vadnagar");
             Assert.Contains("-- Mahesh J Shah", screen);
@@ -264,7 +248,7 @@ namespace Community.Tests
         [Fact]
         public void J24_Family_book_by_resident_city_lists_its_families()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             app.Do("tap Family Book");
             Assert.Contains("Ahmedabad | Families : 2 | Population : 4", app.Do("tap Residents"));
             var screen = app.Do("item ListCity 0");
@@ -275,7 +259,7 @@ namespace Community.Tests
         [Fact]
         public void J25_Favourites_list_my_favourite_profiles()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             Assert.Contains("Mahesh J Shah | Male", app.Do("tap Favorites"));
             app.Do("item ListDetail 0");
             Assert.Contains("P0003", app.Phone.Settle());
@@ -284,7 +268,7 @@ namespace Community.Tests
         [Fact]
         public void J26_Replying_to_a_message_sends_it_to_its_sender()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             app.Do("tap Messages");
             app.Do("item ListDetail 1");
             app.Do("tap btnReply");
@@ -297,7 +281,7 @@ namespace Community.Tests
         [Fact]
         public void J26_A_reply_of_ten_characters_or_less_is_not_sent()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             app.Do("tap Messages");
             app.Do("item ListDetail 1");
             app.Do("tap btnReply");
@@ -312,7 +296,7 @@ namespace Community.Tests
             System.Environment.SetEnvironmentVariable("COMMUNITY_POSITION", "23.03,72.58");
             try
             {
-                using var app = Dashboard();
+                using var app = TestApp.Dashboard();
                 app.Do("answer No");
                 var screen = app.Do("tap Near Me");
                 Assert.Contains("2 Records", screen);
@@ -326,7 +310,7 @@ namespace Community.Tests
         [Fact]
         public void J28_Blood_donors_of_a_group_in_a_city()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             var screen = app.Do("tap Blood Donor");
             Assert.Contains("0. A+", screen);
             Assert.Contains("1. B+", screen);
@@ -340,7 +324,7 @@ namespace Community.Tests
         [Fact]
         public void J29_Matrimonial_search_finds_profiles_for_my_unmarried_member()
         {
-            using var app = Dashboard(3, NoRelationRequest + ";" + Kavya);
+            using var app = TestApp.Dashboard(3, NoRelationRequest + ";" + Kavya);
             app.Do("answer Close");
             app.Do("answer No");
             app.Do("tap EventClose");
@@ -351,14 +335,14 @@ namespace Community.Tests
         [Fact]
         public void J29_A_family_with_no_one_to_marry_cannot_search()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             Assert.Contains("Character declaration is required", app.Do("tap Matrimonial"));
         }
 
         [Fact]
         public void J30_Registering_for_the_fair_leads_to_paying_its_fee()
         {
-            using var app = Dashboard(3, NoRelationRequest + "; update community set merchantid = 'EXAMPLE01', transactionurl = 'https://pay.example/order'");
+            using var app = TestApp.Dashboard(3, NoRelationRequest + "; update community set merchantid = 'EXAMPLE01', transactionurl = 'https://pay.example/order'");
             app.Do("answer Next");
             app.Page<MatrimonialFairPresent>();
             app.Do("answer No");
@@ -376,7 +360,7 @@ namespace Community.Tests
         [Fact]
         public void J30_Registering_needs_a_height_and_a_weight()
         {
-            using var app = Dashboard(3, NoRelationRequest);
+            using var app = TestApp.Dashboard(3, NoRelationRequest);
             app.Do("answer Next");
             app.Page<MatrimonialFairPresent>();
             app.Do("answer No");
@@ -389,7 +373,7 @@ namespace Community.Tests
         [Fact]
         public void J31_Updated_records_since_a_date()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             app.Do("tap Updated Records");
             app.Do("type PicDate " + System.DateTime.Today.AddDays(-30).ToString("yyyy-MM-dd"));
             var screen = app.Do("tap icon_dashboard_search.png");
@@ -400,7 +384,7 @@ namespace Community.Tests
         [Fact]
         public void J32_Committee_members_by_post_and_a_call()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             var screen = app.Do("tap Committee");
             Assert.Contains("-- Secretary", screen);
             Assert.Contains("(the phone opened: tel:+919800000003)", app.Do("item ListDetail 1"));
@@ -409,7 +393,7 @@ namespace Community.Tests
         [Fact]
         public void J33_New_committee_grouped_by_native_place()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             var screen = app.Do("tap New Committee");
             Assert.Contains("-- Vadnagar", screen);
             Assert.Contains("Mahesh J Shah | Bazar | Resident |  : Ahmedabad | Secretary", screen);
@@ -418,7 +402,7 @@ namespace Community.Tests
         [Fact]
         public void J34_Birthdays_are_greeted_on_WhatsApp()
         {
-            using var app = Dashboard();
+            using var app = TestApp.Dashboard();
             app.Do("tap ≡");
             Assert.Contains("Sita R Patel | Ahmedabad", app.Do("tap Birthdays"));
             Assert.Contains("whatsapp://send/?phone=+919800000002&text=Happy%20birthday%20Sita%20R%20Patel", app.Do("swipe ListDetail 0 icon_whatsapp.png"));
@@ -427,7 +411,7 @@ namespace Community.Tests
         [Fact]
         public void J35_Switching_community_shows_its_dashboard()
         {
-            using var app = Dashboard(sql: @"insert into community (communityid, communitygroup, communityname, communityalias, appsid, defaultlang, communitylanguage, communityarea, languages, appsids)
+            using var app = TestApp.Dashboard(sql: @"insert into community (communityid, communitygroup, communityname, communityalias, appsid, defaultlang, communitylanguage, communityarea, languages, appsids)
                 values (2, 1, 'Example Mandal', 'Surat', 'com.zaldazo.x22gam', 'en', 'gu', 'Gujarat', '[]', '[]');
                 insert into dashboard (communityid, id, sortorder, title, iconfile) values (2, 2, 1, 'Mandal Book', 'familybook.png')");
             Assert.Contains("Example Mandal | Surat", app.Do("tap Change Community"));

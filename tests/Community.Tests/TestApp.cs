@@ -57,6 +57,24 @@ namespace Community.Tests
             Phone = Program.StartApp(Server.Url);
         }
 
+        // A phone that logged in before, at its dashboard once all its tiles have loaded.
+        public static TestApp Dashboard(int loginId = 1, string sql = null)
+        {
+            var app = new TestApp(loginId, sql: sql);
+            app.Page<Community.Views.DashBoard>();
+            Assert.True(app.Phone.WaitFor(() => app.Phone.Screen().Contains("  21. ")), app.Phone.Screen());
+            app.Phone.Settle();
+            return app;
+        }
+
+        // The camera of the phone, on the scanner page, sees a QR code with this text.
+        public string ShowToCamera(string text)
+        {
+            var scanner = Page<ZXing.Net.Mobile.Forms.ZXingScannerPage>();
+            Phone.Run(() => scanner.ShowToCamera(text));
+            return Phone.Settle();
+        }
+
         // Waits for a page of type T to be the current page and returns it.
         public T Page<T>(int seconds = 30) where T : Xamarin.Forms.Page
         {
