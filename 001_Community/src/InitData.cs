@@ -267,6 +267,7 @@ namespace Community
                         }
                         else
                         {
+                            InitData.ReloadDashboard = true;
                             Xamarin.Forms.Application.Current.MainPage = new MainPage();
                         }
                     }
