@@ -8,7 +8,7 @@ namespace Community.Controls
     /// <summary>
     /// An entry whose Text is the chosen items of ItemsSource joined with commas, in list order.
     /// Tapping it offers the items; choosing one ticks or unticks it. With AllowEmpty false the
-    /// last ticked item stays ticked.
+    /// last ticked item stays ticked. Setting Text ticks the items it names.
     /// </summary>
     public class MultiSelectionPicker : Entry
     {
@@ -64,9 +64,27 @@ namespace Community.Controls
             }
         }
 
+        bool showing;
+
         void ShowSelection()
         {
+            showing = true;
             Text = string.Join(",", selectedIndices.Where(i => i < itemsSource.Count).OrderBy(i => i).Select(i => itemsSource[i]));
+            showing = false;
+        }
+
+        /// <summary>
+        /// Text set by a caller selects the items it names, so the indices the caller then adds or
+        /// removes keep the Text it reads.
+        /// </summary>
+        protected override void OnPropertyChanged(string propertyName = null)
+        {
+            base.OnPropertyChanged(propertyName);
+            if (propertyName == TextProperty.PropertyName && !showing && itemsSource.Count > 0)
+            {
+                string[] names = (Text ?? "").Split(',');
+                SelectedIndices = Enumerable.Range(0, itemsSource.Count).Where(i => names.Contains(itemsSource[i])).ToList();
+            }
         }
 
         // An index is held once, however often it is added.
