@@ -115,7 +115,7 @@ namespace Community.Views
             if (string.IsNullOrEmpty(keyword))
                 ListDetail.ItemsSource = ListViewData;
             else if (ListViewData != null)
-             ListDetail.ItemsSource = ListViewData.Where(x => x.businessname != null && x.businessname.Contains(keyword.ToUpper()));
+             ListDetail.ItemsSource = ListViewData.Where(x => x.businessname != null && x.businessname.ToUpper().Contains(keyword.ToUpper()));
         }
         private void SWP_Edit_Invoked(object sender, System.EventArgs e)
         {

@@ -59,7 +59,7 @@ namespace Community.Views
             }
             else
             {
-                ListCity.ItemsSource = ListCityData.Where(x => x.cityname.Contains(e.NewTextValue.ToUpper()));
+                ListCity.ItemsSource = ListCityData.Where(x => x.cityname.ToUpper().Contains(e.NewTextValue.ToUpper()));
             }
         }
 

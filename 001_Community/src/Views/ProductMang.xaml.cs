@@ -168,7 +168,7 @@ namespace Community.Views
             if (string.IsNullOrEmpty(e.NewTextValue))
                 ListDetail.ItemsSource = ListViewData;
             else
-                ListDetail.ItemsSource = ListViewData.Where(x => x.itemname.Contains(e.NewTextValue.ToUpper()));
+                ListDetail.ItemsSource = ListViewData.Where(x => x.itemname.ToUpper().Contains(e.NewTextValue.ToUpper()));
         }
 
         private void SWP_Edit_Invoked(object sender, EventArgs e)

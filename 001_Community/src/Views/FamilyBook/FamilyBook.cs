@@ -70,12 +70,12 @@ namespace Community.Views.FamilyBook
 
         void SearchinNativeView_TextChanged(System.Object sender, Xamarin.Forms.TextChangedEventArgs e)
         {
-            // The search text is upper-cased and Contains is case-sensitive, so matches are found
-            // only when city names are stored in upper case. An empty box restores the full list.
+            // Both sides are upper-cased, so the match ignores case. An empty box restores the full
+            // list.
             if (string.IsNullOrEmpty(e.NewTextValue))
                 ListNative.ItemsSource = ListNativeData;
             else
-                ListNative.ItemsSource = ListNativeData.Where(x => x.cityname.Contains(e.NewTextValue.ToUpper()));
+                ListNative.ItemsSource = ListNativeData.Where(x => x.cityname.ToUpper().Contains(e.NewTextValue.ToUpper()));
         }
 
         private void Cell_Appearing(object sender, EventArgs e)
