@@ -1485,9 +1485,11 @@ namespace Community.Server
                 return "Saved Successfully";
             },
             ["advertisment/delete"] = c => { c.Exec("delete from advertisment where advtid = @advtid"); return "Deleted Successfully"; },
+            // The country list starts with a none-chosen row: CityMst takes position 0 as no country.
             ["city/citymasters"] = c => c.Rows(@"select usertype in (0, 2) as isaddedit, usertype = 0 as nativeedit, usertype = 0 as isdelete,
                 (select json_group_array(json_object('country', country, 'countrycode', countrycode, 'mobiledigit', cast(mobiledigit as text)))
-                from country) as countrys from familydetails where personid = @loginid")
+                from (select 'Select' as country, '' as countrycode, '' as mobiledigit union all select country, countrycode, mobiledigit from country))
+                as countrys from familydetails where personid = @loginid")
                 .Select(r => { r["countrys"] = System.Text.Json.JsonDocument.Parse((string)r["countrys"]).RootElement.Clone(); return r; }).ToList(),
             ["post city"] = c =>
             {
