@@ -155,6 +155,7 @@ namespace Community.Views
                 ModelAdvertisment item = (ModelAdvertisment)e.SelectedItem;
                 // The id arrives as a decimal and is cast to int here and for the image request.
                 mID = (int)item.advtid;
+                description.Text = item.description;
                 expdate.Date = Convert.ToDateTime(item.expdate);
                 ondashboard.IsChecked = item.ondashboard;
                 onfamilydetails.IsChecked = item.onfamilydetails;
