@@ -59,7 +59,11 @@ namespace Community
                 // A sign-up waiting for approval: Signup reloads it from "SignupID" in the language it was made in.
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo((string)Properties["Lang"]);
                 AppResources.Resources.Culture = Thread.CurrentThread.CurrentUICulture;
-                MainPage = new Views.Signup();
+                // Its country code picks the cities Signup offers, as Login's country does for a new one.
+                var pending = await InitData.GetDataFromHostUrl(InitData.URL + "signup?signupid=" + Properties["SignupID"], "Get");
+                if (pending == null) return;
+                var rows = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<ClsNewSignUp>>(await pending.Content.ReadAsStringAsync());
+                MainPage = new Views.Signup(rows.Count > 0 ? rows[0].countrycode : "");
             }
             else
             {

@@ -135,6 +135,7 @@ namespace Community.Views
                 if (PickerCommunity.Count > 0)
                 {
                     PicCommunity.ItemsSource = PickerCommunity;
+                    if (mPending != null) PicCommunity.SelectedIndex = PicCommunity.Items.IndexOf(PickerCommunity.FirstOrDefault(x => x.communityid.Equals(mPending.samajid))?.communityalias);
                     if (PickerCommunity.Count == 1)
                     {
                         PicCommunity.SelectedIndex = 0;

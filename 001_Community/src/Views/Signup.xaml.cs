@@ -30,6 +30,8 @@ namespace Community.Views
         int otpDigit = 4;
         int mCommunityID=0;
         int mSignupid = 0;
+        // The pending sign-up, whose choices are selected as their lists load.
+        ClassSignUp mPending;
         string custcareno;
         string defaultlang;
         string mOTP = "";
@@ -196,13 +198,13 @@ namespace Community.Views
 
                     if (datalist.Count > 0)
                     {
-                        ClassSignUp SearchRows = datalist.FirstOrDefault();
+                        ClassSignUp SearchRows = mPending = datalist.FirstOrDefault();
                         FName.Text = SearchRows.fname;
                         MName.Text = SearchRows.mname;
                         LName.Text = SearchRows.lname;
                         MobileNo.Text = SearchRows.mobileno;
                         EmailID.Text = SearchRows.emailid;
-                        PicCommunity.SelectedIndex = PicCommunity.Items.IndexOf(PickerCommunity.FirstOrDefault(x => x.communityid.Equals(SearchRows.samajid)).communityname);
+                        PicCommunity.SelectedIndex = PicCommunity.Items.IndexOf(PickerCommunity.FirstOrDefault(x => x.communityid.Equals(SearchRows.samajid)).communityalias);
                         picNative.SelectedIndex = picNative.Items.IndexOf(PickerNative.FirstOrDefault(x => x.cityid.Equals(SearchRows.nativeid)).cityname);
                     };
                 }
@@ -299,6 +301,7 @@ namespace Community.Views
                 if (PickerNative.Count > 0)
                 {
                     picNative.ItemsSource = PickerNative;
+                    if (mPending != null) picNative.SelectedIndex = picNative.Items.IndexOf(PickerNative.FirstOrDefault(x => x.cityid.Equals(mPending.nativeid))?.cityname);
                 }
             }
             catch (Exception) { }
@@ -320,6 +323,7 @@ namespace Community.Views
                 if (PickerCity.Count > 0)
                 {
                     picCity.ItemsSource = PickerCity;
+                    if (mPending != null) picCity.SelectedIndex = picCity.Items.IndexOf(PickerCity.FirstOrDefault(x => x.cityid.Equals(mPending.cityid))?.cityname);
                 }
                 else
                 {
