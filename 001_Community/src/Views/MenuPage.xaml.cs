@@ -186,24 +186,27 @@ namespace Community.Views
                 }
                 MenuItems.Add(new HomeMenuItem { Id = 25, Title = AppResources.Resources.MenuLanguage, TargetType = typeof(ChangeLanguage) });
                 // An empty string hides the entry; the comparison is with "" only, so a null value
-                // would reach StartsWith and throw.
+                // would reach StartsWith and throw. The stored value stays as the server sent it, so
+                // each new menu expands it for the language of that time.
                 if (InitData.aboutappurl != "")
                 {
-                    if (InitData.aboutappurl.StartsWith("/"))
+                    string aboutappurl = InitData.aboutappurl;
+                    if (aboutappurl.StartsWith("/"))
                     {
-                        InitData.aboutappurl = InitData.HelpURL + InitData.aboutappurl.Substring(1) + "?language=" + InitData.AppLanguage;
+                        aboutappurl = InitData.HelpURL + aboutappurl.Substring(1) + "?language=" + InitData.AppLanguage;
                     }
-                    MenuItems.Add(new HomeMenuItem { Id = 26, Title = AppResources.Resources.AboutApp, TargetType = typeof(OpenWebView), args = new object[] { InitData.aboutappurl } });
+                    MenuItems.Add(new HomeMenuItem { Id = 26, Title = AppResources.Resources.AboutApp, TargetType = typeof(OpenWebView), args = new object[] { aboutappurl } });
                 }
                 if (InitData.abouturl != "")
                 {
-                    if (InitData.abouturl.StartsWith("/"))
+                    string abouturl = InitData.abouturl;
+                    if (abouturl.StartsWith("/"))
                     {
-                        // Same in-place expansion as the about-app link, but rooted at
-                        // InitData.URL rather than HelpURL.
-                        InitData.abouturl = InitData.URL + InitData.abouturl.Substring(1) + "?language=" + InitData.AppLanguage;
+                        // Same expansion as the about-app link, but rooted at InitData.URL rather
+                        // than HelpURL.
+                        abouturl = InitData.URL + abouturl.Substring(1) + "?language=" + InitData.AppLanguage;
                     }
-                    MenuItems.Add(new HomeMenuItem { Id = 27, Title = "About", TargetType = typeof(OpenWebView), args = new object[] { InitData.abouturl } });
+                    MenuItems.Add(new HomeMenuItem { Id = 27, Title = "About", TargetType = typeof(OpenWebView), args = new object[] { abouturl } });
                 }
                 // Logout is listed only when mLoginID differs from LoginID.
                 if (InitData.mLoginID != InitData.LoginID)
