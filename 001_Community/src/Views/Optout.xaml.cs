@@ -64,7 +64,6 @@ namespace Community.Views
                     var retValue = await InitData.GetSMSCenter();
                     SMSCenter = retValue;
                     overlay.IsVisible = false;
-                    return;
                 }
             }
             catch (Exception ex)
