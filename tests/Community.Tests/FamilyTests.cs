@@ -238,6 +238,7 @@ namespace Community.Tests
         {
             using var app = TestApp.Dashboard();
             Assert.Contains("Vadnagar | Families : 2 | Population : 5", app.Do("tap Family Book"));
+            Assert.Contains("0. Vadnagar", app.Do("type SearchinNativeView vad"));
             var screen = app.Do("tap Vadnagar");
             Assert.Contains("-- Mahesh J Shah", screen);
             Assert.Contains("Sita R Patel | Female ( Wife )", screen);
@@ -251,6 +252,7 @@ namespace Community.Tests
             using var app = TestApp.Dashboard();
             app.Do("tap Family Book");
             Assert.Contains("Ahmedabad | Families : 2 | Population : 4", app.Do("tap Residents"));
+            Assert.Contains("0. Ahmedabad", app.Do("type SearchinCityView ahm"));
             var screen = app.Do("item ListCity 0");
             Assert.Contains("4 Records", screen);
             Assert.Contains("Ramesh K Patel | Male ( Self )", screen);
@@ -296,13 +298,16 @@ namespace Community.Tests
             System.Environment.SetEnvironmentVariable("COMMUNITY_POSITION", "23.03,72.58");
             try
             {
-                using var app = TestApp.Dashboard();
+                // Mahesh's phone logged its place just now.
+                using var app = TestApp.Dashboard(sql: "update familydetails set last_latitude = 23.031, last_longitude = 72.581, last_logtime = strftime('%Y-%m-%dT%H:%M:%S', 'now') where personid = 3");
                 app.Do("answer No");
                 var screen = app.Do("tap Near Me");
                 Assert.Contains("2 Records", screen);
                 Assert.Contains("Ramesh K Patel | Native : Vadnagar | Married ( Business ) | Ahmedabad | Distance | 1212.45 mtr", screen);
                 app.Do("item ListDetail 0");
                 Assert.Equal("Mahesh J Shah", app.Page<PersonDetails>().Title);
+                app.Do("tap <");
+                Assert.Contains("0. Mahesh J Shah | 151.12 mtr", app.Do("tap Members Near Me"));
             }
             finally { System.Environment.SetEnvironmentVariable("COMMUNITY_POSITION", null); }
         }
