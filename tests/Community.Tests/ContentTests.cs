@@ -92,6 +92,8 @@ namespace Community.Tests
             var screen = app.Do("swipe ListNew 0 Approve");
             Assert.Contains("Approved : 1 | New : 0", screen);
             Assert.Equal("APPROVED 1", app.Sql("select status || ' ' || approvedby from massweddingmember where personid = 3"));
+            Assert.Contains("0. Mahesh J Shah", app.Do("swipe ListDetail 0 Approved"));
+            Assert.Contains("Approved : 0 | New : 0", app.Do("swipe ListApproved 0 Delete"));
         }
 
         [Fact]
@@ -110,6 +112,12 @@ namespace Community.Tests
             app.Do("type refno CASH-21");
             Assert.Contains("Saved Successfully", app.Do("tap BtnSave"));
             Assert.Equal("500.0 CASH-21 1", app.Sql("select amount || ' ' || refno || ' ' || recdby from fairmember where personid = 3"));
+            app.Do("answer Ok");
+            app.Do("tap <");
+            Assert.Contains("0. Mahesh J Shah | Rs. 500 | Unmarried ( Service ) | Ref. No. | CASH-21", app.Do("swipe ListDetail 0 Paid"));
+            app.Do("swipe ListDetail 0 Remove");
+            app.Do("answer Yes");
+            Assert.Equal("0", app.Sql("select count(refno) from fairmember where personid = 3"));
         }
 
         [Fact]
@@ -124,7 +132,7 @@ namespace Community.Tests
             app.Do("tap icon_add.png");
             app.Do("pick personid1 1");
             app.Do("type Amount 251");
-            Assert.Contains("0. Sita R Patel | Food donation |", app.Do("tap Next"));
+            Assert.Matches(@"0\. Sita R Patel \| Food donation \| .* \| Created Date \| .*" + System.DateTime.Today.Year, app.Do("tap Next"));
             Assert.Contains("Sita R Patel", app.Do("item ListDetail 0"));
             app.Do("type RefNo CHQ-4411");
             app.Do("tap BtnSave");
@@ -328,6 +336,11 @@ namespace Community.Tests
             Assert.Contains("Ramesh K Patel", screen);
             Assert.Contains("Soak, grind, ferment overnight", screen);
             Assert.Equal("1", app.Sql("select viewcount from recipe where recipename = @name", ("@name", "Dhokla")));
+            app.Do("tap btnClose_View");
+            app.Do("swipe ListDetail 0 Edit");
+            app.Do("type recipename Khaman dhokla");
+            Assert.Contains("0. Khaman dhokla", app.Do("tap BtnSave"));
+            Assert.Equal("Rice, urad dal, curd, salt", app.Sql("select ingredients from recipe where recipename = 'Khaman dhokla'"));
         }
 
         [Fact]
@@ -392,6 +405,9 @@ namespace Community.Tests
             Assert.Contains("My reported problems", screen);
             Assert.Contains("0. Cannot see events", screen);
             Assert.Equal("2", app.Sql("select personid from trouble where troublesubject = 'Cannot see events'"));
+            app.Do("swipe ListDetail 0 Edit");
+            Assert.Contains("Deleted Successfully", app.Do("tap BtnDeleteMessage"));
+            Assert.Equal("0", app.Sql("select count(*) from trouble where personid = 2"));
         }
 
         [Fact]
@@ -403,6 +419,13 @@ namespace Community.Tests
             app.Do("tap btnMyNotes");
             app.Do("type troubleshootingnotes Fixed on the server, please save the photo again.");
             Assert.Contains("Saved Successfully", app.Do("tap BtnSaveNotes"));
+            app.Do("answer Ok");
+            app.Do("item ListDetail 0");
+            app.Do("tap Fixed on the server, please save the photo again.");
+            Assert.Contains("[Close] (btnViewNotesLogs_Close)\nFixed on the server", app.Do("item ListNotesLogs 0"));
+            app.Do("tap Views");
+            app.Do("item ListReadLogs 0");
+            Assert.Equal("Ramesh K Patel", app.Page<PersonDetails>().Title);
             Assert.Equal("1", app.Sql("select readby from troublereadlogs where id = 1"));
             Assert.Equal("Fixed on the server, please save the photo again.", app.Sql("select notes from troublenotes where troubleid = 1 and notesby = 1"));
         }
