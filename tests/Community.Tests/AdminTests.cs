@@ -33,6 +33,17 @@ namespace Community.Tests
             app.Page<Business>();
             Assert.Contains("Patel Provision Store", Do(app, "item ListDetail 0"));
             app.Page<BusinessData>();
+            Assert.Contains("0. Patel Provision Store", Do(app, "type SearchinListView provision"));
+        }
+
+        [Fact]
+        public void Business_categories_an_edited_category_keeps_its_type()
+        {
+            using var app = TestApp.Dashboard(1);
+            Do(app, "item CollectionView_Dashboard 2");
+            Assert.Contains("PicCategoryType: \"Wholesale\"", Do(app, "swipe ListDetail 1 Edit"));
+            Do(app, "tap BtnSave");
+            Assert.Equal("Wholesale", app.Sql("select categorytype from businesscategory where categoryname = 'Textiles'"));
         }
 
         [Fact]
@@ -48,6 +59,7 @@ namespace Community.Tests
             Do(app, "type txtItemName Chana dal");
             Do(app, "type txtBrand Desi");
             Assert.Contains("Chana dal", Do(app, "tap Save"));
+            Assert.Contains("0. Chana dal", Do(app, "type SearchinListView chana"));
             Assert.Equal("Desi", app.Sql("select brandname from item where itemname = 'Chana dal' and businessid = 1"));
         }
 
@@ -67,6 +79,7 @@ namespace Community.Tests
             Assert.Contains("Thank You for Order.", Do(app, "tap Checkout"));
             Do(app, "answer Close");
             app.Page<DashBoard>();
+            Assert.True(app.Phone.WaitFor(() => app.Phone.Screen().Contains("  21. Near Me")), app.Phone.Screen());
             Assert.Equal("1198", app.Sql("select netamount from orders where buyerid = 2 and orderfor = 1"));
         }
 
@@ -117,7 +130,7 @@ namespace Community.Tests
             app.Page<DashBoard>();
             Do(app, "tap ≡");
             Assert.Contains("Hetal", Do(app, "tap New Sign-ups"));
-            Do(app, "swipe ListDetail 0 View");
+            Assert.Contains("Hetal P Joshi of Tower Road, Vadnagar, living in Ahmedabad", Do(app, "swipe ListDetail 0 View"));
             app.Page<SignupInfo>();
             Do(app, "tap BTN_Yes");
             Assert.Contains("Activated Successfully", Do(app, "answer Yes"));
@@ -150,19 +163,23 @@ namespace Community.Tests
             Do(app, "type description Shah Textiles: wedding sale");
             Do(app, "tap BtnSave");
             Assert.Equal("1", app.Sql("select ondashboard from advertisment where description = 'Shah Textiles: wedding sale'"));
+            Do(app, "answer Ok");
+            Do(app, "item ListDetail 0");
+            Do(app, "tap BtnSave");
+            Assert.Equal("Patel Provision Store: Diwali offers", app.Sql("select description from advertisment where advtid = 1"));
         }
 
         [Fact]
-        public void J63_City_master_adds_a_resident_city_abroad()
+        public void J63_City_master_adds_a_resident_city_of_the_first_country()
         {
             using var app = Admin("Cities");
             Do(app, "tap icon_add.png");
-            Do(app, "pick country 1");
-            Do(app, "type statename Greater London");
-            Do(app, "type cityname London");
+            Assert.Contains("[0 Select | 1 India | 2 United Kingdom]", Do(app, "pick country 1"));
+            Do(app, "type statename Maharashtra");
+            Do(app, "type cityname Pune");
             Do(app, "tap isResident");
             Do(app, "tap BtnSave");
-            Assert.Equal("1", app.Sql("select isresident from citymst where cityname = 'London' and communityid = 1"));
+            Assert.Equal("1 India", app.Sql("select isresident || ' ' || country from citymst where cityname = 'Pune' and communityid = 1"));
         }
 
         [Fact]
