@@ -53,6 +53,21 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void J02_With_an_SMS_centre_a_phone_without_the_member_s_SIM_lists_its_numbers()
+        {
+            Environment.SetEnvironmentVariable("COMMUNITY_SIM", "+919800000077");
+            try
+            {
+                using var app = LoginPage();
+                app.Sql("update settings set value = '+919800000090' where name = 'smscenter'; update community set otprequired = 0");
+                app.Do("type txtMobile 9800000002");
+                app.Do("tap SW_Agree");
+                Assert.Contains("ListSIMDetail: list\n  0. 0 | +919800000077", app.Do("tap BtnSubmit"));
+            }
+            finally { Environment.SetEnvironmentVariable("COMMUNITY_SIM", null); }
+        }
+
+        [Fact]
         public void A_wrong_OTP_does_not_log_in()
         {
             using var app = LoginPage("9800000002");
@@ -110,6 +125,12 @@ namespace Community.Tests
             app.Do("type txtOTP " + Otp(app, "SIGNUP", "9811111111"));
             app.Page<UnderProcess>();
             Assert.Equal("Kiran Patel 1 2", app.Sql("select fname || ' ' || lname || ' ' || nativeid || ' ' || percityid from signup where mobileno = '9811111111'"));
+            // Opened again while it waits, the sign-up shows its choices.
+            app.Restart();
+            app.Page<Signup>();
+            Assert.True(app.Phone.WaitFor(() => app.Phone.Screen().Contains("picCity: Ahmedabad ")), app.Phone.Screen());
+            Assert.Contains("PicCommunity: Ahmedabad ", app.Phone.Screen());
+            Assert.Contains("picNative: Vadnagar ", app.Phone.Screen());
         }
 
         [Fact]
@@ -157,6 +178,8 @@ namespace Community.Tests
             app.Page<ChangeLanguage>();
             Assert.Contains("मोबाइल नंबर +919800000001", app.Do("item ListDetail 1"));
             Assert.Equal("hi", app.Sql("select langcode from familydetails where personid = 1"));
+            app.Do("tap ≡");
+            Assert.Contains("/help/aboutapp?language=hi)", app.Do("tap एप के बारे में"));
         }
 
         [Fact]
@@ -201,6 +224,22 @@ namespace Community.Tests
             {
                 if (!phone.HasExited) phone.Kill(true);
             }
+        }
+
+        [Fact]
+        public void J08_With_an_SMS_centre_opt_out_offers_the_phone_s_SIMs()
+        {
+            Environment.SetEnvironmentVariable("COMMUNITY_SIM", "+919800000001");
+            try
+            {
+                using var app = new TestApp(loginId: 1, sql: "update settings set value = '+919800000090' where name = 'smscenter'");
+                app.Page<DashBoard>();
+                app.Do("tap ≡");
+                app.Do("tap Opt Out");
+                app.Do("wait 6");
+                Assert.Contains("ListSIMDetail: list\n  0. 0 | +919800000001", app.Do("tap BtnSubmit1"));
+            }
+            finally { Environment.SetEnvironmentVariable("COMMUNITY_SIM", null); }
         }
 
         [Fact]
