@@ -1,5 +1,8 @@
-// Stands in for Xam.Plugin.Media (CrossMedia.Current): this machine has no camera, so the plugin
-// says so, as on a phone without one, and taking a photo gives none (null, as when cancelled).
+// Stands in for Xam.Plugin.Media (CrossMedia.Current): the phone's camera takes the picture the
+// user handed to the phone (Xamarin.Essentials.StandIn.Pictures, the launcher's photo command),
+// saved as the plugin saves it, under Pictures/<Directory>/<Name> in the app's folder (as it is: no
+// resizing); with none handed it gives none (null, as when the user cancels).
+using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Plugin.Media.Abstractions;
@@ -64,11 +67,12 @@ namespace Plugin.Media
         {
             public Task<bool> Initialize() => Task.FromResult(true);
 
-            public bool IsCameraAvailable => false;
+            public bool IsCameraAvailable => true;
 
-            public bool IsTakePhotoSupported => false;
+            public bool IsTakePhotoSupported => true;
 
-            public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options, CancellationToken token = default) => Task.FromResult<MediaFile>(null);
+            public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options, CancellationToken token = default) =>
+                Task.FromResult(Xamarin.Essentials.StandIn.Pictures.Take(Path.Combine("Pictures", options.Directory ?? ""), options.Name) is string path ? new MediaFile(path) : null);
         }
     }
 }

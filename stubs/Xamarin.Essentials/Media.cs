@@ -1,5 +1,7 @@
-// Stands in for Xamarin.Essentials files and MediaPicker: files are plain paths; there is no
-// gallery or camera here, so picking ends as when the user cancels (null).
+// Stands in for Xamarin.Essentials files and MediaPicker: files are plain paths; the camera and the
+// gallery give the picture the user handed to the phone (StandIn.Pictures, the launcher's photo
+// command) as a copy in the app's cache folder, and with none handed they end as when the user
+// cancels (null).
 using System.IO;
 using System.Threading.Tasks;
 
@@ -33,8 +35,35 @@ namespace Xamarin.Essentials
 
     public static class MediaPicker
     {
-        public static Task<FileResult> PickPhotoAsync(MediaPickerOptions options = null) => Task.FromResult<FileResult>(null);
+        public static Task<FileResult> PickPhotoAsync(MediaPickerOptions options = null) => Task.FromResult(Picture());
 
-        public static Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null) => Task.FromResult<FileResult>(null);
+        public static Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null) => Task.FromResult(Picture());
+
+        static FileResult Picture() => StandIn.Pictures.Take("cache") is string path ? new FileResult(path) : null;
+    }
+}
+
+namespace Xamarin.Essentials.StandIn
+{
+    public static class Pictures
+    {
+        static string next;
+
+        /// <summary>The picture file the user hands to the next camera or gallery request.</summary>
+        public static void Hand(string path)
+        {
+            lock (typeof(Pictures)) next = path;
+        }
+
+        /// <summary>Takes the handed picture, copied into the app's folder (name: the copy's file name); null when none was handed.</summary>
+        public static string Take(string folder, string name = null)
+        {
+            string path;
+            lock (typeof(Pictures)) { path = next; next = null; }
+            if (path == null) return null;
+            var copy = Path.Combine(Directory.CreateDirectory(Path.Combine(FileSystem.AppDataDirectory, folder)).FullName, name ?? Path.GetFileName(path));
+            File.Copy(path, copy, true);
+            return copy;
+        }
     }
 }
