@@ -1,7 +1,8 @@
 // The launcher: the phone on which the app runs here. Settings: COMMUNITY_SERVER (the backend's URL;
 // unset: the backend stand-in is started in-process on a free loopback port), COMMUNITY_DATA (the
 // phone's storage and the backend's database), COMMUNITY_SIM (SIM numbers, comma-separated),
-// COMMUNITY_POSITION ("lat,lon": the GPS fix).
+// COMMUNITY_POSITION ("lat,lon": the GPS fix), COMMUNITY_PLACE (the names the geocoder gives for
+// that position: "sublocality,locality,adminarea,postalcode,countrycode").
 using System;
 using System.Globalization;
 using System.IO;
@@ -35,6 +36,9 @@ namespace Launcher
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Directory.CreateDirectory(Path.Combine(data, "files")).FullName);
             Android.Phone.Sims = (Setting("COMMUNITY_SIM") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ToList();
             Android.Phone.Position = Setting("COMMUNITY_POSITION")?.Split(',').Select(p => double.Parse(p, CultureInfo.InvariantCulture)).ToArray();
+            Xamarin.Essentials.StandIn.Gps.Reset();
+            if (Android.Phone.Position != null)
+                Xamarin.Essentials.StandIn.Gps.MoveTo(new Xamarin.Essentials.Location(Android.Phone.Position[0], Android.Phone.Position[1]), Setting("COMMUNITY_PLACE"));
             return data;
         }
 

@@ -1,8 +1,11 @@
-// Stands in for Xamarin.Essentials Location, Geolocation and Geocoding: the phone's position is
-// the setting COMMUNITY_POSITION ("lat,lon"); there is no geocoding service here.
+// Stands in for Xamarin.Essentials Location, Geolocation and Geocoding: the GPS gives the phone's
+// position (StandIn.Gps, set by the launcher from COMMUNITY_POSITION and its go command); the
+// geocoder knows the places the launcher named (COMMUNITY_PLACE, go), each around the point where
+// it was named.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -48,12 +51,11 @@ namespace Xamarin.Essentials
 
     public static class Geolocation
     {
-        // null, as on a phone that has no fix, when the setting is not there.
+        // A new fix of the phone's position; null, as on a phone that has no fix, when it has none.
         public static Task<Location> GetLocationAsync(GeolocationRequest request, CancellationToken cancelToken = default)
         {
-            var parts = (Environment.GetEnvironmentVariable("COMMUNITY_POSITION") ?? "").Split(',');
-            if (parts.Length != 2) return Task.FromResult<Location>(null);
-            return Task.FromResult(new Location(double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture)));
+            var at = StandIn.Gps.Read();
+            return Task.FromResult(at == null ? null : new Location(at.Latitude, at.Longitude));
         }
     }
 
@@ -73,8 +75,60 @@ namespace Xamarin.Essentials
 
     public static class Geocoding
     {
-        // No geocoding service is reachable: the point comes back as a place with no names.
-        public static Task<IEnumerable<Placemark>> GetPlacemarksAsync(double latitude, double longitude) =>
-            Task.FromResult<IEnumerable<Placemark>>(new[] { new Placemark { Location = new Location(latitude, longitude) } });
+        // The named place nearest to the point (within 2 km); elsewhere a place with no names.
+        public static Task<IEnumerable<Placemark>> GetPlacemarksAsync(double latitude, double longitude)
+        {
+            var place = StandIn.Gps.PlaceAt(new Location(latitude, longitude)) ?? new Placemark();
+            place.Location = new Location(latitude, longitude);
+            return Task.FromResult<IEnumerable<Placemark>>(new[] { place });
+        }
+    }
+}
+
+namespace Xamarin.Essentials.StandIn
+{
+    public static class Gps
+    {
+        static readonly object gate = new object();
+        static Location position;
+        static readonly List<(Location at, string[] names)> places = new List<(Location, string[])>();
+
+        /// <summary>How many fixes the app has asked for.</summary>
+        public static int Reads { get; private set; }
+
+        /// <summary>Moves the phone (null: no fix); names, "sublocality,locality,adminarea,postalcode,countrycode", name the place there.</summary>
+        public static void MoveTo(Location at, string names = null)
+        {
+            lock (gate)
+            {
+                position = at;
+                if (at != null && !string.IsNullOrWhiteSpace(names)) places.Add((at, names.Split(',').Select(n => n.Trim()).ToArray()));
+            }
+        }
+
+        /// <summary>A phone just switched on: no fix, no places known.</summary>
+        public static void Reset()
+        {
+            lock (gate) { position = null; places.Clear(); Reads = 0; }
+        }
+
+        internal static Location Read()
+        {
+            lock (gate) { Reads++; return position; }
+        }
+
+        internal static Placemark PlaceAt(Location point)
+        {
+            lock (gate)
+            {
+                var near = places.Where(p => Location.CalculateDistance(p.at, point, DistanceUnits.Kilometers) <= 2)
+                    .OrderBy(p => Location.CalculateDistance(p.at, point, DistanceUnits.Kilometers)).Select(p => p.names).FirstOrDefault();
+                if (near == null) return null;
+                string Name(int i) => i < near.Length ? near[i] : "";
+                string country = Name(4);
+                try { country = new RegionInfo(Name(4)).EnglishName; } catch (ArgumentException) { }
+                return new Placemark { FeatureName = Name(0), SubLocality = Name(0), Locality = Name(1), AdminArea = Name(2), PostalCode = Name(3), CountryCode = Name(4), CountryName = country };
+            }
+        }
     }
 }
