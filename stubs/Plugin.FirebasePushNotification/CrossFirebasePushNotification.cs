@@ -1,8 +1,10 @@
 // Stands in for Plugin.FirebasePushNotification's shared API (CrossFirebasePushNotification.Current):
-// there is no Firebase here, so registering gives the device a new token of its own and the topics
-// it subscribes to are kept, for the backend stand-in, the screen or a test to read.
+// there is no Firebase here, so registering gives the device a token of its own (made once and kept
+// with the app's data in COMMUNITY_DATA, as Firebase keeps it) and the topics it subscribes to are
+// kept, for the backend stand-in, the screen or a test to read.
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace Plugin.FirebasePushNotification
 {
@@ -63,7 +65,9 @@ namespace Plugin.FirebasePushNotification
 
             public void RegisterForPushNotifications()
             {
-                Token = Guid.NewGuid().ToString("N");
+                var file = Path.Combine(Environment.GetEnvironmentVariable("COMMUNITY_DATA") ?? Path.GetTempPath(), "firebase-token");
+                if (!File.Exists(file)) File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+                Token = File.ReadAllText(file);
                 OnTokenRefresh?.Invoke(this, new FirebasePushNotificationTokenEventArgs(Token));
             }
 
