@@ -104,7 +104,7 @@ namespace Launcher
 
         public void Run(Action a) => Run(() => { a(); return true; });
 
-        /// <summary>The screen as text, once the app has settled: no request under way and the same screen for 300 ms (at most 30 s).</summary>
+        /// <summary>The screen as text, once the app has settled: no request under way and the same screen for 300 ms (at most 30 s). Throws when the app has stopped by an exception.</summary>
         public string Settle()
         {
             string last = null;
@@ -112,7 +112,7 @@ namespace Launcher
             for (int same = 0; same < 3 && watch.Elapsed < TimeSpan.FromSeconds(30);)
             {
                 Thread.Sleep(100);
-                if (Closed) return "(the app has closed)";
+                if (Closed) { ThrowIfCrashed(); return "(the app has closed)"; }
                 var now = Screen();
                 same = now == last && httpInFlight <= 0 ? same + 1 : 0;
                 last = now;
@@ -313,9 +313,9 @@ namespace Launcher
                     var cells = ((ITemplatedItemsView<Cell>)lv).TemplatedItems;
                     int row = 0;
                     if (lv.IsGroupingEnabled)
-                        for (int g = 0; g < cells.Count; g++)
+                        for (int g = 0; g < Groups(cells).Count; g++)
                         {
-                            var group = cells.GetGroup(g);
+                            var group = Groups(cells)[g];
                             nodes.Add(new Node { Line = Indent(depth + 1) + "-- " + CellText(group.HeaderContent) });
                             for (int i = 0; i < group.Count; i++) Row(lv, group[i], (g, i), row++, depth + 1, nodes);
                         }
@@ -462,14 +462,17 @@ namespace Launcher
             throw new CommandException("\"" + target + "\" does nothing when tapped");
         }
 
+        /// <summary>A grouped list's groups as the list has made them (its item count can run ahead of them while the app refills the list).</summary>
+        static List<ITemplatedItemsList<Cell>> Groups(ITemplatedItemsList<Cell> cells) => ((IEnumerable)cells).Cast<ITemplatedItemsList<Cell>>().ToList();
+
         static bool TapRow(ListView lv, Cell cell)
         {
             var cells = ((ITemplatedItemsView<Cell>)lv).TemplatedItems;
             if (lv.IsGroupingEnabled)
             {
-                for (int g = 0; g < cells.Count; g++)
+                for (int g = 0; g < Groups(cells).Count; g++)
                 {
-                    int i = cells.GetGroup(g).IndexOf(cell);
+                    int i = Groups(cells)[g].IndexOf(cell);
                     if (i >= 0) { lv.NotifyRowTapped(g, i, cell); return true; }
                 }
             }

@@ -44,6 +44,9 @@ namespace Launcher
 
         public static int Main()
         {
+            // The app ends itself with Environment.Exit (e.g. after opening the store page).
+            bool ended = false;
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => { if (!ended) Console.WriteLine("(the app has closed)"); };
             var data = Configure();
             BackendServer server = null;
             var url = Setting("COMMUNITY_SERVER");
@@ -59,18 +62,20 @@ namespace Launcher
                     if (Console.IsInputRedirected) Console.WriteLine("> " + line);
                     var answer = phone.Do(line);
                     if (answer != null) Console.WriteLine(answer);
-                    Console.WriteLine(phone.Closed ? "(the app has closed)" : phone.Settle());
+                    Console.WriteLine(phone.Settle());
                 }
                 phone.Quit();
                 return 0;
             }
             catch (Exception e)
             {
+                // The app stopped by an exception (or the phone could not go on): as a crash.
                 Console.WriteLine(e);
                 return 1;
             }
             finally
             {
+                ended = true;
                 server?.Dispose();
             }
         }
