@@ -1,7 +1,7 @@
 // The phone: runs the app's main looper on its own thread, creates the activity and drives its
 // lifecycle as Android does, shows the screen as text and takes the user's touches as commands
-// (show, tap, type, pick, item, back, answer, wait, quit). The launcher and the tests drive the app
-// through it.
+// (show, tap, type, search, pick, item, swipe, back, answer, wait, quit). The launcher and the tests
+// drive the app through it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -153,13 +153,16 @@ namespace Launcher
                 if (a.Length < n) throw new CommandException("usage: " + words[0] + (n == 2 ? " <x:Name> <value>" : " <x:Name or text>"));
                 return a;
             }
+            // <x:Name> and a text that may be left out (an empty text).
+            string[] NameText() => Args(1)[0].Split(' ', 2, StringSplitOptions.RemoveEmptyEntries).Append("").Take(2).Select(a => a.Trim()).ToArray();
             try
             {
                 switch (words[0].ToLowerInvariant())
                 {
                     case "show": return null;
                     case "tap": Args(1); Run(() => Tap(rest)); return null;
-                    case "type": { var a = Args(2); Run(() => Type(a[0], a[1])); return null; }
+                    case "type": { var a = NameText(); Run(() => Type(a[0], a[1])); return null; }
+                    case "search": { var a = NameText(); Run(() => Search(a[0], a[1])); return null; }
                     case "pick": { var a = Args(2); Run(() => Pick(a[0], Index(a[1]))); return null; }
                     case "item": { var a = Args(2); Run(() => Item(a[0], Index(a[1]))); return null; }
                     case "swipe": { var a = Args(3); Run(() => Swipe(a[0], Index(a[1]), a[2])); return null; }
@@ -167,7 +170,7 @@ namespace Launcher
                     case "wait": Args(1); Android.Phone.Wait(TimeSpan.FromSeconds(Index(rest))); return null;
                     case "answer": Args(1); Run(() => Answer(rest)); return null;
                     case "quit": Quit(); return null;
-                    default: return "commands: show, tap <x:Name or text>, type <x:Name> <text>, pick <x:Name> <index>, item <list x:Name> <index>, swipe <list x:Name> <index> <swipe item>, back, answer <button>, wait <seconds>, quit";
+                    default: return "commands: show, tap <x:Name or text>, type <x:Name> [<text>], search <x:Name> [<text>], pick <x:Name> <index>, item <list x:Name> <index>, swipe <list x:Name> <index> <swipe item>, back, answer <button>, wait <seconds>, quit";
                 }
             }
             catch (CommandException e) { return e.Message; }
@@ -197,6 +200,7 @@ namespace Launcher
             public Element Element;
             public string Name, Text, Line;
             public object Item;
+            public bool Covered; // under a panel that covers the whole page
         }
 
         Page Leaf()
@@ -337,7 +341,14 @@ namespace Launcher
                     return;
             }
             int before = nodes.Count;
-            foreach (var child in ((IElementController)e).LogicalChildren) Walk(child, depth, nodes, names);
+            var children = ((IElementController)e).LogicalChildren;
+            // A visible panel laid over the whole layout covers what comes before it.
+            var cover = e is AbsoluteLayout ? children.OfType<View>().LastOrDefault(c => c.IsVisible && AbsoluteLayout.GetLayoutFlags(c) == AbsoluteLayoutFlags.All && AbsoluteLayout.GetLayoutBounds(c) == new Rectangle(0, 0, 1, 1)) : null;
+            foreach (var child in children)
+            {
+                if (child == cover) foreach (var covered in nodes.Skip(before)) covered.Covered = true;
+                Walk(child, depth, nodes, names);
+            }
             if (nodes.Count == before && e is View tappable && tappable.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
                 Add(name, "[" + (name ?? "image") + "]");
         }
@@ -421,9 +432,11 @@ namespace Launcher
         Node Find(string target, Func<Node, bool> fits = null)
         {
             var nodes = Nodes().Where(x => x.Element != null && (fits == null || fits(x))).ToList();
-            return nodes.FirstOrDefault(x => x.Name == target)
-                ?? nodes.FirstOrDefault(x => string.Equals(x.Text?.Trim(), target, StringComparison.OrdinalIgnoreCase))
-                ?? nodes.FirstOrDefault(x => x.Text?.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0)
+            Node Match(List<Node> among) => among.FirstOrDefault(x => x.Name == target)
+                ?? among.FirstOrDefault(x => string.Equals(x.Text?.Trim(), target, StringComparison.OrdinalIgnoreCase))
+                ?? among.FirstOrDefault(x => x.Text?.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0);
+            // What the user sees first: not under a panel that covers the page.
+            return Match(nodes.Where(x => !x.Covered).ToList()) ?? Match(nodes)
                 ?? throw new CommandException("nothing called \"" + target + "\" on the screen");
         }
 
@@ -493,7 +506,9 @@ namespace Launcher
         bool Type(string name, string text)
         {
             NoDialog();
-            switch (Named(name))
+            var view = Named(name);
+            if (view is VisualElement v && !v.IsEnabled || view is InputView r && r.IsReadOnly) throw new CommandException(name + " is read-only");
+            switch (view)
             {
                 case InputView input:
                     // The user taps into the field, types, and leaves it.
@@ -505,6 +520,15 @@ namespace Launcher
                 case TimePicker tp: tp.Time = TimeSpan.Parse(text); return true;
                 default: throw new CommandException(name + " takes no text");
             }
+        }
+
+        /// <summary>Types the text (if any) into the search bar and presses the keyboard's search key.</summary>
+        bool Search(string name, string text)
+        {
+            if (!(Named(name) is SearchBar bar)) throw new CommandException(name + " is not a search bar");
+            if (text != "") Type(name, text);
+            ((ISearchBarController)bar).OnSearchButtonPressed();
+            return true;
         }
 
         bool Pick(string name, int index)
