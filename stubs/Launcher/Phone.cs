@@ -1,10 +1,12 @@
 // The phone: runs the app's main looper on its own thread, creates the activity and drives its
-// lifecycle as Android does, shows the screen as text and takes the user's touches as commands
-// (show, tap, type, search, pick, item, swipe, back, answer, wait, quit). The launcher and the tests
-// drive the app through it.
+// lifecycle as Android does, shows the screen as text and takes the user's touches and what else a
+// user does with a phone as commands (show, tap, type, search, pick, item, swipe, back, answer,
+// wait, camera, photo, go, pushes, open, quit). The launcher and the tests drive the app through it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Runtime.CompilerServices;
 using System.Linq;
 using System.Reflection;
@@ -40,6 +42,7 @@ namespace Launcher
 
         readonly Instrumentation system = new Instrumentation();
         readonly Thread thread;
+        readonly Func<Activity> createActivity;
         Handler handler;
         Exception crash;
         int openedBefore = Xamarin.Essentials.StandIn.Opened.All.Count;
@@ -51,6 +54,7 @@ namespace Launcher
         /// <summary>Starts the app: the main thread creates the activity and calls OnCreate, OnStart and OnResume, then runs the main looper.</summary>
         public Phone(Func<Activity> createActivity, Intent intent = null)
         {
+            this.createActivity = createActivity;
             var created = new ManualResetEventSlim();
             thread = new Thread(() =>
             {
@@ -58,11 +62,7 @@ namespace Launcher
                 {
                     Looper.PrepareMainLooper();
                     handler = new Handler(Looper.MainLooper);
-                    Activity = createActivity();
-                    if (intent != null) Activity.Intent = intent;
-                    system.CallActivityOnCreate(Activity, null);
-                    system.CallActivityOnStart(Activity);
-                    system.CallActivityOnResume(Activity);
+                    Launch(intent);
                     created.Set();
                     Looper.Loop();
                 }
@@ -72,6 +72,15 @@ namespace Launcher
             thread.Start();
             created.Wait();
             ThrowIfCrashed();
+        }
+
+        void Launch(Intent intent)
+        {
+            Activity = createActivity();
+            if (intent != null) Activity.Intent = intent;
+            system.CallActivityOnCreate(Activity, null);
+            system.CallActivityOnStart(Activity);
+            system.CallActivityOnResume(Activity);
         }
 
         void ThrowIfCrashed()
@@ -169,14 +178,93 @@ namespace Launcher
                     case "back": Run(() => Activity.OnBackPressed()); return null;
                     case "wait": Args(1); Android.Phone.Wait(TimeSpan.FromSeconds(Index(rest))); return null;
                     case "answer": Args(1); Run(() => Answer(rest)); return null;
+                    case "camera": Args(1); Run(() => Camera(rest)); return null;
+                    case "photo": Args(1); return Photo(rest);
+                    case "go": { var a = Args(1)[0].Split(' ', 2); return Go(a[0], a.ElementAtOrDefault(1)); }
+                    case "pushes": return string.Join("\n", Pushes().Select((p, i) => i + ". " + p.title + ": " + p.text + (string.IsNullOrEmpty(p.command) ? "" : " (" + p.command + ")"))) is string list && list != "" ? list : "(no pushes)";
+                    case "open": Args(1); Open(Index(rest)); return null;
                     case "quit": Quit(); return null;
-                    default: return "commands: show, tap <x:Name or text>, type <x:Name> [<text>], search <x:Name> [<text>], pick <x:Name> <index>, item <list x:Name> <index>, swipe <list x:Name> <index> <swipe item>, back, answer <button>, wait <seconds>, quit";
+                    default: return "commands: show, tap <x:Name or text>, type <x:Name> [<text>], search <x:Name> [<text>], pick <x:Name> <index>, item <list x:Name> <index>, swipe <list x:Name> <index> <swipe item>, back, answer <button>, wait <seconds>, camera <text>, photo <file>, go <lat,lon> [<place>], pushes, open <index>, quit";
                 }
             }
             catch (CommandException e) { return e.Message; }
         }
 
         static int Index(string s) => int.TryParse(s, out var i) ? i : throw new CommandException("not an index: " + s);
+
+        // ---- the device ----
+
+        /// <summary>The user holds the phone's camera to a QR code of this text: the open scanner page reads it.</summary>
+        bool Camera(string text)
+        {
+            NoDialog();
+            if (!(Leaf() is ZXing.Net.Mobile.Forms.ZXingScannerPage scanner) || !scanner.IsScanning) throw new CommandException("no scanner is open");
+            scanner.ShowToCamera(text);
+            return true;
+        }
+
+        /// <summary>The user has a picture file ready for the next camera or gallery request.</summary>
+        static string Photo(string file)
+        {
+            if (!File.Exists(file)) throw new CommandException("no picture file " + file);
+            Xamarin.Essentials.StandIn.Pictures.Hand(Path.GetFullPath(file));
+            return null;
+        }
+
+        /// <summary>The phone moves to lat,lon (the place there named "sublocality,locality,adminarea,postalcode,countrycode", if given); the command ends once the app has read the GPS again (at most 40 s).</summary>
+        string Go(string position, string place)
+        {
+            var at = position.Split(',').Select(p => double.TryParse(p, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : double.NaN).ToArray();
+            if (at.Length != 2 || at.Any(double.IsNaN)) throw new CommandException("usage: go <lat,lon> [<sublocality,locality,adminarea,postalcode,countrycode>]");
+            int reads = Xamarin.Essentials.StandIn.Gps.Reads;
+            Android.Phone.Position = at;
+            Xamarin.Essentials.StandIn.Gps.MoveTo(new Xamarin.Essentials.Location(at[0], at[1]), place);
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (Xamarin.Essentials.StandIn.Gps.Reads == reads)
+            {
+                if (watch.Elapsed > TimeSpan.FromSeconds(40)) return "(the app has not asked for the position)";
+                ThrowIfCrashed();
+                Thread.Sleep(100);
+            }
+            return null;
+        }
+
+        /// <summary>The pushes sent to this phone (to its token or a topic it subscribed to), oldest first. The backend stand-in keeps what it sends in the outbox table of community.db in the data folder: the phone reads them from there, as Firebase would deliver them.</summary>
+        List<(string title, string text, string command)> Pushes()
+        {
+            var push = Plugin.FirebasePushNotification.CrossFirebasePushNotification.Current;
+            var to = push.SubscribedTopics.Append(push.Token ?? "").ToList();
+            var pushes = new List<(string, string, string)>();
+            var db = Path.Combine(Android.Phone.StorageDir, "community.db");
+            if (!File.Exists(db)) return pushes;
+            using var connection = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + db);
+            connection.Open();
+            using var query = connection.CreateCommand();
+            query.CommandText = "select title, txtmessage, code from outbox where kind = 'PUSH' and sendto in (" + string.Join(", ", to.Select((t, i) => "@to" + i)) + ") order by smsid";
+            for (int i = 0; i < to.Count; i++) query.Parameters.AddWithValue("@to" + i, to[i]);
+            using var rows = query.ExecuteReader();
+            while (rows.Read()) pushes.Add((rows[0] as string, rows[1] as string, rows[2] as string));
+            return pushes;
+        }
+
+        /// <summary>The user taps push n in the notification shade: as for a push Android showed itself, the app's main activity is started anew with the push's data (its appcommand) as the intent's extras.</summary>
+        void Open(int n)
+        {
+            var pushes = Pushes();
+            if (n < 0 || n >= pushes.Count) throw new CommandException("pushes are 0 to " + (pushes.Count - 1));
+            Run(() =>
+            {
+                var intent = new Intent(Activity, Activity.GetType());
+                if (!string.IsNullOrEmpty(pushes[n].command)) intent.PutExtra("appcommand", pushes[n].command);
+                if (!Activity.IsFinishing)
+                {
+                    system.CallActivityOnPause(Activity);
+                    system.CallActivityOnStop(Activity);
+                    system.CallActivityOnDestroy(Activity);
+                }
+                Launch(intent);
+            });
+        }
 
         /// <summary>The user leaves the app: the activity is paused, stopped (the app sleeps and saves its properties) and destroyed.</summary>
         public void Quit()
@@ -336,6 +424,7 @@ namespace Launcher
                         nodes.Add(new Node { Element = content, Text = texts, Item = (iv, item), Line = Indent(depth + 1) + index++ + ". " + texts });
                     }
                     return;
+                case ZXing.Net.Mobile.Forms.ZXingBarcodeImageView qr: Add(qr.BarcodeValue, "(QR code: " + qr.BarcodeValue + ")"); return;
                 case Image im:
                     if (im.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) Add(name ?? Icon(im.Source), "[" + (name ?? Icon(im.Source)) + "]");
                     return;
