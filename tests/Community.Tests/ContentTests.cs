@@ -35,7 +35,7 @@ namespace Community.Tests
             using var app = Menu("Meetings");
             app.Page<Meetings>();
             app.Do("swipe ListDetail 0 Scan");
-            Assert.Contains("Present: Mahesh J Shah", app.ShowToCamera(ProfileQR(3)));
+            Assert.Contains("Present: Mahesh J Shah", app.Do("camera " + ProfileQR(3)));
             app.Do("answer Ok");
             var screen = app.Do("swipe ListDetail 0 Present");
             Assert.Contains("Mahesh J Shah,", screen);
@@ -52,7 +52,7 @@ namespace Community.Tests
             Assert.Contains("Saved Successfully", app.Do("tap Save"));
             app.Do("answer Ok");
             app.Do("item ListDetail 0");
-            var screen = app.ShowToCamera(ProfileQR(2));
+            var screen = app.Do("camera " + ProfileQR(2));
             Assert.Contains("Sita R Patel( Vadnagar )", screen);
             app.Do("type txtNoOfPax 2");
             app.Do("tap Save");
@@ -267,10 +267,17 @@ namespace Community.Tests
         }
 
         [Fact]
-        public void J36_Story_board_posts_a_story_with_its_YouTube_link()
+        public void J36_Story_board_posts_a_story_with_a_photo_and_one_with_its_YouTube_link()
         {
             using var app = Tile("Story Board");
             app.Page<StoryBoard>();
+            app.Do("tap icon_add.png");
+            app.Do("photo " + app.Picture());
+            app.Do("tap icongallery");
+            app.Do("type txtStoryDescription Rangoli at the Samaj Hall");
+            Assert.Contains("Image Upload MSG", app.Do("tap Save"));
+            app.Do("answer Close");
+            Assert.Equal("storydata", app.Sql("select folder from media where storyid = (select max(storyid) from story) and medianame like '%.png'"));
             app.Do("tap icon_add.png");
             app.Do("type txtStoryDescription Holi at the Samaj Hall https://youtu.be/abc123");
             var screen = app.Do("tap Save");

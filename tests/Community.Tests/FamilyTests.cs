@@ -1,8 +1,8 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Community.Views;
 using Xamarin.Forms;
 using Xunit;
-using ZXing.Net.Mobile.Forms;
 
 namespace Community.Tests
 {
@@ -53,16 +53,32 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void J13_Tapping_a_push_opens_its_profile()
+        {
+            using var app = TestApp.Dashboard();
+            // The administrator sends a push to his own phone from App users, to open Mahesh's profile.
+            app.Do("tap ≡");
+            app.Do("tap App Users");
+            app.Do("swipe ListDetail 0 icon_notification.png");
+            app.Do("type noti_title Profile updated");
+            app.Do("type noti_body Mahesh has a new photo");
+            app.Do("type appcommand PROFILE:3");
+            app.Do("tap Send");
+            Assert.Contains("0. Profile updated: Mahesh has a new photo (PROFILE:3)", app.Do("pushes"));
+            app.Do("open 0");
+            Assert.Equal("Mahesh J Shah", app.Page<PersonDetails>().Title);
+        }
+
+        [Fact]
         public void J14_Scanning_a_member_QR_card_opens_his_profile()
         {
             using var app = TestApp.Dashboard();
             app.Do("tap ≡");
-            app.Do("tap ProfileQRCode");
-            var card = app.Phone.Run(() => app.Page<MyQR>().FindByName<ZXingBarcodeImageView>("MyQRCode1").BarcodeValue);
+            var card = Regex.Match(app.Do("tap ProfileQRCode"), @"\(QR code: (\S+)\)").Groups[1].Value;
             app.Do("tap ≡");
             app.Do("tap Dashboard");
             app.Do("tap QR Scan");
-            app.ShowToCamera(card);
+            app.Do("camera " + card);
             Assert.Equal("Ramesh K Patel", app.Page<PersonDetails>().Title);
         }
 
@@ -71,7 +87,7 @@ namespace Community.Tests
         {
             using var app = TestApp.Dashboard(sql: "update meetings set startdate = datetime('now', 'localtime', '-1 hour'), enddate = datetime('now', 'localtime', '+1 hour')");
             app.Do("tap QR Scan");
-            Assert.Contains("Present: Ramesh K Patel", app.ShowToCamera("MeetingID:1"));
+            Assert.Contains("Present: Ramesh K Patel", app.Do("camera MeetingID:1"));
             Assert.Equal("1", app.Sql("select count(*) from meetingpresent where meetingid = 1 and personid = 1"));
         }
 
@@ -80,7 +96,7 @@ namespace Community.Tests
         {
             using var app = TestApp.Dashboard();
             app.Do("tap QR Scan");
-            Assert.Contains("The meeting is not running now", app.ShowToCamera("MeetingID:1"));
+            Assert.Contains("The meeting is not running now", app.Do("camera MeetingID:1"));
             Assert.Equal("0", app.Sql("select count(*) from meetingpresent"));
         }
 
@@ -89,7 +105,7 @@ namespace Community.Tests
         {
             using var app = TestApp.Dashboard();
             app.Do("tap QR Scan");
-            Assert.Contains("Wrong QR Code", app.ShowToCamera("hello"));
+            Assert.Contains("Wrong QR Code", app.Do("camera hello"));
         }
 
         [Fact]
@@ -191,6 +207,26 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void J20_The_administrator_keeps_notes_and_uploads_a_photo_on_a_profile()
+        {
+            using var app = TestApp.Dashboard();
+            app.Do("tap Family Book");
+            app.Do("tap Vadnagar");
+            app.Do("item ListDetail 1");
+            app.Page<PersonDetails>();
+            app.Phone.Settle();
+            app.Do("tap btnMyNotes");
+            app.Do("type profilenotes Sings at every Navratri.");
+            app.Do("tap Save"); // the notes panel's, not the comments' under it
+            Assert.Equal("Sings at every Navratri.", app.Sql("select profilenotes from profilenotes where personid = 5 and notesfamilyid = 1"));
+            app.Do("tap btnSettings");
+            var picture = app.Picture();
+            app.Do("photo " + picture);
+            app.Do("tap Upload Photo");
+            Assert.Equal(System.Convert.ToBase64String(System.IO.File.ReadAllBytes(picture)), app.Sql("select photoimage from familydetails where personid = 5"));
+        }
+
+        [Fact]
         public void J21_A_profile_opens_its_whole_family()
         {
             using var app = TestApp.Dashboard();
@@ -241,8 +277,10 @@ namespace Community.Tests
             var screen = app.Do("tap Vadnagar");
             Assert.Contains("-- Mahesh J Shah", screen);
             Assert.Contains("Sita R Patel | Female ( Wife )", screen);
+            screen = app.Do("search SearchinListView Sita");
+            Assert.DoesNotContain("Mahesh J Shah", screen);
             app.Do("item ListDetail 0");
-            Assert.Equal("Mahesh J Shah", app.Page<PersonDetails>().Title);
+            Assert.Equal("Sita R Patel", app.Page<PersonDetails>().Title);
         }
 
         [Fact]
@@ -371,14 +409,30 @@ namespace Community.Tests
     
 
         [Fact]
-        public void J31_Updated_records_since_a_date()
+        public void J31_Updated_records_since_a_date_a_name_search_and_a_home_set_where_I_stand()
         {
-            using var app = TestApp.Dashboard();
-            app.Do("tap Updated Records");
-            app.Do("type PicDate " + System.DateTime.Today.AddDays(-30).ToString("yyyy-MM-dd"));
-            var screen = app.Do("tap icon_dashboard_search.png");
-            Assert.Contains("4 Records", screen);
-            Assert.Contains("Mahesh J Shah | Male ( Self )", screen);
+            System.Environment.SetEnvironmentVariable("COMMUNITY_POSITION", "23.0225,72.5714");
+            System.Environment.SetEnvironmentVariable("COMMUNITY_PLACE", "Navrangpura,Ahmedabad,Gujarat,380009,IN");
+            try
+            {
+                using var app = TestApp.Dashboard();
+                app.Do("tap Updated Records");
+                app.Do("type PicDate " + System.DateTime.Today.AddDays(-30).ToString("yyyy-MM-dd"));
+                var screen = app.Do("tap icon_dashboard_search.png");
+                Assert.Contains("4 Records", screen);
+                Assert.Contains("Mahesh J Shah | Male ( Self )", screen);
+                Assert.Contains("1 Records", app.Do("search SearchinListView Mahesh"));
+                app.Do("swipe ListDetail 0 Set Home");
+                app.Do("tap icon_location.png");
+                Assert.Contains("Navrangpura, Ahmedabad, Gujarat, India-380009", app.Do("tap Close"));
+                app.Do("answer Yes");
+                Assert.Equal("23.0225 380009 IN", app.Sql("select latitude || ' ' || perpin || ' ' || home_countrycode from familydetails where personid = 3"));
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("COMMUNITY_POSITION", null);
+                System.Environment.SetEnvironmentVariable("COMMUNITY_PLACE", null);
+            }
         }
 
         [Fact]

@@ -67,12 +67,12 @@ namespace Community.Tests
             return app;
         }
 
-        // The camera of the phone, on the scanner page, sees a QR code with this text.
-        public string ShowToCamera(string text)
+        // A picture file on the phone's owner's computer (a 2x2 PNG), for the launcher's photo command.
+        public string Picture()
         {
-            var scanner = Page<ZXing.Net.Mobile.Forms.ZXingScannerPage>();
-            Phone.Run(() => scanner.ShowToCamera(text));
-            return Phone.Settle();
+            var path = Path.Combine(Data, "picture.png");
+            File.WriteAllBytes(path, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAACCAIAAAD91JpzAAAAEElEQVR4nGP438MARAwQCgAvPgYtmKN0KQAAAABJRU5ErkJggg=="));
+            return path;
         }
 
         // Waits for a page of type T to be the current page and returns it.
