@@ -49,6 +49,20 @@ namespace Community.Tests
             Do(app, "type txtBrand Desi");
             Assert.Contains("Chana dal", Do(app, "tap Save"));
             Assert.Equal("Desi", app.Sql("select brandname from item where itemname = 'Chana dal' and businessid = 1"));
+            // Its first variant, with a picture from the gallery.
+            Do(app, "tap Chana dal");
+            app.Page<AddEditVariants>();
+            Do(app, "tap icon_add.png");
+            Do(app, "type txtVariantName 1 kg pack");
+            Do(app, "type txtUnitQty 1");
+            Do(app, "pick PicSubUnit 0");
+            Do(app, "type txtMRP 120");
+            Do(app, "type txtSellingPrice 110");
+            Do(app, "photo " + app.Picture());
+            Do(app, "tap icongallery");
+            Do(app, "tap Save");
+            Assert.True(app.Phone.WaitFor(() => app.Sql(@"select count(*) from media m join variant v using (variantid) join item i using (itemid)
+                where i.itemname = 'Chana dal' and v.variantname = '1 kg pack' and m.folder = 'productdata'") == "1"), app.Phone.Screen());
         }
 
         [Fact]
@@ -143,13 +157,18 @@ namespace Community.Tests
         }
 
         [Fact]
-        public void J62_An_advert_is_added()
+        public void J62_An_advert_is_added_with_its_picture()
         {
             using var app = Admin("Advertisements");
             Do(app, "tap icon_add.png");
             Do(app, "type description Shah Textiles: wedding sale");
+            Do(app, "tap advtimage");
+            var picture = app.Picture();
+            Do(app, "photo " + picture);
+            Do(app, "tap Capture from Camera");
             Do(app, "tap BtnSave");
             Assert.Equal("1", app.Sql("select ondashboard from advertisment where description = 'Shah Textiles: wedding sale'"));
+            Assert.Equal(System.Convert.ToBase64String(System.IO.File.ReadAllBytes(picture)), app.Sql("select advtimage from advertisment where description = 'Shah Textiles: wedding sale'"));
         }
 
         [Fact]
@@ -188,13 +207,28 @@ namespace Community.Tests
         }
 
         [Fact]
-        public void J66_Geo_location_records_since_a_date()
+        public void J66_Geo_location_records_since_a_date_and_a_home_set_where_I_stand()
         {
-            using var app = Admin("GeoLocation Records");
-            Do(app, "type PicDate " + System.DateTime.Today.AddDays(-7).ToString("yyyy-MM-dd"));
-            var screen = Do(app, "tap icon_dashboard_search.png");
-            Assert.Contains("Ramesh K Patel", screen);
-            Assert.Contains("Mahesh J Shah", screen);
+            System.Environment.SetEnvironmentVariable("COMMUNITY_POSITION", "23.0225,72.5714");
+            System.Environment.SetEnvironmentVariable("COMMUNITY_PLACE", "Navrangpura,Ahmedabad,Gujarat,380009,IN");
+            try
+            {
+                using var app = Admin("GeoLocation Records");
+                Do(app, "type PicDate " + System.DateTime.Today.AddDays(-7).ToString("yyyy-MM-dd"));
+                var screen = Do(app, "tap icon_dashboard_search.png");
+                Assert.Contains("Ramesh K Patel", screen);
+                Assert.Contains("Mahesh J Shah", screen);
+                Do(app, "swipe ListDetail 1 icon_homelocation.png");
+                Do(app, "tap icon_location.png");
+                Assert.Contains("Navrangpura, Ahmedabad, Gujarat,\nIndia - 380009", Do(app, "tap Close"));
+                Do(app, "answer Yes");
+                Assert.Equal("23.0225 380009 IN", app.Sql("select latitude || ' ' || perpin || ' ' || home_countrycode from familydetails where personid = 3"));
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("COMMUNITY_POSITION", null);
+                System.Environment.SetEnvironmentVariable("COMMUNITY_PLACE", null);
+            }
         }
 
         [Fact]

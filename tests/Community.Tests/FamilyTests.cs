@@ -339,6 +339,9 @@ namespace Community.Tests
                 var screen = app.Do("tap Near Me");
                 Assert.Contains("2 Records", screen);
                 Assert.Contains("Ramesh K Patel | Native : Vadnagar | Married ( Business ) | Ahmedabad | Distance | 1212.45 mtr", screen);
+                screen = app.Do("search SearchinListView Mahesh");
+                Assert.Contains("1 Records", screen);
+                Assert.DoesNotContain("Ramesh K Patel", screen);
                 app.Do("item ListDetail 0");
                 Assert.Equal("Mahesh J Shah", app.Page<PersonDetails>().Title);
             }
