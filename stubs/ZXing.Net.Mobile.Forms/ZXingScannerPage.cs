@@ -1,7 +1,7 @@
 // Stands in for ZXing.Net.Mobile.Forms ZXingScannerPage and ZXingDefaultOverlay, and
-// ZXing.Mobile's MobileBarcodeScanningOptions. There is no camera: the screen or a test shows the
-// page a text with ShowToCamera, which ZXing.Net draws as a QR code and reads back, and the page
-// reports what it read as the camera scanner would.
+// ZXing.Mobile's MobileBarcodeScanningOptions. There is no camera: the phone (the launcher's camera
+// command) shows the page a text with ShowToCamera, which ZXing.Net draws as a QR code and reads
+// back, and the page reports what it read as the camera scanner would.
 using System;
 using Xamarin.Forms;
 using ZXing.Common;
