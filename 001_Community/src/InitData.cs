@@ -57,6 +57,7 @@ namespace Community
         public static int CurrentServer = 0;
         public static string URL = Servers[CurrentServer];        
         public static string HelpURL = URL + "help/";
+        public static string ICardURL = "https://idcard.example/";
 
 
         public static string EULAURL = URL + "home/appeula";

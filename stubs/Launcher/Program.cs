@@ -19,6 +19,7 @@ namespace Launcher
             Community.InitData.URL = serverUrl;
             Community.InitData.HelpURL = serverUrl + "help/";
             Community.InitData.EULAURL = serverUrl + "home/appeula";
+            Community.InitData.ICardURL = serverUrl + "idcard/";
             return new Phone(() => new EvraLia.Droid.MainActivity(), intent);
         }
 

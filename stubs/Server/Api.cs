@@ -173,6 +173,8 @@ namespace Community.Server
             if (Handlers.TryGetValue(method + " " + path, out var h) || Handlers.TryGetValue(path, out h)) return h(c);
             var m = Regex.Match(path, @"^community/(\d+)$");
             if (m.Success) { c.Args["id"] = m.Groups[1].Value; return Handlers["community/{id}"](c); }
+            m = Regex.Match(path, @"^idcard/(\d+)$");
+            if (m.Success) { c.Args["id"] = m.Groups[1].Value; return IdCard(c); }
             if (path == "help" || path.StartsWith("help/") || path.StartsWith("home/")) return Page(c, path);
             m = Regex.Match(path, @"^(storydata|productdata)/(.+)$");
             if (m.Success)

@@ -140,6 +140,20 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void J19_A_member_s_ID_card_is_downloaded()
+        {
+            using var app = TestApp.Dashboard();
+            app.Do("tap My Family");
+            app.Do("swipe ListDetail 1 ICard");
+            app.Page<ICard>();
+            Assert.True(app.Phone.WaitFor(() => app.Phone.Screen().Contains("[Download]")), app.Phone.Screen());
+            app.Do("tap Download");
+            Assert.Contains("Saved in Gallary", app.Do("answer Ok"));
+            using var card = SkiaSharp.SKBitmap.Decode(System.IO.Path.Combine(app.Data, "storage", "Pictures", "ICard_2.png"));
+            Assert.Equal(856, card.Width);
+        }
+
+        [Fact]
         public void J18_A_member_with_too_short_a_middle_name_is_not_saved()
         {
             using var app = TestApp.Dashboard();

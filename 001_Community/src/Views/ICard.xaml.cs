@@ -57,7 +57,7 @@ namespace Community.Views
             try
             {
                 overlay.IsVisible = true;
-                var webURL = await InitData.GetDataFromHostUrl($"https://idcard.example/{mPersonID}", "Post", null);
+                var webURL = await InitData.GetDataFromHostUrl($"{InitData.ICardURL}{mPersonID}", "Post", null);
 
                 string response = await webURL.Content.ReadAsStringAsync();
                 string json = response;
