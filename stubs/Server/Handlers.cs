@@ -460,9 +460,9 @@ namespace Community.Server
                     from familydetails r join familydetails s on s.personid = @sender where r.personid = @messagefor");
                 return "Message sent"; // both callers show the reply, and the list reloads only on one
             },
-            // Messages to or from anyone of the viewer's family; "Received" when sent to the family.
+            // Messages to or from anyone of the viewer's family; "Received" when sent to the family, else "Send".
             ["messages/getlist"] = c => c.Rows(@"select cast(m.messageid as text) as messageid, m.messagedate, t.familyid,
-                case when t.familyid = me.familyid then 'Received' else 'Sent' end as messagetype, m.sender, m.messagefor, m.messagetext,
+                case when t.familyid = me.familyid then 'Received' else 'Send' end as messagetype, m.sender, m.messagefor, m.messagetext,
                 m.readby, m.readon, s.membername as sendby, s.gender as sendgender, t.membername as toname, t.gender as togender,
                 case when t.familyid = me.familyid then s.membername else t.membername end as displayname,
                 case when t.familyid = me.familyid then s.gender else t.gender end as displaygender,
@@ -474,7 +474,9 @@ namespace Community.Server
                 where t.familyid = me.familyid or s.familyid = me.familyid order by m.messagedate desc, m.messageid desc"),
             ["messages/addreadmark"] = c =>
             {
-                c.Exec("update messages set readby = @readby, readon = strftime('%Y-%m-%dT%H:%M:%S','now') where messageid = @messageid and readby is null");
+                // Only the recipient's family reads a message.
+                c.Exec(@"update messages set readby = @readby, readon = strftime('%Y-%m-%dT%H:%M:%S','now') where messageid = @messageid and readby is null
+                    and (select familyid from familydetails where personid = messagefor) = (select familyid from familydetails where personid = @readby)");
                 return "";
             },
             // Photos are stored as sent; this stand-in decodes no images, so it cannot turn one.

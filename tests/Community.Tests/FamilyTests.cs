@@ -284,12 +284,16 @@ namespace Community.Tests
         {
             using var app = TestApp.Dashboard();
             app.Do("tap Messages");
+            // My own message: no reply, and my reading it marks nothing.
+            Assert.DoesNotContain("btnReply", app.Do("item ListDetail 0"));
+            app.Do("tap btnClose_View");
             app.Do("item ListDetail 1");
             app.Do("tap btnReply");
             app.Do("type ReplyMessage I will bring the sweets.");
             Assert.Contains("Message sent", app.Do("tap BtnSendMessage"));
             Assert.StartsWith("I will bring the sweets.", app.Sql("select messagetext from messages where sender = 1 and messagefor = 3 order by messageid desc"));
             Assert.Equal("1", app.Sql("select readby from messages where messageid = 1"));
+            Assert.Equal("1", app.Sql("select readby is null from messages where messageid = 2"));
         }
 
         [Fact]
