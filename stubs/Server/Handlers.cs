@@ -479,8 +479,17 @@ namespace Community.Server
                     and (select familyid from familydetails where personid = messagefor) = (select familyid from familydetails where personid = @readby)");
                 return "";
             },
-            // Photos are stored as sent; this stand-in decodes no images, so it cannot turn one.
-            ["familydetails/rotateimage"] = c => "Turning a photo is not available on this server",
+            // Turns the member's stored photo (id) by Angle degrees clockwise.
+            ["familydetails/rotateimage"] = c =>
+            {
+                var stored = c.Text("select coalesce(photoimage, '') from familydetails where personid = @id");
+                using var photo = Photo(stored);
+                if (photo == null) return "There is no photo to turn";
+                var turned = Convert.ToBase64String(Turn(photo, int.TryParse(c["angle"], out var angle) ? angle : 0,
+                    stored.StartsWith("iVBOR") ? SkiaSharp.SKEncodedImageFormat.Png : SkiaSharp.SKEncodedImageFormat.Jpeg));
+                c.Exec("update familydetails set photoimage = @photo, tiny_photoimage = @photo where personid = @id", ("photo", turned));
+                return "SUCCESS";
+            },
 
             // Relations, family book
             ["relation/getrelationmst"] = c => c.Rows("select relationid as id, relation from relationmst order by relationid"),
@@ -1757,6 +1766,23 @@ namespace Community.Server
 
         /// <summary>The blood group from the query, where an unescaped "+" arrives as a space.</summary>
         static string BloodGroup(Call c) => c["bloodgroup"]?.Replace(' ', '+').Trim();
+
+        /// <summary>A picture turned clockwise by angle degrees on a canvas that holds it whole, in format (a PNG stays a PNG).</summary>
+        static byte[] Turn(SkiaSharp.SKBitmap picture, int angle, SkiaSharp.SKEncodedImageFormat format)
+        {
+            double r = angle * Math.PI / 180, cos = Math.Abs(Math.Round(Math.Cos(r), 6)), sin = Math.Abs(Math.Round(Math.Sin(r), 6));
+            using var turned = new SkiaSharp.SKBitmap((int)Math.Round(picture.Width * cos + picture.Height * sin),
+                (int)Math.Round(picture.Width * sin + picture.Height * cos));
+            using (var canvas = new SkiaSharp.SKCanvas(turned))
+            {
+                canvas.Clear(SkiaSharp.SKColors.White);
+                canvas.Translate(turned.Width / 2f, turned.Height / 2f);
+                canvas.RotateDegrees(angle);
+                canvas.DrawBitmap(picture, -picture.Width / 2f, -picture.Height / 2f);
+            }
+            using var data = turned.Encode(format, 90);
+            return data.ToArray();
+        }
 
         /// <summary>Keeps the uploaded part "File" under folder (served again as folder/name); returns the name.</summary>
         static string SaveFile(Call c, string folder, params (string name, object value)[] owner)

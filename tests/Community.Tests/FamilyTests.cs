@@ -192,6 +192,21 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void J20_The_administrator_turns_a_profile_photo_clockwise()
+        {
+            // Mahesh's photo: a red pixel left of a blue one.
+            using var app = TestApp.Dashboard(sql: "update familydetails set photoimage = 'iVBORw0KGgoAAAANSUhEUgAAAAIAAAABCAIAAAB7QOjdAAAADUlEQVR4nGP4zwAE/wEHAAH/4iOeWQAAAABJRU5ErkJggg==' where personid = 3");
+            app.Do("tap Favorites");
+            app.Do("item ListDetail 0");
+            app.Page<PersonDetails>();
+            app.Phone.Settle();
+            app.Do("tap btnSettings");
+            app.Do("tap Rotate 90");
+            using var photo = SkiaSharp.SKBitmap.Decode(System.Convert.FromBase64String(app.Sql("select photoimage from familydetails where personid = 3")));
+            Assert.Equal((1, 2, SkiaSharp.SKColors.Red, SkiaSharp.SKColors.Blue), (photo.Width, photo.Height, photo.GetPixel(0, 0), photo.GetPixel(0, 1)));
+        }
+
+        [Fact]
         public void J20_Liking_a_profile_is_recorded_for_my_family()
         {
             using var app = TestApp.Dashboard();
