@@ -493,7 +493,8 @@ namespace Community.Server
 
             // Relations, family book
             ["relation/getrelationmst"] = c => c.Rows("select relationid as id, relation from relationmst order by relationid"),
-            ["relation/getpending"] = c => c.Rows(RelationPending + " where t.familyid = @familyid and x.status = 'PENDING' order by x.id"),
+            // None left: "", which the page reads as done.
+            ["relation/getpending"] = c => RowsOrEmpty(c.Rows(RelationPending + " where t.familyid = @familyid and x.status = 'PENDING' order by x.id")),
             ["relation/acceptrelation"] = c =>
             {
                 c.Exec("update relative set status = 'ACCEPTED', relationid = @relationid where id = @id");

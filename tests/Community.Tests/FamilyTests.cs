@@ -246,7 +246,8 @@ namespace Community.Tests
             app.Do("pick relation2 8");
             app.Do("tap BtnAccept");
             Assert.Equal("ACCEPTED 9", app.Sql("select status || ' ' || relationid from relative where id = 1"));
-            Assert.Contains("0 ", app.Phone.Screen());
+            // No request is left: the dashboard.
+            app.Page<DashBoard>();
         }
 
         [Fact]
