@@ -265,8 +265,10 @@ namespace Community.Server
                 left join idcard i on i.communityid = c.communityid where p.personid = @personid"),
 
             // Family and people
-            ["familydetails/getfamilydetails"] = c => c.Rows($@"select p.*, coalesce(p.maternalhome, '') as maternalhome, g.gender as gendername, s.statusname, r.cityname,
-                f.nativearea, coalesce(v.fullview, 1) as fullview, cm.communitylanguage, 'MICROSOFT' as translateservice,
+            // The family form (ModelFamilyDetails): "" for text not given, which it trims and searches.
+            ["familydetails/getfamilydetails"] = c => c.Rows($@"select p.*, {Texts("p", FormTexts)}, g.gender as gendername, s.statusname, r.cityname,
+                {Age} as age, {AgeMonths} / 12 as ageyear, {AgeMonths} % 12 as agemonth,
+                coalesce(f.nativearea, '') as nativearea, coalesce(v.fullview, 1) as fullview, cm.communitylanguage, 'MICROSOFT' as translateservice,
                 1 as showicard, 1 as editcityid, coalesce({CanEdit} and p.ismain = 0 and coalesce(p.deletelock, 0) = 0, 0) as btndelete,
                 coalesce({CanEdit} and p.ismain = 0, 0) as issetmain, coalesce(v.usertype in (0, 2), 0) as ismove,
                 coalesce({CanEdit} and p.ismain = 0, 0) as isseperate,
@@ -304,9 +306,9 @@ namespace Community.Server
                 return c.Rows($@"select p.*, p.mobileno as mobileno_actual, p.countrycode as countrycoderesi,
                 f.nativearea, f.hidecontacts, n.cityname as nativename, r.cityname, cm.communityid, cm.communityname,
                 h.membername as headperson, g.gender as gendername, s.statusname, rs.residenttype, {Age} as age,
+                {AgeMonths} / 12 as ageyear, {AgeMonths} % 12 as agemonth,
                 coalesce(o.isbusiness, 0) as isbusiness, cm.communitylanguage, 'MICROSOFT' as translateservice,
-                'tel:+' || p.countrycode || p.mobileno as callingurl,
-                case when p.alternateno <> '' then 'tel:' || p.alternateno end as callingurl2,
+                'tel:+' || p.countrycode || p.mobileno as callingurl, {CallingUrl2},
                 exists (select 1 from favorite x where x.personid = @viewby and x.favorite = p.personid) as isfavorite,
                 (select coalesce(sum(viewcounts), 0) from viewlogs x where x.personid = p.personid) as viewcounts,
                 coalesce((select likingstatus from liking x where x.personid = p.personid and x.likingfamilyid = v.familyid), '') as likingstatus,
@@ -324,12 +326,13 @@ namespace Community.Server
                   left join businesscategory k on k.categoryid = b.categoryid left join citymst bc on bc.cityid = b.cityid
                   where b.personid = p.personid), '[]') as businessinfo,
                 exists (select 1 from business b where b.personid = p.personid) as isbusinessvalid,
-                coalesce({CanEdit}, 0) as isedit, 1 as viewprofile, 1 as btnqrcode, coalesce(v.usertype = 0, 0) as btnsettings,
+                coalesce({CanEdit}, 0) as isedit, {ViewProfile} as viewprofile, 1 as btnqrcode, coalesce(v.usertype = 0, 0) as btnsettings,
                 coalesce(v.usertype in (0, 2), 0) as btnaddcommittee, coalesce(v.usertype = 0, 0) as btnchangecommunity,
                 coalesce(v.usertype = 0, 0) as btnchangerights, coalesce({CanEdit}, 0) as updateinfo, 1 as canaddcomments,
                 coalesce(v.usertype in (0, 2) and p.last_latitude is not null, 0) as islastlocation, coalesce(v.fullview, 1) as fullview,
                 (select json_group_array(json_object('personid', m.personid, 'familyid', m.familyid, 'membername', m.membername,
-                  'relation', m.relation, 'gender', m.gender, 'mobileno', m.mobileno, 'countrycode', m.countrycode))
+                  'relation', m.relation, 'gender', m.gender, 'mobileno', m.mobileno, 'countrycode', m.countrycode,
+                  'viewprofile', json(iif({ViewProfile.Replace("p.", "m.")}, 'true', 'false'))))
                   from familydetails m where m.familyid = p.familyid and m.isdeleted = 0 and m.personid <> p.personid) as familypersons,
                 nullif((select json_group_array(json_object('presentid', x.presentid, 'eventid', e.eventid, 'noofpax', x.noofpax,
                   'presents', x.presents, 'updatedt', x.updatedt, 'eventdate', e.eventdate, 'title', e.title, 'communityname', cm.communityname))
@@ -569,7 +572,7 @@ namespace Community.Server
             ["matrimonial/getmatrimoniallist"] = c => RowsOrEmpty(c.Rows($@"select p.personid, f.communityid, p.profileid, p.familyid,
                 p.membername, p.maternalhome, r.cityname, p.dob, {Age} as age, p.gender, p.education, n.cityname as nativename,
                 'MAT' as viewfrom, p.photoimage, (select coalesce(sum(viewcounts), 0) from viewlogs x where x.personid = p.personid) as viewcounts,
-                coalesce(cast(p.height as real), 0) as height, coalesce(cast(p.weight as real), 0) as weight, 1 as viewprofile,
+                coalesce(cast(p.height as real), 0) as height, coalesce(cast(p.weight as real), 0) as weight, {ViewProfile} as viewprofile,
                 coalesce((select likingstatus from liking x where x.personid = p.personid and x.likingfamilyid = v.familyid), '') as likingstatus
                 from familydetails p join familymst f using (familyid) join communityview cm using (communityid)
                 join familydetails v on v.personid = @personid left join citymst r on r.cityid = p.percityid
@@ -599,12 +602,10 @@ namespace Community.Server
                 c.Exec("insert into outbox (kind, code, txtmessage) values ('TRANSLATE', @translate_to, @text)");
                 return c["text"] ?? "";
             },
-            ["familydetails/updatemembername"] = c =>
-            {
-                c.Exec(@"update familydetails set membername = @membername, update_by = @update_by,
-                    update_dt = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @personid");
-                return "";
-            },
+            // The reply is the message the pages show.
+            ["familydetails/updatemembername"] = c => c.Exec(@"update familydetails set membername = @membername, update_by = @update_by,
+                update_dt = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @personid and isdeleted = 0") == 1
+                ? "Name saved: " + c["membername"] : "Member not found",
 
             // Committee, birthdays, rights
             ["committee/getcommittee"] = c => c.Rows(Committee + " order by t.sortorder, p.membername"),
@@ -897,7 +898,7 @@ namespace Community.Server
                 and presents + @noofperson <= noofpax") == 1 ? "SUCCESS" : "No more servings are booked for this family",
             ["events/geteventpending"] = c => c.Rows(@"select f.communityid, n.cityname as nativename, r.cityname, h.membername, f.familyid,
                 (select count(*) from familydetails m where m.familyid = f.familyid and m.isdeleted = 0) as personcount, h.logintime,
-                h.countrycode, h.mobileno, h.alternateno, 1 as fullview, coalesce(v.usertype in (0, 2), 0) as showsetperson
+                h.countrycode, h.mobileno, h.alternateno, h.fullview, coalesce(v.usertype in (0, 2), 0) as showsetperson
                 from events e join familymst f on f.communityid = e.communityid and f.isblocked = 0
                 join familydetails h on h.familyid = f.familyid and h.ismain = 1 and h.isdeleted = 0
                 left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = f.cityid
@@ -1561,14 +1562,14 @@ namespace Community.Server
                 where f.communityid = @communityid and p.isdeleted = 0 and p.membername glob '*[^ -~]*' order by recordno")),
             ["misc/getgeolocation"] = c => RowsOrEmpty(c.Rows($@"select row_number() over (order by p.home_dt desc) as recordno, f.communityid,
                 cm.communityname, p.personid, p.membername, n.cityname as nativename, p.peraddr, p.perarea, r.cityname, p.perpin, p.countrycode,
-                p.mobileno, 1 as fullview, g.gender as gendername, p.relation, p.occupation, p.husbandname, p.inlaw_native,
+                p.mobileno, p.fullview, g.gender as gendername, p.relation, p.occupation, p.husbandname, p.inlaw_native,
                 p.gender = 1 and p.matstatus <> 1 as view_inlaw_native, 1 as updateinfo, p.home_dt as update_dt, u.membername as updateby,
-                s.statusname, p.latitude, p.longitude, 1 as viewprofile, p.home_featurename, p.home_locality, p.home_adminarea,
+                s.statusname, p.latitude, p.longitude, {ViewProfile} as viewprofile, p.home_featurename, p.home_locality, p.home_adminarea,
                 p.perpin as home_postalcode, p.home_countryname, p.home_countrycode
                 from familydetails p join familymst f using (familyid) join community cm using (communityid)
                 left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
                 left join gendermst g on g.genderid = p.gender left join matstatusmst s on s.statusid = p.matstatus
-                left join familydetails u on u.personid = p.update_by
+                left join familydetails u on u.personid = p.update_by left join familydetails v on v.personid = @personid
                 where f.communityid = {PersonCommunity} and p.isdeleted = 0 and p.latitude <> 0 and p.home_dt >= @updatedate order by recordno",
                 ("updatedate", Iso(c["updatedate"])))),
             ["misc/removehomelocation"] = c =>
@@ -1596,18 +1597,33 @@ namespace Community.Server
         /// <summary>The viewer (v, from @personid) may edit family p: an administrator or one of the family.</summary>
         const string CanEdit = "(v.usertype in (0, 2) or v.familyid = p.familyid)";
 
-        /// <summary>Members (ClsPrivar rows) of unblocked families; callers add "and ..." conditions.</summary>
+        /// <summary>The viewer (v) may open p's profile: the profile of an unmarried person of the viewer's gender is
+        /// not seen (ERRProfileNotSeenUnmarried), except by an administrator or one of the family.</summary>
+        const string ViewProfile = "coalesce(" + CanEdit + " or p.matstatus <> 1 or p.gender <> v.gender, 0)";
+
+        /// <summary>Whole months since p's birth (ageyear, agemonth).</summary>
+        const string AgeMonths = @"((cast(strftime('%Y','now') as integer) - cast(strftime('%Y', p.dob) as integer)) * 12
+            + cast(strftime('%m','now') as integer) - cast(strftime('%m', p.dob) as integer) - (strftime('%d','now') < strftime('%d', p.dob)))";
+
+        /// <summary>The second number to call, "" for none.</summary>
+        const string CallingUrl2 = "case when p.alternateno <> '' then 'tel:+' || p.countrycode || p.alternateno else '' end as callingurl2";
+
+        /// <summary>Members (ClsPrivar rows) of unblocked families as the viewer (v: @loginid, else @personid) sees
+        /// them; callers add "and ..." conditions.</summary>
         const string PersonList = $@"select p.personid, p.familyid, p.profileid, p.fname, p.mname, p.lname, p.membername, p.dob,
             p.birthplace, p.gender, g.gender as gendername, p.matstatus, s.statusname, p.relation, p.education, p.education_type,
             p.occupation, p.occupation_id, p.jobcompany, p.jobdesignation, p.maternalhome, p.husbandname, p.inlaw_native, p.height,
-            p.weight, p.bloodgroup, p.donateblood, p.countrycode, p.countrycode as countrycoderesi, p.mobileno, p.alternateno,
-            p.emailid, p.peraddr, p.perarea, p.perpin, p.percityid, p.ismain, p.notes, p.photoimage, p.tiny_photoimage, p.latitude,
+            p.weight, coalesce(p.bloodgroup, '') as bloodgroup, p.donateblood, p.countrycode, p.countrycode as countrycoderesi,
+            coalesce(p.mobileno, '') as mobileno, coalesce(p.alternateno, '') as alternateno, p.emailid, p.peraddr, p.perarea, p.perpin,
+            p.percityid, p.ismain, p.notes, p.photoimage, p.tiny_photoimage, p.latitude,
             p.longitude, p.last_latitude, p.last_longitude, p.last_logtime, p.update_dt, p.logintime, p.deviceinfo, p.usertype,
             p.matrimonialhide, p.preferredcountry, p.gotra, f.nativearea, f.hidecontacts, n.cityname as nativename, r.cityname,
-            cm.communityid, cm.communityname, cm.communityalias, h.membername as headperson, {Age} as age,
-            'tel:+' || p.countrycode || p.mobileno as callingurl, case when p.alternateno <> '' then 'tel:' || p.alternateno end as callingurl2,
-            1 as viewprofile, 1 as fullview, co.mapcountrycode
+            cm.communityid, cm.communityname, cm.communityalias, h.membername as headperson, {Age} as age, {AgeMonths} / 12 as ageyear,
+            {AgeMonths} % 12 as agemonth, 'tel:+' || p.countrycode || p.mobileno as callingurl, {CallingUrl2},
+            {ViewProfile} as viewprofile, p.fullview, coalesce({CanEdit}, 0) as isedit, 'MICROSOFT' as translateservice,
+            cm.communitylanguage, co.mapcountrycode
             from familydetails p join familymst f using (familyid) join community cm using (communityid)
+            left join familydetails v on v.personid = coalesce(@loginid, @personid)
             left join familydetails h on h.familyid = p.familyid and h.ismain = 1 and h.isdeleted = 0
             left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
             left join gendermst g on g.genderid = p.gender left join matstatusmst s on s.statusid = p.matstatus
@@ -1628,7 +1644,7 @@ namespace Community.Server
             (select count(*) from familydetails m where m.familyid = x.familyid and m.isdeleted = 0) as totalperson, x.noofpax,
             x.presents, e.amountperpax, x.paidamount, x.remarks, x.updatedt, coalesce(v.usertype in (0, 2), 0) as isdelete,
             coalesce(v.usertype in (0, 2), 0) as isedit, x.paiddate is not null as ispaid, x.noofpax > 0 as showdigitalpass,
-            h.countrycode, h.mobileno, u.membername as updateby_member, 1 as fullview
+            h.countrycode, h.mobileno, u.membername as updateby_member, h.fullview
             from eventpresent x join events e using (eventid) join familymst f on f.familyid = x.familyid
             left join familydetails h on h.familyid = x.familyid and h.ismain = 1 and h.isdeleted = 0
             left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = f.cityid
@@ -1698,7 +1714,7 @@ namespace Community.Server
 
         /// <summary>Members with a mobile number in community @communityid (ClsPhoneBook).</summary>
         const string PhoneBook = @"select f.communityid, p.familyid, p.personid, p.membername, n.cityname as nativename, r.cityname,
-            p.countrycode, p.mobileno, p.alternateno, 1 as fullview from familydetails p join familymst f using (familyid)
+            p.countrycode, p.mobileno, p.alternateno, p.fullview from familydetails p join familymst f using (familyid)
             left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
             where f.communityid = @communityid and p.isdeleted = 0 and f.isblocked = 0 and coalesce(p.mobileno, '') <> ''
             order by n.cityname, p.membername";
@@ -1760,6 +1776,13 @@ namespace Community.Server
             }
             return "SUCCESS";
         }
+
+        const string FormTexts = @"fname mname lname birthplace maternalhome inlaw_native husbandname height weight education jobcompany
+            jobdesignation peraddr perarea perpin notes mobileno alternateno emailid gotra preferredcountry preferredcommunity";
+
+        /// <summary>Text columns of alias as "" where they are null.</summary>
+        static string Texts(string alias, string names) =>
+            string.Join(", ", names.Split(' ', '\n').Select(n => n.Trim()).Where(n => n != "").Select(n => $"coalesce({alias}.{n}, '') as {n}"));
 
         /// <summary>A date the app sent (e.g. "05-Mar-2024") as ISO text; other text as it is.</summary>
         static string Iso(string s) => DateTime.TryParse(s, System.Globalization.CultureInfo.InvariantCulture,

@@ -173,6 +173,7 @@ update familydetails set occupation_id = 2 where personid = 1;
 insert into familydetails (personid, familyid, profileid, fname, mname, lname, membername, dob, gender, matstatus, relation_id, relation,
   percityid, countrycode, mobileno, ismain, usertype, langcode) values
  (5, 2, 'P0005', 'Nita', 'J', 'Shah', 'નીતા જે શાહ', '1985-03-15T00:00:00', 1, 2, 9, 'Sister', 2, '91', '9800000005', 0, 1, 'gu');
+update familydetails set occupation_id = 1, occupation = 'Housewife', education_type = 'Graduate', residentid = 1 where personid = 5;
 update familydetails set logintime = strftime('%Y-%m-%dT%H:%M:%S', 'now', '-1 day'), deviceinfo = 'Android 13', notification_id = 'device-token-1' where personid = 1;
 update familydetails set home_featurename = '12', home_locality = 'Navrangpura', home_adminarea = 'Gujarat', home_countryname = 'India',
   home_countrycode = 'IN', home_dt = strftime('%Y-%m-%dT%H:%M:%S', 'now', '-3 days') where personid in (1, 3);

@@ -183,7 +183,7 @@ namespace Community.Tests
             Do(app, "type firstname Nita");
             Do(app, "type midname Jayantilal");
             Do(app, "type lastname Shah");
-            Do(app, "tap BtnSave");
+            Assert.Contains("Name saved: Nita Jayantilal Shah", Do(app, "tap BtnSave"));
             Assert.Equal("Nita Jayantilal Shah", app.Sql("select membername from familydetails where personid = 5"));
         }
 

@@ -231,7 +231,10 @@ namespace Community.Tests
             app.Page<ViewFamilyDetails>();
             var screen = app.Phone.Settle();
             Assert.Contains("Mahesh J Shah", screen);
-            Assert.Contains("નીતા જે શાહ", screen);
+            // Nita, married, born on 15 March 1985: her age in years and months.
+            var today = System.DateTime.Today;
+            var months = (today.Year - 1985) * 12 + today.Month - 3 - (today.Day < 15 ? 1 : 0);
+            Assert.Contains($"નીતા જે શાહ | Female ( Sister ) | Maternal Home :  | Married ( Housewife ) | Age : {months / 12} Yrs {months % 12} Months", screen);
         }
 
         [Fact]
@@ -276,6 +279,16 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void A_member_cannot_open_the_profile_of_an_unmarried_member_of_her_gender()
+        {
+            using var app = TestApp.Dashboard(2, "update familydetails set matstatus = 1 where personid = 5");
+            app.Do("tap Family Book");
+            app.Do("tap Vadnagar");
+            Assert.Contains("The profile of an unmarried person of the same gender cannot be seen", app.Do("item ListDetail 1"));
+            app.Page<SearchParivar>();
+        }
+
+        [Fact]
         public void J24_Family_book_by_resident_city_lists_its_families()
         {
             using var app = TestApp.Dashboard();
@@ -293,6 +306,8 @@ namespace Community.Tests
             Assert.Contains("Mahesh J Shah | Male", app.Do("tap Favorites"));
             app.Do("item ListDetail 0");
             Assert.Contains("P0003", app.Phone.Settle());
+            // He has no second number.
+            Assert.False(app.Phone.Run(() => app.Page<PersonDetails>().ToolbarItems.Single(t => t.Text == "Call 2").IsEnabled));
         }
 
         [Fact]
@@ -407,12 +422,15 @@ namespace Community.Tests
         [Fact]
         public void J31_Updated_records_since_a_date()
         {
-            using var app = TestApp.Dashboard();
+            using var app = TestApp.Dashboard(sql: "update familydetails set update_dt = strftime('%Y-%m-%dT%H:%M:%S', 'now', '-1 day') where personid = 3");
             app.Do("tap Updated Records");
             app.Do("type PicDate " + System.DateTime.Today.AddDays(-30).ToString("yyyy-MM-dd"));
             var screen = app.Do("tap icon_dashboard_search.png");
             Assert.Contains("4 Records", screen);
-            Assert.Contains("Mahesh J Shah | Male ( Self )", screen);
+            Assert.Contains("0. Mahesh J Shah | Male ( Self )", screen);
+            app.Do("swipe ListDetail 0 Edit");
+            app.Do("type membername મહેશ જયંતીલાલ શાહ");
+            Assert.Contains("Name saved: મહેશ જયંતીલાલ શાહ", app.Do("tap BtnSave"));
         }
 
         [Fact]
