@@ -8,6 +8,7 @@ namespace Community.Server
     {
         const string Age = "(cast(strftime('%Y','now') as integer) - cast(strftime('%Y', p.dob) as integer) - (strftime('%m-%d','now') < strftime('%m-%d', p.dob)))";
         const string PersonCommunity = "(select f.communityid from familydetails p join familymst f using (familyid) where p.personid = @personid)";
+        const string NativeCommunity = "(select communityid from citymst where cityid = @nativeid)";
 
         static readonly Dictionary<string, (string[] args, string sql)> Procedures = new(StringComparer.OrdinalIgnoreCase)
         {
@@ -20,12 +21,13 @@ namespace Community.Server
             ["sp_getnativeidfromMobileNo"] = (new[] { "mobileno", "nativeid", "cityid", "communityid" },
                 @"select f.nativeid, p.percityid, p.personid, f.communityid from familydetails p join familymst f using (familyid)
                   where p.isdeleted = 0 and (p.mobileno = @mobileno or p.alternateno = @mobileno) and f.communityid = @communityid limit 1"),
+            // As the city's list (searchparivar/city): members living in the city, and their families.
             ["GET_FamilyCountCityWise"] = (new[] { "communityid" },
                 @"select m.cityid, m.cityname, m.cityid as nativeid, m.cityname as nativename, m.cityinfo,
-                  (select count(*) from familymst f where f.cityid = m.cityid and f.isblocked = 0) as familys,
-                  (select count(*) from familymst f where f.cityid = m.cityid and f.isblocked = 0) as counts,
-                  (select count(*) from familydetails p join familymst f using (familyid) where p.percityid = m.cityid and p.isdeleted = 0 and f.isblocked = 0) as population
-                  from citymst m where m.communityid = @communityid and m.isresident = 1 order by m.cityname"),
+                  count(distinct p.familyid) as familys, count(distinct p.familyid) as counts, count(p.personid) as population
+                  from citymst m left join (familydetails p join familymst f on f.familyid = p.familyid and f.isblocked = 0
+                    and f.communityid = @communityid) on p.percityid = m.cityid and p.isdeleted = 0
+                  where m.communityid = @communityid and m.isresident = 1 group by m.cityid order by m.cityname"),
             ["move_to_anothercommunity"] = (new[] { "familyid", "communityid", "nativeid", "cityid" },
                 "update familymst set communityid = @communityid, nativeid = @nativeid, cityid = @cityid where familyid = @familyid"),
             ["GETMatrimonialStatus"] = (new[] { "lang" }, "select statusid, statusname, detailsrequired from matstatusmst order by statusid"),
@@ -393,7 +395,8 @@ namespace Community.Server
                 m.isnative, m.statename, m.country, m.countrycode, m.mobiledigit, m.cityinfo,
                 (select count(*) from familymst f where f.nativeid = m.cityid and f.isblocked = 0) as counts,
                 (select count(*) from familymst f where f.nativeid = m.cityid and f.isblocked = 0) as familys,
-                (select count(*) from familydetails p join familymst f using (familyid) where f.nativeid = m.cityid and p.isdeleted = 0) as population
+                (select count(*) from familydetails p join familymst f using (familyid) where f.nativeid = m.cityid and p.isdeleted = 0
+                  and f.isblocked = 0) as population
                 from citymst m where m.communityid = @communityid and m.isnative = 1 order by m.cityname"),
 
             // Adverts, location
@@ -506,7 +509,7 @@ namespace Community.Server
             ["relation/rejectrelation"] = c => { c.Exec("update relative set status = 'REJECTED' where id = @id"); return ""; },
             ["city/getcityinfo"] = c => c.Rows(@"select cityid as nativeid, cityname as nativename, cityid, cityname, cityinfo
                 from citymst where cityid = @cityid"),
-            ["searchparivar/native"] = c => c.Rows(PersonList + $@" and f.nativeid = @nativeid and f.communityid = {PersonCommunity}
+            ["searchparivar/native"] = c => c.Rows(PersonList + $@" and f.nativeid = @nativeid and f.communityid = {NativeCommunity}
                 order by h.membername, p.familyid, p.ismain desc, p.dob"),
             ["searchparivar/city"] = c => c.Rows(PersonList + @" and p.percityid = @cityid and f.communityid = @communityid
                 order by h.membername, p.familyid, p.ismain desc, p.dob"),
@@ -1727,15 +1730,14 @@ namespace Community.Server
             left join relationmst m on m.relationid = x.relationid left join citymst n on n.cityid = qf.nativeid
             left join citymst r on r.cityid = q.percityid";
 
-        /// <summary>Families of a native place in the viewer's (@loginid) community, with their head.</summary>
-        const string FamilyList = @"select f.*, h.personid, h.membername, n.cityname as nativename, r.cityname,
+        /// <summary>Families of a native place (in its community), with their head, as the viewer (@loginid) may change them.</summary>
+        const string FamilyList = $@"select f.*, h.personid, h.membername, n.cityname as nativename, r.cityname,
             (select count(*) from familydetails m where m.familyid = f.familyid and m.isdeleted = 0) as counts,
             v.usertype in (0, 2) as isedit, v.usertype = 0 as isdelete, v.usertype in (0, 2) as showtrash
             from familymst f join familydetails v on v.personid = @loginid
-            join familymst vf on vf.familyid = v.familyid and vf.communityid = f.communityid
             left join familydetails h on h.familyid = f.familyid and h.ismain = 1 and h.isdeleted = 0
             left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = f.cityid
-            where f.nativeid = @nativeid order by h.membername";
+            where f.nativeid = @nativeid and f.communityid = {NativeCommunity} order by h.membername";
 
         static readonly string[] PersonColumns = ("fname mname lname membername dob birthplace birthtime gender matstatus inlaw_native husbandname " +
             "height weight relation relation_id maternalhome education_type education occupation occupation_id jobcompany jobdesignation " +

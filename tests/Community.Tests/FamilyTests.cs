@@ -270,7 +270,7 @@ namespace Community.Tests
         public void J23_Family_book_by_native_place_lists_its_families()
         {
             using var app = TestApp.Dashboard();
-            Assert.Contains("Vadnagar | Families : 2 | Population : 5", app.Do("tap Family Book"));
+            Assert.Contains("Vadnagar | Families : 2 | Population : 4", app.Do("tap Family Book"));
             var screen = app.Do("tap Vadnagar");
             Assert.Contains("-- Mahesh J Shah", screen);
             Assert.Contains("Sita R Patel | Female ( Wife )", screen);
@@ -291,12 +291,16 @@ namespace Community.Tests
         [Fact]
         public void J24_Family_book_by_resident_city_lists_its_families()
         {
-            using var app = TestApp.Dashboard();
+            // Mahesh lives in Surat, his sister (no blood group given) in Ahmedabad.
+            using var app = TestApp.Dashboard(sql: "insert into citymst (cityid, communityid, cityname, isresident) values (3, 1, 'Surat', 1); update familydetails set percityid = 3 where personid = 3");
             app.Do("tap Family Book");
-            Assert.Contains("Ahmedabad | Families : 2 | Population : 4", app.Do("tap Residents"));
+            var cities = app.Do("tap Residents");
+            Assert.Contains("Ahmedabad | Families : 2 | Population : 3", cities);
+            Assert.Contains("Surat | Families : 1 | Population : 1", cities);
             var screen = app.Do("item ListCity 0");
-            Assert.Contains("4 Records", screen);
+            Assert.Contains("3 Records", screen);
             Assert.Contains("Ramesh K Patel | Male ( Self )", screen);
+            Assert.Contains("1 Records", app.Do("type SearchinListView Sit"));
         }
 
         [Fact]
@@ -465,11 +469,16 @@ namespace Community.Tests
         {
             using var app = TestApp.Dashboard(sql: @"insert into community (communityid, communitygroup, communityname, communityalias, appsid, defaultlang, communitylanguage, communityarea, languages, appsids)
                 values (2, 1, 'Example Mandal', 'Surat', 'com.zaldazo.x22gam', 'en', 'gu', 'Gujarat', '[]', '[]');
-                insert into dashboard (communityid, id, sortorder, title, iconfile) values (2, 2, 1, 'Mandal Book', 'familybook.png')");
+                insert into dashboard (communityid, id, sortorder, title, iconfile) values (2, 2, 1, 'Mandal Book', 'familybook.png');
+                insert into citymst (cityid, communityid, cityname, isnative) values (3, 2, 'Navsari', 1);
+                insert into familymst (familyid, communityid, nativeid, cityid) values (4, 2, 3, 3);
+                insert into familydetails (personid, familyid, membername, gender, ismain, relation) values (6, 4, 'Kiran B Desai', 0, 1, 'Self')");
             Assert.Contains("Example Mandal | Surat", app.Do("tap Change Community"));
             app.Do("item ListDetail 0");
             app.Page<DashBoard>();
             Assert.True(app.Phone.WaitFor(() => app.Phone.Screen().Contains("Mandal Book")), app.Phone.Screen());
+            Assert.Contains("Navsari | Families : 1 | Population : 1", app.Do("tap Mandal Book"));
+            Assert.Contains("Kiran B Desai", app.Do("tap Navsari"));
         }
     }
 }
