@@ -630,13 +630,14 @@ namespace Community.Server
                 new Row
                 {
                     ["msg"] = c.Text("select birthdaymsg from community where communityid = @communityid"),
-                    // Birthdays of the coming week.
-                    ["birthdays"] = c.Rows($@"select row_number() over (order by (strftime('%j', p.dob) - strftime('%j', 'now') + 366) % 366) as recordno,
-                        f.communityid, p.familyid, p.personid, p.membername, {Age} + 1 as age, n.cityname as nativename, r.cityname,
-                        p.countrycode, p.mobileno, f.createdate from familydetails p join familymst f using (familyid)
+                    // Birthdays of the coming week (today and the six days after), with the age on the day.
+                    ["birthdays"] = c.Rows($@"select row_number() over (order by l.nextbirthday, l.membername) as recordno, l.*,
+                        cast(strftime('%Y', l.nextbirthday) as integer) - cast(strftime('%Y', l.dob) as integer) as age
+                        from (select f.communityid, p.familyid, p.personid, p.membername, p.dob, n.cityname as nativename, r.cityname,
+                        p.countrycode, p.mobileno, f.createdate, {NextBirthday} as nextbirthday from familydetails p join familymst f using (familyid)
                         left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
-                        where f.communityid = @communityid and p.isdeleted = 0 and f.isblocked = 0 and p.dob is not null
-                        and (strftime('%j', p.dob) - strftime('%j', 'now') + 366) % 366 < 7 order by recordno"),
+                        where f.communityid = @communityid and p.isdeleted = 0 and f.isblocked = 0 and p.dob is not null) l
+                        where julianday(l.nextbirthday) - julianday(date('now')) < 7 order by recordno"),
                 }
             },
             ["post appusers"] = c =>
@@ -1603,6 +1604,11 @@ namespace Community.Server
         /// <summary>The viewer (v) may open p's profile: the profile of an unmarried person of the viewer's gender is
         /// not seen (ERRProfileNotSeenUnmarried), except by an administrator or one of the family.</summary>
         const string ViewProfile = "coalesce(" + CanEdit + " or p.matstatus <> 1 or p.gender <> v.gender, 0)";
+
+        /// <summary>p's birthday this year if it is today or later, else next year's (29 February: 1 March in other years).</summary>
+        const string NextBirthday = @"case when date(strftime('%Y', 'now') || strftime('-%m-%d', p.dob), '+0 days') >= date('now')
+            then date(strftime('%Y', 'now') || strftime('-%m-%d', p.dob), '+0 days')
+            else date((strftime('%Y', 'now') + 1) || strftime('-%m-%d', p.dob), '+0 days') end";
 
         /// <summary>Whole months since p's birth (ageyear, agemonth).</summary>
         const string AgeMonths = @"((cast(strftime('%Y','now') as integer) - cast(strftime('%Y', p.dob) as integer)) * 12

@@ -458,9 +458,15 @@ namespace Community.Tests
         [Fact]
         public void J34_Birthdays_are_greeted_on_WhatsApp()
         {
-            using var app = TestApp.Dashboard();
+            // Born in a leap year: Asha's birthday was yesterday, Ravi's is in six days.
+            using var app = TestApp.Dashboard(sql: @"insert into familydetails (personid, familyid, membername, dob, gender, percityid, countrycode, mobileno) values
+                (6, 1, 'Asha R Patel', strftime('2000-%m-%dT00:00:00', 'now', '-1 day'), 1, 2, '91', '9800000006'),
+                (7, 1, 'Ravi R Patel', strftime('2000-%m-%dT00:00:00', 'now', '+6 days'), 0, 2, '91', '9800000007')");
             app.Do("tap ≡");
-            Assert.Contains("Sita R Patel | Ahmedabad", app.Do("tap Birthdays"));
+            var screen = app.Do("tap Birthdays");
+            Assert.Contains("Sita R Patel | Ahmedabad", screen);
+            Assert.Contains("Ravi R Patel | Ahmedabad", screen);
+            Assert.DoesNotContain("Asha", screen);
             Assert.Contains("whatsapp://send/?phone=+919800000002&text=Happy%20birthday%20Sita%20R%20Patel", app.Do("swipe ListDetail 0 icon_whatsapp.png"));
         }
 
