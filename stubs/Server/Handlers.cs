@@ -105,7 +105,8 @@ namespace Community.Server
                           and p.matstatus = 1 where me.personid = @personid and {Age} >= 18
                           and not exists (select 1 from fairmember m where m.fairid = x.fairid and m.personid = p.personid))"),
                     // Open mass weddings for the family's unmarried members of age (girls 18, boys 21) not yet asked.
-                    ["masswedding"] = c.Rows($@"select null as id, p.personid, w.weddingid, w.weddingdate, w.details, w.organizedby,
+                    ["masswedding"] = c.Rows($@"select null as id, p.personid, w.weddingid, w.weddingdate, w.details,
+                        (select dispname from communityview o where o.communityid = w.organizedby) as organizedby,
                         p.membername, 'Will ' || p.membername || ' take part in this mass wedding?' as msg
                         from familydetails me join familydetails p on p.familyid = me.familyid and p.isdeleted = 0 and p.matstatus = 1
                         join familymst f on f.familyid = p.familyid join masswedding w on w.communityid = f.communityid
@@ -646,12 +647,12 @@ namespace Community.Server
                 return "Rights updated";
             },
 
-            // Story board
+            // Story board: anyone but a plain member (user type 1) adds stories
             ["storyboard/getstory"] = c =>
             {
                 var rows = c.Rows(@"select s.storyid, s.storyby, s.storydescription, s.countlike,
                     (select count(*) from media m where m.storyid = s.storyid) as noofmedia, s.storydate, p.membername, cm.communityname,
-                    p.tiny_photoimage, coalesce(s.storyby = v.personid or v.usertype in (0, 2), 0) as isedit, 1 as isadd,
+                    p.tiny_photoimage, coalesce(s.storyby = v.personid or v.usertype in (0, 2), 0) as isedit, v.usertype <> 1 as isadd,
                     s.communityarea, s.communityareagroup from story s join familydetails p on p.personid = s.storyby
                     join familymst f on f.familyid = p.familyid join community cm on cm.communityid = f.communityid
                     join familydetails v on v.personid = @personid join familymst vf on vf.familyid = v.familyid
@@ -663,7 +664,8 @@ namespace Community.Server
                 foreach (var row in rows)
                     row["media"] = c.Rows(@"select mediaid, medianame,
                         medialocation, 0 as isdeleted from media where storyid = @id order by mediaid", ("id", row["storyid"]));
-                return rows;
+                // No story: "", where the page decides the Add button by the user type itself.
+                return RowsOrEmpty(rows);
             },
             // The reply is the story's id, which the app sends with its media.
             ["storyboard/addeditstory"] = c =>
@@ -923,11 +925,12 @@ namespace Community.Server
                 return new[] { new Row { ["addedit"] = admin,
                     ["issuperadmin"] = c.Text("select usertype = 0 from familydetails where personid = @personid") == "1",
                     ["massweddingmst"] = c.Rows(@"select w.weddingid, w.weddingdate, w.communityid, w.startdate, w.enddate, w.details,
-                    cm.communityname, w.allow_girls, w.allow_boys, 0 as organizedby, w.organizedby as organized, @admin as addedit,
+                    cm.communityname, w.allow_girls, w.allow_boys, w.organizedby, o.dispname as organized, @admin as addedit,
                     (select count(*) from massweddingmember m where m.weddingid = w.weddingid and m.status = 'NEW') as newmembers,
                     (select count(*) from massweddingmember m where m.weddingid = w.weddingid and m.status = 'NOINTEREST') as nointerest,
                     (select count(*) from massweddingmember m where m.weddingid = w.weddingid and m.status = 'APPROVED') as approvedmembers
-                    from masswedding w join community cm using (communityid) where w.communityid = @communityid order by w.weddingdate desc",
+                    from masswedding w join community cm using (communityid) left join communityview o on o.communityid = w.organizedby
+                    where w.communityid = @communityid order by w.weddingdate desc",
                     ("admin", admin ? 1 : 0)) } };
             },
             ["events/savemassweddingmst"] = c =>
@@ -962,12 +965,12 @@ namespace Community.Server
             },
 
             // Matrimonial fair administration
-            ["events/getallmatrimonialfair"] = c => c.Rows(@"select x.fairid, x.communityid, cm.communityname, o.membername as organized,
+            ["events/getallmatrimonialfair"] = c => c.Rows(@"select x.fairid, x.communityid, cm.communityname, o.dispname as organized,
                 x.startdate, x.remarks, x.enddate, x.fairdate, x.address,
                 (select count(*) from fairmember m where m.fairid = x.fairid and m.paiddate is null) as count_unpaid,
                 (select count(*) from fairmember m where m.fairid = x.fairid and m.paiddate is not null) as count_paid,
                 x.maleamount, x.femaleamount, coalesce(v.usertype in (0, 2), 0) as canedit, x.organizedby
-                from matrimonialfair x join community cm using (communityid) left join familydetails o on o.personid = x.organizedby
+                from matrimonialfair x join community cm using (communityid) left join communityview o on o.communityid = x.organizedby
                 left join familydetails v on v.personid = @personid where x.communityid = @communityid order by x.fairdate desc"),
             ["events/savematrimonialfair"] = c =>
             {
@@ -1054,7 +1057,9 @@ namespace Community.Server
             },
             ["donation/offlinereceipt"] = c =>
             {
-                c.Exec(@"update donation set refno = @refno, remarks = @remarks, rectype = 'Cash', ispaid = 1,
+                // The form asks for a "Cheque/Ref. No." and a "Bank Name": without a number the money came in cash.
+                c.Exec(@"update donation set refno = @refno, remarks = @remarks, ispaid = 1,
+                    rectype = case when coalesce(@refno, '') = '' then 'Cash' else 'Cheque' end,
                     paiddate = strftime('%Y-%m-%dT%H:%M:%S','now') where donationid = @id");
                 return "";
             },
@@ -1672,7 +1677,8 @@ namespace Community.Server
 
         /// <summary>Members registered for fair @fairid; callers add "and ..." conditions.</summary>
         const string FairMembers = $@"select p.personid, p.membername, p.profileid, p.birthtime, {Age} as age, p.education,
-            n.cityname as nativename, p.maternalhome, p.gender, g.gender as gendername, p.relation, 'Registered' as status, p.occupation,
+            n.cityname as nativename, p.maternalhome, p.gender, g.gender as gendername, p.relation,
+            case when m.paiddate is not null then 'Paid' else 'Registered' end as status, p.occupation,
             s.statusname, p.countrycode, p.mobileno, p.alternateno, p.photoimage, p.tiny_photoimage, m.fairid,
             coalesce(v.usertype in (0, 2), 0) as canpay, case when p.gender = 1 then x.femaleamount else x.maleamount end as fairamount,
             m.amount, m.refno, m.remarks, m.registeron, m.paiddate, cm.merchantid, cm.merchantkey, cm.industrytype, cm.transactionurl,
@@ -1683,12 +1689,15 @@ namespace Community.Server
             left join matstatusmst s on s.statusid = p.matstatus left join familydetails v on v.personid = @personid
             where m.fairid = @fairid";
 
-        /// <summary>Businesses (b) with their owner (ModelBusinessData); callers add the where clause.</summary>
+        /// <summary>Businesses (b) with their owner (ModelBusinessData) as the viewer (@personid) may change them; callers
+        /// add the where clause.</summary>
         const string BusinessList = @"select row_number() over (order by b.businessname) as recordno, b.id, b.categoryid, b.communityid,
             b.personid, p.familyid, p.membername, b.businessname, b.description, b.businessaddress, b.businessarea, b.cityid, r.cityname,
             p.countrycode, b.latitude, b.longitude, p.mobileno, b.createby, b.id as businessid, b.gstno, b.pincode, b.sellingarea,
-            b.isselling, exists (select 1 from item i where i.businessid = b.id) as isshop, 1 as isedit
-            from business b join familydetails p using (personid) left join citymst r on r.cityid = b.cityid";
+            b.isselling, exists (select 1 from item i where i.businessid = b.id) as isshop,
+            coalesce(b.personid = v.personid or v.usertype in (0, 2), 0) as isedit
+            from business b join familydetails p using (personid) left join citymst r on r.cityid = b.cityid
+            left join familydetails v on v.personid = @personid";
 
         /// <summary>In-stock variants of open shops of the buyer's (@personid) community selling in the buyer's city.</summary>
         const string Products = $@"select b.id as businessid, b.businessname, i.itemid, v.variantid, i.itemname, i.brandname, i.itemdescription,

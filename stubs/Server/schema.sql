@@ -135,7 +135,7 @@ create table meetingpresent (
 
 create table masswedding (
   weddingid integer primary key, communityid integer, startdate text, enddate text, details text,
-  weddingdate text, allow_girls integer default 1, allow_boys integer default 1, organizedby text);
+  weddingdate text, allow_girls integer default 1, allow_boys integer default 1, organizedby integer);
 -- status: NEW (said yes), APPROVED, NOINTEREST (said no).
 create table massweddingmember (
   id integer primary key, weddingid integer, personid integer, status text, confirmby integer,

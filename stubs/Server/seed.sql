@@ -137,7 +137,7 @@ insert into events (communityid, eventdate, startdate, enddate, title, notes, am
  (1, date('now', '+7 days'), date('now', '-1 day'), date('now', '+5 days'), 'Navratri dinner', 'Dinner at the Samaj Hall, 8 pm.', 0, 1);
 insert into eventpresent (eventid, familyid, noofpax, updateby) values (1, 1, 2, 1);
 insert into masswedding (communityid, startdate, enddate, details, weddingdate, organizedby) values
- (1, date('now', '-10 days'), date('now', '+20 days'), 'Mass wedding at the Samaj grounds', date('now', '+60 days'), 'Example Samaj');
+ (1, date('now', '-10 days'), date('now', '+20 days'), 'Mass wedding at the Samaj grounds', date('now', '+60 days'), 1);
 
 update community set getdonation = 1, membershipfees = 1, income_expense = 1 where communityid = 1;
 insert into donationmst (communityid, donationname, donationname_en, minamount) values

@@ -33,6 +33,8 @@ namespace Community.Tests
             app.Page<Business>();
             Assert.Contains("Patel Provision Store", Do(app, "item ListDetail 0"));
             app.Page<BusinessData>();
+            // Another member's business: neither Edit nor Shop.
+            Assert.Contains("has no swipe item", app.Phone.Do("swipe ListDetail 0 Edit"));
         }
 
         [Fact]

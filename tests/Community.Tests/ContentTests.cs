@@ -88,6 +88,8 @@ namespace Community.Tests
             Menu(app, "Mass Wedding");
             app.Page<Community.Views.MassWedding.MassWeddingMst>();
             Assert.Contains("Approved : 0 | New : 1", app.Phone.Settle());
+            Assert.Contains("PicCommunity: Example Samaj, Ahmedabad ▾", app.Do("swipe ListDetail 0 Edit"));
+            app.Do("tap BtnClose");
             Assert.Contains("Mahesh J Shah", app.Do("swipe ListDetail 0 New"));
             var screen = app.Do("swipe ListNew 0 Approve");
             Assert.Contains("Approved : 1 | New : 0", screen);
@@ -128,7 +130,7 @@ namespace Community.Tests
             Assert.Contains("Sita R Patel", app.Do("item ListDetail 0"));
             app.Do("type RefNo CHQ-4411");
             app.Do("tap BtnSave");
-            Assert.Equal("251.0 CHQ-4411 1", app.Sql("select amount || ' ' || refno || ' ' || ispaid from donation where personid = 2"));
+            Assert.Equal("251.0 CHQ-4411 1 Cheque", app.Sql("select amount || ' ' || refno || ' ' || ispaid || ' ' || rectype from donation where personid = 2"));
         }
 
         [Fact]
