@@ -53,7 +53,7 @@ namespace Community.Server
             ["sql"] = c => Sql(c, false),
             ["sql/getjsonresult"] = c => Sql(c, true),
 
-            // Login, token, theme, language
+            // Login, token, theme, language. isselling: the member has a business, open or closed (the app's "is a seller": My Shop).
             ["login/login_v2"] = c =>
             {
                 if (c["DeviceInfo"] != null)
@@ -65,7 +65,7 @@ namespace Community.Server
                     c.getdonation, c.membershipfees, c.merchantid, c.merchantkey, c.transactionurl, c.transactionstatusurl,
                     c.transactionwebsite, c.industrytype, c.abouturl, c.aboutappurl, c.income_expense, c.allrelation, c.youtubelink,
                     0 as notification, p.deviceinfo, p.notification_id, c.communitylanguage,
-                    exists (select 1 from business b where b.personid = p.personid and b.isselling = 1) as isselling, c.isgotra,
+                    exists (select 1 from business b where b.personid = p.personid) as isselling, c.isgotra,
                     p.latitude, p.longitude, p.perpin
                     from familydetails p join familymst f using (familyid) join community c using (communityid)
                     left join citymst n on n.cityid = f.nativeid left join usertypemst u on u.usertype = p.usertype

@@ -8,9 +8,9 @@ namespace Community.Tests
     // shop; person 2 (Sita) is a member.
     public class AdminTests
     {
-        static TestApp Admin(string menu)
+        static TestApp Admin(string menu, string sql = null)
         {
-            var app = new TestApp(loginId: 1);
+            var app = new TestApp(loginId: 1, sql: sql);
             app.Page<DashBoard>();
             app.Do("tap ≡");
             Do(app, menu.StartsWith("item ") ? menu : "tap " + menu);
@@ -38,12 +38,12 @@ namespace Community.Tests
         }
 
         [Fact]
-        public void J54_My_shop_closes_the_shop_and_adds_a_product()
+        public void J54_My_shop_opens_the_closed_shop_and_adds_a_product()
         {
-            using var app = Admin("My Shop");
+            using var app = Admin("My Shop", "update business set isselling = 0");
             app.Page<BusinessDashboard>();
             Do(app, "tap Chk_BusinessOnOff");
-            Assert.True(app.Phone.WaitFor(() => app.Sql("select isselling from business where id = 1") == "0"));
+            Assert.True(app.Phone.WaitFor(() => app.Sql("select isselling from business where id = 1") == "1"));
             Do(app, "tap Product Master");
             app.Page<ProductMang>();
             Do(app, "tap icon_add.png");
