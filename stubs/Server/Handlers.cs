@@ -1346,12 +1346,12 @@ namespace Community.Server
                     c.Args["communitygroup"] = c.Text(@"insert into communitygroup (communitygrouparea, communitygroupname, communitygrouptitle)
                         values (@communitygrouparea, @communitygroupname, @communitygrouptitle) returning communitygroup");
                 if (c["communityid"] is null or "" or "0")
-                    c.Exec(@"insert into community (communitygroup, communityname, communityalias, appsid, adminemail, custcareno, notificationgroup,
+                    c.Args["communityid"] = c.Text(@"insert into community (communitygroup, communityname, communityalias, appsid, adminemail, custcareno, notificationgroup,
                         storeurl, isactive, sharelinktitle, merchantid, merchantkey, transactionwebsite, industrytype, communityarea, issignup,
                         usegroupcity, defaultlang, abouturl, aboutappurl, isgotra) values (@communitygroup, @communityname, @communityalias, @appsid,
                         @adminemail, @custcareno, @notificationgroup, @storeurl, @isactive, @sharelinktitle, coalesce(@merchantid, ''),
                         coalesce(@merchantkey, ''), coalesce(@transactionwebsite, ''), coalesce(@industrytype, ''), @communityarea, @issignup,
-                        @usegroupcity, @defaultlang, coalesce(@abouturl, ''), coalesce(@aboutappurl, ''), @isgotra)");
+                        @usegroupcity, @defaultlang, coalesce(@abouturl, ''), coalesce(@aboutappurl, ''), @isgotra) returning communityid");
                 else
                     c.Exec(@"update community set communitygroup = @communitygroup, communityname = @communityname, communityalias = @communityalias,
                         appsid = @appsid, adminemail = @adminemail, custcareno = @custcareno, notificationgroup = @notificationgroup,
@@ -1360,6 +1360,7 @@ namespace Community.Server
                         industrytype = coalesce(@industrytype, ''), communityarea = @communityarea, issignup = @issignup,
                         usegroupcity = @usegroupcity, defaultlang = @defaultlang, abouturl = coalesce(@abouturl, ''),
                         aboutappurl = coalesce(@aboutappurl, ''), isgotra = @isgotra where communityid = @communityid");
+                c.Exec(CommunityChoices, ("id", c["communityid"]));
                 return "Saved Successfully";
             },
             ["community/getcommunityinfo"] = c => c.Text("select coalesce(communityinfo, '') from community where communityid = @communityid"),
@@ -1395,6 +1396,7 @@ namespace Community.Server
                     insert into dashboard (communityid, id, sortorder, title, iconfile) select @community, id, sortorder, title, iconfile from dashboard where communityid = 1;
                     insert into outbox (kind, emailid, title, txtmessage) select 'EMAIL', adminemail, 'Community registered', communityname || ' is registered' from communitysignup where id = @id;
                     delete from communitysignup where id = @id", ("community", id));
+                c.Exec(CommunityChoices, ("id", id));
                 return "Community created";
             },
             ["community/rejectsignup"] = c =>
@@ -1602,6 +1604,15 @@ namespace Community.Server
                 return rows;
             },
         };
+
+        /// <summary>Community @id's lists the community page offers (ModelCommunity.languages, appsids), where it has none:
+        /// the app's languages and the apps of the communities.</summary>
+        const string CommunityChoices = @"update community set
+            languages = coalesce(nullif(languages, ''), (select json_group_array(json_object('langcode', langcode, 'lang', lang))
+              from (select langcode, lang from language order by sortorder))),
+            appsids = coalesce(nullif(appsids, ''), (select json_group_array(json_object('appsid', appsid))
+              from (select distinct appsid from community where coalesce(appsid, '') <> '' order by appsid)))
+            where communityid = @id";
 
         /// <summary>The viewer (v, from @personid) may edit family p: an administrator or one of the family.</summary>
         const string CanEdit = "(v.usertype in (0, 2) or v.familyid = p.familyid)";

@@ -92,6 +92,11 @@ namespace Community.Tests
             app.Page<ListCommunitySignUp>();
             Do(app, "item ListDetail 0");
             Assert.Contains("Community created", Do(app, "tap BtnActive"));
+            Do(app, "answer Ok");
+            Do(app, "tap <");
+            var communities = Do(app, "show");
+            Assert.Contains("Example Mandal", communities);
+            Assert.Contains("Example Samaj", communities);
             Assert.Equal("Visnagar", app.Sql("select cityname from citymst join community c using (communityid) where c.communityname = 'Example Mandal' and isnative = 1"));
         }
 
