@@ -881,6 +881,7 @@ namespace Community.Server
             },
             ["events/addupdateevent"] = c =>
             {
+                Numbers(c, "amountperpax");
                 foreach (var d in new[] { "eventdate", "startdate", "enddate" }) c.Args[d] = Iso(c[d]);
                 if (c["eventid"] is null or "" or "0")
                     c.Exec(@"insert into events (communityid, eventdate, startdate, enddate, title, notes, amountperpax, personid)
@@ -974,6 +975,7 @@ namespace Community.Server
                 left join familydetails v on v.personid = @personid where x.communityid = @communityid order by x.fairdate desc"),
             ["events/savematrimonialfair"] = c =>
             {
+                Numbers(c, "maleamount", "femaleamount");
                 foreach (var d in new[] { "fairdate", "startdate", "enddate" }) c.Args[d] = Iso(c[d]);
                 if (c["fairid"] is null or "" or "0")
                     c.Exec(@"insert into matrimonialfair (communityid, startdate, enddate, fairdate, address, remarks, maleamount, femaleamount, organizedby)
@@ -994,6 +996,7 @@ namespace Community.Server
             // A fee the organiser received (cash, cheque) and records by hand.
             ["events/savematrimonialfees"] = c =>
             {
+                Numbers(c, "amount");
                 c.Exec(@"update fairmember set paiddate = @paiddate, refno = @refno, amount = @amount, remarks = @remarks, recdby = @recdby
                     where fairid = @fairid and personid = @personid", ("paiddate", Iso(c["paiddate"])));
                 return "Saved Successfully";
@@ -1022,6 +1025,7 @@ namespace Community.Server
             ["donation/getdonations"] = c => c.Rows("select * from donationmst where communityid = @communityid order by id"),
             ["donation/savedonations"] = c =>
             {
+                Numbers(c, "minamount");
                 if (c["id"] is null or "" or "0")
                     c.Exec(@"insert into donationmst (communityid, donationname, donationname_en, minamount, isactive)
                         values (@communityid, @donationname, @donationname_en, @minamount, @isactive)");
@@ -1070,6 +1074,7 @@ namespace Community.Server
             ["memberfees/getyears"] = c => c.Rows("select yearid, communityid, startdate, enddate, feesamount from feesyear where communityid = @communityid order by startdate desc"),
             ["memberfees/saveyear"] = c =>
             {
+                Numbers(c, "feesamount");
                 c.Args["startdate"] = Iso(c["startdate"]);
                 c.Args["enddate"] = Iso(c["enddate"]);
                 if (c["yearid"] is null or "" or "0")
@@ -1100,6 +1105,7 @@ namespace Community.Server
             // A receipt the community's collector wrote out.
             ["post memberfees"] = c =>
             {
+                Numbers(c, "amount");
                 if (c.Text("select 1 from feesreceipt where familyid = @familyid and yearid = @yearid") != "") return "The fees of this year are already received";
                 c.Exec(@"insert into feesreceipt (communityid, familyid, yearid, recdate, rectype, refno, remarks, recby, amount)
                     values (@communityid, @familyid, @yearid, @recdate, @rectype, @refno, @remarks, @recby, @amount)", ("recdate", Iso(c["recdate"])));
@@ -1117,6 +1123,7 @@ namespace Community.Server
             ["get recexp/rectype"] = c => c.Rows("select id, trantype from trantype order by id"),
             ["recexp/recsave"] = c =>
             {
+                Numbers(c, "recamount");
                 if (c["id"] is null or "" or "0")
                     c.Exec(@"insert into receipts (communityid, recfor, trantype, recfrom, recremarks, recamount, recby)
                         values (@communityid, @recfor, @trantype, @recfrom, @recremarks, @recamount, @recby)");
@@ -1130,6 +1137,7 @@ namespace Community.Server
                 from payments p left join trantype t on t.id = p.trantype where p.communityid = @communityid order by p.paydate desc"),
             ["recexp/paysave"] = c =>
             {
+                Numbers(c, "payamount");
                 if (c["id"] is null or "" or "0")
                     c.Exec(@"insert into payments (communityid, trantype, payto, payremarks, payamount, payby)
                         values (@communityid, @trantype, @payto, @payremarks, @payamount, @payby)");
@@ -1220,6 +1228,7 @@ namespace Community.Server
             // The reply is the variant's id, which the app sends with its images.
             ["business/addeditvariant"] = c =>
             {
+                Numbers(c, "unitqty", "mrp", "sellingprice");
                 if (c["variantid"] is null or "" or "0")
                     return c.Text(@"insert into variant (itemid, variantname, subunitid, unitqty, mrp, sellingprice, instock, updateby)
                         values (@itemid, @variantname, @subunitid, @unitqty, @mrp, @sellingprice, @instock, @updateby) returning variantid");
@@ -1320,6 +1329,7 @@ namespace Community.Server
             // "" when saved.
             ["orders/updateorder"] = c =>
             {
+                Numbers(c, "shippingcharges");
                 c.Exec(@"update orders set shippingcharges = @shippingcharges, orderstatus = @orderstatus,
                     netamount = grossamount + @shippingcharges where orderid = @orderid;
                     insert into outbox (kind, sendto, title, txtmessage) select 'PUSH', p.notification_id, 'Your order ' || o.orderid,
@@ -1811,6 +1821,14 @@ namespace Community.Server
         /// <summary>Text columns of alias as "" where they are null.</summary>
         static string Texts(string alias, string names) =>
             string.Join(", ", names.Split(' ', '\n').Select(n => n.Trim()).Where(n => n != "").Select(n => $"coalesce({alias}.{n}, '') as {n}"));
+
+        /// <summary>Numbers typed in the app: an entry left empty is 0, as the real database's number columns take it
+        /// (text stored in one would fail every list that reads it).</summary>
+        static void Numbers(Call c, params string[] names)
+        {
+            foreach (var name in names)
+                if (c.Args.ContainsKey(name) && string.IsNullOrWhiteSpace(c[name])) c.Args[name] = 0;
+        }
 
         /// <summary>A date the app sent (e.g. "05-Mar-2024") as ISO text; other text as it is.</summary>
         static string Iso(string s) => DateTime.TryParse(s, System.Globalization.CultureInfo.InvariantCulture,

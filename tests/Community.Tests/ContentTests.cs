@@ -115,6 +115,19 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void A_fair_saved_without_fees_is_free_and_keeps_the_fair_list()
+        {
+            using var app = Menu("Matrimonial Fair");
+            app.Page<MatrimonialFair>();
+            app.Do("tap icon_add.png");
+            app.Do("type address Town Hall, Surat");
+            app.Do("type remarks Bring two photos and a copy of the birth certificate.");
+            app.Do("tap BtnSave");
+            Assert.Contains("Records 2", app.Do("answer Ok"));
+            Assert.Equal("0.0 0.0", app.Sql("select maleamount || ' ' || femaleamount from matrimonialfair where fairid = 2"));
+        }
+
+        [Fact]
         public void J47_Donate_offline_for_a_family_member_and_the_administrator_records_the_receipt()
         {
             using var app = new TestApp(loginId: 1);
