@@ -1254,9 +1254,9 @@ namespace Community.Server
                 (select count(*) from item i where i.businessid = b.id) as noofitems,
                 (select count(*) from variant v join item i using (itemid) where i.businessid = b.id) as noofvariants,
                 (select max(v.updatedt) from variant v join item i using (itemid) where i.businessid = b.id) as lastupdateon,
-                (select count(*) from orders o where o.orderfor = b.id and o.orderstatus = 1) as neworders,
+                (select count(*) from orders o where o.orderfor = b.id and o.orderstatus = 0) as neworders,
                 (select max(o.orderdate) from orders o where o.orderfor = b.id) as lastorderdate,
-                (select count(*) from orders o where o.orderfor = b.id and o.orderstatus = 4) as deliveredorders
+                (select count(*) from orders o where o.orderfor = b.id and o.orderstatus = 3) as deliveredorders
                 from business b join familydetails p using (personid) join familymst f on f.familyid = p.familyid
                 join community cm on cm.communityid = b.communityid left join citymst n on n.cityid = f.nativeid
                 left join citymst r on r.cityid = b.cityid where b.communityid = {PersonCommunity} and exists

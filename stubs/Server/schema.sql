@@ -288,7 +288,7 @@ create table variant (
 create table orderstatusmst (statusid integer primary key, statusname text, goahead integer default 1);
 create table orders (
   orderid integer primary key, orderdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), buyerid integer, orderfor integer,
-  grossamount real default 0, shippingcharges real default 0, netamount real default 0, orderstatus integer default 1,
+  grossamount real default 0, shippingcharges real default 0, netamount real default 0, orderstatus integer default 0,
   deliverytypename text default 'Home delivery', paymenttype text default 'Cash on delivery');
 create table orderdtl (
   orderdtlid integer primary key, orderid integer, variantid integer, orderqty integer, sellingprice real, itemamount real,

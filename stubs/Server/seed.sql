@@ -51,7 +51,7 @@ insert into citymst (cityid, communityid, cityname, statename, country, countryc
 
 insert into usertypemst values
  (0, 'Administrator', '01,02,03,04,05,06,07,08,09,10,11,12,13,14,15,16,17,18,19,20,21,22,23,24,25,26,'),
- (1, 'Member', ''),
+ (1, 'Member', '15,'),
  (2, 'Community Admin', '04,05,06,10,11,13,25,');
 
 insert into familymst (familyid, communityid, nativeid, nativearea, cityid, mobileno, emailid, isblocked, logs, createdby) values
@@ -85,15 +85,17 @@ insert into idcard values (1, 'header.png', 'footer.png', '#FFFFFF', '#000000', 
 insert into gendermst values (0, 'Male'), (1, 'Female');
 insert into relationmst values (1, 'Self'), (2, 'Wife'), (3, 'Husband'), (4, 'Son'), (5, 'Daughter'), (6, 'Father'),
  (7, 'Mother'), (8, 'Brother'), (9, 'Sister'), (10, 'Daughter-in-law'), (11, 'Grandson'), (12, 'Granddaughter');
-insert into occupationmst values (1, 'Service', 0), (2, 'Business', 1), (3, 'Student', 0), (4, 'Housewife', 0),
- (5, 'Retired', 0), (10, 'Employer / HR', 0);
+-- The family form takes an occupation's picker position as its id (ids 0, 1, 2... in order): 3 asks for the
+-- company and designation, 10 posts jobs.
+insert into occupationmst values (0, 'Student', 0), (1, 'Housewife', 0), (2, 'Business', 1), (3, 'Service', 0), (4, 'Retired', 0),
+ (5, 'Doctor', 0), (6, 'Engineer', 0), (7, 'Teacher', 0), (8, 'Farming', 0), (9, 'Other', 0), (10, 'Employer / HR', 0);
 insert into educationtype values (1, 'Primary'), (2, 'Secondary'), (3, 'Graduate'), (4, 'Post graduate'), (5, 'Doctorate');
 insert into bloodgroupmst values ('A+', 1), ('A-', 2), ('B+', 3), ('B-', 4), ('AB+', 5), ('AB-', 6), ('O+', 7), ('O-', 8);
 insert into residentmst values (1, 'Own house'), (2, 'Rented');
 insert into businesscategory values (1, 1, 'Grocery', 'Retail'), (2, 1, 'Textiles', 'Wholesale');
 update familydetails set occupation_id = 2, occupation = 'Business', education_type = 'Graduate', bloodgroup = 'B+', residentid = 1 where personid = 1;
-update familydetails set occupation_id = 4, occupation = 'Housewife', education_type = 'Secondary', bloodgroup = 'O+', residentid = 1 where personid = 2;
-update familydetails set occupation_id = 1, occupation = 'Service', education_type = 'Graduate', bloodgroup = 'A+', residentid = 2 where personid in (3, 4);
+update familydetails set occupation_id = 1, occupation = 'Housewife', education_type = 'Secondary', bloodgroup = 'O+', residentid = 1 where personid = 2;
+update familydetails set occupation_id = 3, occupation = 'Service', education_type = 'Graduate', bloodgroup = 'A+', residentid = 2 where personid in (3, 4);
 
 insert into favorite values (1, 3, 'SRH');
 insert into liking values (3, 1, 'LIKE', 1);
@@ -165,8 +167,9 @@ insert into item (businessid, groupid, brandname, itemname, itemdescription, uni
  (1, 1, 'Farm Fresh', 'Basmati rice', 'Long grain rice', 1), (1, 2, 'Desi', 'Turmeric powder', 'Pure haldi', 1);
 insert into variant (itemid, variantname, subunitid, unitqty, mrp, sellingprice, updateby) values
  (1, '5 kg bag', 1, 5, 650, 599, 1), (1, '1 kg pack', 1, 1, 140, 130, 1), (2, '200 g', 2, 200, 60, 55, 1);
-insert into orderstatusmst values (1, 'New', 1), (2, 'Accepted', 1), (3, 'Dispatched', 1), (4, 'Delivered', 0), (5, 'Cancelled', 0);
-insert into orders (buyerid, orderfor, grossamount, netamount, orderstatus) values (3, 1, 599, 599, 1);
+-- The seller's order page takes the first status as 0.
+insert into orderstatusmst values (0, 'New', 1), (1, 'Accepted', 1), (2, 'Dispatched', 1), (3, 'Delivered', 0), (4, 'Cancelled', 0);
+insert into orders (buyerid, orderfor, grossamount, netamount, orderstatus) values (3, 1, 599, 599, 0);
 insert into orderdtl (orderid, variantid, orderqty, sellingprice, itemamount) values (1, 1, 1, 599, 599);
 update familydetails set occupation_id = 2 where personid = 1;
 

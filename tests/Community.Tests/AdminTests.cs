@@ -251,7 +251,7 @@ namespace Community.Tests
             Do(app, "item ListDetail 0");
             Do(app, "pick pic_orderstatus 1");
             Assert.Contains("Records 0", Do(app, "tap Update"));
-            Assert.Equal("2", app.Sql("select orderstatus from orders where orderid = 1"));
+            Assert.Equal("1", app.Sql("select orderstatus from orders where orderid = 1"));
         }
 
         [Fact]

@@ -210,7 +210,8 @@ namespace Community.Tests
         [Fact]
         public void J49_My_membership_fees_show_the_paid_year_and_an_unpaid_year_opens_the_gateway()
         {
-            using var app = new TestApp(loginId: 1);
+            // Sita, a member of family 1.
+            using var app = new TestApp(loginId: 2);
             // The committee set the fees of last year too (J50).
             app.Sql("insert into feesyear (communityid, startdate, enddate, feesamount, createby) values (1, date('now', 'start of year', '-1 year'), date('now', 'start of year', '-1 day'), 200, 1)");
             Menu(app, "Membership Fees");

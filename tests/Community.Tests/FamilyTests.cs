@@ -135,8 +135,20 @@ namespace Community.Tests
             app.Do("type PicDOB 1998-01-01");
             app.Do("pick PicMatStatus 2");
             app.Do("type maternalhome Mehsana");
-            Assert.Contains("Priya Ramesh Patel | Married ( Service ) | Maternal Home | : Mehsana | Female ( Daughter-in-law )", app.Do("tap BtnSave"));
+            Assert.Contains("Priya Ramesh Patel | Married ( Student ) | Maternal Home | : Mehsana | Female ( Daughter-in-law )", app.Do("tap BtnSave"));
             Assert.Equal("1 2 Mehsana", app.Sql("select familyid || ' ' || matstatus || ' ' || maternalhome from familydetails where fname = 'Priya'"));
+        }
+
+        [Fact]
+        public void J18_Editing_a_member_keeps_her_occupation()
+        {
+            using var app = TestApp.Dashboard();
+            app.Do("tap My Family");
+            Assert.Contains("PicOccupation: Housewife ▾", app.Do("item ListDetail 1"));
+            app.Do("type midname Ramesh");
+            app.Do("type maternalhome Mehsana");
+            Assert.Contains("Sita Ramesh Patel | Married ( Housewife )", app.Do("tap BtnSave"));
+            Assert.Equal("1 Housewife", app.Sql("select occupation_id || ' ' || occupation from familydetails where personid = 2"));
         }
 
         [Fact]
