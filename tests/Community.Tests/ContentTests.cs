@@ -58,6 +58,8 @@ namespace Community.Tests
             app.Do("tap Save");
             app.Page<ZXing.Net.Mobile.Forms.ZXingScannerPage>();
             Assert.Equal("2", app.Sql("select presents from eventpresent where eventid = 1 and familyid = 1"));
+            // The family's booking is served.
+            Assert.Contains("No more dishes", app.ShowToCamera(ProfileQR(1)));
         }
 
         [Fact]

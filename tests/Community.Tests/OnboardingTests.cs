@@ -76,6 +76,7 @@ namespace Community.Tests
         {
             using var app = LoginPage("9811111111");
             app.Page<Signup>();
+            Assert.Null(app.Sql("select code from outbox where kind = 'OTP' and mobileno = '9811111111'"));
         }
 
         [Fact]
