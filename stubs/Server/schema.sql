@@ -113,7 +113,7 @@ select c.*, g.communitygrouparea, g.communitygroupname, g.communitygrouptitle, g
   c.communityname || ', ' || c.communityalias as dispname,
   (select count(*) from familymst f where f.communityid = c.communityid and f.isblocked = 0) as familys,
   (select count(*) from familydetails p join familymst f using (familyid)
-    where f.communityid = c.communityid and p.isdeleted = 0) as population
+    where f.communityid = c.communityid and p.isdeleted = 0 and f.isblocked = 0) as population
 from community c left join communitygroup g using (communitygroup);
 
 -- Events with a registration window (startdate..enddate) and each family's reply.
