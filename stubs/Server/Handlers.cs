@@ -8,6 +8,7 @@ namespace Community.Server
     {
         const string Age = "(cast(strftime('%Y','now') as integer) - cast(strftime('%Y', p.dob) as integer) - (strftime('%m-%d','now') < strftime('%m-%d', p.dob)))";
         const string PersonCommunity = "(select f.communityid from familydetails p join familymst f using (familyid) where p.personid = @personid)";
+        const string NativeCommunity = "(select communityid from citymst where cityid = @nativeid)";
 
         static readonly Dictionary<string, (string[] args, string sql)> Procedures = new(StringComparer.OrdinalIgnoreCase)
         {
@@ -20,12 +21,13 @@ namespace Community.Server
             ["sp_getnativeidfromMobileNo"] = (new[] { "mobileno", "nativeid", "cityid", "communityid" },
                 @"select f.nativeid, p.percityid, p.personid, f.communityid from familydetails p join familymst f using (familyid)
                   where p.isdeleted = 0 and (p.mobileno = @mobileno or p.alternateno = @mobileno) and f.communityid = @communityid limit 1"),
+            // As the city's list (searchparivar/city): members living in the city, and their families.
             ["GET_FamilyCountCityWise"] = (new[] { "communityid" },
                 @"select m.cityid, m.cityname, m.cityid as nativeid, m.cityname as nativename, m.cityinfo,
-                  (select count(*) from familymst f where f.cityid = m.cityid and f.isblocked = 0) as familys,
-                  (select count(*) from familymst f where f.cityid = m.cityid and f.isblocked = 0) as counts,
-                  (select count(*) from familydetails p join familymst f using (familyid) where p.percityid = m.cityid and p.isdeleted = 0 and f.isblocked = 0) as population
-                  from citymst m where m.communityid = @communityid and m.isresident = 1 order by m.cityname"),
+                  count(distinct p.familyid) as familys, count(distinct p.familyid) as counts, count(p.personid) as population
+                  from citymst m left join (familydetails p join familymst f on f.familyid = p.familyid and f.isblocked = 0
+                    and f.communityid = @communityid) on p.percityid = m.cityid and p.isdeleted = 0
+                  where m.communityid = @communityid and m.isresident = 1 group by m.cityid order by m.cityname"),
             ["move_to_anothercommunity"] = (new[] { "familyid", "communityid", "nativeid", "cityid" },
                 "update familymst set communityid = @communityid, nativeid = @nativeid, cityid = @cityid where familyid = @familyid"),
             ["GETMatrimonialStatus"] = (new[] { "lang" }, "select statusid, statusname, detailsrequired from matstatusmst order by statusid"),
@@ -51,7 +53,7 @@ namespace Community.Server
             ["sql"] = c => Sql(c, false),
             ["sql/getjsonresult"] = c => Sql(c, true),
 
-            // Login, token, theme, language
+            // Login, token, theme, language. isselling: the member has a business, open or closed (the app's "is a seller": My Shop).
             ["login/login_v2"] = c =>
             {
                 if (c["DeviceInfo"] != null)
@@ -63,7 +65,7 @@ namespace Community.Server
                     c.getdonation, c.membershipfees, c.merchantid, c.merchantkey, c.transactionurl, c.transactionstatusurl,
                     c.transactionwebsite, c.industrytype, c.abouturl, c.aboutappurl, c.income_expense, c.allrelation, c.youtubelink,
                     0 as notification, p.deviceinfo, p.notification_id, c.communitylanguage,
-                    exists (select 1 from business b where b.personid = p.personid and b.isselling = 1) as isselling, c.isgotra,
+                    exists (select 1 from business b where b.personid = p.personid) as isselling, c.isgotra,
                     p.latitude, p.longitude, p.perpin
                     from familydetails p join familymst f using (familyid) join community c using (communityid)
                     left join citymst n on n.cityid = f.nativeid left join usertypemst u on u.usertype = p.usertype
@@ -103,7 +105,8 @@ namespace Community.Server
                           and p.matstatus = 1 where me.personid = @personid and {Age} >= 18
                           and not exists (select 1 from fairmember m where m.fairid = x.fairid and m.personid = p.personid))"),
                     // Open mass weddings for the family's unmarried members of age (girls 18, boys 21) not yet asked.
-                    ["masswedding"] = c.Rows($@"select null as id, p.personid, w.weddingid, w.weddingdate, w.details, w.organizedby,
+                    ["masswedding"] = c.Rows($@"select null as id, p.personid, w.weddingid, w.weddingdate, w.details,
+                        (select dispname from communityview o where o.communityid = w.organizedby) as organizedby,
                         p.membername, 'Will ' || p.membername || ' take part in this mass wedding?' as msg
                         from familydetails me join familydetails p on p.familyid = me.familyid and p.isdeleted = 0 and p.matstatus = 1
                         join familymst f on f.familyid = p.familyid join masswedding w on w.communityid = f.communityid
@@ -265,8 +268,10 @@ namespace Community.Server
                 left join idcard i on i.communityid = c.communityid where p.personid = @personid"),
 
             // Family and people
-            ["familydetails/getfamilydetails"] = c => c.Rows($@"select p.*, coalesce(p.maternalhome, '') as maternalhome, g.gender as gendername, s.statusname, r.cityname,
-                f.nativearea, coalesce(v.fullview, 1) as fullview, cm.communitylanguage, 'MICROSOFT' as translateservice,
+            // The family form (ModelFamilyDetails): "" for text not given, which it trims and searches.
+            ["familydetails/getfamilydetails"] = c => c.Rows($@"select p.*, {Texts("p", FormTexts)}, g.gender as gendername, s.statusname, r.cityname,
+                {Age} as age, {AgeMonths} / 12 as ageyear, {AgeMonths} % 12 as agemonth,
+                coalesce(f.nativearea, '') as nativearea, coalesce(v.fullview, 1) as fullview, cm.communitylanguage, 'MICROSOFT' as translateservice,
                 1 as showicard, 1 as editcityid, coalesce({CanEdit} and p.ismain = 0 and coalesce(p.deletelock, 0) = 0, 0) as btndelete,
                 coalesce({CanEdit} and p.ismain = 0, 0) as issetmain, coalesce(v.usertype in (0, 2), 0) as ismove,
                 coalesce({CanEdit} and p.ismain = 0, 0) as isseperate,
@@ -304,9 +309,9 @@ namespace Community.Server
                 return c.Rows($@"select p.*, p.mobileno as mobileno_actual, p.countrycode as countrycoderesi,
                 f.nativearea, f.hidecontacts, n.cityname as nativename, r.cityname, cm.communityid, cm.communityname,
                 h.membername as headperson, g.gender as gendername, s.statusname, rs.residenttype, {Age} as age,
+                {AgeMonths} / 12 as ageyear, {AgeMonths} % 12 as agemonth,
                 coalesce(o.isbusiness, 0) as isbusiness, cm.communitylanguage, 'MICROSOFT' as translateservice,
-                'tel:+' || p.countrycode || p.mobileno as callingurl,
-                case when p.alternateno <> '' then 'tel:' || p.alternateno end as callingurl2,
+                'tel:+' || p.countrycode || p.mobileno as callingurl, {CallingUrl2},
                 exists (select 1 from favorite x where x.personid = @viewby and x.favorite = p.personid) as isfavorite,
                 (select coalesce(sum(viewcounts), 0) from viewlogs x where x.personid = p.personid) as viewcounts,
                 coalesce((select likingstatus from liking x where x.personid = p.personid and x.likingfamilyid = v.familyid), '') as likingstatus,
@@ -324,12 +329,13 @@ namespace Community.Server
                   left join businesscategory k on k.categoryid = b.categoryid left join citymst bc on bc.cityid = b.cityid
                   where b.personid = p.personid), '[]') as businessinfo,
                 exists (select 1 from business b where b.personid = p.personid) as isbusinessvalid,
-                coalesce({CanEdit}, 0) as isedit, 1 as viewprofile, 1 as btnqrcode, coalesce(v.usertype = 0, 0) as btnsettings,
+                coalesce({CanEdit}, 0) as isedit, {ViewProfile} as viewprofile, 1 as btnqrcode, coalesce(v.usertype = 0, 0) as btnsettings,
                 coalesce(v.usertype in (0, 2), 0) as btnaddcommittee, coalesce(v.usertype = 0, 0) as btnchangecommunity,
                 coalesce(v.usertype = 0, 0) as btnchangerights, coalesce({CanEdit}, 0) as updateinfo, 1 as canaddcomments,
                 coalesce(v.usertype in (0, 2) and p.last_latitude is not null, 0) as islastlocation, coalesce(v.fullview, 1) as fullview,
                 (select json_group_array(json_object('personid', m.personid, 'familyid', m.familyid, 'membername', m.membername,
-                  'relation', m.relation, 'gender', m.gender, 'mobileno', m.mobileno, 'countrycode', m.countrycode))
+                  'relation', m.relation, 'gender', m.gender, 'mobileno', m.mobileno, 'countrycode', m.countrycode,
+                  'viewprofile', json(iif({ViewProfile.Replace("p.", "m.")}, 'true', 'false'))))
                   from familydetails m where m.familyid = p.familyid and m.isdeleted = 0 and m.personid <> p.personid) as familypersons,
                 nullif((select json_group_array(json_object('presentid', x.presentid, 'eventid', e.eventid, 'noofpax', x.noofpax,
                   'presents', x.presents, 'updatedt', x.updatedt, 'eventdate', e.eventdate, 'title', e.title, 'communityname', cm.communityname))
@@ -390,7 +396,8 @@ namespace Community.Server
                 m.isnative, m.statename, m.country, m.countrycode, m.mobiledigit, m.cityinfo,
                 (select count(*) from familymst f where f.nativeid = m.cityid and f.isblocked = 0) as counts,
                 (select count(*) from familymst f where f.nativeid = m.cityid and f.isblocked = 0) as familys,
-                (select count(*) from familydetails p join familymst f using (familyid) where f.nativeid = m.cityid and p.isdeleted = 0) as population
+                (select count(*) from familydetails p join familymst f using (familyid) where f.nativeid = m.cityid and p.isdeleted = 0
+                  and f.isblocked = 0) as population
                 from citymst m where m.communityid = @communityid and m.isnative = 1 order by m.cityname"),
 
             // Adverts, location
@@ -460,9 +467,9 @@ namespace Community.Server
                     from familydetails r join familydetails s on s.personid = @sender where r.personid = @messagefor");
                 return "Message sent"; // both callers show the reply, and the list reloads only on one
             },
-            // Messages to or from anyone of the viewer's family; "Received" when sent to the family.
+            // Messages to or from anyone of the viewer's family; "Received" when sent to the family, else "Send".
             ["messages/getlist"] = c => c.Rows(@"select cast(m.messageid as text) as messageid, m.messagedate, t.familyid,
-                case when t.familyid = me.familyid then 'Received' else 'Sent' end as messagetype, m.sender, m.messagefor, m.messagetext,
+                case when t.familyid = me.familyid then 'Received' else 'Send' end as messagetype, m.sender, m.messagefor, m.messagetext,
                 m.readby, m.readon, s.membername as sendby, s.gender as sendgender, t.membername as toname, t.gender as togender,
                 case when t.familyid = me.familyid then s.membername else t.membername end as displayname,
                 case when t.familyid = me.familyid then s.gender else t.gender end as displaygender,
@@ -474,15 +481,27 @@ namespace Community.Server
                 where t.familyid = me.familyid or s.familyid = me.familyid order by m.messagedate desc, m.messageid desc"),
             ["messages/addreadmark"] = c =>
             {
-                c.Exec("update messages set readby = @readby, readon = strftime('%Y-%m-%dT%H:%M:%S','now') where messageid = @messageid and readby is null");
+                // Only the recipient's family reads a message.
+                c.Exec(@"update messages set readby = @readby, readon = strftime('%Y-%m-%dT%H:%M:%S','now') where messageid = @messageid and readby is null
+                    and (select familyid from familydetails where personid = messagefor) = (select familyid from familydetails where personid = @readby)");
                 return "";
             },
-            // Photos are stored as sent; this stand-in decodes no images, so it cannot turn one.
-            ["familydetails/rotateimage"] = c => "Turning a photo is not available on this server",
+            // Turns the member's stored photo (id) by Angle degrees clockwise.
+            ["familydetails/rotateimage"] = c =>
+            {
+                var stored = c.Text("select coalesce(photoimage, '') from familydetails where personid = @id");
+                using var photo = Photo(stored);
+                if (photo == null) return "There is no photo to turn";
+                var turned = Convert.ToBase64String(Turn(photo, int.TryParse(c["angle"], out var angle) ? angle : 0,
+                    stored.StartsWith("iVBOR") ? SkiaSharp.SKEncodedImageFormat.Png : SkiaSharp.SKEncodedImageFormat.Jpeg));
+                c.Exec("update familydetails set photoimage = @photo, tiny_photoimage = @photo where personid = @id", ("photo", turned));
+                return "SUCCESS";
+            },
 
             // Relations, family book
             ["relation/getrelationmst"] = c => c.Rows("select relationid as id, relation from relationmst order by relationid"),
-            ["relation/getpending"] = c => c.Rows(RelationPending + " where t.familyid = @familyid and x.status = 'PENDING' order by x.id"),
+            // None left: "", which the page reads as done.
+            ["relation/getpending"] = c => RowsOrEmpty(c.Rows(RelationPending + " where t.familyid = @familyid and x.status = 'PENDING' order by x.id")),
             ["relation/acceptrelation"] = c =>
             {
                 c.Exec("update relative set status = 'ACCEPTED', relationid = @relationid where id = @id");
@@ -491,7 +510,7 @@ namespace Community.Server
             ["relation/rejectrelation"] = c => { c.Exec("update relative set status = 'REJECTED' where id = @id"); return ""; },
             ["city/getcityinfo"] = c => c.Rows(@"select cityid as nativeid, cityname as nativename, cityid, cityname, cityinfo
                 from citymst where cityid = @cityid"),
-            ["searchparivar/native"] = c => c.Rows(PersonList + $@" and f.nativeid = @nativeid and f.communityid = {PersonCommunity}
+            ["searchparivar/native"] = c => c.Rows(PersonList + $@" and f.nativeid = @nativeid and f.communityid = {NativeCommunity}
                 order by h.membername, p.familyid, p.ismain desc, p.dob"),
             ["searchparivar/city"] = c => c.Rows(PersonList + @" and p.percityid = @cityid and f.communityid = @communityid
                 order by h.membername, p.familyid, p.ismain desc, p.dob"),
@@ -557,7 +576,7 @@ namespace Community.Server
             ["matrimonial/getmatrimoniallist"] = c => RowsOrEmpty(c.Rows($@"select p.personid, f.communityid, p.profileid, p.familyid,
                 p.membername, p.maternalhome, r.cityname, p.dob, {Age} as age, p.gender, p.education, n.cityname as nativename,
                 'MAT' as viewfrom, p.photoimage, (select coalesce(sum(viewcounts), 0) from viewlogs x where x.personid = p.personid) as viewcounts,
-                coalesce(cast(p.height as real), 0) as height, coalesce(cast(p.weight as real), 0) as weight, 1 as viewprofile,
+                coalesce(cast(p.height as real), 0) as height, coalesce(cast(p.weight as real), 0) as weight, {ViewProfile} as viewprofile,
                 coalesce((select likingstatus from liking x where x.personid = p.personid and x.likingfamilyid = v.familyid), '') as likingstatus
                 from familydetails p join familymst f using (familyid) join communityview cm using (communityid)
                 join familydetails v on v.personid = @personid left join citymst r on r.cityid = p.percityid
@@ -587,12 +606,10 @@ namespace Community.Server
                 c.Exec("insert into outbox (kind, code, txtmessage) values ('TRANSLATE', @translate_to, @text)");
                 return c["text"] ?? "";
             },
-            ["familydetails/updatemembername"] = c =>
-            {
-                c.Exec(@"update familydetails set membername = @membername, update_by = @update_by,
-                    update_dt = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @personid");
-                return "";
-            },
+            // The reply is the message the pages show.
+            ["familydetails/updatemembername"] = c => c.Exec(@"update familydetails set membername = @membername, update_by = @update_by,
+                update_dt = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @personid and isdeleted = 0") == 1
+                ? "Name saved: " + c["membername"] : "Member not found",
 
             // Committee, birthdays, rights
             ["committee/getcommittee"] = c => c.Rows(Committee + " order by t.sortorder, p.membername"),
@@ -614,13 +631,14 @@ namespace Community.Server
                 new Row
                 {
                     ["msg"] = c.Text("select birthdaymsg from community where communityid = @communityid"),
-                    // Birthdays of the coming week.
-                    ["birthdays"] = c.Rows($@"select row_number() over (order by (strftime('%j', p.dob) - strftime('%j', 'now') + 366) % 366) as recordno,
-                        f.communityid, p.familyid, p.personid, p.membername, {Age} + 1 as age, n.cityname as nativename, r.cityname,
-                        p.countrycode, p.mobileno, f.createdate from familydetails p join familymst f using (familyid)
+                    // Birthdays of the coming week (today and the six days after), with the age on the day.
+                    ["birthdays"] = c.Rows($@"select row_number() over (order by l.nextbirthday, l.membername) as recordno, l.*,
+                        cast(strftime('%Y', l.nextbirthday) as integer) - cast(strftime('%Y', l.dob) as integer) as age
+                        from (select f.communityid, p.familyid, p.personid, p.membername, p.dob, n.cityname as nativename, r.cityname,
+                        p.countrycode, p.mobileno, f.createdate, {NextBirthday} as nextbirthday from familydetails p join familymst f using (familyid)
                         left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
-                        where f.communityid = @communityid and p.isdeleted = 0 and f.isblocked = 0 and p.dob is not null
-                        and (strftime('%j', p.dob) - strftime('%j', 'now') + 366) % 366 < 7 order by recordno"),
+                        where f.communityid = @communityid and p.isdeleted = 0 and f.isblocked = 0 and p.dob is not null) l
+                        where julianday(l.nextbirthday) - julianday(date('now')) < 7 order by recordno"),
                 }
             },
             ["post appusers"] = c =>
@@ -629,12 +647,12 @@ namespace Community.Server
                 return "Rights updated";
             },
 
-            // Story board
+            // Story board: anyone but a plain member (user type 1) adds stories
             ["storyboard/getstory"] = c =>
             {
                 var rows = c.Rows(@"select s.storyid, s.storyby, s.storydescription, s.countlike,
                     (select count(*) from media m where m.storyid = s.storyid) as noofmedia, s.storydate, p.membername, cm.communityname,
-                    p.tiny_photoimage, coalesce(s.storyby = v.personid or v.usertype in (0, 2), 0) as isedit, 1 as isadd,
+                    p.tiny_photoimage, coalesce(s.storyby = v.personid or v.usertype in (0, 2), 0) as isedit, v.usertype <> 1 as isadd,
                     s.communityarea, s.communityareagroup from story s join familydetails p on p.personid = s.storyby
                     join familymst f on f.familyid = p.familyid join community cm on cm.communityid = f.communityid
                     join familydetails v on v.personid = @personid join familymst vf on vf.familyid = v.familyid
@@ -646,7 +664,8 @@ namespace Community.Server
                 foreach (var row in rows)
                     row["media"] = c.Rows(@"select mediaid, medianame,
                         medialocation, 0 as isdeleted from media where storyid = @id order by mediaid", ("id", row["storyid"]));
-                return rows;
+                // No story: "", where the page decides the Add button by the user type itself.
+                return RowsOrEmpty(rows);
             },
             // The reply is the story's id, which the app sends with its media.
             ["storyboard/addeditstory"] = c =>
@@ -862,6 +881,7 @@ namespace Community.Server
             },
             ["events/addupdateevent"] = c =>
             {
+                Numbers(c, "amountperpax");
                 foreach (var d in new[] { "eventdate", "startdate", "enddate" }) c.Args[d] = Iso(c[d]);
                 if (c["eventid"] is null or "" or "0")
                     c.Exec(@"insert into events (communityid, eventdate, startdate, enddate, title, notes, amountperpax, personid)
@@ -885,7 +905,7 @@ namespace Community.Server
                 and presents + @noofperson <= noofpax") == 1 ? "SUCCESS" : "No more servings are booked for this family",
             ["events/geteventpending"] = c => c.Rows(@"select f.communityid, n.cityname as nativename, r.cityname, h.membername, f.familyid,
                 (select count(*) from familydetails m where m.familyid = f.familyid and m.isdeleted = 0) as personcount, h.logintime,
-                h.countrycode, h.mobileno, h.alternateno, 1 as fullview, coalesce(v.usertype in (0, 2), 0) as showsetperson
+                h.countrycode, h.mobileno, h.alternateno, h.fullview, coalesce(v.usertype in (0, 2), 0) as showsetperson
                 from events e join familymst f on f.communityid = e.communityid and f.isblocked = 0
                 join familydetails h on h.familyid = f.familyid and h.ismain = 1 and h.isdeleted = 0
                 left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = f.cityid
@@ -906,11 +926,12 @@ namespace Community.Server
                 return new[] { new Row { ["addedit"] = admin,
                     ["issuperadmin"] = c.Text("select usertype = 0 from familydetails where personid = @personid") == "1",
                     ["massweddingmst"] = c.Rows(@"select w.weddingid, w.weddingdate, w.communityid, w.startdate, w.enddate, w.details,
-                    cm.communityname, w.allow_girls, w.allow_boys, 0 as organizedby, w.organizedby as organized, @admin as addedit,
+                    cm.communityname, w.allow_girls, w.allow_boys, w.organizedby, o.dispname as organized, @admin as addedit,
                     (select count(*) from massweddingmember m where m.weddingid = w.weddingid and m.status = 'NEW') as newmembers,
                     (select count(*) from massweddingmember m where m.weddingid = w.weddingid and m.status = 'NOINTEREST') as nointerest,
                     (select count(*) from massweddingmember m where m.weddingid = w.weddingid and m.status = 'APPROVED') as approvedmembers
-                    from masswedding w join community cm using (communityid) where w.communityid = @communityid order by w.weddingdate desc",
+                    from masswedding w join community cm using (communityid) left join communityview o on o.communityid = w.organizedby
+                    where w.communityid = @communityid order by w.weddingdate desc",
                     ("admin", admin ? 1 : 0)) } };
             },
             ["events/savemassweddingmst"] = c =>
@@ -945,15 +966,16 @@ namespace Community.Server
             },
 
             // Matrimonial fair administration
-            ["events/getallmatrimonialfair"] = c => c.Rows(@"select x.fairid, x.communityid, cm.communityname, o.membername as organized,
+            ["events/getallmatrimonialfair"] = c => c.Rows(@"select x.fairid, x.communityid, cm.communityname, o.dispname as organized,
                 x.startdate, x.remarks, x.enddate, x.fairdate, x.address,
                 (select count(*) from fairmember m where m.fairid = x.fairid and m.paiddate is null) as count_unpaid,
                 (select count(*) from fairmember m where m.fairid = x.fairid and m.paiddate is not null) as count_paid,
                 x.maleamount, x.femaleamount, coalesce(v.usertype in (0, 2), 0) as canedit, x.organizedby
-                from matrimonialfair x join community cm using (communityid) left join familydetails o on o.personid = x.organizedby
+                from matrimonialfair x join community cm using (communityid) left join communityview o on o.communityid = x.organizedby
                 left join familydetails v on v.personid = @personid where x.communityid = @communityid order by x.fairdate desc"),
             ["events/savematrimonialfair"] = c =>
             {
+                Numbers(c, "maleamount", "femaleamount");
                 foreach (var d in new[] { "fairdate", "startdate", "enddate" }) c.Args[d] = Iso(c[d]);
                 if (c["fairid"] is null or "" or "0")
                     c.Exec(@"insert into matrimonialfair (communityid, startdate, enddate, fairdate, address, remarks, maleamount, femaleamount, organizedby)
@@ -974,6 +996,7 @@ namespace Community.Server
             // A fee the organiser received (cash, cheque) and records by hand.
             ["events/savematrimonialfees"] = c =>
             {
+                Numbers(c, "amount");
                 c.Exec(@"update fairmember set paiddate = @paiddate, refno = @refno, amount = @amount, remarks = @remarks, recdby = @recdby
                     where fairid = @fairid and personid = @personid", ("paiddate", Iso(c["paiddate"])));
                 return "Saved Successfully";
@@ -1002,6 +1025,7 @@ namespace Community.Server
             ["donation/getdonations"] = c => c.Rows("select * from donationmst where communityid = @communityid order by id"),
             ["donation/savedonations"] = c =>
             {
+                Numbers(c, "minamount");
                 if (c["id"] is null or "" or "0")
                     c.Exec(@"insert into donationmst (communityid, donationname, donationname_en, minamount, isactive)
                         values (@communityid, @donationname, @donationname_en, @minamount, @isactive)");
@@ -1037,7 +1061,9 @@ namespace Community.Server
             },
             ["donation/offlinereceipt"] = c =>
             {
-                c.Exec(@"update donation set refno = @refno, remarks = @remarks, rectype = 'Cash', ispaid = 1,
+                // The form asks for a "Cheque/Ref. No." and a "Bank Name": without a number the money came in cash.
+                c.Exec(@"update donation set refno = @refno, remarks = @remarks, ispaid = 1,
+                    rectype = case when coalesce(@refno, '') = '' then 'Cash' else 'Cheque' end,
                     paiddate = strftime('%Y-%m-%dT%H:%M:%S','now') where donationid = @id");
                 return "";
             },
@@ -1048,6 +1074,7 @@ namespace Community.Server
             ["memberfees/getyears"] = c => c.Rows("select yearid, communityid, startdate, enddate, feesamount from feesyear where communityid = @communityid order by startdate desc"),
             ["memberfees/saveyear"] = c =>
             {
+                Numbers(c, "feesamount");
                 c.Args["startdate"] = Iso(c["startdate"]);
                 c.Args["enddate"] = Iso(c["enddate"]);
                 if (c["yearid"] is null or "" or "0")
@@ -1078,6 +1105,7 @@ namespace Community.Server
             // A receipt the community's collector wrote out.
             ["post memberfees"] = c =>
             {
+                Numbers(c, "amount");
                 if (c.Text("select 1 from feesreceipt where familyid = @familyid and yearid = @yearid") != "") return "The fees of this year are already received";
                 c.Exec(@"insert into feesreceipt (communityid, familyid, yearid, recdate, rectype, refno, remarks, recby, amount)
                     values (@communityid, @familyid, @yearid, @recdate, @rectype, @refno, @remarks, @recby, @amount)", ("recdate", Iso(c["recdate"])));
@@ -1095,6 +1123,7 @@ namespace Community.Server
             ["get recexp/rectype"] = c => c.Rows("select id, trantype from trantype order by id"),
             ["recexp/recsave"] = c =>
             {
+                Numbers(c, "recamount");
                 if (c["id"] is null or "" or "0")
                     c.Exec(@"insert into receipts (communityid, recfor, trantype, recfrom, recremarks, recamount, recby)
                         values (@communityid, @recfor, @trantype, @recfrom, @recremarks, @recamount, @recby)");
@@ -1108,6 +1137,7 @@ namespace Community.Server
                 from payments p left join trantype t on t.id = p.trantype where p.communityid = @communityid order by p.paydate desc"),
             ["recexp/paysave"] = c =>
             {
+                Numbers(c, "payamount");
                 if (c["id"] is null or "" or "0")
                     c.Exec(@"insert into payments (communityid, trantype, payto, payremarks, payamount, payby)
                         values (@communityid, @trantype, @payto, @payremarks, @payamount, @payby)");
@@ -1198,6 +1228,7 @@ namespace Community.Server
             // The reply is the variant's id, which the app sends with its images.
             ["business/addeditvariant"] = c =>
             {
+                Numbers(c, "unitqty", "mrp", "sellingprice");
                 if (c["variantid"] is null or "" or "0")
                     return c.Text(@"insert into variant (itemid, variantname, subunitid, unitqty, mrp, sellingprice, instock, updateby)
                         values (@itemid, @variantname, @subunitid, @unitqty, @mrp, @sellingprice, @instock, @updateby) returning variantid");
@@ -1223,9 +1254,9 @@ namespace Community.Server
                 (select count(*) from item i where i.businessid = b.id) as noofitems,
                 (select count(*) from variant v join item i using (itemid) where i.businessid = b.id) as noofvariants,
                 (select max(v.updatedt) from variant v join item i using (itemid) where i.businessid = b.id) as lastupdateon,
-                (select count(*) from orders o where o.orderfor = b.id and o.orderstatus = 1) as neworders,
+                (select count(*) from orders o where o.orderfor = b.id and o.orderstatus = 0) as neworders,
                 (select max(o.orderdate) from orders o where o.orderfor = b.id) as lastorderdate,
-                (select count(*) from orders o where o.orderfor = b.id and o.orderstatus = 4) as deliveredorders
+                (select count(*) from orders o where o.orderfor = b.id and o.orderstatus = 3) as deliveredorders
                 from business b join familydetails p using (personid) join familymst f on f.familyid = p.familyid
                 join community cm on cm.communityid = b.communityid left join citymst n on n.cityid = f.nativeid
                 left join citymst r on r.cityid = b.cityid where b.communityid = {PersonCommunity} and exists
@@ -1298,6 +1329,7 @@ namespace Community.Server
             // "" when saved.
             ["orders/updateorder"] = c =>
             {
+                Numbers(c, "shippingcharges");
                 c.Exec(@"update orders set shippingcharges = @shippingcharges, orderstatus = @orderstatus,
                     netamount = grossamount + @shippingcharges where orderid = @orderid;
                     insert into outbox (kind, sendto, title, txtmessage) select 'PUSH', p.notification_id, 'Your order ' || o.orderid,
@@ -1324,12 +1356,12 @@ namespace Community.Server
                     c.Args["communitygroup"] = c.Text(@"insert into communitygroup (communitygrouparea, communitygroupname, communitygrouptitle)
                         values (@communitygrouparea, @communitygroupname, @communitygrouptitle) returning communitygroup");
                 if (c["communityid"] is null or "" or "0")
-                    c.Exec(@"insert into community (communitygroup, communityname, communityalias, appsid, adminemail, custcareno, notificationgroup,
+                    c.Args["communityid"] = c.Text(@"insert into community (communitygroup, communityname, communityalias, appsid, adminemail, custcareno, notificationgroup,
                         storeurl, isactive, sharelinktitle, merchantid, merchantkey, transactionwebsite, industrytype, communityarea, issignup,
                         usegroupcity, defaultlang, abouturl, aboutappurl, isgotra) values (@communitygroup, @communityname, @communityalias, @appsid,
                         @adminemail, @custcareno, @notificationgroup, @storeurl, @isactive, @sharelinktitle, coalesce(@merchantid, ''),
                         coalesce(@merchantkey, ''), coalesce(@transactionwebsite, ''), coalesce(@industrytype, ''), @communityarea, @issignup,
-                        @usegroupcity, @defaultlang, coalesce(@abouturl, ''), coalesce(@aboutappurl, ''), @isgotra)");
+                        @usegroupcity, @defaultlang, coalesce(@abouturl, ''), coalesce(@aboutappurl, ''), @isgotra) returning communityid");
                 else
                     c.Exec(@"update community set communitygroup = @communitygroup, communityname = @communityname, communityalias = @communityalias,
                         appsid = @appsid, adminemail = @adminemail, custcareno = @custcareno, notificationgroup = @notificationgroup,
@@ -1338,6 +1370,7 @@ namespace Community.Server
                         industrytype = coalesce(@industrytype, ''), communityarea = @communityarea, issignup = @issignup,
                         usegroupcity = @usegroupcity, defaultlang = @defaultlang, abouturl = coalesce(@abouturl, ''),
                         aboutappurl = coalesce(@aboutappurl, ''), isgotra = @isgotra where communityid = @communityid");
+                c.Exec(CommunityChoices, ("id", c["communityid"]));
                 return "Saved Successfully";
             },
             ["community/getcommunityinfo"] = c => c.Text("select coalesce(communityinfo, '') from community where communityid = @communityid"),
@@ -1373,6 +1406,7 @@ namespace Community.Server
                     insert into dashboard (communityid, id, sortorder, title, iconfile) select @community, id, sortorder, title, iconfile from dashboard where communityid = 1;
                     insert into outbox (kind, emailid, title, txtmessage) select 'EMAIL', adminemail, 'Community registered', communityname || ' is registered' from communitysignup where id = @id;
                     delete from communitysignup where id = @id", ("community", id));
+                c.Exec(CommunityChoices, ("id", id));
                 return "Community created";
             },
             ["community/rejectsignup"] = c =>
@@ -1551,14 +1585,14 @@ namespace Community.Server
                 where f.communityid = @communityid and p.isdeleted = 0 and p.membername glob '*[^ -~]*' order by recordno")),
             ["misc/getgeolocation"] = c => RowsOrEmpty(c.Rows($@"select row_number() over (order by p.home_dt desc) as recordno, f.communityid,
                 cm.communityname, p.personid, p.membername, n.cityname as nativename, p.peraddr, p.perarea, r.cityname, p.perpin, p.countrycode,
-                p.mobileno, 1 as fullview, g.gender as gendername, p.relation, p.occupation, p.husbandname, p.inlaw_native,
+                p.mobileno, p.fullview, g.gender as gendername, p.relation, p.occupation, p.husbandname, p.inlaw_native,
                 p.gender = 1 and p.matstatus <> 1 as view_inlaw_native, 1 as updateinfo, p.home_dt as update_dt, u.membername as updateby,
-                s.statusname, p.latitude, p.longitude, 1 as viewprofile, p.home_featurename, p.home_locality, p.home_adminarea,
+                s.statusname, p.latitude, p.longitude, {ViewProfile} as viewprofile, p.home_featurename, p.home_locality, p.home_adminarea,
                 p.perpin as home_postalcode, p.home_countryname, p.home_countrycode
                 from familydetails p join familymst f using (familyid) join community cm using (communityid)
                 left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
                 left join gendermst g on g.genderid = p.gender left join matstatusmst s on s.statusid = p.matstatus
-                left join familydetails u on u.personid = p.update_by
+                left join familydetails u on u.personid = p.update_by left join familydetails v on v.personid = @personid
                 where f.communityid = {PersonCommunity} and p.isdeleted = 0 and p.latitude <> 0 and p.home_dt >= @updatedate order by recordno",
                 ("updatedate", Iso(c["updatedate"])))),
             ["misc/removehomelocation"] = c =>
@@ -1583,21 +1617,50 @@ namespace Community.Server
             },
         };
 
+        /// <summary>Community @id's lists the community page offers (ModelCommunity.languages, appsids), where it has none:
+        /// the app's languages and the apps of the communities.</summary>
+        const string CommunityChoices = @"update community set
+            languages = coalesce(nullif(languages, ''), (select json_group_array(json_object('langcode', langcode, 'lang', lang))
+              from (select langcode, lang from language order by sortorder))),
+            appsids = coalesce(nullif(appsids, ''), (select json_group_array(json_object('appsid', appsid))
+              from (select distinct appsid from community where coalesce(appsid, '') <> '' order by appsid)))
+            where communityid = @id";
+
         /// <summary>The viewer (v, from @personid) may edit family p: an administrator or one of the family.</summary>
         const string CanEdit = "(v.usertype in (0, 2) or v.familyid = p.familyid)";
 
-        /// <summary>Members (ClsPrivar rows) of unblocked families; callers add "and ..." conditions.</summary>
+        /// <summary>The viewer (v) may open p's profile: the profile of an unmarried person of the viewer's gender is
+        /// not seen (ERRProfileNotSeenUnmarried), except by an administrator or one of the family.</summary>
+        const string ViewProfile = "coalesce(" + CanEdit + " or p.matstatus <> 1 or p.gender <> v.gender, 0)";
+
+        /// <summary>p's birthday this year if it is today or later, else next year's (29 February: 1 March in other years).</summary>
+        const string NextBirthday = @"case when date(strftime('%Y', 'now') || strftime('-%m-%d', p.dob), '+0 days') >= date('now')
+            then date(strftime('%Y', 'now') || strftime('-%m-%d', p.dob), '+0 days')
+            else date((strftime('%Y', 'now') + 1) || strftime('-%m-%d', p.dob), '+0 days') end";
+
+        /// <summary>Whole months since p's birth (ageyear, agemonth).</summary>
+        const string AgeMonths = @"((cast(strftime('%Y','now') as integer) - cast(strftime('%Y', p.dob) as integer)) * 12
+            + cast(strftime('%m','now') as integer) - cast(strftime('%m', p.dob) as integer) - (strftime('%d','now') < strftime('%d', p.dob)))";
+
+        /// <summary>The second number to call, "" for none.</summary>
+        const string CallingUrl2 = "case when p.alternateno <> '' then 'tel:+' || p.countrycode || p.alternateno else '' end as callingurl2";
+
+        /// <summary>Members (ClsPrivar rows) of unblocked families as the viewer (v: @loginid, else @personid) sees
+        /// them; callers add "and ..." conditions.</summary>
         const string PersonList = $@"select p.personid, p.familyid, p.profileid, p.fname, p.mname, p.lname, p.membername, p.dob,
             p.birthplace, p.gender, g.gender as gendername, p.matstatus, s.statusname, p.relation, p.education, p.education_type,
             p.occupation, p.occupation_id, p.jobcompany, p.jobdesignation, p.maternalhome, p.husbandname, p.inlaw_native, p.height,
-            p.weight, p.bloodgroup, p.donateblood, p.countrycode, p.countrycode as countrycoderesi, p.mobileno, p.alternateno,
-            p.emailid, p.peraddr, p.perarea, p.perpin, p.percityid, p.ismain, p.notes, p.photoimage, p.tiny_photoimage, p.latitude,
+            p.weight, coalesce(p.bloodgroup, '') as bloodgroup, p.donateblood, p.countrycode, p.countrycode as countrycoderesi,
+            coalesce(p.mobileno, '') as mobileno, coalesce(p.alternateno, '') as alternateno, p.emailid, p.peraddr, p.perarea, p.perpin,
+            p.percityid, p.ismain, p.notes, p.photoimage, p.tiny_photoimage, p.latitude,
             p.longitude, p.last_latitude, p.last_longitude, p.last_logtime, p.update_dt, p.logintime, p.deviceinfo, p.usertype,
             p.matrimonialhide, p.preferredcountry, p.gotra, f.nativearea, f.hidecontacts, n.cityname as nativename, r.cityname,
-            cm.communityid, cm.communityname, cm.communityalias, h.membername as headperson, {Age} as age,
-            'tel:+' || p.countrycode || p.mobileno as callingurl, case when p.alternateno <> '' then 'tel:' || p.alternateno end as callingurl2,
-            1 as viewprofile, 1 as fullview, co.mapcountrycode
+            cm.communityid, cm.communityname, cm.communityalias, h.membername as headperson, {Age} as age, {AgeMonths} / 12 as ageyear,
+            {AgeMonths} % 12 as agemonth, 'tel:+' || p.countrycode || p.mobileno as callingurl, {CallingUrl2},
+            {ViewProfile} as viewprofile, p.fullview, coalesce({CanEdit}, 0) as isedit, 'MICROSOFT' as translateservice,
+            cm.communitylanguage, co.mapcountrycode
             from familydetails p join familymst f using (familyid) join community cm using (communityid)
+            left join familydetails v on v.personid = coalesce(@loginid, @personid)
             left join familydetails h on h.familyid = p.familyid and h.ismain = 1 and h.isdeleted = 0
             left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
             left join gendermst g on g.genderid = p.gender left join matstatusmst s on s.statusid = p.matstatus
@@ -1618,7 +1681,7 @@ namespace Community.Server
             (select count(*) from familydetails m where m.familyid = x.familyid and m.isdeleted = 0) as totalperson, x.noofpax,
             x.presents, e.amountperpax, x.paidamount, x.remarks, x.updatedt, coalesce(v.usertype in (0, 2), 0) as isdelete,
             coalesce(v.usertype in (0, 2), 0) as isedit, x.paiddate is not null as ispaid, x.noofpax > 0 as showdigitalpass,
-            h.countrycode, h.mobileno, u.membername as updateby_member, 1 as fullview
+            h.countrycode, h.mobileno, u.membername as updateby_member, h.fullview
             from eventpresent x join events e using (eventid) join familymst f on f.familyid = x.familyid
             left join familydetails h on h.familyid = x.familyid and h.ismain = 1 and h.isdeleted = 0
             left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = f.cityid
@@ -1637,7 +1700,8 @@ namespace Community.Server
 
         /// <summary>Members registered for fair @fairid; callers add "and ..." conditions.</summary>
         const string FairMembers = $@"select p.personid, p.membername, p.profileid, p.birthtime, {Age} as age, p.education,
-            n.cityname as nativename, p.maternalhome, p.gender, g.gender as gendername, p.relation, 'Registered' as status, p.occupation,
+            n.cityname as nativename, p.maternalhome, p.gender, g.gender as gendername, p.relation,
+            case when m.paiddate is not null then 'Paid' else 'Registered' end as status, p.occupation,
             s.statusname, p.countrycode, p.mobileno, p.alternateno, p.photoimage, p.tiny_photoimage, m.fairid,
             coalesce(v.usertype in (0, 2), 0) as canpay, case when p.gender = 1 then x.femaleamount else x.maleamount end as fairamount,
             m.amount, m.refno, m.remarks, m.registeron, m.paiddate, cm.merchantid, cm.merchantkey, cm.industrytype, cm.transactionurl,
@@ -1648,12 +1712,15 @@ namespace Community.Server
             left join matstatusmst s on s.statusid = p.matstatus left join familydetails v on v.personid = @personid
             where m.fairid = @fairid";
 
-        /// <summary>Businesses (b) with their owner (ModelBusinessData); callers add the where clause.</summary>
+        /// <summary>Businesses (b) with their owner (ModelBusinessData) as the viewer (@personid) may change them; callers
+        /// add the where clause.</summary>
         const string BusinessList = @"select row_number() over (order by b.businessname) as recordno, b.id, b.categoryid, b.communityid,
             b.personid, p.familyid, p.membername, b.businessname, b.description, b.businessaddress, b.businessarea, b.cityid, r.cityname,
             p.countrycode, b.latitude, b.longitude, p.mobileno, b.createby, b.id as businessid, b.gstno, b.pincode, b.sellingarea,
-            b.isselling, exists (select 1 from item i where i.businessid = b.id) as isshop, 1 as isedit
-            from business b join familydetails p using (personid) left join citymst r on r.cityid = b.cityid";
+            b.isselling, exists (select 1 from item i where i.businessid = b.id) as isshop,
+            coalesce(b.personid = v.personid or v.usertype in (0, 2), 0) as isedit
+            from business b join familydetails p using (personid) left join citymst r on r.cityid = b.cityid
+            left join familydetails v on v.personid = @personid";
 
         /// <summary>In-stock variants of open shops of the buyer's (@personid) community selling in the buyer's city.</summary>
         const string Products = $@"select b.id as businessid, b.businessname, i.itemid, v.variantid, i.itemname, i.brandname, i.itemdescription,
@@ -1688,7 +1755,7 @@ namespace Community.Server
 
         /// <summary>Members with a mobile number in community @communityid (ClsPhoneBook).</summary>
         const string PhoneBook = @"select f.communityid, p.familyid, p.personid, p.membername, n.cityname as nativename, r.cityname,
-            p.countrycode, p.mobileno, p.alternateno, 1 as fullview from familydetails p join familymst f using (familyid)
+            p.countrycode, p.mobileno, p.alternateno, p.fullview from familydetails p join familymst f using (familyid)
             left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = p.percityid
             where f.communityid = @communityid and p.isdeleted = 0 and f.isblocked = 0 and coalesce(p.mobileno, '') <> ''
             order by n.cityname, p.membername";
@@ -1701,15 +1768,14 @@ namespace Community.Server
             left join relationmst m on m.relationid = x.relationid left join citymst n on n.cityid = qf.nativeid
             left join citymst r on r.cityid = q.percityid";
 
-        /// <summary>Families of a native place in the viewer's (@loginid) community, with their head.</summary>
-        const string FamilyList = @"select f.*, h.personid, h.membername, n.cityname as nativename, r.cityname,
+        /// <summary>Families of a native place (in its community), with their head, as the viewer (@loginid) may change them.</summary>
+        const string FamilyList = $@"select f.*, h.personid, h.membername, n.cityname as nativename, r.cityname,
             (select count(*) from familydetails m where m.familyid = f.familyid and m.isdeleted = 0) as counts,
             v.usertype in (0, 2) as isedit, v.usertype = 0 as isdelete, v.usertype in (0, 2) as showtrash
             from familymst f join familydetails v on v.personid = @loginid
-            join familymst vf on vf.familyid = v.familyid and vf.communityid = f.communityid
             left join familydetails h on h.familyid = f.familyid and h.ismain = 1 and h.isdeleted = 0
             left join citymst n on n.cityid = f.nativeid left join citymst r on r.cityid = f.cityid
-            where f.nativeid = @nativeid order by h.membername";
+            where f.nativeid = @nativeid and f.communityid = {NativeCommunity} order by h.membername";
 
         static readonly string[] PersonColumns = ("fname mname lname membername dob birthplace birthtime gender matstatus inlaw_native husbandname " +
             "height weight relation relation_id maternalhome education_type education occupation occupation_id jobcompany jobdesignation " +
@@ -1751,12 +1817,44 @@ namespace Community.Server
             return "SUCCESS";
         }
 
+        const string FormTexts = @"fname mname lname birthplace maternalhome inlaw_native husbandname height weight education jobcompany
+            jobdesignation peraddr perarea perpin notes mobileno alternateno emailid gotra preferredcountry preferredcommunity";
+
+        /// <summary>Text columns of alias as "" where they are null.</summary>
+        static string Texts(string alias, string names) =>
+            string.Join(", ", names.Split(' ', '\n').Select(n => n.Trim()).Where(n => n != "").Select(n => $"coalesce({alias}.{n}, '') as {n}"));
+
+        /// <summary>Numbers typed in the app: an entry left empty is 0, as the real database's number columns take it
+        /// (text stored in one would fail every list that reads it).</summary>
+        static void Numbers(Call c, params string[] names)
+        {
+            foreach (var name in names)
+                if (c.Args.ContainsKey(name) && string.IsNullOrWhiteSpace(c[name])) c.Args[name] = 0;
+        }
+
         /// <summary>A date the app sent (e.g. "05-Mar-2024") as ISO text; other text as it is.</summary>
         static string Iso(string s) => DateTime.TryParse(s, System.Globalization.CultureInfo.InvariantCulture,
             System.Globalization.DateTimeStyles.None, out var d) ? d.ToString("yyyy-MM-dd'T'HH:mm:ss") : s;
 
         /// <summary>The blood group from the query, where an unescaped "+" arrives as a space.</summary>
         static string BloodGroup(Call c) => c["bloodgroup"]?.Replace(' ', '+').Trim();
+
+        /// <summary>A picture turned clockwise by angle degrees on a canvas that holds it whole, in format (a PNG stays a PNG).</summary>
+        static byte[] Turn(SkiaSharp.SKBitmap picture, int angle, SkiaSharp.SKEncodedImageFormat format)
+        {
+            double r = angle * Math.PI / 180, cos = Math.Abs(Math.Round(Math.Cos(r), 6)), sin = Math.Abs(Math.Round(Math.Sin(r), 6));
+            using var turned = new SkiaSharp.SKBitmap((int)Math.Round(picture.Width * cos + picture.Height * sin),
+                (int)Math.Round(picture.Width * sin + picture.Height * cos));
+            using (var canvas = new SkiaSharp.SKCanvas(turned))
+            {
+                canvas.Clear(SkiaSharp.SKColors.White);
+                canvas.Translate(turned.Width / 2f, turned.Height / 2f);
+                canvas.RotateDegrees(angle);
+                canvas.DrawBitmap(picture, -picture.Width / 2f, -picture.Height / 2f);
+            }
+            using var data = turned.Encode(format, 90);
+            return data.ToArray();
+        }
 
         /// <summary>Keeps the uploaded part "File" under folder (served again as folder/name); returns the name.</summary>
         static string SaveFile(Call c, string folder, params (string name, object value)[] owner)

@@ -113,7 +113,7 @@ select c.*, g.communitygrouparea, g.communitygroupname, g.communitygrouptitle, g
   c.communityname || ', ' || c.communityalias as dispname,
   (select count(*) from familymst f where f.communityid = c.communityid and f.isblocked = 0) as familys,
   (select count(*) from familydetails p join familymst f using (familyid)
-    where f.communityid = c.communityid and p.isdeleted = 0) as population
+    where f.communityid = c.communityid and p.isdeleted = 0 and f.isblocked = 0) as population
 from community c left join communitygroup g using (communitygroup);
 
 -- Events with a registration window (startdate..enddate) and each family's reply.
@@ -135,7 +135,7 @@ create table meetingpresent (
 
 create table masswedding (
   weddingid integer primary key, communityid integer, startdate text, enddate text, details text,
-  weddingdate text, allow_girls integer default 1, allow_boys integer default 1, organizedby text);
+  weddingdate text, allow_girls integer default 1, allow_boys integer default 1, organizedby integer);
 -- status: NEW (said yes), APPROVED, NOINTEREST (said no).
 create table massweddingmember (
   id integer primary key, weddingid integer, personid integer, status text, confirmby integer,
@@ -288,7 +288,7 @@ create table variant (
 create table orderstatusmst (statusid integer primary key, statusname text, goahead integer default 1);
 create table orders (
   orderid integer primary key, orderdate text default (strftime('%Y-%m-%dT%H:%M:%S','now')), buyerid integer, orderfor integer,
-  grossamount real default 0, shippingcharges real default 0, netamount real default 0, orderstatus integer default 1,
+  grossamount real default 0, shippingcharges real default 0, netamount real default 0, orderstatus integer default 0,
   deliverytypename text default 'Home delivery', paymenttype text default 'Cash on delivery');
 create table orderdtl (
   orderdtlid integer primary key, orderid integer, variantid integer, orderqty integer, sellingprice real, itemamount real,

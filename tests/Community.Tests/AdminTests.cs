@@ -8,9 +8,9 @@ namespace Community.Tests
     // shop; person 2 (Sita) is a member.
     public class AdminTests
     {
-        static TestApp Admin(string menu)
+        static TestApp Admin(string menu, string sql = null)
         {
-            var app = new TestApp(loginId: 1);
+            var app = new TestApp(loginId: 1, sql: sql);
             app.Page<DashBoard>();
             app.Do("tap ≡");
             Do(app, menu.StartsWith("item ") ? menu : "tap " + menu);
@@ -34,6 +34,8 @@ namespace Community.Tests
             Assert.Contains("Patel Provision Store", Do(app, "item ListDetail 0"));
             app.Page<BusinessData>();
             Assert.Contains("0. Patel Provision Store", Do(app, "type SearchinListView provision"));
+            // Another member's business: neither Edit nor Shop.
+            Assert.Contains("has no swipe item", app.Phone.Do("swipe ListDetail 0 Edit"));
         }
 
         [Fact]
@@ -47,12 +49,12 @@ namespace Community.Tests
         }
 
         [Fact]
-        public void J54_My_shop_closes_the_shop_and_adds_a_product()
+        public void J54_My_shop_opens_the_closed_shop_and_adds_a_product()
         {
-            using var app = Admin("My Shop");
+            using var app = Admin("My Shop", "update business set isselling = 0");
             app.Page<BusinessDashboard>();
             Do(app, "tap Chk_BusinessOnOff");
-            Assert.True(app.Phone.WaitFor(() => app.Sql("select isselling from business where id = 1") == "0"));
+            Assert.True(app.Phone.WaitFor(() => app.Sql("select isselling from business where id = 1") == "1"));
             Do(app, "tap Product Master");
             app.Page<ProductMang>();
             Do(app, "tap icon_add.png");
@@ -117,6 +119,11 @@ namespace Community.Tests
             app.Page<ListCommunitySignUp>();
             Do(app, "item ListDetail 0");
             Assert.Contains("Community created", Do(app, "tap BtnActive"));
+            Do(app, "answer Ok");
+            Do(app, "tap <");
+            var communities = Do(app, "show");
+            Assert.Contains("Example Mandal", communities);
+            Assert.Contains("Example Samaj", communities);
             Assert.Equal("Visnagar", app.Sql("select cityname from citymst join community c using (communityid) where c.communityname = 'Example Mandal' and isnative = 1"));
         }
 
@@ -219,7 +226,7 @@ namespace Community.Tests
             Do(app, "type firstname Nita");
             Do(app, "type midname Jayantilal");
             Do(app, "type lastname Shah");
-            Do(app, "tap BtnSave");
+            Assert.Contains("Name saved: Nita Jayantilal Shah", Do(app, "tap BtnSave"));
             Assert.Equal("Nita Jayantilal Shah", app.Sql("select membername from familydetails where personid = 5"));
         }
 
@@ -295,7 +302,7 @@ namespace Community.Tests
             Do(app, "item ListDetail 0");
             Do(app, "pick pic_orderstatus 1");
             Assert.Contains("Records 0", Do(app, "tap Update"));
-            Assert.Equal("2", app.Sql("select orderstatus from orders where orderid = 1"));
+            Assert.Equal("1", app.Sql("select orderstatus from orders where orderid = 1"));
         }
 
         [Fact]

@@ -58,6 +58,8 @@ namespace Community.Tests
             app.Do("tap Save");
             app.Page<ZXing.Net.Mobile.Forms.ZXingScannerPage>();
             Assert.Equal("2", app.Sql("select presents from eventpresent where eventid = 1 and familyid = 1"));
+            // The family's booking is served.
+            Assert.Contains("No more dishes", app.ShowToCamera(ProfileQR(1)));
         }
 
         [Fact]
@@ -88,6 +90,8 @@ namespace Community.Tests
             Menu(app, "Mass Wedding");
             app.Page<Community.Views.MassWedding.MassWeddingMst>();
             Assert.Contains("Approved : 0 | New : 1", app.Phone.Settle());
+            Assert.Contains("PicCommunity: Example Samaj, Ahmedabad ▾", app.Do("swipe ListDetail 0 Edit"));
+            app.Do("tap BtnClose");
             Assert.Contains("Mahesh J Shah", app.Do("swipe ListDetail 0 New"));
             var screen = app.Do("swipe ListNew 0 Approve");
             Assert.Contains("Approved : 1 | New : 0", screen);
@@ -121,6 +125,19 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void A_fair_saved_without_fees_is_free_and_keeps_the_fair_list()
+        {
+            using var app = Menu("Matrimonial Fair");
+            app.Page<MatrimonialFair>();
+            app.Do("tap icon_add.png");
+            app.Do("type address Town Hall, Surat");
+            app.Do("type remarks Bring two photos and a copy of the birth certificate.");
+            app.Do("tap BtnSave");
+            Assert.Contains("Records 2", app.Do("answer Ok"));
+            Assert.Equal("0.0 0.0", app.Sql("select maleamount || ' ' || femaleamount from matrimonialfair where fairid = 2"));
+        }
+
+        [Fact]
         public void J47_Donate_offline_for_a_family_member_and_the_administrator_records_the_receipt()
         {
             using var app = new TestApp(loginId: 1);
@@ -136,7 +153,7 @@ namespace Community.Tests
             Assert.Contains("Sita R Patel", app.Do("item ListDetail 0"));
             app.Do("type RefNo CHQ-4411");
             app.Do("tap BtnSave");
-            Assert.Equal("251.0 CHQ-4411 1", app.Sql("select amount || ' ' || refno || ' ' || ispaid from donation where personid = 2"));
+            Assert.Equal("251.0 CHQ-4411 1 Cheque", app.Sql("select amount || ' ' || refno || ' ' || ispaid || ' ' || rectype from donation where personid = 2"));
         }
 
         [Fact]
@@ -203,7 +220,8 @@ namespace Community.Tests
         [Fact]
         public void J49_My_membership_fees_show_the_paid_year_and_an_unpaid_year_opens_the_gateway()
         {
-            using var app = new TestApp(loginId: 1);
+            // Sita, a member of family 1.
+            using var app = new TestApp(loginId: 2);
             // The committee set the fees of last year too (J50).
             app.Sql("insert into feesyear (communityid, startdate, enddate, feesamount, createby) values (1, date('now', 'start of year', '-1 year'), date('now', 'start of year', '-1 day'), 200, 1)");
             Menu(app, "Membership Fees");

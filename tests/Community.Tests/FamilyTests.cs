@@ -151,8 +151,34 @@ namespace Community.Tests
             app.Do("type PicDOB 1998-01-01");
             app.Do("pick PicMatStatus 2");
             app.Do("type maternalhome Mehsana");
-            Assert.Contains("Priya Ramesh Patel | Married ( Service ) | Maternal Home | : Mehsana | Female ( Daughter-in-law )", app.Do("tap BtnSave"));
+            Assert.Contains("Priya Ramesh Patel | Married ( Student ) | Maternal Home | : Mehsana | Female ( Daughter-in-law )", app.Do("tap BtnSave"));
             Assert.Equal("1 2 Mehsana", app.Sql("select familyid || ' ' || matstatus || ' ' || maternalhome from familydetails where fname = 'Priya'"));
+        }
+
+        [Fact]
+        public void J18_Editing_a_member_keeps_her_occupation()
+        {
+            using var app = TestApp.Dashboard();
+            app.Do("tap My Family");
+            Assert.Contains("PicOccupation: Housewife ▾", app.Do("item ListDetail 1"));
+            app.Do("type midname Ramesh");
+            app.Do("type maternalhome Mehsana");
+            Assert.Contains("Sita Ramesh Patel | Married ( Housewife )", app.Do("tap BtnSave"));
+            Assert.Equal("1 Housewife", app.Sql("select occupation_id || ' ' || occupation from familydetails where personid = 2"));
+        }
+
+        [Fact]
+        public void J19_A_member_s_ID_card_is_downloaded()
+        {
+            using var app = TestApp.Dashboard();
+            app.Do("tap My Family");
+            app.Do("swipe ListDetail 1 ICard");
+            app.Page<ICard>();
+            Assert.True(app.Phone.WaitFor(() => app.Phone.Screen().Contains("[Download]")), app.Phone.Screen());
+            app.Do("tap Download");
+            Assert.Contains("Saved in Gallary", app.Do("answer Ok"));
+            using var card = SkiaSharp.SKBitmap.Decode(System.IO.Path.Combine(app.Data, "storage", "Pictures", "ICard_2.png"));
+            Assert.Equal(856, card.Width);
         }
 
         [Fact]
@@ -191,6 +217,21 @@ namespace Community.Tests
             app.Do("tap btnFavorite");
             Assert.Equal("MAT", app.Sql("select favoritefrom from favorite where personid = 3 and favorite = 6"));
             Assert.Equal("MAT", app.Sql("select viewfrom from viewlogs where personid = 6 and viewby = 3"));
+        }
+
+        [Fact]
+        public void J20_The_administrator_turns_a_profile_photo_clockwise()
+        {
+            // Mahesh's photo: a red pixel left of a blue one.
+            using var app = TestApp.Dashboard(sql: "update familydetails set photoimage = 'iVBORw0KGgoAAAANSUhEUgAAAAIAAAABCAIAAAB7QOjdAAAADUlEQVR4nGP4zwAE/wEHAAH/4iOeWQAAAABJRU5ErkJggg==' where personid = 3");
+            app.Do("tap Favorites");
+            app.Do("item ListDetail 0");
+            app.Page<PersonDetails>();
+            app.Phone.Settle();
+            app.Do("tap btnSettings");
+            app.Do("tap Rotate 90");
+            using var photo = SkiaSharp.SKBitmap.Decode(System.Convert.FromBase64String(app.Sql("select photoimage from familydetails where personid = 3")));
+            Assert.Equal((1, 2, SkiaSharp.SKColors.Red, SkiaSharp.SKColors.Blue), (photo.Width, photo.Height, photo.GetPixel(0, 0), photo.GetPixel(0, 1)));
         }
 
         [Fact]
@@ -238,7 +279,10 @@ namespace Community.Tests
             app.Page<ViewFamilyDetails>();
             var screen = app.Phone.Settle();
             Assert.Contains("Mahesh J Shah", screen);
-            Assert.Contains("નીતા જે શાહ", screen);
+            // Nita, married, born on 15 March 1985: her age in years and months.
+            var today = System.DateTime.Today;
+            var months = (today.Year - 1985) * 12 + today.Month - 3 - (today.Day < 15 ? 1 : 0);
+            Assert.Contains($"નીતા જે શાહ | Female ( Sister ) | Maternal Home :  | Married ( Housewife ) | Age : {months / 12} Yrs {months % 12} Months", screen);
         }
 
         [Fact]
@@ -253,7 +297,8 @@ namespace Community.Tests
             app.Do("pick relation2 8");
             app.Do("tap BtnAccept");
             Assert.Equal("ACCEPTED 9", app.Sql("select status || ' ' || relationid from relative where id = 1"));
-            Assert.Contains("0 ", app.Phone.Screen());
+            // No request is left: the dashboard.
+            app.Page<DashBoard>();
         }
 
         [Fact]
@@ -273,7 +318,7 @@ namespace Community.Tests
         public void J23_Family_book_by_native_place_lists_its_families()
         {
             using var app = TestApp.Dashboard();
-            Assert.Contains("Vadnagar | Families : 2 | Population : 5", app.Do("tap Family Book"));
+            Assert.Contains("Vadnagar | Families : 2 | Population : 4", app.Do("tap Family Book"));
             Assert.Contains("0. Vadnagar", app.Do("type SearchinNativeView vad"));
             var screen = app.Do("tap Vadnagar");
             Assert.Contains("-- Mahesh J Shah", screen);
@@ -285,15 +330,29 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void A_member_cannot_open_the_profile_of_an_unmarried_member_of_her_gender()
+        {
+            using var app = TestApp.Dashboard(2, "update familydetails set matstatus = 1 where personid = 5");
+            app.Do("tap Family Book");
+            app.Do("tap Vadnagar");
+            Assert.Contains("The profile of an unmarried person of the same gender cannot be seen", app.Do("item ListDetail 1"));
+            app.Page<SearchParivar>();
+        }
+
+        [Fact]
         public void J24_Family_book_by_resident_city_lists_its_families()
         {
-            using var app = TestApp.Dashboard();
+            // Mahesh lives in Surat, his sister (no blood group given) in Ahmedabad.
+            using var app = TestApp.Dashboard(sql: "insert into citymst (cityid, communityid, cityname, isresident) values (3, 1, 'Surat', 1); update familydetails set percityid = 3 where personid = 3");
             app.Do("tap Family Book");
-            Assert.Contains("Ahmedabad | Families : 2 | Population : 4", app.Do("tap Residents"));
+            var cities = app.Do("tap Residents");
+            Assert.Contains("Ahmedabad | Families : 2 | Population : 3", cities);
+            Assert.Contains("Surat | Families : 1 | Population : 1", cities);
             Assert.Contains("0. Ahmedabad", app.Do("type SearchinCityView ahm"));
             var screen = app.Do("item ListCity 0");
-            Assert.Contains("4 Records", screen);
+            Assert.Contains("3 Records", screen);
             Assert.Contains("Ramesh K Patel | Male ( Self )", screen);
+            Assert.Contains("1 Records", app.Do("type SearchinListView Sit"));
         }
 
         [Fact]
@@ -303,6 +362,8 @@ namespace Community.Tests
             Assert.Contains("Mahesh J Shah | Male", app.Do("tap Favorites"));
             app.Do("item ListDetail 0");
             Assert.Contains("P0003", app.Phone.Settle());
+            // He has no second number.
+            Assert.False(app.Phone.Run(() => app.Page<PersonDetails>().ToolbarItems.Single(t => t.Text == "Call 2").IsEnabled));
         }
 
         [Fact]
@@ -310,12 +371,16 @@ namespace Community.Tests
         {
             using var app = TestApp.Dashboard();
             app.Do("tap Messages");
+            // My own message: no reply, and my reading it marks nothing.
+            Assert.DoesNotContain("btnReply", app.Do("item ListDetail 0"));
+            app.Do("tap btnClose_View");
             app.Do("item ListDetail 1");
             app.Do("tap btnReply");
             app.Do("type ReplyMessage I will bring the sweets.");
             Assert.Contains("Message sent", app.Do("tap BtnSendMessage"));
             Assert.StartsWith("I will bring the sweets.", app.Sql("select messagetext from messages where sender = 1 and messagefor = 3 order by messageid desc"));
             Assert.Equal("1", app.Sql("select readby from messages where messageid = 1"));
+            Assert.Equal("1", app.Sql("select readby is null from messages where messageid = 2"));
         }
 
         [Fact]
@@ -423,18 +488,21 @@ namespace Community.Tests
             System.Environment.SetEnvironmentVariable("COMMUNITY_PLACE", "Navrangpura,Ahmedabad,Gujarat,380009,IN");
             try
             {
-                using var app = TestApp.Dashboard();
+                using var app = TestApp.Dashboard(sql: "update familydetails set update_dt = strftime('%Y-%m-%dT%H:%M:%S', 'now', '-1 day') where personid = 3");
                 app.Do("tap Updated Records");
                 app.Do("type PicDate " + System.DateTime.Today.AddDays(-30).ToString("yyyy-MM-dd"));
                 var screen = app.Do("tap icon_dashboard_search.png");
                 Assert.Contains("4 Records", screen);
-                Assert.Contains("Mahesh J Shah | Male ( Self )", screen);
+                Assert.Contains("0. Mahesh J Shah | Male ( Self )", screen);
                 Assert.Contains("1 Records", app.Do("search SearchinListView Mahesh"));
                 app.Do("swipe ListDetail 0 Set Home");
                 app.Do("tap icon_location.png");
                 Assert.Contains("Navrangpura, Ahmedabad, Gujarat, India-380009", app.Do("tap Close"));
                 app.Do("answer Yes");
                 Assert.Equal("23.0225 380009 IN", app.Sql("select latitude || ' ' || perpin || ' ' || home_countrycode from familydetails where personid = 3"));
+                app.Do("swipe ListDetail 0 Edit");
+                app.Do("type membername મહેશ જયંતીલાલ શાહ");
+                Assert.Contains("Name saved: મહેશ જયંતીલાલ શાહ", app.Do("tap BtnSave"));
             }
             finally
             {
@@ -464,9 +532,15 @@ namespace Community.Tests
         [Fact]
         public void J34_Birthdays_are_greeted_on_WhatsApp()
         {
-            using var app = TestApp.Dashboard();
+            // Born in a leap year: Asha's birthday was yesterday, Ravi's is in six days.
+            using var app = TestApp.Dashboard(sql: @"insert into familydetails (personid, familyid, membername, dob, gender, percityid, countrycode, mobileno) values
+                (6, 1, 'Asha R Patel', strftime('2000-%m-%dT00:00:00', 'now', '-1 day'), 1, 2, '91', '9800000006'),
+                (7, 1, 'Ravi R Patel', strftime('2000-%m-%dT00:00:00', 'now', '+6 days'), 0, 2, '91', '9800000007')");
             app.Do("tap ≡");
-            Assert.Contains("Sita R Patel | Ahmedabad", app.Do("tap Birthdays"));
+            var screen = app.Do("tap Birthdays");
+            Assert.Contains("Sita R Patel | Ahmedabad", screen);
+            Assert.Contains("Ravi R Patel | Ahmedabad", screen);
+            Assert.DoesNotContain("Asha", screen);
             Assert.Contains("whatsapp://send/?phone=+919800000002&text=Happy%20birthday%20Sita%20R%20Patel", app.Do("swipe ListDetail 0 icon_whatsapp.png"));
         }
 
@@ -475,11 +549,16 @@ namespace Community.Tests
         {
             using var app = TestApp.Dashboard(sql: @"insert into community (communityid, communitygroup, communityname, communityalias, appsid, defaultlang, communitylanguage, communityarea, languages, appsids)
                 values (2, 1, 'Example Mandal', 'Surat', 'com.zaldazo.x22gam', 'en', 'gu', 'Gujarat', '[]', '[]');
-                insert into dashboard (communityid, id, sortorder, title, iconfile) values (2, 2, 1, 'Mandal Book', 'familybook.png')");
+                insert into dashboard (communityid, id, sortorder, title, iconfile) values (2, 2, 1, 'Mandal Book', 'familybook.png');
+                insert into citymst (cityid, communityid, cityname, isnative) values (3, 2, 'Navsari', 1);
+                insert into familymst (familyid, communityid, nativeid, cityid) values (4, 2, 3, 3);
+                insert into familydetails (personid, familyid, membername, gender, ismain, relation) values (6, 4, 'Kiran B Desai', 0, 1, 'Self')");
             Assert.Contains("Example Mandal | Surat", app.Do("tap Change Community"));
             app.Do("item ListDetail 0");
             app.Page<DashBoard>();
             Assert.True(app.Phone.WaitFor(() => app.Phone.Screen().Contains("Mandal Book")), app.Phone.Screen());
+            Assert.Contains("Navsari | Families : 1 | Population : 1", app.Do("tap Mandal Book"));
+            Assert.Contains("Kiran B Desai", app.Do("tap Navsari"));
         }
     }
 }
