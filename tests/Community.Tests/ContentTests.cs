@@ -59,7 +59,7 @@ namespace Community.Tests
             app.Page<ZXing.Net.Mobile.Forms.ZXingScannerPage>();
             Assert.Equal("2", app.Sql("select presents from eventpresent where eventid = 1 and familyid = 1"));
             // The family's booking is served.
-            Assert.Contains("No more dishes", app.ShowToCamera(ProfileQR(1)));
+            Assert.Contains("No more dishes", app.Do("camera " + ProfileQR(1)));
         }
 
         [Fact]
