@@ -500,6 +500,7 @@ namespace Community.Tests
                 Assert.Contains("Navrangpura, Ahmedabad, Gujarat, India-380009", app.Do("tap Close"));
                 app.Do("answer Yes");
                 Assert.Equal("23.0225 380009 IN", app.Sql("select latitude || ' ' || perpin || ' ' || home_countrycode from familydetails where personid = 3"));
+                app.Do("answer Ok");
                 app.Do("swipe ListDetail 0 Edit");
                 app.Do("type membername મહેશ જયંતીલાલ શાહ");
                 Assert.Contains("Name saved: મહેશ જયંતીલાલ શાહ", app.Do("tap BtnSave"));
