@@ -58,6 +58,7 @@ namespace Community
         public static string URL = Servers[CurrentServer];        
         public static string HelpURL = URL + "help/";
         public static string ICardURL = "https://idcard.example/";
+        public static string TranslateURL = "https://translate.googleapis.com/";
 
 
         public static string EULAURL = URL + "home/appeula";
@@ -147,7 +148,7 @@ namespace Community
             word = new CultureInfo(mCulture, false).TextInfo.ToTitleCase(word.ToLower());
             if (Regex.IsMatch(word, @"^[a-zA-Z]"))
             {
-                string baseUrl = String.Format("https://translate.googleapis.com/translate_a/single?client=gtx&sl={0}&tl={1}&dt=t&q={2}", mLang, translate_to, word);
+                string baseUrl = String.Format(TranslateURL + "translate_a/single?client=gtx&sl={0}&tl={1}&dt=t&q={2}", mLang, translate_to, word);
                 string result = new WebClient { Encoding = System.Text.Encoding.UTF8 }.DownloadString(baseUrl);
 
                 try

@@ -21,6 +21,7 @@ namespace Launcher
             Community.InitData.HelpURL = serverUrl + "help/";
             Community.InitData.EULAURL = serverUrl + "home/appeula";
             Community.InitData.ICardURL = serverUrl + "idcard/";
+            Community.InitData.TranslateURL = serverUrl;
             return new Phone(() => new EvraLia.Droid.MainActivity(), intent);
         }
 

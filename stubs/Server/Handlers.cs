@@ -606,6 +606,12 @@ namespace Community.Server
                 c.Exec("insert into outbox (kind, code, txtmessage) values ('TRANSLATE', @translate_to, @text)");
                 return c["text"] ?? "";
             },
+            // The same for the translation the app asks of Google's service itself (InitData.TranslateURL), in its reply's shape.
+            ["get translate_a/single"] = c =>
+            {
+                c.Exec("insert into outbox (kind, code, txtmessage) values ('TRANSLATE', @tl, @q)");
+                return System.Text.Json.JsonSerializer.Serialize(new[] { new[] { new[] { c["q"] ?? "", c["q"] ?? "" } } }, Json);
+            },
             // The reply is the message the pages show.
             ["familydetails/updatemembername"] = c => c.Exec(@"update familydetails set membername = @membername, update_by = @update_by,
                 update_dt = strftime('%Y-%m-%dT%H:%M:%S','now') where personid = @personid and isdeleted = 0") == 1

@@ -502,8 +502,8 @@ namespace Community.Tests
                 Assert.Equal("23.0225 380009 IN", app.Sql("select latitude || ' ' || perpin || ' ' || home_countrycode from familydetails where personid = 3"));
                 app.Do("answer Ok");
                 app.Do("swipe ListDetail 0 Edit");
-                app.Do("type membername મહેશ જયંતીલાલ શાહ");
-                Assert.Contains("Name saved: મહેશ જયંતીલાલ શાહ", app.Do("tap BtnSave"));
+                app.Do("type membername mahesh jayantilal shah");
+                Assert.Contains("Name saved: Mahesh Jayantilal Shah", app.Do("tap BtnSave"));
             }
             finally
             {
