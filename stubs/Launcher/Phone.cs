@@ -538,6 +538,7 @@ namespace Launcher
         {
             NoDialog();
             var node = Find(target);
+            if (node.Element is VisualElement { IsEnabled: false } || node.Element is MenuItem { IsEnabled: false }) throw new CommandException(target + " is disabled");
             switch (node.Element)
             {
                 case FlyoutPage f: f.IsPresented = true; return true;
