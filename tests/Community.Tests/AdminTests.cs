@@ -233,26 +233,17 @@ namespace Community.Tests
         [Fact]
         public void J66_Geo_location_records_since_a_date_and_a_home_set_where_I_stand()
         {
-            System.Environment.SetEnvironmentVariable("COMMUNITY_POSITION", "23.0225,72.5714");
-            System.Environment.SetEnvironmentVariable("COMMUNITY_PLACE", "Navrangpura,Ahmedabad,Gujarat,380009,IN");
-            try
-            {
-                using var app = Admin("GeoLocation Records");
-                Do(app, "type PicDate " + System.DateTime.Today.AddDays(-7).ToString("yyyy-MM-dd"));
-                var screen = Do(app, "tap icon_dashboard_search.png");
-                Assert.Contains("Ramesh K Patel", screen);
-                Assert.Contains("Mahesh J Shah", screen);
-                Do(app, "swipe ListDetail 1 icon_homelocation.png");
-                Do(app, "tap icon_location.png");
-                Assert.Contains("Navrangpura, Ahmedabad, Gujarat,\nIndia - 380009", Do(app, "tap Close"));
-                Do(app, "answer Yes");
-                Assert.Equal("23.0225 380009 IN", app.Sql("select latitude || ' ' || perpin || ' ' || home_countrycode from familydetails where personid = 3"));
-            }
-            finally
-            {
-                System.Environment.SetEnvironmentVariable("COMMUNITY_POSITION", null);
-                System.Environment.SetEnvironmentVariable("COMMUNITY_PLACE", null);
-            }
+            using var standing = TestApp.Standing("23.0225,72.5714", TestApp.Navrangpura);
+            using var app = Admin("GeoLocation Records");
+            Do(app, "type PicDate " + System.DateTime.Today.AddDays(-7).ToString("yyyy-MM-dd"));
+            var screen = Do(app, "tap icon_dashboard_search.png");
+            Assert.Contains("Ramesh K Patel", screen);
+            Assert.Contains("Mahesh J Shah", screen);
+            Do(app, "swipe ListDetail 1 icon_homelocation.png");
+            Do(app, "tap icon_location.png");
+            Assert.Contains("Navrangpura, Ahmedabad, Gujarat,\nIndia - 380009", Do(app, "tap Close"));
+            Do(app, "answer Yes");
+            Assert.Equal("23.0225 380009 IN", app.Sql("select latitude || ' ' || perpin || ' ' || home_countrycode from familydetails where personid = 3"));
         }
 
         [Fact]

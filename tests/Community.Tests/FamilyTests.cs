@@ -398,24 +398,20 @@ namespace Community.Tests
         [Fact]
         public void J27_Residents_near_me_are_listed_by_distance()
         {
-            System.Environment.SetEnvironmentVariable("COMMUNITY_POSITION", "23.03,72.58");
-            try
-            {
-                // Mahesh's phone logged its place just now.
-                using var app = TestApp.Dashboard(sql: "update familydetails set last_latitude = 23.031, last_longitude = 72.581, last_logtime = strftime('%Y-%m-%dT%H:%M:%S', 'now') where personid = 3");
-                app.Do("answer No");
-                var screen = app.Do("tap Near Me");
-                Assert.Contains("2 Records", screen);
-                Assert.Contains("Ramesh K Patel | Native : Vadnagar | Married ( Business ) | Ahmedabad | Distance | 1212.45 mtr", screen);
-                screen = app.Do("search SearchinListView Mahesh");
-                Assert.Contains("1 Records", screen);
-                Assert.DoesNotContain("Ramesh K Patel", screen);
-                app.Do("item ListDetail 0");
-                Assert.Equal("Mahesh J Shah", app.Page<PersonDetails>().Title);
-                app.Do("tap <");
-                Assert.Contains("0. Mahesh J Shah | 151.12 mtr", app.Do("tap Members Near Me"));
-            }
-            finally { System.Environment.SetEnvironmentVariable("COMMUNITY_POSITION", null); }
+            using var standing = TestApp.Standing("23.03,72.58");
+            // Mahesh's phone logged its place just now.
+            using var app = TestApp.Dashboard(sql: "update familydetails set last_latitude = 23.031, last_longitude = 72.581, last_logtime = strftime('%Y-%m-%dT%H:%M:%S', 'now') where personid = 3");
+            app.Do("answer No");
+            var screen = app.Do("tap Near Me");
+            Assert.Contains("2 Records", screen);
+            Assert.Contains("Ramesh K Patel | Native : Vadnagar | Married ( Business ) | Ahmedabad | Distance | 1212.45 mtr", screen);
+            screen = app.Do("search SearchinListView Mahesh");
+            Assert.Contains("1 Records", screen);
+            Assert.DoesNotContain("Ramesh K Patel", screen);
+            app.Do("item ListDetail 0");
+            Assert.Equal("Mahesh J Shah", app.Page<PersonDetails>().Title);
+            app.Do("tap <");
+            Assert.Contains("0. Mahesh J Shah | 151.12 mtr", app.Do("tap Members Near Me"));
         }
 
         [Fact]
@@ -484,32 +480,23 @@ namespace Community.Tests
         [Fact]
         public void J31_Updated_records_since_a_date_a_name_search_and_a_home_set_where_I_stand()
         {
-            System.Environment.SetEnvironmentVariable("COMMUNITY_POSITION", "23.0225,72.5714");
-            System.Environment.SetEnvironmentVariable("COMMUNITY_PLACE", "Navrangpura,Ahmedabad,Gujarat,380009,IN");
-            try
-            {
-                using var app = TestApp.Dashboard(sql: "update familydetails set update_dt = strftime('%Y-%m-%dT%H:%M:%S', 'now', '-1 day') where personid = 3");
-                app.Do("tap Updated Records");
-                app.Do("type PicDate " + System.DateTime.Today.AddDays(-30).ToString("yyyy-MM-dd"));
-                var screen = app.Do("tap icon_dashboard_search.png");
-                Assert.Contains("4 Records", screen);
-                Assert.Contains("0. Mahesh J Shah | Male ( Self )", screen);
-                Assert.Contains("1 Records", app.Do("search SearchinListView Mahesh"));
-                app.Do("swipe ListDetail 0 Set Home");
-                app.Do("tap icon_location.png");
-                Assert.Contains("Navrangpura, Ahmedabad, Gujarat, India-380009", app.Do("tap Close"));
-                app.Do("answer Yes");
-                Assert.Equal("23.0225 380009 IN", app.Sql("select latitude || ' ' || perpin || ' ' || home_countrycode from familydetails where personid = 3"));
-                app.Do("answer Ok");
-                app.Do("swipe ListDetail 0 Edit");
-                app.Do("type membername mahesh jayantilal shah");
-                Assert.Contains("Name saved: Mahesh Jayantilal Shah", app.Do("tap BtnSave"));
-            }
-            finally
-            {
-                System.Environment.SetEnvironmentVariable("COMMUNITY_POSITION", null);
-                System.Environment.SetEnvironmentVariable("COMMUNITY_PLACE", null);
-            }
+            using var standing = TestApp.Standing("23.0225,72.5714", TestApp.Navrangpura);
+            using var app = TestApp.Dashboard(sql: "update familydetails set update_dt = strftime('%Y-%m-%dT%H:%M:%S', 'now', '-1 day') where personid = 3");
+            app.Do("tap Updated Records");
+            app.Do("type PicDate " + System.DateTime.Today.AddDays(-30).ToString("yyyy-MM-dd"));
+            var screen = app.Do("tap icon_dashboard_search.png");
+            Assert.Contains("4 Records", screen);
+            Assert.Contains("0. Mahesh J Shah | Male ( Self )", screen);
+            Assert.Contains("1 Records", app.Do("search SearchinListView Mahesh"));
+            app.Do("swipe ListDetail 0 Set Home");
+            app.Do("tap icon_location.png");
+            Assert.Contains("Navrangpura, Ahmedabad, Gujarat, India-380009", app.Do("tap Close"));
+            app.Do("answer Yes");
+            Assert.Equal("23.0225 380009 IN", app.Sql("select latitude || ' ' || perpin || ' ' || home_countrycode from familydetails where personid = 3"));
+            app.Do("answer Ok");
+            app.Do("swipe ListDetail 0 Edit");
+            app.Do("type membername mahesh jayantilal shah");
+            Assert.Contains("Name saved: Mahesh Jayantilal Shah", app.Do("tap BtnSave"));
         }
 
         [Fact]

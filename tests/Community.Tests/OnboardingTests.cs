@@ -271,30 +271,21 @@ namespace Community.Tests
         [Fact]
         public void J11_Dashboard_shows_me_my_tiles_saves_my_home_location_and_records_my_moves()
         {
-            Environment.SetEnvironmentVariable("COMMUNITY_POSITION", "23.03,72.58");
-            Environment.SetEnvironmentVariable("COMMUNITY_PLACE", "Navrangpura,Ahmedabad,Gujarat,380009,IN");
-            try
-            {
-                // Sita has no home location yet: the dashboard asks whether she is at home.
-                using var app = new TestApp(loginId: 2, sql: "update meetings set startdate = datetime('now', 'localtime', '-1 hour'), enddate = datetime('now', 'localtime', '+1 hour')");
-                app.Page<DashBoard>();
-                var screen = app.Phone.Settle();
-                Assert.Contains("Sita R Patel ( Native : Vadnagar )", screen);
-                Assert.Contains("Current place: Navrangpura, Ahmedabad", screen);
-                Assert.Contains("1. Family Book", screen);
-                Assert.Contains("Save this place as your home location?", screen);
-                app.Do("answer Yes");
-                Assert.Equal("23.03 380009 Ahmedabad IN", app.Sql("select latitude || ' ' || perpin || ' ' || home_locality || ' ' || home_countrycode from familydetails where personid = 2"));
-                // She walks to the Samaj Hall while its meeting is on: the move is recorded and marks her present.
-                Assert.Contains("Thank You", app.Do("go 23.0226,72.5714"));
-                Assert.Equal("23.0226", app.Sql("select latitude from locationhistory where personid = 2"));
-                Assert.Equal("1", app.Sql("select count(*) from meetingpresent where meetingid = 1 and personid = 2"));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("COMMUNITY_POSITION", null);
-                Environment.SetEnvironmentVariable("COMMUNITY_PLACE", null);
-            }
+            using var standing = TestApp.Standing("23.03,72.58", TestApp.Navrangpura);
+            // Sita has no home location yet: the dashboard asks whether she is at home.
+            using var app = new TestApp(loginId: 2, sql: "update meetings set startdate = datetime('now', 'localtime', '-1 hour'), enddate = datetime('now', 'localtime', '+1 hour')");
+            app.Page<DashBoard>();
+            var screen = app.Phone.Settle();
+            Assert.Contains("Sita R Patel ( Native : Vadnagar )", screen);
+            Assert.Contains("Current place: Navrangpura, Ahmedabad", screen);
+            Assert.Contains("1. Family Book", screen);
+            Assert.Contains("Save this place as your home location?", screen);
+            app.Do("answer Yes");
+            Assert.Equal("23.03 380009 Ahmedabad IN", app.Sql("select latitude || ' ' || perpin || ' ' || home_locality || ' ' || home_countrycode from familydetails where personid = 2"));
+            // She walks to the Samaj Hall while its meeting is on: the move is recorded and marks her present.
+            Assert.Contains("Thank You", app.Do("go 23.0226,72.5714"));
+            Assert.Equal("23.0226", app.Sql("select latitude from locationhistory where personid = 2"));
+            Assert.Equal("1", app.Sql("select count(*) from meetingpresent where meetingid = 1 and personid = 2"));
         }
     }
 }

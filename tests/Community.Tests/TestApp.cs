@@ -75,6 +75,26 @@ namespace Community.Tests
             return path;
         }
 
+        // The place the geocoder names around the example community's hall (COMMUNITY_PLACE).
+        public const string Navrangpura = "Navrangpura,Ahmedabad,Gujarat,380009,IN";
+
+        // The next phone started stands at position ("lat,lon"), the geocoder naming the place there, until this is disposed.
+        public static IDisposable Standing(string position, string place = null)
+        {
+            Environment.SetEnvironmentVariable("COMMUNITY_POSITION", position);
+            Environment.SetEnvironmentVariable("COMMUNITY_PLACE", place);
+            return new Unset();
+        }
+
+        sealed class Unset : IDisposable
+        {
+            public void Dispose()
+            {
+                Environment.SetEnvironmentVariable("COMMUNITY_POSITION", null);
+                Environment.SetEnvironmentVariable("COMMUNITY_PLACE", null);
+            }
+        }
+
         // Waits for a page of type T to be the current page and returns it.
         public T Page<T>(int seconds = 30) where T : Xamarin.Forms.Page
         {
