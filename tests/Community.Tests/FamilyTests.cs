@@ -297,8 +297,9 @@ namespace Community.Tests
             app.Do("pick relation2 8");
             app.Do("tap BtnAccept");
             Assert.Equal("ACCEPTED 9", app.Sql("select status || ' ' || relationid from relative where id = 1"));
-            // No request is left: the dashboard.
+            // No request is left: the dashboard, with its tiles.
             app.Page<DashBoard>();
+            Assert.True(app.Phone.WaitFor(() => app.Phone.Screen().Contains("  21. Near Me")), app.Phone.Screen());
         }
 
         [Fact]
@@ -437,6 +438,19 @@ namespace Community.Tests
             app.Do("tap EventClose");
             Assert.Contains("PicViewFor: Mahesh J Shah", app.Do("tap Matrimonial"));
             Assert.Contains("Kavya R Patel | 10-Apr-2000", app.Do("tap BtnSearch"));
+        }
+
+        [Fact]
+        public void J29_An_education_unticked_in_the_filter_is_left_out_of_the_search()
+        {
+            using var app = TestApp.Dashboard(3, NoRelationRequest + ";" + Kavya);
+            app.Do("answer Close");
+            app.Do("answer No");
+            app.Do("tap EventClose");
+            app.Do("tap Matrimonial");
+            app.Do("tap PicEducation_Type");
+            Assert.Contains("PicEducation_Type: \"Primary,Secondary,Post graduate,Doctorate\"", app.Do("answer [x] Graduate"));
+            Assert.DoesNotContain("Kavya R Patel", app.Do("tap BtnSearch"));
         }
 
         [Fact]

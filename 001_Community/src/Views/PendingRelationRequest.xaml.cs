@@ -108,6 +108,7 @@ namespace Community.Views
             {
                 // Any failure, whether network, HTTP or JSON, replaces the whole app page with
                 // MainPage rather than showing an error here.
+                InitData.ReloadDashboard = true;
                 Application.Current.MainPage = new MainPage();
             }
             overlay.IsVisible = false;
