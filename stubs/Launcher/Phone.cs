@@ -550,6 +550,8 @@ namespace Launcher
                 case Switch sw: sw.IsToggled = !sw.IsToggled; return true;
                 case CheckBox cb: cb.IsChecked = !cb.IsChecked; return true;
                 case RadioButton rb: rb.IsChecked = true; return true;
+                // A touch focuses the field (its Focused handler runs), which the next touch elsewhere leaves.
+                case InputView input: input.SetValueFromRenderer(IsFocused, true); input.SetValueFromRenderer(IsFocused, false); return true;
             }
             for (Element e = node.Element; e != null; e = e.Parent)
             {

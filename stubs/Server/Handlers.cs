@@ -188,8 +188,8 @@ namespace Community.Server
                         nativearea, percityid, refid) values (@communityid, @fname, @mname, @lname,
                         (select countrycode from citymst where cityid = @percityid), @mobileno, @emailid, @nativeid, @nativearea,
                         @percityid, nullif(@refid, 0)) returning signupid");
-                    c.Exec(@"insert into outbox (kind, sendto, title, txtmessage) select 'PUSH', notificationgroup, 'New sign-up',
-                        'NEWSIGNUP:' || @id from community where communityid = @communityid;
+                    c.Exec(@"insert into outbox (kind, sendto, title, txtmessage, code) select 'PUSH', notificationgroup, 'New sign-up',
+                        @fname || ' ' || @lname || ' asks to join', 'NEWSIGNUP:' || @id from community where communityid = @communityid;
                         insert into logs_notification (personid, title, body, appcommand)
                         select p.personid, 'New sign-up', @fname || ' ' || @lname || ' asks to join', 'NEWSIGNUP:' || @id
                         from familydetails p join familymst f using (familyid)
@@ -269,6 +269,7 @@ namespace Community.Server
 
             // Family and people
             // The family form (ModelFamilyDetails): "" for text not given, which it trims and searches.
+            // Each member with a business carries it as businessdata (a list of one), as the form shows and saves it.
             ["familydetails/getfamilydetails"] = c => c.Rows($@"select p.*, {Texts("p", FormTexts)}, g.gender as gendername, s.statusname, r.cityname,
                 {Age} as age, {AgeMonths} / 12 as ageyear, {AgeMonths} % 12 as agemonth,
                 coalesce(f.nativearea, '') as nativearea, coalesce(v.fullview, 1) as fullview, cm.communitylanguage, 'MICROSOFT' as translateservice,
@@ -280,12 +281,17 @@ namespace Community.Server
                 from familydetails p join familymst f using (familyid) join community cm using (communityid)
                 left join gendermst g on g.genderid = p.gender left join matstatusmst s on s.statusid = p.matstatus
                 left join citymst r on r.cityid = p.percityid left join familydetails v on v.personid = @personid
-                where p.familyid = @familyid and p.isdeleted = 0 order by p.ismain desc, p.dob"),
+                where p.familyid = @familyid and p.isdeleted = 0 order by p.ismain desc, p.dob").Select(p =>
+                {
+                    var business = c.Rows("select * from business where personid = @id order by id limit 1", ("id", p["personid"]));
+                    if (business.Count > 0) p["businessdata"] = business;
+                    return p;
+                }).ToList(),
             ["familydetails/getpickerdata"] = c => new[]
             {
                 new Row
                 {
-                    ["businesscategory"] = c.Rows("select categoryid, categoryname, categorytype, 0 as counts from businesscategory where communityid = @communityid order by categoryname"),
+                    ["businesscategory"] = c.Rows("select categoryid, categoryname, categorytype, 0 as counts from businesscategory where communityid = @communityid or communityid is null order by categoryname"),
                     ["businesscity"] = c.Rows("select * from citymst where communityid = @communityid and isresident = 1 order by cityname"),
                     ["residenttype"] = c.Rows("select residentid, residenttype from residentmst order by residentid"),
                     ["educationtype"] = c.Rows("select eduid, edutype from educationtype order by eduid"),
@@ -295,7 +301,8 @@ namespace Community.Server
                     ["relationmst"] = c.Rows("select relationid, relation from relationmst order by relationid"),
                     ["occupationmst"] = c.Rows("select occuid, occupation, isbusiness from occupationmst order by occuid"),
                     ["matrimonial_country"] = c.Rows("select country, countrycode from country order by country"),
-                    ["businessarea"] = c.Rows("select distinct cityname from citymst where communityid = @communityid and isresident = 1 order by cityname"),
+                    ["businessarea"] = c.Rows(@"select 'All' as cityname union all select * from (select distinct cityname from citymst
+                        where communityid = @communityid and isresident = 1 order by cityname)"),
                     ["communitygrouptitle"] = c.Rows("select distinct communitygrouptitle from communityview where isactive = 1 order by communitygrouptitle"),
                 }
             },
@@ -380,7 +387,7 @@ namespace Community.Server
             ["familydetails/seperate"] = c =>
             {
                 var id = c.Text(@"insert into familymst (communityid, nativeid, nativearea, cityid, mobileno, emailid, createdby)
-                    select f.communityid, f.nativeid, f.nativearea, coalesce(p.percityid, f.cityid), p.mobileno, p.emailid, p.personid
+                    select f.communityid, f.nativeid, f.nativearea, coalesce(p.percityid, f.cityid), p.mobileno, p.emailid, p.membername
                     from familydetails p join familymst f using (familyid) where p.personid = @personid returning familyid");
                 c.Exec("update familydetails set familyid = @familyid, ismain = 1 where personid = @personid", ("familyid", id));
                 return "Separated as a new family";
@@ -1387,7 +1394,7 @@ namespace Community.Server
                 from familydetails p join familymst f using (familyid) where f.communityid = @communityid and p.isdeleted = 0"),
             ["community/sendnotification"] = c =>
             {
-                c.Exec(@"insert into outbox (kind, sendto, title, txtmessage) select 'PUSH', notificationgroup, @title, trim(@body || ' ' || coalesce(@url, ''))
+                c.Exec(@"insert into outbox (kind, sendto, title, txtmessage, code) select 'PUSH', notificationgroup, @title, @body, nullif(@url, '')
                     from community where communityid = @communityid;
                     insert into logs_notification (personid, title, body, appcommand) select p.personid, @title, @body, nullif(@url, '')
                     from familydetails p join familymst f using (familyid) where f.communityid = @communityid and p.isdeleted = 0 and f.isblocked = 0");
@@ -1428,7 +1435,8 @@ namespace Community.Server
                 if (c["familyid"] is null or "" or "0")
                 {
                     var id = c.Text(@"insert into familymst (communityid, nativeid, nativearea, cityid, mobileno, emailid, adminpoint, hidecontacts, isblocked, createdby)
-                        values (@communityid, @nativeid, @nativearea, @cityid, @mobileno, @emailid, coalesce(@adminpoint, 0), @hidecontacts, @isblocked, @loginid)
+                        values (@communityid, @nativeid, @nativearea, @cityid, @mobileno, @emailid, coalesce(@adminpoint, 0), @hidecontacts, @isblocked,
+                        (select membername from familydetails where personid = @loginid))
                         returning familyid");
                     c.Exec(@"insert into familydetails (familyid, membername, fname, countrycode, mobileno, emailid, percityid, ismain, relation_id, relation, update_by)
                         values (@id, @membername, @membername, (select countrycode from citymst where cityid = @cityid), @mobileno, @emailid, @cityid, 1, 1, 'Self', @loginid);
@@ -1469,7 +1477,8 @@ namespace Community.Server
                 if (c.Text("select 1 from familydetails p join signup s on s.signupid = @signupid where p.isdeleted = 0 and p.mobileno = s.mobileno") != "")
                     return "Mobile No. is already registered";
                 var family = c.Text(@"insert into familymst (communityid, nativeid, nativearea, cityid, mobileno, emailid, createdby)
-                    select communityid, nativeid, nativearea, percityid, mobileno, emailid, @loginid from signup where signupid = @signupid returning familyid");
+                    select communityid, nativeid, nativearea, percityid, mobileno, emailid,
+                    (select membername from familydetails where personid = @loginid) from signup where signupid = @signupid returning familyid");
                 var person = c.Text(@"insert into familydetails (familyid, fname, mname, lname, membername, countrycode, mobileno, emailid, percityid,
                     ismain, relation_id, relation, update_by) select @family, fname, mname, lname, trim(fname || ' ' || coalesce(mname, '') || ' ' || coalesce(lname, '')),
                     countrycode, mobileno, emailid, percityid, 1, 1, 'Self', @loginid from signup where signupid = @signupid returning personid", ("family", family));

@@ -55,9 +55,9 @@ insert into usertypemst values
  (2, 'Community Admin', '04,05,06,10,11,13,25,');
 
 insert into familymst (familyid, communityid, nativeid, nativearea, cityid, mobileno, emailid, isblocked, logs, createdby) values
- (1, 1, 1, 'Station Road', 2, '9800000001', 'ramesh@mail.example', 0, '', 'seed'),
- (2, 1, 1, 'Bazar', 2, '9800000003', 'mahesh@mail.example', 0, '', 'seed'),
- (3, 1, 1, 'Bazar', 2, '9800000004', '', 1, 'Blocked by the committee', 'seed');
+ (1, 1, 1, 'Station Road', 2, '9800000001', 'ramesh@mail.example', 0, '', 'Ramesh K Patel'),
+ (2, 1, 1, 'Bazar', 2, '9800000003', 'mahesh@mail.example', 0, '', 'Ramesh K Patel'),
+ (3, 1, 1, 'Bazar', 2, '9800000004', '', 1, 'Blocked by the committee', 'Ramesh K Patel');
 
 insert into familydetails (personid, familyid, profileid, fname, mname, lname, membername, dob, gender,
   relation_id, relation, peraddr, perarea, percityid, countrycode, mobileno, emailid, ismain, usertype, langcode)

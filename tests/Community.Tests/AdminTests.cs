@@ -39,6 +39,31 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void J53_A_new_category_is_chosen_for_my_business_on_the_family_form()
+        {
+            using var app = TestApp.Dashboard(1);
+            Do(app, "item CollectionView_Dashboard 2");
+            Do(app, "tap icon_add.png");
+            Do(app, "type categoryname Dairy and Sweets");
+            Do(app, "tap PicCategoryType");
+            Do(app, "answer [ ] Wholesale");
+            Do(app, "tap BtnSave");
+            Do(app, "answer Ok");
+            Do(app, "tap ≡");
+            Do(app, "tap Dashboard");
+            Do(app, "tap My Family");
+            var form = Do(app, "item ListDetail 0");
+            Assert.Contains("[x] CHK_SkipBusinessInfo", form);
+            Assert.Contains("businessname: \"Patel Provision Store\"", form);
+            Assert.Contains("PicCategory: Grocery ▾ [0 Dairy and Sweets | 1 Grocery | 2 Textiles]", form);
+            Do(app, "pick PicCategory 0");
+            Do(app, "type midname Kantilal");
+            Do(app, "tap BtnSave");
+            Assert.True(app.Phone.WaitFor(() => app.Sql(@"select k.categoryname || ' ' || k.categorytype from business b
+                join businesscategory k using (categoryid) where b.personid = 1") == "Dairy and Sweets Retail,Wholesale"), app.Phone.Screen());
+        }
+
+        [Fact]
         public void Business_categories_an_edited_category_keeps_its_type()
         {
             using var app = TestApp.Dashboard(1);
@@ -156,6 +181,23 @@ namespace Community.Tests
             Do(app, "tap BTN_Yes");
             Assert.Contains("Activated Successfully", Do(app, "answer Yes"));
             Assert.Equal("1", app.Sql("select ismain from familydetails where mobileno = '9800000041'"));
+        }
+
+        [Fact]
+        public void J59_The_push_of_a_new_sign_up_opens_it()
+        {
+            using var app = TestApp.Dashboard(1);
+            // Hetal signs up on her phone, which posts the form as the Signup page does.
+            using (var http = new System.Net.Http.HttpClient())
+                http.PostAsync(app.Server.Url + "signup", new System.Net.Http.FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string>
+                {
+                    ["communityid"] = "1", ["fname"] = "Hetal", ["mname"] = "P", ["lname"] = "Joshi", ["mobileno"] = "9800000041", ["emailid"] = "",
+                    ["nativeid"] = "1", ["nativearea"] = "Tower Road", ["percityid"] = "2", ["refid"] = "0"
+                })).Wait();
+            Assert.Contains("0. New sign-up: Hetal Joshi asks to join (NEWSIGNUP:1)", app.Do("pushes"));
+            Do(app, "open 0");
+            app.Page<SignupInfo>();
+            Assert.True(app.Phone.WaitFor(() => app.Phone.Screen().Contains("Hetal")), app.Phone.Screen());
         }
 
         [Fact]
