@@ -55,14 +55,18 @@ namespace Xamarin.Essentials.StandIn
             lock (typeof(Pictures)) next = path;
         }
 
-        /// <summary>Takes the handed picture, copied into the app's folder (name: the copy's file name); null when none was handed.</summary>
+        /// <summary>Takes the handed picture, copied into a file of its own in the app's folder (name: the copy's file name,
+        /// numbered when a file of that name is there); null when none was handed.</summary>
         public static string Take(string folder, string name = null)
         {
             string path;
             lock (typeof(Pictures)) { path = next; next = null; }
             if (path == null) return null;
-            var copy = Path.Combine(Directory.CreateDirectory(Path.Combine(FileSystem.AppDataDirectory, folder)).FullName, name ?? Path.GetFileName(path));
-            File.Copy(path, copy, true);
+            string directory = Directory.CreateDirectory(Path.Combine(FileSystem.AppDataDirectory, folder)).FullName, file = name ?? Path.GetFileName(path);
+            var copy = Path.Combine(directory, file);
+            for (int i = 1; File.Exists(copy); i++)
+                copy = Path.Combine(directory, Path.GetFileNameWithoutExtension(file) + "_" + i + Path.GetExtension(file));
+            File.Copy(path, copy);
             return copy;
         }
     }
