@@ -164,7 +164,8 @@ namespace Community.Tests
             Do(app, "tap Save");
             Do(app, "answer Close");
             var otp = app.Sql("select code from outbox where kind = 'MOBILE' and mobileno = '9800000031'");
-            Assert.Contains("Kiran Bhailal Desai", Do(app, "type txtOTP " + otp));
+            // The new family's row, with the name of the one who made it.
+            Assert.Matches(@"0\. Kiran Bhailal Desai \|.* \| Ramesh K Patel\n", Do(app, "type txtOTP " + otp));
             Assert.Equal("Tower Road", app.Sql("select nativearea from familymst where mobileno = '9800000031'"));
         }
 
