@@ -185,16 +185,16 @@ namespace Community.Tests
         }
 
         [Fact]
-        public void J59_The_push_of_a_new_sign_up_opens_it()
+        public async System.Threading.Tasks.Task J59_The_push_of_a_new_sign_up_opens_it()
         {
             using var app = TestApp.Dashboard(1);
             // Hetal signs up on her phone, which posts the form as the Signup page does.
             using (var http = new System.Net.Http.HttpClient())
-                http.PostAsync(app.Server.Url + "signup", new System.Net.Http.FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string>
+                await http.PostAsync(app.Server.Url + "signup", new System.Net.Http.FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string>
                 {
                     ["communityid"] = "1", ["fname"] = "Hetal", ["mname"] = "P", ["lname"] = "Joshi", ["mobileno"] = "9800000041", ["emailid"] = "",
                     ["nativeid"] = "1", ["nativearea"] = "Tower Road", ["percityid"] = "2", ["refid"] = "0"
-                })).Wait();
+                }));
             Assert.Contains("0. New sign-up: Hetal Joshi asks to join (NEWSIGNUP:1)", app.Do("pushes"));
             Do(app, "open 0");
             app.Page<SignupInfo>();
