@@ -359,6 +359,9 @@ namespace Launcher
         static string Captured(Delegate d) => d?.Target == null ? null : d.Target.GetType().GetFields().Select(f => f.GetValue(d.Target))
             .Select(v => v as string ?? Captured(v as Delegate)).FirstOrDefault(v => v != null);
 
+        // The app marks a wrong value by turning its field red.
+        static string Red(VisualElement field) => field.BackgroundColor == Color.Red ? " (red)" : "";
+
         static string Indent(int depth) => new string(' ', 2 * Math.Max(0, depth));
 
         static void Name(object owner, Dictionary<Element, string> names)
@@ -386,8 +389,8 @@ namespace Launcher
                     var label = string.IsNullOrEmpty(b.Text) ? Icon(b.ImageSource) : b.Text;
                     Add(label, "[" + label + "]" + (name != null ? " (" + name + ")" : "") + (b.IsEnabled ? "" : " (disabled)")); return;
                 case ImageButton ib: Add(name ?? Icon(ib.Source), "[" + (name ?? Icon(ib.Source)) + "]"); return;
-                case Entry en: Add(en.Text, n + "\"" + (en.IsPassword ? new string('•', en.Text?.Length ?? 0) : en.Text) + "\"" + (string.IsNullOrEmpty(en.Placeholder) ? "" : " (" + en.Placeholder + ")") + (en.IsReadOnly || !en.IsEnabled ? " (read-only)" : "")); return;
-                case Editor ed: Add(ed.Text, n + "\"" + ed.Text + "\"" + (string.IsNullOrEmpty(ed.Placeholder) ? "" : " (" + ed.Placeholder + ")")); return;
+                case Entry en: Add(en.Text, n + "\"" + (en.IsPassword ? new string('•', en.Text?.Length ?? 0) : en.Text) + "\"" + (string.IsNullOrEmpty(en.Placeholder) ? "" : " (" + en.Placeholder + ")") + (en.IsReadOnly || !en.IsEnabled ? " (read-only)" : "") + Red(en)); return;
+                case Editor ed: Add(ed.Text, n + "\"" + ed.Text + "\"" + (string.IsNullOrEmpty(ed.Placeholder) ? "" : " (" + ed.Placeholder + ")") + Red(ed)); return;
                 case SearchBar sb: Add(sb.Text, n + "\"" + sb.Text + "\" (search" + (string.IsNullOrEmpty(sb.Placeholder) ? "" : ": " + sb.Placeholder) + ")"); return;
                 case Picker p:
                     Add(p.Title, n + (p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "(" + p.Title + ")") + " ▾ [" + string.Join(" | ", p.Items.Select((s, i) => i + " " + s)) + "]");

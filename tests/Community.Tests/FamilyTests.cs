@@ -193,7 +193,7 @@ namespace Community.Tests
             app.Do("pick PicRelation 9");
             app.Do("pick PicMatStatus 2");
             app.Do("type maternalhome Mehsana");
-            app.Do("tap BtnSave");
+            Assert.Contains("midname: \"Ram\" (red)", app.Do("tap BtnSave"));
             Assert.Equal("0", app.Sql("select count(*) from familydetails where fname = 'Priya'"));
         }
 
