@@ -9,6 +9,7 @@ namespace Community.Server
         const string Age = "(cast(strftime('%Y','now') as integer) - cast(strftime('%Y', p.dob) as integer) - (strftime('%m-%d','now') < strftime('%m-%d', p.dob)))";
         const string PersonCommunity = "(select f.communityid from familydetails p join familymst f using (familyid) where p.personid = @personid)";
         const string NativeCommunity = "(select communityid from citymst where cityid = @nativeid)";
+        const string LoginName = "(select membername from familydetails where personid = @loginid)";
 
         static readonly Dictionary<string, (string[] args, string sql)> Procedures = new(StringComparer.OrdinalIgnoreCase)
         {
@@ -1434,9 +1435,9 @@ namespace Community.Server
             {
                 if (c["familyid"] is null or "" or "0")
                 {
-                    var id = c.Text(@"insert into familymst (communityid, nativeid, nativearea, cityid, mobileno, emailid, adminpoint, hidecontacts, isblocked, createdby)
+                    var id = c.Text($@"insert into familymst (communityid, nativeid, nativearea, cityid, mobileno, emailid, adminpoint, hidecontacts, isblocked, createdby)
                         values (@communityid, @nativeid, @nativearea, @cityid, @mobileno, @emailid, coalesce(@adminpoint, 0), @hidecontacts, @isblocked,
-                        (select membername from familydetails where personid = @loginid))
+                        {LoginName})
                         returning familyid");
                     c.Exec(@"insert into familydetails (familyid, membername, fname, countrycode, mobileno, emailid, percityid, ismain, relation_id, relation, update_by)
                         values (@id, @membername, @membername, (select countrycode from citymst where cityid = @cityid), @mobileno, @emailid, @cityid, 1, 1, 'Self', @loginid);
@@ -1476,9 +1477,9 @@ namespace Community.Server
                 if (c.Text("select 1 from signup where signupid = @signupid and isactivate = 0") == "") return "This request is already handled";
                 if (c.Text("select 1 from familydetails p join signup s on s.signupid = @signupid where p.isdeleted = 0 and p.mobileno = s.mobileno") != "")
                     return "Mobile No. is already registered";
-                var family = c.Text(@"insert into familymst (communityid, nativeid, nativearea, cityid, mobileno, emailid, createdby)
+                var family = c.Text($@"insert into familymst (communityid, nativeid, nativearea, cityid, mobileno, emailid, createdby)
                     select communityid, nativeid, nativearea, percityid, mobileno, emailid,
-                    (select membername from familydetails where personid = @loginid) from signup where signupid = @signupid returning familyid");
+                    {LoginName} from signup where signupid = @signupid returning familyid");
                 var person = c.Text(@"insert into familydetails (familyid, fname, mname, lname, membername, countrycode, mobileno, emailid, percityid,
                     ismain, relation_id, relation, update_by) select @family, fname, mname, lname, trim(fname || ' ' || coalesce(mname, '') || ' ' || coalesce(lname, '')),
                     countrycode, mobileno, emailid, percityid, 1, 1, 'Self', @loginid from signup where signupid = @signupid returning personid", ("family", family));
