@@ -49,11 +49,18 @@ namespace Community.Models
             {
                 if (_Location != null)
                 {
-                    var placemark = (await Geocoding.GetPlacemarksAsync(location.Latitude, location.Longitude))?.FirstOrDefault();
+                    Placemark placemark = null;
+                    try
+                    {
+                        placemark = (await Geocoding.GetPlacemarksAsync(location.Latitude, location.Longitude))?.FirstOrDefault();
+                    }
+                    catch (Exception)
+                    {
+                    }
 
-                    Countrycode = placemark.CountryCode;
-                    Locality = placemark.Locality;
-                    SubLocality = placemark.SubLocality;
+                    Countrycode = placemark?.CountryCode;
+                    Locality = placemark?.Locality;
+                    SubLocality = placemark?.SubLocality;
 
                     // Distance is measured from the previous fix: 0.25 km becomes 250 metres. The
                     // first fix after a reset reports -1 because there is nothing to compare with.
@@ -80,8 +87,8 @@ namespace Community.Models
                     processArgs.movment_mtr = distancemtr;
                     processArgs.GPSAvailable = true;
 
-                    // LocationChanged is called directly, so a handler must be attached first.
-                    LocationChanged(true, processArgs);
+                    // LocationChanged is raised only when a handler is attached.
+                    LocationChanged?.Invoke(true, processArgs);
                 }
                 else
                 {
@@ -90,7 +97,7 @@ namespace Community.Models
                     processArgs.movment_mtr = 0;
                     processArgs.GPSAvailable = false;
 
-                    LocationChanged(true, processArgs);
+                    LocationChanged?.Invoke(true, processArgs);
                 }
             }
             catch
@@ -122,7 +129,11 @@ namespace Community.Models
             }
             catch (Exception)
             {
+                var processArgs = new ProcessEventArgs();
+                processArgs.movment_mtr = 0;
+                processArgs.GPSAvailable = false;
 
+                LocationChanged?.Invoke(true, processArgs);
             }
         }
         //*****************************
