@@ -124,6 +124,8 @@ namespace Community.Views
             }
             catch (Exception ex)
             {
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, "Close");
             }
         }
 
@@ -146,6 +148,8 @@ namespace Community.Views
             catch (Exception ex)
             {
                 IsBusy = false;
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, "Close");
             }
         }
 
@@ -211,6 +215,9 @@ namespace Community.Views
             }
             catch (Exception ex)
             {
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, "Close");
+                await Navigation.PopAsync();
             }
             // Hidden on every path, including after a failed load.
             overlay.IsVisible = false;
@@ -249,6 +256,8 @@ namespace Community.Views
             }
             catch (Exception ex)
             {
+                PickerDatas_City = new ObservableCollection<ClassCityMst>();
+                await DisplayAlert("Error", ex.Message, "Close");
             }
             try
             {
