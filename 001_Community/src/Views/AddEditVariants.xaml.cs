@@ -71,7 +71,7 @@ namespace Community.Views
             txtSellingPrice.Text = Model.sellingprice.ToString();
             CHK_Instock.IsChecked = Model.instock;
 
-            PicSubUnit.SelectedIndex = PicSubUnit.Items.IndexOf(_PickerSubUnit.FirstOrDefault(x => x.subunitid.Equals(Model.subunitid)).subunitname.ToString());
+            PicSubUnit.SelectedIndex = PicSubUnit.Items.IndexOf(_PickerSubUnit?.FirstOrDefault(x => x.subunitid.Equals(Model.subunitid))?.subunitname?.ToString());
             ImageViewer.ItemsSource = Model.itemimages;
             Media = new ObservableCollection<mediadata>();
 
@@ -135,6 +135,7 @@ namespace Community.Views
                 ;
             }
             overlay.IsVisible = false;
+            ListDetail.IsRefreshing = false;
         }
 
         protected async void LoadPickerData()
@@ -181,6 +182,8 @@ namespace Community.Views
             if (await DisplayAlert("Confirmation", "Are you sure delete this variant (Y/N)", "Yes", "No") == true)
             {
                 overlay.IsVisible = true;
+                try
+                {
                 HttpClient httpClient = new HttpClient();
                 var response = await httpClient.PostAsync(InitData.URL + "Business/DeleteVariant?variantid=" + mID.ToString(), null);
                 var result = await response.Content.ReadAsStringAsync();
@@ -195,6 +198,12 @@ namespace Community.Views
                     overlay.IsVisible = false;
                     AddEdit_Variant.IsVisible = false;
                     LoadData();
+                }
+                }
+                catch (Exception ex)
+                {
+                    overlay.IsVisible = false;
+                    await DisplayAlert("Error", ex.Message, "Close");
                 }
             }
         }
@@ -252,9 +261,9 @@ namespace Community.Views
 
                 LoadData();
             }
-            catch (Exception )
+            catch (Exception ex)
             {
-                ;
+                await DisplayAlert("Error", ex.Message, "Close");
             }
             overlay.IsVisible = false;
         }
