@@ -31,7 +31,7 @@ namespace Community.Views
                     TimeCounter.Text = (mSec - sec).ToString();
                     // With mSec = 3 the badge shows 3, 2, 1 and the page exits on the third tick;
                     // zero or negative mSec shows that value and exits on the first tick.
-                    if (++sec >= mSec)
+                    if (retValue && ++sec >= mSec)
                     {
                         sec = 0;
                         exitPage();
