@@ -113,7 +113,7 @@ namespace Community.Views
                 mID = (int)Datas.personid;
                 membername.Text = Datas.membername;
 
-                usertype.SelectedIndex = usertype.Items.IndexOf(PickerUserType.Where(x => x.usertype.Equals(Datas.usertype)).FirstOrDefault().usertypename.ToString());
+                usertype.SelectedIndex = usertype.Items.IndexOf(PickerUserType?.Where(x => x.usertype.Equals(Datas.usertype)).FirstOrDefault()?.usertypename?.ToString());
 
                 AddEdit_Data.IsVisible = true;
             }
@@ -167,7 +167,7 @@ namespace Community.Views
                 await DisplayAlert("Message", strresult, "Ok");
 
             }
-            catch (Exception) { IsBusy = false; }
+            catch (Exception err) { IsBusy = false; overlay.IsVisible = false; await DisplayAlert("Message", err.Message, "Ok"); }
         }
         void SearchinListView_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -221,7 +221,7 @@ namespace Community.Views
                 }
                 
             }
-            catch (Exception) { IsBusy = false; }
+            catch (Exception err) { IsBusy = false; overlay.IsVisible = false; await DisplayAlert("Message", err.Message, "Ok"); return; }
             Notification_View.IsVisible = false;
         }
 
@@ -305,7 +305,7 @@ namespace Community.Views
                     overlay.IsVisible = true;
                     
                     HttpClient httpClient = new HttpClient();
-                    HttpResponseMessage response = await httpClient.PostAsync(InitData.URL + "misc/sendBulklogout?logintime="+ p.logintime.ToString("dd-MMM-yyyy") + "&personid=" + p.personid.ToString(), null);                    
+                    HttpResponseMessage response = await httpClient.PostAsync(InitData.URL + "misc/sendBulklogout?logintime="+ p.logintime.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture) + "&personid=" + p.personid.ToString(), null);                    
                     var strres = await response.Content.ReadAsStringAsync();
 
                     overlay.IsVisible = false;
