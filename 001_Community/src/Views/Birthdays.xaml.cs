@@ -165,6 +165,8 @@ namespace Community.Views
         private void SearchinListView_TextChanged(object sender, TextChangedEventArgs e)
         {
             int iCnt = 0;
+            if (ListViewData == null)
+                return;
             // An empty search rebuilds the full grouping from the last loaded list instead of
             // filtering.
             if (string.IsNullOrEmpty(e.NewTextValue))
