@@ -112,7 +112,7 @@ namespace Community.Views.BloodDoner
             {
                 // CityName is fixed to NA here because this tab searches by coordinates. The
                 // location goes out as plain double text.
-                var response = await InitData.GetDataFromHostUrl(InitData.URL + string.Format("misc/GetBloodDonerList?CityName=NA&BloodGroup={0}&personid={1}&latitude={2}&longitude={3}", InitData.mBloodGroup, InitData.LoginID, curLatitude.ToString(), curLongitude.ToString()), "Post", null);
+                var response = await InitData.GetDataFromHostUrl(InitData.URL + string.Format("misc/GetBloodDonerList?CityName=NA&BloodGroup={0}&personid={1}&latitude={2}&longitude={3}", Uri.EscapeDataString(InitData.mBloodGroup), InitData.LoginID, curLatitude.ToString(System.Globalization.CultureInfo.InvariantCulture), curLongitude.ToString(System.Globalization.CultureInfo.InvariantCulture)), "Post", null);
                 var strPerona = await response.Content.ReadAsStringAsync();
 
                 if (strPerona != "")
