@@ -88,7 +88,7 @@ namespace Community.Views.BloodDoner {
                 // empty array from the service gives Data null or empty; null makes the next line
                 // throw, which the empty catch swallows, leaving the previous list and count on
                 // screen.
-                var Data = JsonConvert.DeserializeObject<List<ModelBloodDonnerCity>>(await (await client.PostAsync(InitData.URL + "misc/GetBloodDonerCity?BloodGroup=" + InitData.mBloodGroup + "&personid=" + InitData.LoginID, null)).Content.ReadAsStringAsync());
+                var Data = JsonConvert.DeserializeObject<List<ModelBloodDonnerCity>>(await (await client.PostAsync(InitData.URL + "misc/GetBloodDonerCity?BloodGroup=" + Uri.EscapeDataString(InitData.mBloodGroup ?? string.Empty) + "&personid=" + InitData.LoginID, null)).Content.ReadAsStringAsync());
                 ListViewData = new ObservableCollection<ModelBloodDonnerCity>(Data);
                 if (ListViewData.Count > 0)
                 {
