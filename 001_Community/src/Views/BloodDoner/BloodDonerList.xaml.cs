@@ -32,7 +32,7 @@ namespace Community.Views.BloodDoner
         }
         private void SearchinListView_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (string.IsNullOrEmpty(e.NewTextValue))
+            if (string.IsNullOrEmpty(e.NewTextValue) || ListViewData == null)
                 ListDetail.ItemsSource = ListViewData;
             else
                 ListDetail.ItemsSource = (from item in ListViewData where item.membername.ToUpper().Contains(e.NewTextValue.ToUpper()) select item);
