@@ -32,7 +32,7 @@ namespace Community.Views
             if (string.IsNullOrEmpty(e.NewTextValue))
                 ListDetail.ItemsSource = ListViewData;
             else
-                ListDetail.ItemsSource = ListViewData.Where(x => x.cityname.ToUpper().Contains(e.NewTextValue.ToUpper()));
+                ListDetail.ItemsSource = ListViewData?.Where(x => x.cityname.ToUpper().Contains(e.NewTextValue.ToUpper()));
         }
 
         private void ListDetail_Refreshing(object sender, EventArgs e)
