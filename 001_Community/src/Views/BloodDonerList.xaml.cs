@@ -30,6 +30,7 @@ namespace Community.Views
 		}
 		void SearchinListView_TextChanged(object sender, TextChangedEventArgs e)
 		{
+			if (ListViewData == null) { return; }
 			// The filter works on the full loaded list, so clearing the search box restores every
 			// row.
 			if (string.IsNullOrEmpty(e.NewTextValue)) { ListDetail.ItemsSource = ListViewData; }			 
