@@ -47,6 +47,8 @@ namespace Community.Views
 
         void SearchinListView_TextChanged(object sender, TextChangedEventArgs e)
         {
+            if (ListViewData == null || _ListViewData == null)
+                return;
             if (string.IsNullOrEmpty(e.NewTextValue))
             {
                 this.overlay.IsVisible = true;
