@@ -251,8 +251,11 @@ namespace Community.Views
                     await DisplayAlert("Message", responseString, "Ok");
                 }
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                overlay.IsVisible = false;
+                await DisplayAlert("Message", ex.Message, "Ok");
+            }
         }
 
         protected async void DeleteRecord()
@@ -273,9 +276,11 @@ namespace Community.Views
                 await DisplayAlert("", responseMessage, "Ok");
                 AddEdit_Data.IsVisible = false;
             }
-             catch (Exception)
+             catch (Exception ex)
             {
                 IsBusy = false;
+                overlay.IsVisible = false;
+                await DisplayAlert("", ex.Message, "Ok");
             }
         }
 
@@ -306,7 +311,7 @@ namespace Community.Views
             //  If categorytype is multivalues then, proper highlight in multiselection
             //--------------------------------------------------
             int k = 0;
-            foreach (var item in ListCategoryType)
+            foreach (var item in ListCategoryType ?? new ObservableCollection<ModelBusinessCategoryType>())
             {
                 // Substring test on the stored text, so a type name contained in another selected
                 // name is also marked.
