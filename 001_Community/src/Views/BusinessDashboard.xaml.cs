@@ -57,6 +57,8 @@
 				}
 				catch (Exception)
 				{
+					overlay.IsVisible = false;
+					await DisplayAlert("Error", "Unable to load business information.", "OK");
 				}
 				overlay.IsVisible = false;
 			}
@@ -66,6 +68,11 @@
 				Title = "";
 				// The tile's CommandParameter is "1", "2" or "3"; any other value pushes no page.
 				int val = Convert.ToInt32(((TappedEventArgs)e).Parameter.ToString());
+				if (mBusinessID == 0 && (val == 1 || val == 2))
+				{
+					Title = "My Business Dashboard";
+					return;
+				}
 				switch (val)
 				{
 					case 1:
@@ -100,13 +107,22 @@
 						HttpClient client = new HttpClient();
 						HttpResponseMessage response = await client.PostAsync(InitData.URL + "Business/ChangeBusinessStatus?personid=" + mPersonid.ToString() + "&status=" + Chk_BusinessOnOff.IsChecked.ToString(), null);
 						string ProductDetails = await response.Content.ReadAsStringAsync();
-						// The local flag follows the box once the request returns, whatever the
-						// server answered; on an exception it stays unchanged, so a later toggle
-						// back is not sent.
-						mBusinessOnOff = Chk_BusinessOnOff.IsChecked;
+						// The local flag follows the box once the server accepts the change;
+						// otherwise the box is set back to the last known state.
+						if (response.IsSuccessStatusCode)
+						{
+							mBusinessOnOff = Chk_BusinessOnOff.IsChecked;
+						}
+						else
+						{
+							Chk_BusinessOnOff.IsChecked = mBusinessOnOff;
+							await DisplayAlert("Error", "Unable to change business status.", "OK");
+						}
 					}
 					catch (Exception)
 					{
+						Chk_BusinessOnOff.IsChecked = mBusinessOnOff;
+						await DisplayAlert("Error", "Unable to change business status.", "OK");
 					}
 					overlay.IsVisible = false;
 				}
