@@ -245,9 +245,11 @@ namespace Community.Views
                     await this.DisplayAlert("Message", responsestring, "Ok");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 overlay.IsVisible = false;
+                AddEdit_Data.IsVisible = true;
+                await this.DisplayAlert("Message", ex.Message, "Ok");
             }
         }
         private void BtnCloseNativeInfo_Clicked(object sender, EventArgs e)
@@ -321,9 +323,9 @@ namespace Community.Views
             abouturl.Text = Model.abouturl;
             aboutappurl.Text = Model.aboutappurl;
             // Restores the picker from the stored language code; if the code is not in the list,
-            // FirstOrDefault returns null and this throws before the form opens.
-            PicLanguage.SelectedIndex = PicLanguage.Items.IndexOf(pickerLanguages.FirstOrDefault(x => x.langcode.Equals(Model.defaultlang)).lang.ToString());
-            appsid.SelectedIndex = appsid.Items.IndexOf(pickerAppsID.FirstOrDefault(x => x.appsid.Equals(Model.appsid)).appsid.ToString());
+            // no item is selected.
+            PicLanguage.SelectedIndex = PicLanguage.Items.IndexOf(pickerLanguages.FirstOrDefault(x => x.langcode.Equals(Model.defaultlang))?.lang?.ToString());
+            appsid.SelectedIndex = appsid.Items.IndexOf(pickerAppsID.FirstOrDefault(x => x.appsid.Equals(Model.appsid))?.appsid?.ToString());
             isgotra.IsChecked = Model.isgotra;
             AddEdit_Data.IsVisible = true;
         }
