@@ -134,7 +134,8 @@ namespace Community.Views
             }
             catch (System.Exception e)
             {
-
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", e.Message, "OK");
             }
 
         }
