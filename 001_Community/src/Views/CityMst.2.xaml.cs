@@ -499,8 +499,8 @@ namespace Community.Views
         void SearchinListView_TextChanged(object sender, TextChangedEventArgs e)
         {
             var viewModel = (CityMstViewModel)BindingContext;
-            // Throws if Text is null, which the search bar can report when it is cleared.
-            viewModel.Search = SearchinListView.Text.Trim();
+            // A null Text, which the search bar can report when it is cleared, is treated as empty.
+            viewModel.Search = (SearchinListView.Text ?? string.Empty).Trim();
             viewModel.LoadSearchText();
         }
 
