@@ -60,7 +60,11 @@ namespace Community.Views
                 statename.Text = Datas.statename;
                 // The picker is matched by country name, so the item is found through the name
                 // stored on the city rather than through an id.
-                country.SelectedIndex = country.Items.IndexOf(ListCountry.FirstOrDefault(x => x.country.Equals(Datas.country)).country);
+                ClassCountry selectedCountry = ListCountry?.FirstOrDefault(x => x.country.Equals(Datas.country));
+                if (selectedCountry != null)
+                {
+                    country.SelectedIndex = country.Items.IndexOf(selectedCountry.country);
+                }
                 countrycode.Text = Datas.countrycode;
                 LBLCountryCode.Text = "( " + Datas.countrycode + " )";
                 isNative.IsToggled = Datas.isnative;
@@ -259,6 +263,10 @@ namespace Community.Views
 
         private void SearchinListView_TextChanged(object sender, TextChangedEventArgs e)
         {
+            if (ListViewData == null)
+            {
+                return;
+            }
             if (string.IsNullOrEmpty(e.NewTextValue))
             {
                 // An empty search rebuilds the full grouping from the last loaded data.
@@ -336,9 +344,11 @@ namespace Community.Views
                     await DisplayAlert("Title", resultContent, "Ok");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 IsBusy = false;
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, AppResources.Resources.Ok);
             }
         }
 
@@ -365,9 +375,11 @@ namespace Community.Views
                 await DisplayAlert("", resultContent, "Ok");
                 AddEdit_Data.IsVisible = false;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 IsBusy = false;
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, AppResources.Resources.Ok);
             }
         }
 
