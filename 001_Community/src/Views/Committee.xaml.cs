@@ -163,7 +163,7 @@ namespace Community.Views
             // The picker index is found by role name, so this assumes the member's role name
             // appears exactly once in the list the picker was loaded with. A missing name gives a
             // null from FirstOrDefault.
-            membertypeid.SelectedIndex = membertypeid.Items.IndexOf(PickerMemberType.FirstOrDefault(x => x.membertypename.Equals(Model.membertypename)).membertypename.ToString());
+            membertypeid.SelectedIndex = membertypeid.Items.IndexOf(PickerMemberType?.FirstOrDefault(x => x.membertypename.Equals(Model.membertypename))?.membertypename?.ToString());
             AddEdit_Data.IsVisible = true;
         }
         private void BtnSave_Clicked(object sender, EventArgs e)
@@ -198,7 +198,7 @@ namespace Community.Views
                 LoadData();
                 overlay.IsVisible = false;
             }
-            catch (Exception) { IsBusy = false; }
+            catch (Exception ex) { IsBusy = false; overlay.IsVisible = false; await DisplayAlert("Error", ex.Message, "Close"); }
         }
         private async void BtnDelete_Clicked(object sender, EventArgs e)
         {
@@ -219,7 +219,7 @@ namespace Community.Views
                 AddEdit_Data.IsVisible = false;
                 overlay.IsVisible = false;
             }
-            catch (Exception) { IsBusy = false; }
+            catch (Exception ex) { IsBusy = false; overlay.IsVisible = false; await DisplayAlert("Error", ex.Message, "Close"); }
         }
         private void SWP_Edit_Invoked(object sender, EventArgs e)
         {
@@ -228,7 +228,7 @@ namespace Community.Views
             membername.Text = Model.membername;
             // Same as the menu edit handler, but the member comes from the swipe item's
             // BindingContext, which is null-checked by neither path.
-            membertypeid.SelectedIndex = membertypeid.Items.IndexOf(PickerMemberType.FirstOrDefault(x => x.membertypename.Equals(Model.membertypename)).membertypename.ToString());
+            membertypeid.SelectedIndex = membertypeid.Items.IndexOf(PickerMemberType?.FirstOrDefault(x => x.membertypename.Equals(Model.membertypename))?.membertypename?.ToString());
             AddEdit_Data.IsVisible = true;
         }
         private void MnuHelp_Clicked(object sender, EventArgs e)
