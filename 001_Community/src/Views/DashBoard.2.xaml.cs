@@ -56,6 +56,8 @@ namespace Community.Views
                 {
                     Device.BeginInvokeOnMainThread(async () =>
                     {
+                        try
+                        {
                         // Waits 300 ms after the page appears before reading the session and
                         // touching controls.
                         await Task.Delay(300);
@@ -134,6 +136,8 @@ namespace Community.Views
                             // share-location flag, so that list must not be empty.
                             await MapLiveLocationStatus(SessionManager.Get_LoginData.Data[0].MemberID, SessionManager.Get_LoginData.Data[0].MapLiveLocationDBModel[0].APIKeyName, SessionManager.Get_LoginData.Data[0].MapLiveLocationDBModel[0].UM_ShareLocation, SessionManager.Get_LoginData.Data[0].NotificationToken).ConfigureAwait(true);
                         }
+                        }
+                        catch (Exception ex) { Console.WriteLine($"{ex.Message} - {ex.StackTrace}"); }
                     });
                 });             
                 #endregion
