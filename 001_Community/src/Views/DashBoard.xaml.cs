@@ -122,10 +122,10 @@ namespace Community.Views
 
                 if (InitData.isLoad == true)
                 {
-                    // AppVersion is parsed with the device culture, so a decimal separator that
-                    // differs from the store version's format changes or breaks the parse; a throw
-                    // here ends this handler before the rest of the startup checks run.
-                    Decimal vapps = Decimal.Parse(InitData.AppVersion);
+                    // AppVersion is parsed with the invariant culture, so the device's decimal
+                    // separator does not change the parse; a throw here ends this handler before
+                    // the rest of the startup checks run.
+                    Decimal vapps = Decimal.Parse(InitData.AppVersion, System.Globalization.CultureInfo.InvariantCulture);
                     if (vapps < InitData.StoreVersion)
                     {
                         // The version gap is counted in hundredths, for example store 1.25 against
@@ -191,7 +191,8 @@ namespace Community.Views
                                 }
                             }
                         }
-                        if (askforhome)
+                        Location homeLocation = InitData.modelLocation.location;
+                        if (askforhome && homeLocation != null)
                         {
                             if (await this.DisplayAlert(AppResources.Resources.Confirmation, "\n" + AppResources.Resources.AskatHome, AppResources.Resources.Yes, AppResources.Resources.No))
                             {
@@ -202,10 +203,9 @@ namespace Community.Views
                                 string GeoCountryName = "";
                                 string GeoCountryCode = "";
 
-                                // This reads the current live location, which can be null here if
-                                // no fix has arrived yet; the resulting exception is not caught
-                                // and ends this handler before the advert load.
-                                IEnumerable<Placemark> placemarks = await Geocoding.GetPlacemarksAsync(InitData.modelLocation.location.Latitude, InitData.modelLocation.location.Longitude);
+                                // This uses the live location taken before the prompt; without a
+                                // fix the prompt is not shown.
+                                IEnumerable<Placemark> placemarks = await Geocoding.GetPlacemarksAsync(homeLocation.Latitude, homeLocation.Longitude);
                                 Placemark placemark = placemarks?.FirstOrDefault();
                                 if (placemark != null)
                                 {
@@ -228,8 +228,8 @@ namespace Community.Views
                                     var content = new FormUrlEncodedContent(new[]
                                     {
                             new KeyValuePair<string, string>("loginid", InitData.LoginID.ToString()),
-                            new KeyValuePair<string, string>("latitude", InitData.modelLocation.location.Latitude.ToString()),
-                            new KeyValuePair<string, string>("longitude", InitData.modelLocation.location.Longitude.ToString()),
+                            new KeyValuePair<string, string>("latitude", homeLocation.Latitude.ToString()),
+                            new KeyValuePair<string, string>("longitude", homeLocation.Longitude.ToString()),
                             new KeyValuePair<string, string>("perpin", InitData.perpin),
                             new KeyValuePair<string, string>("featurename", GeoFeatureName),
                             new KeyValuePair<string, string>("locality", GeoLocality),
