@@ -149,8 +149,12 @@ namespace Community.Views
             noofpax.TextColor = Xamarin.Forms.Color.Black;
             if (!String.IsNullOrEmpty(noofpax.Text))
             {
-                // Double.Parse throws on text that is not a number in the current culture.
-                mTotalAmount = (double)(Double.Parse(noofpax.Text) * mAmountPerPax);
+                // Text that is not a number in the current culture gives a total of 0.
+                double pax;
+                if (Double.TryParse(noofpax.Text, out pax))
+                    mTotalAmount = (double)(pax * mAmountPerPax);
+                else
+                    mTotalAmount = 0;
             }
             else
             {
@@ -166,12 +170,13 @@ namespace Community.Views
             if (!String.IsNullOrEmpty(noofpax.Text))
             {
                 // The count must not be more than the persons allowed for the event; a larger
-                // count marks the entry red and nothing is sent. Int32.Parse throws on fractions
-                // or non-numeric text.
-                if (Int32.Parse(noofpax.Text) <= mTotalPerson)
+                // count marks the entry red and nothing is sent. Fractions or non-numeric text
+                // are marked red the same way.
+                int paxCount;
+                if (Int32.TryParse(noofpax.Text, out paxCount) && paxCount <= mTotalPerson)
                 {
                     // The button is disabled before the async save starts so a second tap cannot
-                    // send the attendance twice; nothing here enables it again.
+                    // send the attendance twice; only a failed save enables it again.
                     EventSubmit.IsEnabled = false;
                     AddUpdateEventPresent();
                 }
@@ -243,8 +248,11 @@ namespace Community.Views
                     await DisplayAlert("Message", dataAdd, "Ok");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await DisplayAlert("Error", ex.Message, "Close");
+                EventSubmit.IsEnabled = true;
+                centerview.IsVisible = true;
             }
         }
 
