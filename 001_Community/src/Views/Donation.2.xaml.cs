@@ -419,8 +419,7 @@ namespace Community.Views
                     if (Preferences.Get(Class.DBHelper.const_IsMultipleMember, false) == true)
                     {
                         String hashSt = UserID + Class.DBHelper.const_DonationHash;
-                        hash1 = String.Concat(sha1.ComputeHash(Encoding.UTF8.GetBytes(hashSt)).Select(x => x.ToString("X2")));
-                        objclspay.SecurityKey = hash1;
+                        objclspay.SecurityKey = String.Concat(sha1.ComputeHash(Encoding.UTF8.GetBytes(hashSt)).Select(x => x.ToString("X2")));
                     }
 
                     objclspay.TxnFrom = Preferences.Get(Class.DBHelper.const_PayFrom, "") + " " + DeviceInfo.Platform.ToString();
