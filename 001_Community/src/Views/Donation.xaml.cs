@@ -237,9 +237,10 @@ namespace Community.Views
         {
             string _msg = "";
             bool valid = false;
-            int selectedDonationFor = Picker_DonationMst.FirstOrDefault(x => x.donationname.Equals(PicDonationMst.Items[PicDonationMst.SelectedIndex])).id;
+            ClsDonationMst selectedDonation = (Picker_DonationMst == null || PicDonationMst.SelectedIndex < 0) ? null : Picker_DonationMst.FirstOrDefault(x => x.donationname.Equals(PicDonationMst.Items[PicDonationMst.SelectedIndex]));
+            int selectedDonationFor = selectedDonation == null ? 0 : selectedDonation.id;
             int selectedPersonid = personid1.SelectedIndex < 0 ? 0 : PickerMyFamily.FirstOrDefault(x => x.membername.Equals(personid1.Items[personid1.SelectedIndex])).personid;
-            decimal mdonamount = Picker_DonationMst.FirstOrDefault(x => x.donationname.Equals(PicDonationMst.Items[PicDonationMst.SelectedIndex])).minamount;
+            decimal mdonamount = selectedDonation == null ? 0 : selectedDonation.minamount;
             decimal enteredAmount;
 
             if (string.IsNullOrEmpty(Amount.Text) || !decimal.TryParse(Amount.Text, out enteredAmount))
