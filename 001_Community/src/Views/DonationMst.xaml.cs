@@ -253,10 +253,12 @@ namespace Community.Views
                     await DisplayAlert("Title", httpContent, "Ok");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 this.IsBusy = false;
                 overlay.IsVisible = false;
+                AddEdit_Data.IsVisible = true;
+                await DisplayAlert("Title", ex.Message, "Ok");
             }
 
         }
