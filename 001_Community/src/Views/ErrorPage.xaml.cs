@@ -41,13 +41,17 @@ namespace Community.Views
             bool retValue = true;
             Device.StartTimer(TimeSpan.FromSeconds(1), () =>
             {
+                int cur = sec++;
+                if (sec >= (10))
+                {
+                    retValue = false;
+                }
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     // Ticks show 10 down to 1. On the tenth tick sec reaches 10 and the "1" text
                     // is replaced at once.
-                    LBLTimer.Text = string.Format("wait {0} sec. for connect using alternate.", (10 - sec));
-                    sec++;
-                    if (sec >= (10))
+                    LBLTimer.Text = string.Format("wait {0} sec. for connect using alternate.", (10 - cur));
+                    if (cur + 1 >= (10))
                     {
                         LBLTimer.Text = "We are trying to connect another server.....";
                         LBLTimer.TextColor = Color.Red;
