@@ -171,9 +171,9 @@ namespace Community.Views
         void SWP_Confirmation_Invoked(object sender, EventArgs e)
         {
 
-            // Swipe handlers act on LVW_Events.SelectedItem, not on the row that was swiped. If no
-            // row is selected, m is null and reading paxcount throws.
-            var m = (EventsModel)LVW_Events.SelectedItem;
+            // Swipe handlers act on the row that was swiped, taken from the swipe item's binding
+            // context, so they do not depend on LVW_Events.SelectedItem.
+            var m = (EventsModel)((SwipeItem)sender).BindingContext;
             var item1 = m;
             // Clearing the selection is posted to the main thread, so item1 already holds the
             // model when the selection becomes null.
@@ -209,7 +209,7 @@ namespace Community.Views
 
             // This handler does not clear the selection. The modal gets a new EventsPendingModel
             // that copies only the listed fields.
-            var m = (EventsModel)LVW_Events.SelectedItem;
+            var m = (EventsModel)((SwipeItem)sender).BindingContext;
             await Navigation.PushModalAsync(new ActivityPendingAddPage
             {
                 BindingContext = new EventsPendingModel
@@ -232,7 +232,7 @@ namespace Community.Views
 
             // The edit page gets a new EventsModel built from copied fields, so edits there do not
             // touch the list item. ActivityTitle is filled from Notes.
-            var m = (EventsModel)LVW_Events.SelectedItem;
+            var m = (EventsModel)((SwipeItem)sender).BindingContext;
             var item1 = m;
             Device.BeginInvokeOnMainThread(() =>
             {
