@@ -88,6 +88,7 @@ namespace Community.Views
             // carry the row's id.
             mID = 0;
 
+            eventdate.Date = DateTime.Today.Date;
             startdate.Date = DateTime.Today.Date;
             notes.Text = "";
 
@@ -265,6 +266,8 @@ namespace Community.Views
             catch (Exception ex)
             {
                 IsBusy = false;
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, "Close");
             }
         }
 
@@ -431,8 +434,10 @@ namespace Community.Views
                             await DisplayAlert("Error", "No more dishes available for you", "Close");
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        overlay.IsVisible = false;
+                        await DisplayAlert("Error", ex.Message, "Close");
                     }
 
                     // This runs after the inner catch, so the overlay hides even when the request
