@@ -12,7 +12,7 @@ namespace Community.Views.Events{
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class EventAbsent : ContentPage{
 		int mID;
-		ObservableCollection<ModelEventAbsent> ListViewData;
+		ObservableCollection<ModelEventAbsent> ListViewData = new ObservableCollection<ModelEventAbsent>();
 		class ModelEventAbsent{
 			public decimal presentid { get; set; }
 			public string nativename { get; set; }
