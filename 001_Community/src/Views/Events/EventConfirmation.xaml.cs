@@ -17,7 +17,7 @@ namespace Community.Views.Events
     {
         int mID, mFamilyID, noOfPersons,mPresentID;
         ObservableCollection<EventPresentGroup> mListViewData = new ObservableCollection<EventPresentGroup>();
-        ObservableCollection<ModelEventPresent> ListViewData;
+        ObservableCollection<ModelEventPresent> ListViewData = new ObservableCollection<ModelEventPresent>();
         private class ModelEventPresent
         {
             public int presentid { get; set; }
@@ -177,9 +177,11 @@ namespace Community.Views.Events
 
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 IsBusy = false;
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, "Close");
             }
         }
 
