@@ -105,7 +105,12 @@ namespace Community.Views.Events
                 overlay.IsVisible = false;
                 await DisplayAlert("", jsonResult, "Ok");
             }
-            catch (Exception) { IsBusy = false; }
+            catch (Exception ex)
+            {
+                IsBusy = false;
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, "Close");
+            }
         }
         private void SWP_Delete_Invoked(object sender, EventArgs e)
         {
@@ -180,6 +185,8 @@ namespace Community.Views.Events
         private void SearchinListView_SearchButtonPressed(object sender, EventArgs e)
         {
             int count = 0;
+            if (ListViewData == null)
+                return;
             // An empty search restores every row from the last load without contacting the server.
             if (string.IsNullOrEmpty(SearchinListView.Text))
             {
