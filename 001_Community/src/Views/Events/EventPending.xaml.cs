@@ -271,6 +271,9 @@ namespace Community.Views.Events
         {
             int MyCount = 0;
 
+            if (ListViewData == null)
+                return;
+
             // An empty search rebuilds every group from the cached list without going back to the
             // server.
             if (string.IsNullOrEmpty(SearchinListView.Text))
