@@ -262,7 +262,7 @@ namespace Community.Views.Events
                 await this.DisplayAlert("", responseStreamString, "Ok");
                 AddEdit_Data.IsVisible = false;
             }
-            catch (Exception) { IsBusy = false; }
+            catch (Exception ex) { IsBusy = false; overlay.IsVisible = false; await this.DisplayAlert("Error", ex.Message, "Close"); }
         }
 
         private void MnuHelp_Clicked(object sender, EventArgs e)
