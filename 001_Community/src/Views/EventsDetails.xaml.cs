@@ -150,7 +150,7 @@ namespace Community.Views
 
                 await DisplayAlert("", contents, "Ok");
             }
-            catch (Exception) { IsBusy = false; }
+            catch (Exception theExp) { IsBusy = false; overlay.IsVisible = false; await DisplayAlert("Error", theExp.Message, "Close"); }
 
         }
 
