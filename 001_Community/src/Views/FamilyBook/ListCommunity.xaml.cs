@@ -14,7 +14,7 @@ namespace Community.Views.FamilyBook
     public partial class ListCommunity : ContentPage
     {
         private ObservableCollection<CommunityGroup> mListViewData = new ObservableCollection<CommunityGroup>();
-        private ObservableCollection<ModelCommunity> ListViewData;
+        private ObservableCollection<ModelCommunity> ListViewData = new ObservableCollection<ModelCommunity>();
         /// <summary>
         /// LoadData is async void, so the constructor returns before the list is filled and
         /// exceptions surface only through its own catch.
@@ -51,9 +51,9 @@ namespace Community.Views.FamilyBook
                 var Result = await httpResponse.Content.ReadAsStringAsync();
                 var mDetailsCommunity = JsonConvert.DeserializeObject<List<ModelCommunity>>(Result);
                 ListViewData = new ObservableCollection<ModelCommunity>(mDetailsCommunity);
-                // With one community or none the list is left empty, though the record count below
+                // With no community the list is left empty, though the record count below
                 // still shows that number.
-                if (ListViewData.Count > 1)
+                if (ListViewData.Count > 0)
                 {
                     foreach (ModelCommunity details in ListViewData)
                     {
@@ -90,7 +90,7 @@ namespace Community.Views.FamilyBook
         private void SearchText_TextChanged(object sender, TextChangedEventArgs e)
         {
             // Clearing the search rebuilds every group from ListViewData; if loading failed,
-            // ListViewData is still null here.
+            // ListViewData is still empty here.
             if (string.IsNullOrEmpty(e.NewTextValue))
             {
                 mListViewData.Clear();
