@@ -51,10 +51,8 @@ namespace Community.Views
                     // is not shown, and a save rebuilds the name from the three fields.
                     string[] tempdatas = Datas.membername.Split(" ");
                     firstname.Text = tempdatas[0] ?? "";
-                    if (tempdatas.Count() >= 2)
-                        midname.Text = tempdatas[1] ?? "";
-                    if (tempdatas.Count() >= 3)
-                        lastname.Text = tempdatas[2] ?? "";
+                    midname.Text = tempdatas.Count() >= 2 ? tempdatas[1] ?? "" : "";
+                    lastname.Text = tempdatas.Count() >= 3 ? tempdatas[2] ?? "" : "";
 
                     // Keeps the name as loaded so it can be compared with the edited one.
                     oldName = Datas.membername;
@@ -567,10 +565,12 @@ namespace Community.Views
                 await DisplayAlert("", responseString, "Ok");
                 AddEdit_Data.IsVisible = false;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Errors are swallowed, so a failed request leaves the overlay visible.
+                // A failed request hides the overlay and shows the error.
                 IsBusy = false;
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, "Close");
             }
         }
         /// <summary>
@@ -720,9 +720,11 @@ namespace Community.Views
                     await DisplayAlert("Message", "Add Successfully...", "Ok");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 IsBusy = false;
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, "Close");
             }
         }
         
