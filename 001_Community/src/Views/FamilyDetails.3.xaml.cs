@@ -427,6 +427,8 @@ namespace Community.Views
             catch (Exception ex)
             {
                 IsBusy = false;
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, "Close");
             }
 
         }
@@ -451,6 +453,8 @@ namespace Community.Views
             catch (Exception ex)
             {
                 IsBusy = false;
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, "Close");
             }
 
         }
