@@ -47,6 +47,8 @@ namespace Community.Views
             catch (Exception ex)
             {
                 IsBusy = false;
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, "Close");
             }
         }
         private async void GetHomeLocation(bool isForce = true)
@@ -58,6 +60,8 @@ namespace Community.Views
             // The popup's result is cast to ModelGeoLocation, so the popup has to return that
             // type.
             Community.Models.ModelGeoLocation modelGeoLocation = (Community.Models.ModelGeoLocation)result;
+            if (modelGeoLocation == null)
+                return;
 
             mLatitude = modelGeoLocation.Latitude;
             mLongitude = modelGeoLocation.Longitude;
@@ -78,6 +82,8 @@ namespace Community.Views
             var result = await Navigation.ShowPopupAsync(new SetGeoLoc(Community.AppResources.Resources.SelectBusinessLocation, mLatitude, mLongitude));
             View_Maps.IsVisible = false;
             Community.Models.ModelGeoLocation modelGeoLocation = (Community.Models.ModelGeoLocation)result;
+            if (modelGeoLocation == null)
+                return;
             // Business coordinates are stored but not shown on screen, unlike the home ones.
             bLatitude = modelGeoLocation.Latitude;
             bLongitude = modelGeoLocation.Longitude;
