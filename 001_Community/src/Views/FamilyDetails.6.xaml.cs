@@ -137,9 +137,9 @@ namespace Community.Views
 				PhotoImage = true;
 			}
 			var enUS = new CultureInfo("en-US");
-			// Formatting with en-US and parsing back with the current culture can fail or shift
-			// the date on devices whose culture reads "dd-MMM-yyyy" differently.
-			var bday = DateTime.Parse(PicDOB.Date.ToString("dd-MMM-yyyy", enUS));
+			// Formatting and parsing back both use en-US, so the date reads the same on any
+			// device culture.
+			var bday = DateTime.Parse(PicDOB.Date.ToString("dd-MMM-yyyy", enUS), enUS);
 			var age = DateTime.Now - bday.Date;
 			var age1 = age.TotalDays;
 			// Uses 365-day years, so leap days push the result slightly above the real age, e.g.
@@ -187,11 +187,11 @@ namespace Community.Views
 				}
 				else
 				{
-					// Throws FormatException on non-numeric text, so a bad height or weight
-					// crashes the save instead of adding an error.
-					double dh = double.Parse(height.Text);
-					double dw = double.Parse(weight.Text);
-					if (dw<=0 || dh<=0)
+					// Non-numeric text adds the same error as a zero or negative height or
+					// weight.
+					bool okh = double.TryParse(height.Text, out double dh);
+					bool okw = double.TryParse(weight.Text, out double dw);
+					if (!okh || !okw || dw<=0 || dh<=0)
 					{
 						chkError = true;
 						ValError += AppResources.Resources.ERRHeightWeight + "\n";
