@@ -18,7 +18,7 @@ namespace Community.Views
             try
             {
                 HttpClient client = new HttpClient();
-                var response = await client.GetAsync(InitData.URL + "sql?query=checkduplicatemobile '" + (mobileno ?? "").Replace("'", "''") + "'," + this.mPersonid + ",'" + (countrycode ?? "").Replace("'", "''") + "'");
+                var response = await client.GetAsync(InitData.URL + "sql?query=" + Uri.EscapeDataString("checkduplicatemobile '" + (mobileno ?? "").Replace("'", "''") + "'," + this.mPersonid + ",'" + (countrycode ?? "").Replace("'", "''") + "'"));
                 string result = await response.Content.ReadAsStringAsync();
 
                 ObservableCollection<CheckMobileNo> SaveData = new ObservableCollection<CheckMobileNo>(JsonConvert.DeserializeObject<List<CheckMobileNo>>(result));
