@@ -133,6 +133,11 @@ namespace Community.Views
             bool _validationFlag = false;
             string _errMsg = "";
 
+            if (PickerDatas_City == null || cityname.SelectedIndex < 0)
+            {
+                DisplayAlert("Error", "City is required", "Close");
+                return;
+            }
             string countrycode = PickerDatas_City.FirstOrDefault(x => x.cityname.Equals(cityname.Items[cityname.SelectedIndex])).countrycode;
             int mobiledigit = (int)PickerDatas_City.FirstOrDefault(x => x.cityname.Equals(cityname.Items[cityname.SelectedIndex])).mobiledigit;
             switch (String.IsNullOrEmpty(this.membername.Text))
@@ -380,6 +385,8 @@ namespace Community.Views
             }
             catch (Exception)
             {
+                this.overlay.IsVisible = false;
+                await DisplayAlert("Error", "Unable to save record", "Close");
             }
         }
 
@@ -400,6 +407,8 @@ namespace Community.Views
             catch (Exception)
             {
                 IsBusy = false;
+                this.overlay.IsVisible = false;
+                await DisplayAlert("Error", "Unable to complete request", "Close");
             }
         }
 
