@@ -240,8 +240,10 @@ namespace Community.Views {
 						await DisplayAlert("Message", mApiResult, "Ok");
 					}
 					
-				} catch (Exception) {
+				} catch (Exception ex) {
 					IsBusy = false;
+					overlay.IsVisible = false;
+					await DisplayAlert("Error", ex.Message, "Close");
 				}
 			}
 		}
