@@ -42,6 +42,11 @@ namespace Community.Views
 				{
 					await DisplayAlert("Success", "Saved in Gallary", Community.AppResources.Resources.BTNClose);
 				}
+				else
+				{
+					await DisplayAlert("Error", "The image could not be saved", Community.AppResources.Resources.BTNClose);
+					return;
+				}
 
                 // Clearing the image and hiding the button before popping stops a second save
                 // while the page closes.
