@@ -89,7 +89,7 @@ namespace Community.Views
             }
         }
         
-        ObservableCollection<ModelInActiveNames> ListViewData;
+        ObservableCollection<ModelInActiveNames> ListViewData = new ObservableCollection<ModelInActiveNames>();
         ObservableCollection<InActiveNamesGroup> mListViewData = new ObservableCollection<InActiveNamesGroup>();
 
         bool isRowEven;
