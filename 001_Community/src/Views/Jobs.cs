@@ -240,13 +240,13 @@ namespace Community.Views
                         txtcompaddress.Text = Datas.compaddress;
                         // Selects by the displayed name, so the picker shows the posting's
                         // category only if that name appears once in Items. A category id missing
-                        // from the loaded list makes FirstOrDefault return null, and the row tap
-                        // then throws.
-                        categoryname.SelectedIndex = categoryname.Items.IndexOf(PickerDatas_Category.FirstOrDefault(x => x.categoryid.Equals(Datas.categoryid)).categoryname.ToString());
+                        // from the loaded list makes FirstOrDefault return null, and no category
+                        // is then selected.
+                        categoryname.SelectedIndex = categoryname.Items.IndexOf(PickerDatas_Category?.FirstOrDefault(x => x.categoryid.Equals(Datas.categoryid))?.categoryname?.ToString());
                         // The posting stores cityid in a form Convert.ToInt32 can read, while the
                         // picker list compares it as an int. If the city is not in the loaded
-                        // list, this throws just like the category line above.
-                        cityname.SelectedIndex = cityname.Items.IndexOf(PickerDatas_City.FirstOrDefault(x => x.cityid.Equals(Convert.ToInt32(Datas.cityid))).cityname.ToString());
+                        // list, no city is selected, just like the category line above.
+                        cityname.SelectedIndex = cityname.Items.IndexOf(PickerDatas_City?.FirstOrDefault(x => x.cityid.Equals(Convert.ToInt32(Datas.cityid)))?.cityname?.ToString());
                         txtemailid.Text = Datas.emailid;
                         txtrequirement.Text = Datas.requirement;
                         Piclastdate.Date = Datas.lastdate;
@@ -367,6 +367,8 @@ namespace Community.Views
             }
             catch (Exception ex)
             {
+                overlay.IsVisible = false;
+                await this.DisplayAlert("Error", ex.Message, AppResources.Resources.BTNClose);
             }
             // Runs after success or failure alike, so the edit form always closes.
             AddEdit_Data.IsVisible = false;
@@ -388,7 +390,7 @@ namespace Community.Views
                 overlay.IsVisible = true;
                 // Maps the picked name back to its id with the first list entry of that name. This
                 // requires the picker lists to have loaded, and SelectedIndex is 0 or higher, or
-                // the lookup throws into the silent catch and nothing is saved.
+                // the lookup throws into the catch, nothing is saved and an error is shown.
                 int cityid = (int)PickerDatas_City.FirstOrDefault(x => x.cityname.Equals(cityname.Items[cityname.SelectedIndex])).cityid;
                 string categoryid = PickerDatas_Category.FirstOrDefault(x => x.categoryname.Equals(categoryname.Items[categoryname.SelectedIndex])).categoryid;
 
@@ -417,6 +419,9 @@ namespace Community.Views
             }
             catch (Exception ex)
             {
+                overlay.IsVisible = false;
+                AddEdit_Data.IsVisible = true;
+                await this.DisplayAlert("Error", ex.Message, AppResources.Resources.BTNClose);
             }
         }
         #endregion
@@ -451,6 +456,7 @@ namespace Community.Views
             }
             catch (Exception ex)
             {
+                overlay.IsVisible = false;
             }
         }
         #region --- Menu Help ---
