@@ -108,7 +108,7 @@ namespace Community.Views
             {
                 // Case-insensitive substring match on member name; the record count label keeps
                 // the unfiltered total.
-                ListDetail.ItemsSource = ListViewData.Where(x => x.membername.ToUpper().Contains(e.NewTextValue.ToUpper()));
+                ListDetail.ItemsSource = ListViewData?.Where(x => x.membername.ToUpper().Contains(e.NewTextValue.ToUpper()));
             }
         }
 
