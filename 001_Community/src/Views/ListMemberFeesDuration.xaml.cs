@@ -195,9 +195,10 @@ namespace Community.Views
                     await DisplayAlert("Message", contents, "Ok");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, AppResources.Resources.BTNClose);
             }
         }
 
