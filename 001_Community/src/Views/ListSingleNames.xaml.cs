@@ -230,6 +230,7 @@ namespace Community.Views
         private void SearchinListView_TextChanged(object sender, TextChangedEventArgs e)
         {
             var recordCount = 0;
+            if (ListViewData == null) { return; }
             if (string.IsNullOrEmpty(e.NewTextValue))
             {
                 mListViewData.Clear();
@@ -247,7 +248,7 @@ namespace Community.Views
             }
             else
             {
-                var searchItems = ListViewData.Where(x => x.membername.ToUpper().Contains(e.NewTextValue.ToUpper()) || x.mobileno.StartsWith(e.NewTextValue) || x.alternateno.StartsWith(e.NewTextValue) || x.nativename.Equals(e.NewTextValue) || x.cityname.Equals(e.NewTextValue));
+                var searchItems = ListViewData.Where(x => (x.membername ?? "").ToUpper().Contains(e.NewTextValue.ToUpper()) || (x.mobileno ?? "").StartsWith(e.NewTextValue) || (x.alternateno ?? "").StartsWith(e.NewTextValue) || e.NewTextValue.Equals(x.nativename) || e.NewTextValue.Equals(x.cityname));
                 mListViewData.Clear();
                 foreach (var details in searchItems)
                 {
