@@ -261,14 +261,10 @@ namespace Community.Views.MassWedding
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            Task.Run(() =>
+            Device.BeginInvokeOnMainThread(() =>
             {
                 var c1 = MassWedService.Refreshdata(true, true);
                 GetSamajName_ItemSourceLogic("1");
-                Show_new_data();
-                Show_approved_data();
-                Show_nointerest_data();
-                overlay.IsVisible = false;
                 min = GetMinimumconfiguration_Start(true, $"Select startdate,enddate From MassWed_Config_Mst where countrycode ={countrycode} and comm_code={com_mst}");
                 min = ServiceConfigMst.GetStartenddate(
                     countrycode, d: min);
@@ -286,12 +282,15 @@ namespace Community.Views.MassWedding
                 startdate.MinimumDate = min2;
                 enddate.MinimumDate = min2;
                 minenddate = GetMinimumconfiguration_End(false, $"Select Count,enddate From MassWed_Config_Mst where countrycode ={countrycode} and comm_code={com_mst}");
+                Show_new_data();
+                Show_approved_data();
+                Show_nointerest_data();
+                overlay.IsVisible = false;
             });
         }
 
         public static DateTime GetMinimumconfiguration_Start(bool isMinutes, string query)
         {
-            query = "Select startdate from MassWed_Config_Mst";
             var min = MassWedDatabase.Database.QuerySingleRecordOnDataBase<string>(query);
             if (min == "0" || string.IsNullOrEmpty(min))
             {
@@ -306,7 +305,7 @@ namespace Community.Views.MassWedding
             }
             else
             {
-                var minDate = DateTime.Now.AddMinutes(Convert.ToDouble(min));
+                var minDate = Convert.ToDateTime(min);
 
                 if (isMinutes)
                 {
@@ -358,12 +357,13 @@ namespace Community.Views.MassWedding
                     var a = MassWedDatabase.Database.QuerySingleRecordOnDataBase<int>(maxcountraw);
                     string insertrow = "Insert Into MassWed_Config_Mst (countrycode,comm_code,bride_boys,bride_girls,samaj_id,Count,startdate,enddate,Details,weddingdate)" +
                     "values(?,?,?,?,?,?,?,?,?,?)";
-                    MassWedDatabase.Database.Execute(insertrow, countrycode, com_mst, $"{allow_boys.IsChecked}", $"{allow_girls.IsChecked}", $"{PicCommunity.SelectedItem}", a, $"{startdate.Date}", $"{enddate.Date}", $"{details.Text}", $"{weddingdate.Date}");
+                    var samajId = ((DataRowView)PicCommunity.SelectedItem)["sam_id"].ToString();
+                    MassWedDatabase.Database.Execute(insertrow, countrycode, com_mst, $"{allow_boys.IsChecked}", $"{allow_girls.IsChecked}", samajId, a, $"{startdate.Date}", $"{enddate.Date}", $"{details.Text}", $"{weddingdate.Date}");
                     MassWeddingMst_Postparameter post = new MassWeddingMst_Postparameter()
                     {
                         bride_boys = allow_boys.IsChecked,
                         bride_girls = allow_girls.IsChecked,
-                        samaj_id = PicCommunity.SelectedItem.ToString(),
+                        samaj_id = samajId,
                         count = a,
                         startdate = $"{startdate.Date}",
                         enddate = $"{enddate.Date}",
@@ -383,7 +383,7 @@ namespace Community.Views.MassWedding
                             if (a2.Success == true)
                             {
                                 Device.InvokeOnMainThreadAsync(() => Show_new_data());
-                                await Application.Current.MainPage.DisplayAlert("Confirmation", $" {a2.Message}", "OK");
+                                await Device.InvokeOnMainThreadAsync(() => Application.Current.MainPage.DisplayAlert("Confirmation", $" {a2.Message}", "OK"));
 
                                 Device.InvokeOnMainThreadAsync(() => AddEdit_Data.IsVisible = false);
                                 Device.InvokeOnMainThreadAsync(() => overlay.IsVisible = false);
@@ -438,7 +438,7 @@ namespace Community.Views.MassWedding
                     }
                     else if (actionSheet == AppResources.Resources.BTNCancel)
                     {
-                        OverlayHidden(true);
+                        await Device.InvokeOnMainThreadAsync(() => OverlayHidden(false));
                     }
                 }
                 catch (Exception ex)
@@ -621,7 +621,7 @@ namespace Community.Views.MassWedding
 
         private void Show_new_data()
         {
-            var mstquery = $"select * from MassWed_Config_Mst where Count >0 and startdate >={min.Date.ToString(Constants.GetDateFormat())}";
+            var mstquery = $"select * from MassWed_Config_Mst where Count >0 and startdate >={ToSqlLiteral(min.Date.ToString(Constants.GetDateFormat()))}";
             dt2.Clear();
             if (dt2.Columns.Count == 0)
             {
@@ -659,7 +659,7 @@ namespace Community.Views.MassWedding
 
         public void Show_approved_data()
         {
-            var mstquery = $"select * from MassWed_Config_Mst where Count >0 and startdate <{min.Date.ToString(Constants.GetDateFormat())} and  enddate >={DateTime.Now.Date.ToString(Constants.GetDateFormat())}";
+            var mstquery = $"select * from MassWed_Config_Mst where Count >0 and startdate <{ToSqlLiteral(min.Date.ToString(Constants.GetDateFormat()))} and  enddate >={ToSqlLiteral(DateTime.Now.Date.ToString(Constants.GetDateFormat()))}";
             dt3.Clear();
             if (dt3.Columns.Count == 0)
             {
@@ -697,7 +697,7 @@ namespace Community.Views.MassWedding
 
         public void Show_nointerest_data()
         {
-            var mstquery = $"select * from MassWed_Config_Mst where Count >0 and startdate <{min.Date.ToString(Constants.GetDateFormat())} and enddate <{DateTime.Now.Date.ToString(Constants.GetDateFormat())}";
+            var mstquery = $"select * from MassWed_Config_Mst where Count >0 and startdate <{ToSqlLiteral(min.Date.ToString(Constants.GetDateFormat()))} and enddate <{ToSqlLiteral(DateTime.Now.Date.ToString(Constants.GetDateFormat()))}";
             dt4.Clear();
             if (dt4.Columns.Count == 0)
             {
