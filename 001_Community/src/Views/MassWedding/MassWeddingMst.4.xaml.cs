@@ -20,8 +20,7 @@ namespace Community.Views.MassWedding
             return new DataTemplate(() =>
             {
                 ViewCell cell = new ViewCell();
-                // Each time a row appears, the page's BindingContext is replaced with that row's
-                // item, so the page context ends up as whichever row appeared last.
+                // Each time a row appears, that row's item is passed on to the row's swipe items.
                 cell.Appearing += Cell_Appearing;
 
                 SwipeItem acceptItem = new SwipeItem
@@ -107,7 +106,10 @@ namespace Community.Views.MassWedding
         {
             // The sender is the ViewCell, whose BindingContext is the row item (a MemberClass
             // here).
-            this.BindingContext = ((Xamarin.Forms.NavigableElement)(sender)).BindingContext;
+            ViewCell cell = (ViewCell)sender;
+            if (cell.View is SwipeView swipeView)
+                foreach (SwipeItem item in swipeView.LeftItems.Concat(swipeView.RightItems).OfType<SwipeItem>())
+                    item.BindingContext = cell.BindingContext;
         }
 
         private void SWP_Accept_Invoked(object sender, EventArgs e)
