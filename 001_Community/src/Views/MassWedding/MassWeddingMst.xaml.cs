@@ -251,10 +251,12 @@ namespace Community.Views.MassWedding
                 await DisplayAlert("", message, "Ok");
                 AddEdit_Data.IsVisible = false;
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                // On failure the overlay stays visible and the panel stays open.
+                // On failure the panel stays open.
                 IsBusy = false;
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", e.Message, "Close");
             }
         }
         #endregion
@@ -273,9 +275,9 @@ namespace Community.Views.MassWedding
             enddate.Date = Datas.enddate;
             allow_girls.IsChecked = Datas.allow_girls;
             allow_boys.IsChecked = Datas.allow_boys;
-            // Throws if organizedby matches no community in the picker list. The panel is then
-            // never shown, because the exception escapes this handler.
-            PicCommunity.SelectedIndex = PicCommunity.Items.IndexOf(PickerCommunity.FirstOrDefault(x => x.communityid.Equals(Convert.ToInt32(Datas.organizedby))).dispname.ToString());
+            // If organizedby matches no community in the picker list, the picker is left with no
+            // selection.
+            PicCommunity.SelectedIndex = PicCommunity.Items.IndexOf(PickerCommunity?.FirstOrDefault(x => x.communityid.Equals(Convert.ToInt32(Datas.organizedby)))?.dispname?.ToString());
             AddEdit_Data.IsVisible = true;
         }
 
@@ -295,7 +297,7 @@ namespace Community.Views.MassWedding
                 var json = await response.Content.ReadAsStringAsync();
                 // ReadAsStringAsync gives an empty string rather than null for an empty body.
                 // Deserializing that gives null, and building the collection from it throws into
-                // the empty catch, so the list keeps its old items.
+                // the catch, which clears the list.
                 if (json != null)
                 {
                     var d = new ObservableCollection<ModelMassWeddingMembers>(JsonConvert.DeserializeObject<List<ModelMassWeddingMembers>>(json));
@@ -308,8 +310,9 @@ namespace Community.Views.MassWedding
             }
             catch (Exception)
             {
+                ListApproved.ItemsSource = null;
             }
-            // The panel opens even after a failed request, and may show stale rows.
+            // The panel opens even after a failed request, with an empty list.
             overlay.IsVisible = false;
             ShowApproved.IsVisible = true;
         }
@@ -338,6 +341,7 @@ namespace Community.Views.MassWedding
             }
             catch (Exception)
             {
+                ListNew.ItemsSource = null;
             }
             overlay.IsVisible = false;
             ShowNew.IsVisible = true;
