@@ -159,6 +159,8 @@ namespace Community.Views
 
         private void SearchinListView_TextChanged(object sender, TextChangedEventArgs e)
         {
+            if (ListViewData == null)
+                return;
             int Count = 0;
             if (String.IsNullOrEmpty(e.NewTextValue))
             {
@@ -348,7 +350,7 @@ namespace Community.Views
             AgeRange.Minimum = Convert.ToDouble(Age1);
 
             int MatStatusID = PickerMarriageable.FirstOrDefault(x => x.membername.Equals(PicViewFor.Items[PicViewFor.SelectedIndex])).matstatus;
-            PicMatStatus.SelectedIndex = PicMatStatus.Items.IndexOf(PickerStatus.FirstOrDefault(x => x.statusid.Equals(Convert.ToInt32(MatStatusID))).statusname.ToString());
+            PicMatStatus.SelectedIndex = PicMatStatus.Items.IndexOf(PickerStatus?.FirstOrDefault(x => x.statusid.Equals(Convert.ToInt32(MatStatusID)))?.statusname?.ToString());
 
             MemberAge.Text = String.Format("{0:##}", memberage);
 
@@ -384,7 +386,7 @@ namespace Community.Views
             catch (Exception ex) { }
             Ctr = 0;
             List<int> Ints1 = new List<int>();
-            foreach (var GOValue in ListCommunityArea)
+            foreach (var GOValue in ListCommunityArea ?? new ObservableCollection<ClsCommunityArea>())
             {
                 if(PickerMarriageable.FirstOrDefault(x => x.membername.Equals(PicViewFor.Items[PicViewFor.SelectedIndex])).communityarea.Contains(GOValue.communityarea))
                     Ints1.Add(Ctr);
