@@ -99,6 +99,12 @@ namespace Community.Views
             startdate.Date = DateTime.Today.Date;
             remarks.Text = "";
             enddate.Date = DateTime.Today.Date;
+            fairdate.Date = DateTime.Today.Date;
+            fairtime.Time = TimeSpan.Zero;
+            address.Text = "";
+            femaleamount.Text = "";
+            maleamount.Text = "";
+            BtnDelete.IsVisible = false;
             AddEdit_Data.IsVisible = true;
         }
 
@@ -141,8 +147,8 @@ namespace Community.Views
                         maleamount.Text = Convert.ToString(Datas.maleamount);
                         // Maps organizedby back to a picker position through dispname; if the
                         // organizing community is not in PickerCommunity, FirstOrDefault yields
-                        // null and this line throws inside the handler.
-                        PicCommunity.SelectedIndex = PicCommunity.Items.IndexOf(PickerCommunity.FirstOrDefault(x => x.communityid.Equals(Convert.ToInt32(Datas.organizedby))).dispname.ToString());
+                        // null and the picker is left without a selection.
+                        PicCommunity.SelectedIndex = PicCommunity.Items.IndexOf(PickerCommunity?.FirstOrDefault(x => x.communityid.Equals(Convert.ToInt32(Datas.organizedby)))?.dispname?.ToString());
 
                         // A fair with at least one paid registration cannot be deleted, so the
                         // delete button is hidden.
@@ -297,8 +303,10 @@ namespace Community.Views
             }
             catch (Exception ec)
             {
-                // On failure the overlay stays visible and no message is shown.
+                // On failure the overlay is hidden and the error is shown.
                 IsBusy = false;
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", ec.Message, "Close");
             }
         }
 
