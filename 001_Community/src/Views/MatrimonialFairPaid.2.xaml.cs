@@ -40,10 +40,11 @@ namespace Community.Views
                 _Member = null;
                 // The selection is cleared just below, which raises this event again with a null
                 // item; the null check below returns on that second call.
-                _Member = (RegMember)e.SelectedItem;
+                var selected = (RegMember)e.SelectedItem;
 
                 ((ListView)sender).SelectedItem = null;
 
+                _Member = selected;
                 if (_Member == null)
                     return;
 
@@ -108,8 +109,18 @@ namespace Community.Views
             string path = App.StrBaseFolder + "fairpaidsave";
             // The body is the record's JSON form, produced by its ToString override.
             var content = new StringContent(_Fairpad.ToString(), Encoding.UTF8, "application/json");
-            var responeMassage = await new HttpClient().PostAsync(items, content);
-            string json = await responeMassage.Content.ReadAsStringAsync();
+            HttpResponseMessage responeMassage;
+            string json;
+            try
+            {
+                responeMassage = await new HttpClient().PostAsync(items, content);
+                json = await responeMassage.Content.ReadAsStringAsync();
+            }
+            catch (Exception ex)
+            {
+                DependencyService.Get<IMessage>().LongAlert(ex.Message);
+                return;
+            }
 
             // The follow-up step and the success message run only on a success status; otherwise
             // the status code is shown.
@@ -158,10 +169,9 @@ namespace Community.Views
         }
 
         /// <summary>
-        /// Blocks the UI thread on the post through Result, so the page stays unresponsive until
-        /// the server replies.
+        /// Awaits the post, so the page stays responsive until the server replies.
         /// </summary>
-        private void BtnSaveName_Clicked(object sender, EventArgs e)
+        private async void BtnSaveName_Clicked(object sender, EventArgs e)
         {
             if (membername.Text == null || membername.Text.ToString().Trim() == "")
             {
@@ -178,7 +188,16 @@ namespace Community.Views
             var items = App.StrBaseUrl + "memberadd";
             var content = new StringContent(_Member.ToString(), Encoding.UTF8, "application/json");
             var responeMassage = new HttpClient().PostAsync(items, content);
-            string json = responeMassage.Result.Content.ReadAsStringAsync().Result;
+            string json;
+            try
+            {
+                json = await (await responeMassage).Content.ReadAsStringAsync();
+            }
+            catch (Exception ex)
+            {
+                DependencyService.Get<IMessage>().LongAlert(ex.Message);
+                return;
+            }
 
             if (responeMassage.Result.IsSuccessStatusCode)
             {
