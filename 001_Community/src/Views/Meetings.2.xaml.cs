@@ -94,6 +94,9 @@ namespace Community.Views
             // here.
             Answer = (ModelGeoLocation)result;
 
+            if (Answer == null)
+                return;
+
             mLatitude = Answer.Latitude;
             mLongitude = Answer.Longitude;
 
