@@ -106,7 +106,7 @@ namespace Community.Views
                     mID = items.meetingid;
                     // The stored meeting type is mapped to its name and then to its position in
                     // the picker items, because the picker is bound by name, not by id.
-                    PicMeetingType.SelectedIndex = PicMeetingType.Items.IndexOf(PickerDatas_MeetingType.FirstOrDefault(x => x.meetingtype.Equals(items.meetingtype)).meetingname.ToString());
+                    PicMeetingType.SelectedIndex = PicMeetingType.Items.IndexOf(PickerDatas_MeetingType?.FirstOrDefault(x => x.meetingtype.Equals(items.meetingtype))?.meetingname?.ToString());
                     startdate.Date = items.startdate;
                     starttime.Time = items.startdate.TimeOfDay;
                     enddate.Time = items.enddate.TimeOfDay;
@@ -114,6 +114,7 @@ namespace Community.Views
                     txtAgenda.IsReadOnly = !items.agendaedit;
                     txtMinutesInfo.Text = items.minutesinfo;
                     txtMinutesInfo.IsReadOnly = !items.minutesinfoedit;
+                    txtMinutesInfo.IsEnabled = true;
                     txtPlace.Text = items.place;
                     txtPlace.IsReadOnly = !items.agendaedit;
 
@@ -240,6 +241,7 @@ namespace Community.Views
             starttime.IsEnabled = true;
             enddate.IsEnabled = true;
             txtPlace.Text = "";
+            txtPlace.IsReadOnly = false;
             txtMinutesInfo.Text = "";
             txtAgenda.Text = "";
             txtAgenda.IsReadOnly = false;
@@ -311,9 +313,11 @@ namespace Community.Views
                 if (responseContent != "")
                     await DisplayAlert("Message", responseContent, "Ok");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                overlay.IsVisible = false;
+                AddEdit_Data.IsVisible = true;
+                await DisplayAlert("Error", ex.Message, "Ok");
             }
         }
 
@@ -381,15 +385,14 @@ namespace Community.Views
                 AppName.IsVisible = true;
                 string filePath = await CrossScreenshot.Current.CaptureAndSaveAsync();
                 await Share.RequestAsync(new ShareFileRequest { File = new ShareFile(filePath) });
-                AppName.IsVisible = false;
-                NavigationPage.SetHasNavigationBar(this, true);
             }
             catch (Exception ex)
             {
                 await Application.Current.MainPage.DisplayAlert("Error", ex.Message, "ok");
             }
-            // The buttons come back even on failure, but if capture or share throws, the app name
-            // stays visible and the navigation bar stays hidden.
+            // The buttons, navigation bar and hidden app name are restored even on failure.
+            AppName.IsVisible = false;
+            NavigationPage.SetHasNavigationBar(this, true);
             BTNBar.IsVisible = true;
         }
 
@@ -418,8 +421,10 @@ namespace Community.Views
                     await DisplayAlert("Message", responseContent, "Ok");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, "Ok");
             }
         }
 
