@@ -213,6 +213,10 @@ namespace Community.Views
             }
             catch(Exception ex)
             {
+                overlay.IsVisible = false;
+                SCR_ViewMessage.IsVisible = true;
+                SendMessage_Data.IsVisible = true;
+                await DisplayAlert("Message", ex.Message, "Ok");
             }
             overlay.IsVisible = false;
         }
