@@ -14,7 +14,7 @@ namespace Community.Views.Missing
     public partial class InActiveMembers : ContentPage
     {
         private ObservableCollection<InActiveNamesGroup> mListViewData = new ObservableCollection<InActiveNamesGroup>();
-        ObservableCollection<ModelInActiveNames> ListViewData;
+        ObservableCollection<ModelInActiveNames> ListViewData = new ObservableCollection<ModelInActiveNames>();
         bool isRowEven;
         string mMsg = "";
 
