@@ -50,7 +50,7 @@ namespace Community.Views
                 this.ToolbarItems.Add(toolbarItem);
             }
 
-            // The add button is shown only in full view. LoadData can hide it again.
+            // The add button is shown only in full view.
             if (InitData.fullview)
             {
                 FloatingActionButton.IsVisible = true;
@@ -149,9 +149,9 @@ namespace Community.Views
                 else
                 {
                     ListDetail.ItemsSource = null;
-                    // With no reviews the add button is hidden until the page is rebuilt. A later
-                    // non-empty load does not show it again.
-                    FloatingActionButton.IsVisible = false;
+                    // With no reviews the add button stays as full view sets it, so a first review
+                    // can be written.
+                    FloatingActionButton.IsVisible = InitData.fullview;
                 }
                 RowCounts.Text = string.Format("{0} રેકોર્ડ", ListViewData.Count());
             }
@@ -207,6 +207,8 @@ namespace Community.Views
             }
             catch (Exception ex)
             {
+                SendReview_Data.IsVisible = true;
+                await DisplayAlert("Message", ex.Message, "Ok");
             }
             overlay.IsVisible = false;
         }
