@@ -102,8 +102,11 @@ namespace Community.Views
                     ListDetail.ItemsSource = null;
                 RowCounts.Text = string.Format("{0} રેકોર્ડ",ListViewData.Count());			
             }
-			catch (Exception)
+			catch (Exception ex)
 			{
+				if (ListViewData == null)
+					ListViewData = new ObservableCollection<ModelNativeMst>();
+				await DisplayAlert("Error", ex.Message, "OK");
 			}
 			// This runs after the catch, so the overlay is hidden even when the load fails.
 			overlay.IsVisible = false;
