@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using Xamarin.Essentials;
@@ -90,8 +91,8 @@ namespace Community.Views
                 FormUrlEncodedContent values = new FormUrlEncodedContent(new[]
                    {
                     new KeyValuePair<string, string>("loginid", InitData.LoginID.ToString()),
-                    new KeyValuePair<string, string>("latitude", this.curLatitude.ToString()),
-                    new KeyValuePair<string, string>("longitude", this.curLongitude.ToString()),
+                    new KeyValuePair<string, string>("latitude", this.curLatitude.ToString(CultureInfo.InvariantCulture)),
+                    new KeyValuePair<string, string>("longitude", this.curLongitude.ToString(CultureInfo.InvariantCulture)),
                     new KeyValuePair<string, string>("distance", "5000")
                 });
 
