@@ -69,8 +69,8 @@ namespace Community.Views.NearMe
                 var data = new FormUrlEncodedContent(new[]
                 {
                     new KeyValuePair<string, string>("loginid", InitData.LoginID.ToString()),
-                    new KeyValuePair<string, string>("latitude", curLatitude.ToString()),
-                    new KeyValuePair<string, string>("longitude", curLongitude.ToString()),
+                    new KeyValuePair<string, string>("latitude", curLatitude.ToString(System.Globalization.CultureInfo.InvariantCulture)),
+                    new KeyValuePair<string, string>("longitude", curLongitude.ToString(System.Globalization.CultureInfo.InvariantCulture)),
                     new KeyValuePair<string, string>("distance", txtDistance.Text + "." + txtMtr.Text),
                     new KeyValuePair<string, string>("min", txtMinutes.Text),
                 });
