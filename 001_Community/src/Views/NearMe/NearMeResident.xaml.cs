@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using Xamarin.Essentials;
@@ -107,8 +108,8 @@ namespace Community.Views.NearMe
                 var fc = new FormUrlEncodedContent(new[]
          {
                 new KeyValuePair<string, string>("loginid", InitData.LoginID.ToString()),
-                new KeyValuePair<string, string>("latitude", curLatitude.ToString()),
-                new KeyValuePair<string, string>("longitude", curLongitude.ToString()),
+                new KeyValuePair<string, string>("latitude", curLatitude.ToString(CultureInfo.InvariantCulture)),
+                new KeyValuePair<string, string>("longitude", curLongitude.ToString(CultureInfo.InvariantCulture)),
                  new KeyValuePair<string, string>("distance", "5000")
                 
             });
@@ -225,7 +226,7 @@ namespace Community.Views.NearMe
 
         /// <summary>
         /// Filters by a case-insensitive substring of membername or an exact case-insensitive
-        /// nativename. An empty text restores the full list. A null membername or nativename throws
+        /// nativename. An empty text restores the full list. A null membername throws
         /// here.
         /// </summary>
         private void SearchinListView_SearchButtonPressed(object sender, EventArgs e)
@@ -253,7 +254,7 @@ namespace Community.Views.NearMe
             {
                 // Deferred query: it is evaluated again by the map, by Count and by the loop, each
                 // time using the current search text.
-                var filteredData = ListViewData.Where(x => x.membername.ToUpper().Contains(SearchinListView.Text.ToUpper()) || x.nativename.ToUpper() == SearchinListView.Text.ToUpper());
+                var filteredData = ListViewData.Where(x => x.membername.ToUpper().Contains(SearchinListView.Text.ToUpper()) || x.nativename?.ToUpper() == SearchinListView.Text.ToUpper());
                 mListViewData.Clear();
                 foreach (ClsPrivar details in filteredData)
                 {
