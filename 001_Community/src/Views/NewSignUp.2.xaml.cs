@@ -62,9 +62,6 @@ namespace Community.Views
                 // Lets the back action act normally while this page is shown.
                 App.CancelBackEvent = false;
 
-                BtnSave.Clicked += BtnSave_Clicked;
-                BtnClose.Clicked += BtnClose_Clicked;
-
                 // Supplies ClassCommunityMst and ClassCityMst, which the community, native and
                 // resident pickers bind to.
                 BindingContext = new NewSignupViewModel();
@@ -507,8 +504,8 @@ namespace Community.Views
                                 JObject valuePairs = JObject.Parse(jsonString);
 
                                 // Success needs both a 2xx status and at least one affected row.
-                                // If no rows are affected, the overlay stays visible and no
-                                // message is shown.
+                                // If no rows are affected, the overlay is hidden and an error is
+                                // shown.
                                 if (Convert.ToInt32(valuePairs["data"]["affectedRows"]) > 0)
                                 {
                                     //Clear all data for user data
@@ -551,6 +548,12 @@ namespace Community.Views
                                     // page, so back navigation cannot return to the sign-up.
                                     await Navigation.PushAsync(new VerifyScreen());
                                     Navigation.RemovePage(Navigation.NavigationStack[0]);
+                                }
+                                else
+                                {
+                                    OverlayLoadingMessage.IsVisible = false;
+                                    overlay.IsVisible = false;
+                                    await App.Current.MainPage.DisplayAlert(Resource.LabelError, Resource.LabelErrorAddress, Resource.LabelOk);
                                 }
                             }
                             else
