@@ -159,7 +159,7 @@ namespace Community.Views
             if (string.IsNullOrEmpty(e.NewTextValue))
             {
                 mListViewData.Clear();
-                foreach (ClsNewSignUp details in ListViewData)
+                foreach (ClsNewSignUp details in ListViewData ?? Enumerable.Empty<ClsNewSignUp>())
                 {
                     //1)Group By:
                     if (!mListViewData.Any(SignUpGroup => SignUpGroup.CommunityName == details.communityfullname))
@@ -403,8 +403,10 @@ namespace Community.Views
                 AddEdit_Data.IsVisible = false;
                 LoadData();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, "Close");
             }
 
         }
@@ -438,10 +440,10 @@ namespace Community.Views
             }
             catch (Exception)
             {
+                // Runs when the request throws, so the list is still refreshed. On success the
+                // call inside the try refreshes it.
+                LoadData();
             }
-            // Runs even when the request throws, so the list is always refreshed. On success it
-            // runs a second time after the call inside the try.
-            LoadData();
         }
         private async void SWP_Reject_Invoked(object sender, EventArgs e)
         {
@@ -469,8 +471,8 @@ namespace Community.Views
             }
             catch (Exception)
             {
+                LoadData();
             }
-            LoadData();
 
         }
         private void SWP_Edit_Invoked(object sender, EventArgs e)
@@ -483,7 +485,7 @@ namespace Community.Views
             // LoadNativeCity. That method awaits its HTTP call before reading mNativeName and
             // mCityName, so the names assigned below are already in place when it picks the native
             // and resident entries.
-            PicCommunity.SelectedIndex = PicCommunity.Items.IndexOf(PickerCommunity.FirstOrDefault(x => x.communityid.Equals(Convert.ToInt32(Model.communityid))).dispname.ToString());
+            PicCommunity.SelectedIndex = PicCommunity.Items.IndexOf(PickerCommunity.FirstOrDefault(x => x.communityid.Equals(Convert.ToInt32(Model.communityid)))?.dispname.ToString());
             FName.Text = Model.fname;
             MName.Text = Model.mname;
             LName.Text = Model.lname;
