@@ -185,8 +185,10 @@ namespace Community.Views
                 PickerDatas_TranType = new ObservableCollection<ModelTranType>(TranTypes);
                 picTranType.ItemsSource = PickerDatas_TranType;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                overlay.IsVisible = false;
+                await DisplayAlert("Message", ex.Message, "Ok");
             }
         }
         #endregion
@@ -220,8 +222,10 @@ namespace Community.Views
                 if (returnValue != "")
                     await DisplayAlert("Message", returnValue, "Ok");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                overlay.IsVisible = false;
+                await DisplayAlert("Message", ex.Message, "Ok");
             }
         }
 
@@ -246,9 +250,11 @@ namespace Community.Views
                     await DisplayAlert("", returnValue, "Ok");
                 AddEdit_Data.IsVisible = false;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 IsBusy = false;
+                overlay.IsVisible = false;
+                await DisplayAlert("", ex.Message, "Ok");
             }
         }
         #endregion
