@@ -290,14 +290,16 @@ namespace Community.Views
                 _safeDialTap1.Tapped += (s, ef) => {
                     Launcher.OpenAsync(new System.Uri("tel:" + Model._mobileno));
                 };
-                // Each Call adds another tap recognizer to the same labels, so older handlers stay
-                // attached and may dial an earlier member's number too.
+                // Each Call replaces the tap recognizer on the labels, so only the current
+                // member's numbers are dialled.
+                lblMobileNo.GestureRecognizers.Clear();
                 lblMobileNo.GestureRecognizers.Add(_safeDialTap1);
 
                 var _safeDialTap = new TapGestureRecognizer();
                 _safeDialTap.Tapped += (s, ef) => {
                     Launcher.OpenAsync(new System.Uri("tel:" + Model._alternateno));
                 };
+                lblalternateno.GestureRecognizers.Clear();
                 lblalternateno.GestureRecognizers.Add(_safeDialTap);
 
 
