@@ -92,6 +92,7 @@ namespace Community.Views
             catch (Exception)
             {
                 IsBusy = false;
+                overlay.IsVisible = false;
             }
         }
         private void BtnCancelNewCommunity_Clicked(object sender, EventArgs e)
@@ -227,6 +228,7 @@ namespace Community.Views
             catch (Exception)
             {
                 IsBusy = false;
+                overlay.IsVisible = false;
             }
         }
         private void BtnCloseRights_Clicked(object sender, EventArgs e)
