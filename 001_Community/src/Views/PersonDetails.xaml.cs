@@ -199,7 +199,9 @@ namespace Community.Views
                                     NavigationMode = NaviMode,
                                 });
                             };
+                            STK_PerAddr.GestureRecognizers.Clear();
                             STK_PerAddr.GestureRecognizers.Add(tgr);
+                            IMGHomeLocation.GestureRecognizers.Clear();
                             IMGHomeLocation.GestureRecognizers.Add(tgr);
                         }
                         nativename.Text = Datas._nativename;
@@ -254,9 +256,8 @@ namespace Community.Views
                         {
                             STK_ResidentStatus.IsVisible = false;
                         }
-                        // update_dt.Value throws when the date is null. That exception lands in
-                        // the outer catch, and nothing after this line gets bound.
-                        Update_Dt.Text = Datas.update_dt.Value.ToString("dd-MMM-yyyy hh:mm tt");
+                        // A null update_dt leaves the update date text empty.
+                        Update_Dt.Text = Datas.update_dt?.ToString("dd-MMM-yyyy hh:mm tt");
                         UpdateBy.Text = Datas.updateby;
                         // logintime.Value throws when the member has never logged in. The catch
                         // turns that into a hidden login-info block instead of a failed load.
@@ -287,6 +288,7 @@ namespace Community.Views
                         }
                         emailid.Text = Datas.emailid;
                         viewcounts.Text = Datas.viewcounts.ToString();
+                        StkViewCounts.GestureRecognizers.Clear();
                         // The view-log list opens only for the member's own family or for UserType
                         // 0. Everyone else gets a tap handler that just clears and hides the log
                         // panel.
@@ -410,7 +412,9 @@ namespace Community.Views
                                         NavigationMode = NavigationMode.None,
                                     });
                                 };
+                                LBLbusinessaddress.GestureRecognizers.Clear();
                                 LBLbusinessaddress.GestureRecognizers.Add(tgr);
+                                STK_BusinessLocation.GestureRecognizers.Clear();
                                 STK_BusinessLocation.GestureRecognizers.Add(tgr);
                             }
                         }
@@ -624,6 +628,7 @@ namespace Community.Views
             }
             catch (Exception)
             {
+                await DisplayAlert("Error", "Message could not be sent.", "Ok");
             }
             overlay.IsVisible = false;
         }
@@ -759,6 +764,8 @@ namespace Community.Views
             catch (Exception)
             {
                 IsBusy = false;
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", "Could not set as Committee Member.", "Ok");
             }
         }
 
