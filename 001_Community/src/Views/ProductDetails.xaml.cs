@@ -79,7 +79,7 @@ namespace Community.Views
         async void BtnAdd_Clicked(object sender, EventArgs e)
         {
             // Only a quantity above zero is added to the cart, and the page then closes.
-            if (!string.IsNullOrEmpty(txtQTY.Text) && int.Parse(txtQTY.Text) > 0)
+            if (mData != null && !string.IsNullOrEmpty(txtQTY.Text) && int.TryParse(txtQTY.Text, out int qty) && qty > 0)
             {
                 ShoppingCart.Add2Cart(new Models.Cart
                 {
