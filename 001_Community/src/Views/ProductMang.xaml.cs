@@ -181,8 +181,8 @@ namespace Community.Views
             txtItemDescription.Text = Model.itemdescription;
             // Pickers show names, not ids, so the model's id is turned into its name and then into
             // that name's index in the picker items.
-            PicItemGroup.SelectedIndex = PicItemGroup.Items.IndexOf(PickerItemGroup.FirstOrDefault(x => x.groupid.Equals(Model.groupid)).groupname.ToString());
-            PicUnit.SelectedIndex = PicUnit.Items.IndexOf(PickerItemUnit.FirstOrDefault(x => x.unitid.Equals(Model.unitid)).unitname.ToString());
+            PicItemGroup.SelectedIndex = PicItemGroup.Items.IndexOf(PickerItemGroup?.FirstOrDefault(x => x.groupid.Equals(Model.groupid))?.groupname.ToString());
+            PicUnit.SelectedIndex = PicUnit.Items.IndexOf(PickerItemUnit?.FirstOrDefault(x => x.unitid.Equals(Model.unitid))?.unitname.ToString());
             AddEdit_Product.IsVisible = true;
         }
 
@@ -232,7 +232,11 @@ namespace Community.Views
                     LoadData();
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, "Close");
+            }
         }
 
         private async void AddUpdateData()
