@@ -121,6 +121,9 @@ namespace Community.Views
                         BtnDelete.IsVisible = true;
                         ImgCreateBy.Source = ImageSource.FromFile(Settings.AdminImage);
                         isEdit = true;
+                        recipename.Text = recipeModel.RecipeName;
+                        ingredients.Text = recipeModel.Ingredients;
+                        wayofrecipe.Text = recipeModel.RecipeOffline;
                     }
                     else
                     {
