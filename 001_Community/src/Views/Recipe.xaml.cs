@@ -201,6 +201,7 @@ namespace Community.Views
                 ingredients.Text = item.ingredients;
                 wayofrecipe.Text = item.wayofrecipe;
                 keywords.Text = item.keywords;
+                BtnDelete.IsVisible = InitData.UserType == 0 || InitData.UserType == 4;
                 AddEdit_Data.IsVisible = true;
             }
         }
@@ -311,8 +312,8 @@ namespace Community.Views
             ingredients.Text = "";
             wayofrecipe.Text = "";
             keywords.Text = "";
-            // Delete is hidden here and never shown again by this page, so it stays hidden until
-            // the page is rebuilt.
+            // Delete is hidden here for a new recipe; editing an existing one shows it again for
+            // admins.
             BtnDelete.IsVisible = false;
             AddEdit_Data.IsVisible = true;
         }
