@@ -14,7 +14,7 @@ namespace Community.Views
     public partial class SearchParivar : ContentPage
     {
         private ObservableCollection<FamilyGroup> mListViewData = new ObservableCollection<FamilyGroup>();
-        private ObservableCollection<ClsPrivar> ListViewData;
+        private ObservableCollection<ClsPrivar> ListViewData = new ObservableCollection<ClsPrivar>();
         private bool isRowEven;
         private string mNativeName = "";
         private int mNativeID;
@@ -163,8 +163,8 @@ namespace Community.Views
                 {
                     var content = await _HttpResponse.Content.ReadAsStringAsync();
                     var responseObject = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ClsPrivar>>(content);
-                    // ListViewData stays null until the first load succeeds. Until then, any
-                    // search or empty-text reset throws on it.
+                    // ListViewData stays empty until the first load succeeds. Until then, a
+                    // search or empty-text reset shows no members.
                     ListViewData = new ObservableCollection<ClsPrivar>(responseObject);
 
                     if (ListViewData.Count > 0)
