@@ -84,7 +84,14 @@ namespace Community.Views
             // Reverse geocoding runs on every pin move; if it returns nothing, PinTips stays empty
             // and the address label and pin label are cleared rather than keeping the previous
             // address.
-            var placemarks = await Geocoding.GetPlacemarksAsync(mLatitude, mLongitude);
+            IEnumerable<Placemark> placemarks = null;
+            try
+            {
+                placemarks = await Geocoding.GetPlacemarksAsync(mLatitude, mLongitude);
+            }
+            catch (Exception)
+            {
+            }
             var placemark = placemarks?.FirstOrDefault();            
             if (placemark != null)
             {
@@ -178,7 +185,14 @@ namespace Community.Views
                 ShowPinInMap();
                 return;
             }
-            var locations = await _geocoder.GetPositionsForAddressAsync(location);
+            IEnumerable<Position> locations = Enumerable.Empty<Position>();
+            try
+            {
+                locations = await _geocoder.GetPositionsForAddressAsync(location);
+            }
+            catch (Exception)
+            {
+            }
 
             // The text is checked again because it may have changed while the lookup ran; with no
             // results the old position is kept and re-shown.
