@@ -319,10 +319,15 @@ namespace Community.Views.Shopping
 			((Button)sender).IsEnabled = false;
 			bool Answer = true;
 			await Task.Delay(100);
-			// Convert.ToDecimal turns a null Text into 0 and throws FormatException on non-numeric
-			// text; this handler has no try block, so such text escapes the async void method and
-			// the button stays disabled.
-			if (Convert.ToDecimal(LBLDeliveryCharges.Text) < 0)
+			// A null Text counts as 0; text that does not parse as a decimal re-enables the
+			// button and stops here.
+			decimal _deliveryCharges = 0;
+			if (LBLDeliveryCharges.Text != null && !decimal.TryParse(LBLDeliveryCharges.Text, out _deliveryCharges))
+			{
+				((Button)sender).IsEnabled = true;
+				return;
+			}
+			if (_deliveryCharges < 0)
 			{
 				Answer = await DisplayAlert(AppResources.Alert, AppResources.DeliveryCharges, AppResources.Yes, AppResources.No);
 				if (!Answer)
@@ -357,7 +362,18 @@ namespace Community.Views.Shopping
 			
 
 			BRAMETIX_Ws._BRAMETIXWebServiceClient _objWc = new BRAMETIX_Ws._BRAMETIXWebServiceClient();
-			var _Result = await _objWc.UpdatebusinessorderstatusAsync(_brametixUR);
+			var _Call = _objWc.UpdatebusinessorderstatusAsync(_brametixUR);
+			try
+			{
+				await _Call;
+			}
+			catch (Exception ex)
+			{
+				await DisplayAlert(AppResources.Alert, ex.Message, AppResources.Yes);
+				((Button)sender).IsEnabled = true;
+				return;
+			}
+			var _Result = _Call.Result;
 			// The auth header is filled after the status call has already returned, so it applies
 			// to later calls through DBAccessSTOREAccessWebService, not to the one above.
 			DBAccessSTOREAccessWebService.Instance.AuthHeader.Username = CommonStaticClass._BRAMETIXLogin;
