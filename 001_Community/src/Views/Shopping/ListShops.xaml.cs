@@ -183,7 +183,7 @@ namespace Community.Views.Shopping
             {
                 // The match ignores case because both sides are upper-cased, and it always runs
                 // over the full loaded list, not the last filtered result.
-                var listSearchinListView = ListViewData.Where(x => x.businessname.ToUpper().Contains(e.NewTextValue.ToUpper()));
+                var listSearchinListView = (ListViewData ?? Enumerable.Empty<ModelShops>()).Where(x => x.businessname?.ToUpper().Contains(e.NewTextValue.ToUpper()) == true);
                 ListDetail.ItemsSource = listSearchinListView;
             }
 
