@@ -78,6 +78,8 @@ namespace Community.Views.Shopping
             // "1234.50" and 0.5 becomes ".50".
             LBLGrossAmount.Text = itemamount.ToString("######.#0");
 
+            mListViewData.Clear();
+
             foreach (Cart details in ShoppingCart.GlobalCart)
             {
                 // Add New Group
