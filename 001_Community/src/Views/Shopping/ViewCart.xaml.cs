@@ -69,7 +69,7 @@ namespace Community.Views.Shopping
             ListDetail.ItemsSource = ShoppingCart.GlobalCart;
 
             double TotalAmount = 0.0;
-            for (int i = 0; i < ShoppingCart.GlobalCart.Count; i++)
+            for (int i = 0; ShoppingCart.GlobalCart != null && i < ShoppingCart.GlobalCart.Count; i++)
             {
                 TotalAmount = TotalAmount + ShoppingCart.GlobalCart[i].itemamount;
 
