@@ -36,12 +36,12 @@ namespace Community.Views
         void _Appring(object sender, EventArgs e)
         {
             Title = mTitle;
-            // The dashboard loads only on first appearance; returning from a pushed page keeps the
-            // rows already shown and only refreshes the cart badge.
+            // The dashboard loads on first appearance and again after a failed load; returning from
+            // a pushed page keeps the rows already shown and only refreshes the cart badge.
             if (isNewLoad)
             {
-                LoadData();
                 isNewLoad = false;
+                LoadData();
             }
             // Runs on every appearance so the badge reflects items added to
             // ShoppingCart.GlobalCart on pages pushed from here.
@@ -102,7 +102,11 @@ namespace Community.Views
                     await Navigation.PopAsync();
                 }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                isNewLoad = true;
+                await DisplayAlert("Error", "Could not load the dashboard. Please try again.", "Close");
+            }
             overlay.IsVisible = false;
         }
         async void ViewCartBadge()
