@@ -105,7 +105,7 @@ namespace Community.Views
 
 					string result = await response.Content.ReadAsStringAsync();
 					// The overlay is hidden before the alert so the message is not covered; on an
-					// exception it stays visible.
+					// exception it is hidden in the handler.
 					overlay.IsVisible = false;
 					if (result != "") { await this.DisplayAlert("Message", result, "Ok"); }
 					// The page closes after approval even when the server returns a message.
@@ -114,6 +114,8 @@ namespace Community.Views
 				}
 				catch (Exception ex)
 				{
+					overlay.IsVisible = false;
+					await this.DisplayAlert("Message", ex.Message, "Ok");
 				}
 			}
 		}
@@ -144,6 +146,9 @@ namespace Community.Views
 					}
 					catch (Exception ex)
 					{
+						overlay.IsVisible = false;
+						await this.DisplayAlert("Message", ex.Message, "Ok");
+						return;
 					}
 				}
 				else
