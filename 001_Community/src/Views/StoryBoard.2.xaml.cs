@@ -472,6 +472,7 @@ namespace Community.Views
 
             AddEdit_Data.IsVisible = false;
             IsFilterListVisible = true;
+            ListDetail.IsEnabled = true;
 
             getStoryList();
         }
@@ -524,6 +525,7 @@ namespace Community.Views
             // Resetting the carousel means the next opening does not start on the picture left
             // from this one.
             ImageViewer.MakeAsDefaultSelection();
+            ListDetail.IsEnabled = true;
             AddEdit_Data.IsVisible = false;
             IsFilterListVisible = true;
         }
