@@ -65,7 +65,7 @@ namespace Community.Views
                 var s = await getclient.PostAsync(InitData.URL + "storyboard/getstory?personid=" + InitData.LoginID.ToString() + "&storyid=" + mStoryID.ToString(), null);
                 var results = await s.Content.ReadAsStringAsync();
                 List<storyinfo> ListNews = JsonConvert.DeserializeObject<List<storyinfo>>(results);
-                if (ListNews != null)
+                if (ListNews != null && ListNews.Count > 0)
                 {
                     ListViewData = new ObservableCollection<storyinfo>(ListNews);
                     ListDetail.ItemsSource = ListViewData;
@@ -83,6 +83,7 @@ namespace Community.Views
             catch (Exception x)
             {
             }
+            ListDetail.IsRefreshing = false;
         }
         void FloatingActionButton_Clicked(object sender, EventArgs e)
         {
@@ -117,9 +118,15 @@ namespace Community.Views
                 var getclient = new HttpClient();
 
                 var s = await getclient.PostAsync(InitData.URL + "storyboard/AddEditStory", formcontent);
+                s.EnsureSuccessStatusCode();
                 StoryID = await s.Content.ReadAsStringAsync();
             }
-            catch (Exception x) { }
+            catch (Exception x)
+            {
+                await DisplayAlert("Error", x.Message, "Ok");
+                overlay.IsVisible = false;
+                return;
+            }
 
 
             if (Media != null)
