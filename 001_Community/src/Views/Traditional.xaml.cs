@@ -156,15 +156,16 @@ namespace Community.Views
 				mID = item.id;
 				title.Text = item.title;
 				traditionaldetails.Text = item.traditionaldetails;
+				BtnDelete.IsVisible = true;
 				AddEdit_Data.IsVisible = true;
 			}
 		}
 
 		private void BtnSave_Clicked(object sender, EventArgs e)
 		{
-			// Details shorter than 20 characters are rejected; a null details text throws here
-			// instead of showing the alert.
-			if (string.IsNullOrEmpty(title.Text) || traditionaldetails.Text.Length < 20)
+			// Details shorter than 20 characters are rejected; a null details text is treated
+			// as empty and shows the alert.
+			if (string.IsNullOrEmpty(title.Text) || (traditionaldetails.Text ?? "").Length < 20)
 			{
 				DisplayAlert("Error", "Information is to short", AppResources.Resources.Ok);
 			}
