@@ -263,7 +263,11 @@ namespace Community.Views
 
                 LoadData();
             }
-            catch (Exception e1) { }
+            catch (Exception e1)
+            {
+                AddEdit_Troubleshooting.IsVisible = true;
+                await DisplayAlert("Error", e1.Message, "Close");
+            }
 
             overlay.IsVisible = false;
         }
@@ -365,7 +369,7 @@ namespace Community.Views
 
         private async void BtnSaveNotes_Clicked(object sender, EventArgs e)
         {
-            if (troubleshootingnotes.Text.Length > 10)
+            if ((troubleshootingnotes.Text ?? "").Length > 10)
             {
 
                 overlay.IsVisible = true;
@@ -379,6 +383,8 @@ namespace Community.Views
 
                 var formContent = new FormUrlEncodedContent(values);
 
+                try
+                {
                 HttpClient client = new HttpClient();
 
                 var uri = InitData.URL + "Troubleshooting/savenotes";
@@ -386,6 +392,13 @@ namespace Community.Views
                 if (errorMsg != "")
                 {
                     await DisplayAlert("Message", errorMsg, "Ok");
+                }
+                }
+                catch (Exception e1)
+                {
+                    overlay.IsVisible = false;
+                    await DisplayAlert("Error", e1.Message, "Close");
+                    return;
                 }
 
                 LoadData();
