@@ -37,10 +37,12 @@ namespace Community.Views.USERCONTROL
         {
             try
             {
-                _member = null;
+                var selected = (Models.RegMember)e.SelectedItem;
                 // The selection is cleared below, which raises this event again with null; the
                 // null check handles that call.
-                _member = (Models.RegMember)e.SelectedItem;
+                if (selected == null)
+                    return;
+                _member = selected;
 
                 ((ListView)sender).SelectedItem = null;
 
@@ -151,8 +153,7 @@ namespace Community.Views.USERCONTROL
                 // The balance comes from the account read above, not from the reloaded list.
                 if (_mem.balance < 0)
                 {
-                    // Both save buttons stay disabled after this; no code shown here enables them
-                    // again.
+                    // Both save buttons stay disabled until an edit passes these checks.
                     BtnSave.IsEnabled = false;
                     BtnSaveName.IsEnabled = false;
                     DependencyService.Get<Interface.IMessage>().LongAlert("Insufficient balance, Please recharge your card");
@@ -167,12 +168,13 @@ namespace Community.Views.USERCONTROL
                     return;
 
                 }
-                // The page context becomes the member itself, so later casts of BindingContext to
-                // RegModel, as in refresh and LoadRegMaster, will throw.
-                BindingContext = _member;
+                // The editor panel takes the member as its context; the page context stays the
+                // RegModel that refresh and LoadRegMaster cast to.
+                AddEdit_Data.BindingContext = _member;
                 refno.Text = _member.fairno;
                 paiddate.Date = DateTime.Now;
                 amount.Text = "";
+                BtnSave.IsEnabled = true;
 
                 AddEdit_Data.IsVisible = true;
                 
@@ -252,8 +254,9 @@ namespace Community.Views.USERCONTROL
                     return;
 
                 }
-                BindingContext = _member;
+                AddEdit_Name.BindingContext = _member;
                 membername.Text = _member.membername;
+                BtnSaveName.IsEnabled = true;
                 AddEdit_Name.IsVisible = true;
             
             }
@@ -340,10 +343,11 @@ namespace Community.Views.USERCONTROL
                     return;
 
                 }
-                BindingContext = _member;
+                AddEdit_Data.BindingContext = _member;
                 refno.Text = _member.fairno;
                 paiddate.Date = DateTime.Now;
                 amount.Text = "";
+                BtnSave.IsEnabled = true;
 
                 AddEdit_Data.IsVisible = true;
 
@@ -429,8 +433,9 @@ namespace Community.Views.USERCONTROL
                     return;
 
                 }
-                BindingContext = _member;
+                AddEdit_Name.BindingContext = _member;
                 membername.Text = _member.membername;
+                BtnSaveName.IsEnabled = true;
                 AddEdit_Name.IsVisible = true;
 
             }
@@ -499,10 +504,10 @@ namespace Community.Views.USERCONTROL
         }
 
         /// <summary>
-        /// Blocks on the post through Result; the name is changed locally before the server
+        /// Awaits the post; the name is changed locally before the server
         /// replies.
         /// </summary>
-        private void BtnSaveName_Clicked(object sender, EventArgs e)
+        private async void BtnSaveName_Clicked(object sender, EventArgs e)
         {
             if (membername.Text == null || membername.Text.ToString().Trim() == "")
             {
@@ -516,19 +521,26 @@ namespace Community.Views.USERCONTROL
             _MembersModel = new MembersModel();
             var items = App.StrBaseUrl + "memberadd2";
             var content = new StringContent(_member.ToString(), Encoding.UTF8, "application/json");
-            var responeMassage = new HttpClient().PostAsync(items, content);
-            string json =  responeMassage.Result.Content.ReadAsStringAsync().Result;
-
-            if (responeMassage.Result.IsSuccessStatusCode)
+            try
             {
-                // check result 
-                App.GetCheckResult(json);
+                var responeMassage = await new HttpClient().PostAsync(items, content);
+                string json = await responeMassage.Content.ReadAsStringAsync();
 
-                DependencyService.Get<IMessage>().LongAlert("Member name succesfully updated");
+                if (responeMassage.IsSuccessStatusCode)
+                {
+                    // check result 
+                    App.GetCheckResult(json);
+
+                    DependencyService.Get<IMessage>().LongAlert("Member name succesfully updated");
+                }
+                else
+                {
+                    DependencyService.Get<IMessage>().LongAlert("Fair Register server error - " + responeMassage.StatusCode);
+                }
             }
-            else
+            catch (Exception ex)
             {
-                DependencyService.Get<IMessage>().LongAlert("Fair Register server error - " + responeMassage.Result.StatusCode);
+                DependencyService.Get<IMessage>().LongAlert("Fair Register server error - " + ex.Message);
             }
             // Runs after both success and failure.
             BtnSaveName.IsEnabled = false;
