@@ -120,9 +120,10 @@ namespace Community.Views
             catch (Exception)
             {
             }
-            // This runs after the catch too, so the overlay is always hidden once the load
-            // finishes or fails.
+            // This runs after the catch too, so the overlay is always hidden and any pull to
+            // refresh is ended once the load finishes or fails.
             overlay.IsVisible = false;
+            ListDetail.IsRefreshing = false;
         }
         void ViewCell_Appearing(object sender, EventArgs e)
         {
@@ -170,9 +171,15 @@ namespace Community.Views
                     new KeyValuePair<string, string>("translate_to", Datas.communitylanguage),
                 });
                 overlay.IsVisible = true;
-                var webClient = new HttpClient();
-                var res = await (await webClient.PostAsync(InitData.URL + "MicrosoftApi/Translate", formContent)).Content.ReadAsStringAsync();
-                membername.Text = res.ToString();
+                try
+                {
+                    var webClient = new HttpClient();
+                    var res = await (await webClient.PostAsync(InitData.URL + "MicrosoftApi/Translate", formContent)).Content.ReadAsStringAsync();
+                    membername.Text = res.ToString();
+                }
+                catch (Exception)
+                {
+                }
                 overlay.IsVisible = false;
             }
 
