@@ -183,6 +183,11 @@ namespace Community.Views
         {
             var RowCount = 0;
 
+            if (ListViewData == null)
+            {
+                return;
+            }
+
             if (string.IsNullOrEmpty(e.NewTextValue))
             {
                 ListDetail.ItemsSource = ListViewData;
