@@ -20,7 +20,7 @@ namespace EvraLia.Droid
             var barcodeReader = new ZXing.BarcodeReader();
             var result = barcodeReader.Decode(rgbLuminanceSource);
 
-            return result.Text;
+            return result?.Text;
         }
         /// <summary>
         /// Packs the pixels as R, G, B bytes row by row and drops alpha. A 2x1 image gives 6 bytes,
