@@ -124,16 +124,21 @@ namespace EvraLia.Droid
                 // One missing permission re-requests the whole group; permissions the platform
                 // does not know on older versions stay ungranted, so this can repeat on every
                 // start.
+                var toRequest = new System.Collections.Generic.List<string>();
                 if (this.CheckSelfPermission(camera) != Permission.Granted || this.CheckSelfPermission(writeExternal) != Permission.Granted || this.CheckSelfPermission(readPhone) != Permission.Granted || this.CheckSelfPermission(readPhoneNo) != Permission.Granted || this.CheckSelfPermission(readMedia) != Permission.Granted || this.CheckSelfPermission(accessMediaLocation) != Permission.Granted)
                 {
-                    RequestPermissions(new[] { camera, writeExternal, readPhone, readPhoneNo, readMedia, accessMediaLocation }, 1);
+                    toRequest.AddRange(new[] { camera, writeExternal, readPhone, readPhoneNo, readMedia, accessMediaLocation });
                 }
 
-                // Location is requested separately with the same request code 1, so results cannot
-                // be told apart by code.
+                // Location is added to the same single request with request code 1.
                 if (this.CheckSelfPermission(Android.Manifest.Permission.AccessFineLocation) != Permission.Granted)
                 {
-                    RequestPermissions(new[] { Android.Manifest.Permission.AccessFineLocation }, 1);
+                    toRequest.Add(Android.Manifest.Permission.AccessFineLocation);
+                }
+
+                if (toRequest.Count > 0)
+                {
+                    RequestPermissions(toRequest.ToArray(), 1);
                 }
             }
 
