@@ -29,7 +29,8 @@ namespace EvraLia.Droid
             base.OnMessageReceived(message);
             // Only messages that Firebase hands to this service arrive here. Notification messages
             // received while the app is in the background are shown by the system instead.
-            this.SendNotification(message.GetNotification().Title, message.GetNotification().Body, message.Data);
+            var notification = message.GetNotification();
+            this.SendNotification(notification?.Title, notification?.Body, message.Data);
         }
         void SendNotification(string title, string message, IDictionary<string, string> datas)
         {
