@@ -42,7 +42,7 @@ namespace EvraLia.Droid.Services
                         number = sim.Number;
                     }
                     // SIMs whose carrier exposes no number are skipped.
-                    if (number.Length > 0)
+                    if (!string.IsNullOrEmpty(number))
                     {
                         SIMList list = new SIMList();
                         list.simindex = sim.SimSlotIndex;
