@@ -30,7 +30,8 @@ namespace EvraLia.Droid.Services
             {
                 try
                 {
-                    var toolbar = (_context as Android.App.Activity).FindViewById(2131231244) as Toolbar;
+                    int toolbarId = _context.Resources.GetIdentifier("toolbar", "id", _context.PackageName);
+                    var toolbar = (_context as Android.App.Activity).FindViewById(toolbarId) as Toolbar;
                     // An empty value leaves any existing badge unchanged.
                     if (toolbar != null && !string.IsNullOrEmpty(value))
                     {
