@@ -477,12 +477,12 @@ namespace Community
 
                         if (Device.RuntimePlatform == Device.Android)
                         {
-                            InitData.StoreVersion = decimal.Parse(obj.ver_android);
+                            InitData.StoreVersion = decimal.Parse(obj.ver_android, System.Globalization.CultureInfo.InvariantCulture);
                         }
                            
                         if (Device.RuntimePlatform == Device.iOS)
                         {
-                            InitData.StoreVersion = decimal.Parse(obj.ver_ios);
+                            InitData.StoreVersion = decimal.Parse(obj.ver_ios, System.Globalization.CultureInfo.InvariantCulture);
                         }
 
                         InitData.iosappstoreid = obj.appleid;

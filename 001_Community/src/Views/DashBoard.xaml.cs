@@ -222,14 +222,14 @@ namespace Community.Views
                                 // the overlay is still hidden afterwards.
                                 try
                                 {
-                                    // The coordinates use the device culture's ToString, so the
-                                    // decimal separator sent to the server depends on the phone's
-                                    // settings.
+                                    // The coordinates use the invariant culture's ToString, so the
+                                    // decimal separator sent to the server does not depend on the
+                                    // phone's settings.
                                     var content = new FormUrlEncodedContent(new[]
                                     {
                             new KeyValuePair<string, string>("loginid", InitData.LoginID.ToString()),
-                            new KeyValuePair<string, string>("latitude", homeLocation.Latitude.ToString()),
-                            new KeyValuePair<string, string>("longitude", homeLocation.Longitude.ToString()),
+                            new KeyValuePair<string, string>("latitude", homeLocation.Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture)),
+                            new KeyValuePair<string, string>("longitude", homeLocation.Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture)),
                             new KeyValuePair<string, string>("perpin", InitData.perpin),
                             new KeyValuePair<string, string>("featurename", GeoFeatureName),
                             new KeyValuePair<string, string>("locality", GeoLocality),
@@ -307,8 +307,8 @@ namespace Community.Views
                     var content = new FormUrlEncodedContent(new[]
                     {
                      new KeyValuePair<string, string>("personid", InitData.LoginID.ToString()),
-                     new KeyValuePair<string, string>("latitude", InitData.modelLocation.location.Latitude.ToString()),
-                     new KeyValuePair<string, string>("longitude", InitData.modelLocation.location.Longitude.ToString()),
+                     new KeyValuePair<string, string>("latitude", InitData.modelLocation.location.Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture)),
+                     new KeyValuePair<string, string>("longitude", InitData.modelLocation.location.Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture)),
 
                     });
 

@@ -176,8 +176,8 @@ namespace Community.Views {
 					try {
 						var parameters = new FormUrlEncodedContent(new[] {     
 							new KeyValuePair<string, string>("loginid", Model.personid.ToString()),
-							new KeyValuePair<string, string>("latitude", ModGeo.Latitude.ToString()),
-							new KeyValuePair<string, string>("longitude", ModGeo.Longitude.ToString()),
+							new KeyValuePair<string, string>("latitude", ModGeo.Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture)),
+							new KeyValuePair<string, string>("longitude", ModGeo.Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture)),
 							new KeyValuePair<string,string>("perpin",ModGeo.PostalCode),
 							new KeyValuePair<string,string>("featurename",ModGeo.FeatureName),
 							new KeyValuePair<string,string>("locality",ModGeo.Locality),

@@ -403,7 +403,7 @@ namespace Community.Views
                 new KeyValuePair<string, string>("cityid", cityid.ToString()),
                 new KeyValuePair<string, string>("emailid", txtemailid.Text),
                 new KeyValuePair<string, string>("requirement", txtrequirement.Text),
-                new KeyValuePair<string, string>("lastdate", Piclastdate.Date.ToString("dd-MMM-yyyy")),
+                new KeyValuePair<string, string>("lastdate", Piclastdate.Date.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture)),
                  });
                 var client = new HttpClient();
                 var response = await client.PostAsync(InitData.URL + "Jobs/AddEdit", content);

@@ -148,7 +148,7 @@ namespace Community.Views
                 {
                     new KeyValuePair<string, string>("fairid", mFairID.ToString()),
                     new KeyValuePair<string, string>("personid", mID.ToString()),
-                    new KeyValuePair<string, string>("paiddate", paiddate.Date.ToString("dd-MMM-yyyy")),
+                    new KeyValuePair<string, string>("paiddate", paiddate.Date.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture)),
                     new KeyValuePair<string, string>("refno", refno.Text),
                     new KeyValuePair<string, string>("amount", amount.Text),
                 };

@@ -297,8 +297,8 @@ namespace Community.Views
                     new KeyValuePair<string, string>("minutesinfo", txtMinutesInfo.Text),
                     new KeyValuePair<string, string>("personid", InitData.LoginID.ToString()),
                     new KeyValuePair<string, string>("agenda", txtAgenda.Text),
-                    new KeyValuePair<string, string>("latitude", mLatitude.ToString()),
-                    new KeyValuePair<string, string>("longitude", mLongitude.ToString()),
+                    new KeyValuePair<string, string>("latitude", mLatitude.ToString(System.Globalization.CultureInfo.InvariantCulture)),
+                    new KeyValuePair<string, string>("longitude", mLongitude.ToString(System.Globalization.CultureInfo.InvariantCulture)),
                     new KeyValuePair<string, string>("rangeinmtr", txtRangeinMtr.Text),
                     new KeyValuePair<string, string>("sendnotification", sendnotification.IsChecked.ToString())
 

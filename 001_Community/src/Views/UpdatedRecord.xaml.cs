@@ -297,8 +297,8 @@ namespace Community.Views
                     FormUrlEncodedContent formContent = new FormUrlEncodedContent(new[]
                            {
                                         new KeyValuePair<string, string>("loginid", Datas.personid.ToString()),
-                                        new KeyValuePair<string, string>("latitude", ModGeo.Latitude.ToString()),
-                                        new KeyValuePair<string, string>("longitude", ModGeo.Longitude.ToString()),
+                                        new KeyValuePair<string, string>("latitude", ModGeo.Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture)),
+                                        new KeyValuePair<string, string>("longitude", ModGeo.Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture)),
                                         new KeyValuePair<string, string>("perpin", ModGeo.PostalCode),
                                         new KeyValuePair<string, string>("featurename", ModGeo.FeatureName),
                                         new KeyValuePair<string, string>("locality", ModGeo.Locality),
