@@ -286,6 +286,7 @@ namespace Community.Views
 
         private void SearchinListView_TextChanged(object sender, TextChangedEventArgs e)
         {
+            if (ListViewData == null) return;
             if (string.IsNullOrEmpty(e.NewTextValue)) {
 				ListDetail.ItemsSource = ListViewData;
             }

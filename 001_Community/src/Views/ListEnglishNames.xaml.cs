@@ -135,6 +135,7 @@ namespace Community.Views
         void SearchinListView_TextChanged(object sender, TextChangedEventArgs e)
         {
             int iCount = 0;
+            if (ListViewData == null) return;
             if (string.IsNullOrEmpty(e.NewTextValue))
             {
                 ListDetail.ItemsSource = mListViewData;

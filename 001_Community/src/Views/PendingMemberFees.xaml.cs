@@ -39,6 +39,7 @@ namespace Community.Views
 
         private void SearchinListView_TextChanged(object sender, TextChangedEventArgs e)
         {
+            if (ListViewData == null) { return; }
             if (string.IsNullOrEmpty(e.NewTextValue))
                 ListDetail.ItemsSource = ListViewData;
             else
@@ -202,7 +203,7 @@ namespace Community.Views
                         new KeyValuePair<string, string>("familyid",mFamilyID.ToString()),
                         new KeyValuePair<string, string>("yearid",mYearID.ToString()),
                         new KeyValuePair<string, string>("refno",refno.Text),
-                        new KeyValuePair<string, string>("recdate", recdate.Date.ToString("dd-MMM-yyyy")),
+                        new KeyValuePair<string, string>("recdate", recdate.Date.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture)),
                         new KeyValuePair<string, string>("rectype",rectypeid.ToString()),
                         new KeyValuePair<string, string>("remarks",remarks.Text),
                         new KeyValuePair<string, string>("recby",InitData.LoginID.ToString()),

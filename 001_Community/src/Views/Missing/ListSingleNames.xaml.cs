@@ -217,11 +217,10 @@ namespace Community.Views.Missing
         void SearchinListView_TextChanged(System.Object sender, Xamarin.Forms.TextChangedEventArgs e)
         {
             int Count = 0;
+            if (ListViewData == null) { return; }
             if (string.IsNullOrEmpty(e.NewTextValue))
             {
                 mListViewData.Clear();
-                // ListViewData is only assigned after a successful load, so clearing the search
-                // before any load completes would throw here.
                 foreach (var details in ListViewData)
                 {
                     if (!mListViewData.Any(SingleNamesGroup => SingleNamesGroup.CommunityName == details.communityfullname))
