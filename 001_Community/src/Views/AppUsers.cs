@@ -172,6 +172,7 @@ namespace Community.Views
         void SearchinListView_TextChanged(object sender, TextChangedEventArgs e)
         {
             int cnts = 0;
+            if (ListViewData == null) return;
             if (string.IsNullOrEmpty(e.NewTextValue))
             {
 
@@ -291,7 +292,7 @@ namespace Community.Views
                         await DisplayAlert("Message", strres, "Ok");
                     }
                 }
-                catch (Exception) { IsBusy = false; }
+                catch (Exception err) { IsBusy = false; overlay.IsVisible = false; await DisplayAlert("Message", err.Message, "Ok"); }
             }
         }
         async void SWP_BulkLogout_Invoked(object sender, EventArgs e)
@@ -318,7 +319,7 @@ namespace Community.Views
                         await DisplayAlert("Message", strres, "Ok");
                     }
                 }
-                catch (Exception) { IsBusy = false; }
+                catch (Exception err) { IsBusy = false; overlay.IsVisible = false; await DisplayAlert("Message", err.Message, "Ok"); }
             }
         }
         void SWP_family_Invoked(object sender, EventArgs e)

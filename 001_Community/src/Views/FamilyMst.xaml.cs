@@ -414,6 +414,7 @@ namespace Community.Views
 
         private void SearchinListView_TextChanged(object sender, TextChangedEventArgs e)
         {
+            if (ListViewData == null) return;
             if (string.IsNullOrEmpty(e.NewTextValue))
                 ListDetail.ItemsSource = ListViewData;
             else
@@ -515,6 +516,8 @@ namespace Community.Views
             catch (Exception)
             {
                 IsBusy = false;
+                this.overlay.IsVisible = false;
+                await DisplayAlert("Error", "Unable to complete request", "Close");
             }
         }
 

@@ -112,6 +112,10 @@ namespace Community.Views
             {
                 await DisplayAlert("Success", "Saved in Gallary", AppResources.Resources.BTNClose);
             }
+            else
+            {
+                await DisplayAlert("Error", "The image could not be saved", AppResources.Resources.BTNClose);
+            }
         }
         private async void btn_Upload_Clicked(object sender, EventArgs e)
         {

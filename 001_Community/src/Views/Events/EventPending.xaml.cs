@@ -157,9 +157,9 @@ namespace Community.Views.Events
                 RowCounts.Text = string.Format("{0} {1}", AppResources.Resources.NoOfRecords, ListViewData.Count());
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                await DisplayAlert("Error", ex.Message, "Close");
             }
 
             overlay.IsVisible = false;
