@@ -152,13 +152,15 @@ namespace Community.Views
                         // The dialled number is read from the label text when the tap happens.
                         Launcher.OpenAsync(new Uri("tel:" + this.lblMobileNo.Text));
                     };
-                    // A new tap recognizer is added to the label each time this branch runs.
+                    // The label's tap recognizer is replaced each time this branch runs.
+                    this.lblMobileNo.GestureRecognizers.Clear();
                     this.lblMobileNo.GestureRecognizers.Add(tapGesture);
 
                     TapGestureRecognizer tapGesture1 = new TapGestureRecognizer();
                     tapGesture1.Tapped += (s, et) => {
                         Launcher.OpenAsync(new Uri("tel:" + this.lblalternateno.Text));
                     };
+                    this.lblalternateno.GestureRecognizers.Clear();
                     this.lblalternateno.GestureRecognizers.Add(tapGesture1);
 
                     this.View_ContactNos.IsVisible = true;

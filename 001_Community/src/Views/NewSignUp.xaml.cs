@@ -234,6 +234,7 @@ namespace Community.Views
 
         private void PicCommunity_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (PicCommunity.SelectedIndex < 0) return;
             // The community is found by its display name, so display names must be unique. The
             // first match is used.
             mCommunityID = Convert.ToInt32(PickerCommunity.FirstOrDefault(x => x.dispname.Equals(PicCommunity.Items[PicCommunity.SelectedIndex])).communityid);

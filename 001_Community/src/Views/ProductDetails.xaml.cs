@@ -106,7 +106,7 @@ namespace Community.Views
             await Task.Delay(2500);
             // The badge counts cart entries, not summed quantities. First() relies on the cart
             // toolbar item declared in the XAML.
-            Xamarin.Forms.DependencyService.Get<Services.IToolbarItemBadgeService>().SetBadge(this, this.ToolbarItems.First(), string.Format("{0}", ShoppingCart.GlobalCart.Count), Xamarin.Forms.Color.White, Xamarin.Forms.Color.Red);
+            Xamarin.Forms.DependencyService.Get<Services.IToolbarItemBadgeService>().SetBadge(this, this.ToolbarItems.First(), string.Format("{0}", ShoppingCart.GlobalCart?.Count ?? 0), Xamarin.Forms.Color.White, Xamarin.Forms.Color.Red);
             overlay.IsVisible = false;
         }
         async void BtnClose_Clicked(object sender, EventArgs e)

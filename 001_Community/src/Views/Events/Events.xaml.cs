@@ -86,6 +86,7 @@ namespace Community.Views.Events
         {
             // Zero marks the form as a new event for AddUpdateData.
             mID = 0;
+            eventdate.Date = DateTime.Today.Date;
             startdate.Date = DateTime.Today.Date;
             title.Text = "";
             notes.Text = "";

@@ -436,12 +436,12 @@ namespace Community.Views.MassWedding
                 }
                 else
                 {
-                    // The else branch clears ListNew, not ListNoInterest.
-                    ListNew.ItemsSource = null;
+                    ListNoInterest.ItemsSource = null;
                 }
             }
             catch (Exception)
             {
+                ListNoInterest.ItemsSource = null;
             }
             overlay.IsVisible = false;
             ShowNointerest.IsVisible = true;

@@ -68,14 +68,14 @@ namespace Community.Views.Missing
                     lblMobileNo.Text = item._mobileno;
                     lblalternateno.Text = item._alternateno;
 
-                    // A new recognizer is added on every selection, and the earlier ones stay
-                    // attached. The handlers read the label text when tapped, so they dial the
-                    // number currently shown.
+                    // The recognizer is replaced on every selection. The handlers read the label
+                    // text when tapped, so they dial the number currently shown.
                     TapGestureRecognizer tgr0 = new TapGestureRecognizer();
                     tgr0.Tapped += (s, et) =>
                     {
                         Launcher.OpenAsync(new Uri("tel:" + lblMobileNo.Text));
                     };
+                    lblMobileNo.GestureRecognizers.Clear();
                     lblMobileNo.GestureRecognizers.Add(tgr0);
 
                     TapGestureRecognizer tgr1 = new TapGestureRecognizer();
@@ -83,6 +83,7 @@ namespace Community.Views.Missing
                     {
                         Launcher.OpenAsync(new Uri("tel:" + lblalternateno.Text));
                     };
+                    lblalternateno.GestureRecognizers.Clear();
                     lblalternateno.GestureRecognizers.Add(tgr1);
 
                     View_ContactNos.IsVisible = true;

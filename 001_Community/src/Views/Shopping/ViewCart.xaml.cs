@@ -114,7 +114,7 @@ namespace Community.Views.Shopping
 
         private void BTNNext_Clicked(object sender, EventArgs e)
         {
-            if (ShoppingCart.GlobalCart.Count > 0)
+            if (ShoppingCart.GlobalCart != null && ShoppingCart.GlobalCart.Count > 0)
             {
                 Title = "";
                 Navigation.PushAsync(new SubmitOrder());
