@@ -408,6 +408,18 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void J40_The_first_review_can_be_written()
+        {
+            using var app = TestApp.Dashboard(1, "delete from review");
+            app.Do("tap My Review");
+            app.Do("tap icon_add.png");
+            app.Do("type review The birthday list is very handy.");
+            app.Do("tap Send Message");
+            app.Do("answer Ok");
+            Assert.Equal("1", app.Sql("select count(*) from review"));
+        }
+
+        [Fact]
         public void J41_YouTube_lists_the_playlist_and_a_video_opens_its_watch_page()
         {
             using var app = Tile("YouTube");

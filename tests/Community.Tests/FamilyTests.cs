@@ -198,6 +198,22 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void J18_A_height_that_is_no_number_is_refused()
+        {
+            using var app = TestApp.Dashboard();
+            app.Do("tap My Family");
+            app.Do("tap icon_add.png");
+            app.Do("type firstname Priya");
+            app.Do("type midname Ramesh");
+            app.Do("type lastname Patel");
+            app.Do("pick PicRelation 9");
+            app.Do("pick PicMatStatus 1");
+            app.Do("type height 5..4");
+            app.Do("type weight 52");
+            Assert.Contains("Height and weight are required", app.Do("tap BtnSave"));
+        }
+
+        [Fact]
         public void J20_A_matrimonial_profile_takes_a_message_and_a_favourite()
         {
             using var app = TestApp.Dashboard(3, NoRelationRequest + ";" + Kavya);
@@ -458,6 +474,17 @@ namespace Community.Tests
         {
             using var app = TestApp.Dashboard();
             Assert.Contains("Character declaration is required", app.Do("tap Matrimonial"));
+        }
+
+        [Fact]
+        public void J29_A_name_typed_in_the_search_box_before_any_search_finds_no_one()
+        {
+            using var app = TestApp.Dashboard(3, NoRelationRequest + ";" + Kavya);
+            app.Do("answer Close");
+            app.Do("answer No");
+            app.Do("tap EventClose");
+            app.Do("tap Matrimonial");
+            Assert.DoesNotContain("Kavya R Patel", app.Do("type SearchinListView Kavya"));
         }
 
         [Fact]
