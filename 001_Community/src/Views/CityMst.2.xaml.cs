@@ -65,7 +65,7 @@ namespace Community.Views
             groupHeaderLoader.parentValues = new object[] { groupHeaderTemplate, ListDetail, mainLayout, rootLayout, this };
             ListDetail.GroupHeaderTemplate = groupHeaderTemplate;
 
-            var itemLoader = new cz { root = this };
+            var itemLoader = new CityCellTemplate { root = this };
             var itemTemplate = new DataTemplate(itemLoader.LoadDataTemplate);
             itemLoader.parentValues = new object[] { itemTemplate, ListDetail, mainLayout, rootLayout, this };
             ListDetail.ItemTemplate = itemTemplate;

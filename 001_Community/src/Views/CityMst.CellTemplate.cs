@@ -4,7 +4,7 @@ namespace Community.Views {
     
     public partial class CityMst : Xamarin.Forms.ContentPage {
         
-        private sealed partial class cz {
+        private sealed partial class CityCellTemplate {
 
             internal CityMst root;
 

@@ -25,7 +25,7 @@ namespace Community.Views
         {
             InitializeComponent();
             ListDetail.GroupHeaderTemplate = CreateCountryGroupHeaderTemplate();
-            ListDetail.ItemTemplate = new DataTemplate(new cz { root = this }.LoadDataTemplate);
+            ListDetail.ItemTemplate = new DataTemplate(new CityCellTemplate { root = this }.LoadDataTemplate);
             // The help button is added only when a help address is configured.
             if (InitData.HelpURL != "")
             {

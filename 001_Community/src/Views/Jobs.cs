@@ -21,7 +21,7 @@ namespace Community.Views
         public Jobs(string PageTitle)
         {
             InitializeComponent();
-            ListDetail.ItemTemplate = new DataTemplate(new hp { root = this }.LoadDataTemplate);
+            ListDetail.ItemTemplate = new DataTemplate(new JobCellTemplate { root = this }.LoadDataTemplate);
             mTitle = PageTitle;
             this.Appearing += _Appring;
             if (InitData.HelpURL != "")

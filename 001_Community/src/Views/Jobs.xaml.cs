@@ -8,7 +8,7 @@ namespace Community.Views
 {
     public partial class Jobs : ContentPage
     {
-        private sealed partial class hp
+        private sealed partial class JobCellTemplate
         {
             internal Jobs root;
 

@@ -7,7 +7,7 @@ namespace Community.Views {
     
     public partial class PersonDetails : global::Xamarin.Forms.ContentPage {
         
-        private sealed partial class pk {
+        private sealed partial class MemberCellTemplate {
             internal PersonDetails root;
             /// <summary>
             /// Builds one list cell per member; the binding paths below must match the item's

@@ -63,7 +63,7 @@ namespace Community.Views
             mSrchFrom = from;
             mShowFamilyBtn = showfamilybtn;
             mViewFor = viewfor;
-            ListDetail.ItemTemplate = new DataTemplate(new pk { root = this }.LoadDataTemplate);
+            ListDetail.ItemTemplate = new DataTemplate(new MemberCellTemplate { root = this }.LoadDataTemplate);
             ListEventHistory.ItemTemplate = new DataTemplate(LoadPersonTemplate);
             ListLogs.ItemTemplate = CreateViewerTemplate();
             btnSettings.Clicked += (s, e) => Settings_Selection.IsVisible = true;

@@ -129,7 +129,7 @@ namespace Community.Views.Shopping
             ListDetailView.HasUnevenRows = true;
             ListDetailView.SeparatorVisibility = SeparatorVisibility.None;
             ListDetailView.SetDynamicResource(StyleProperty, "ThemeListView");
-            ListDetailView.ItemTemplate = new DataTemplate(new ux { root = this }.LoadDataTemplate);
+            ListDetailView.ItemTemplate = new DataTemplate(new OrderDetailCellTemplate { root = this }.LoadDataTemplate);
             detailLayout.Children.Add(ListDetailView);
             popupGrid.Children.Add(detailLayout);
 

@@ -6,7 +6,7 @@ namespace Community.Views.Shopping
 {
     public partial class CustomerOrders : ContentPage
     {
-        private sealed partial class ux
+        private sealed partial class OrderDetailCellTemplate
         {
             internal CustomerOrders root;
             /// <summary>
