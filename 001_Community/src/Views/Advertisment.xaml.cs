@@ -27,8 +27,7 @@ namespace Community.Views
             // The help button is added only when a help URL is configured.
             if (InitData.HelpURL != "")
             {
-                ToolbarItem TBHelp = new ToolbarItem();
-                TBHelp = new ToolbarItem
+                ToolbarItem TBHelp = new ToolbarItem
                 {
                     IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png")
                 };

@@ -24,8 +24,7 @@ namespace Community.Views
             // An empty HelpURL means no help page exists, so the toolbar button is left out.
             if (InitData.HelpURL != "")
             {
-                var MnuAddEntry = new ToolbarItem();
-                MnuAddEntry = new ToolbarItem()
+                var MnuAddEntry = new ToolbarItem()
                 {
                     IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png", (System.Reflection.Assembly)null)
                 };

@@ -29,8 +29,7 @@ namespace Community.Views
             }
             if (InitData.HelpURL != "")
             {
-                var mnuHelp = new ToolbarItem();
-                mnuHelp = new ToolbarItem
+                var mnuHelp = new ToolbarItem
                 {
                     IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png", (Assembly)null)
                 };

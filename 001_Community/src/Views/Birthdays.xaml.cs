@@ -28,8 +28,7 @@ namespace Community.Views
             Appearing += _Appring;
             // The help button is added only when a help address is configured.
             if (InitData.HelpURL != "") {
-                var SearchToolbaritem = new ToolbarItem();
-                SearchToolbaritem = new ToolbarItem
+                var SearchToolbaritem = new ToolbarItem
                 {
                     IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png"),
                 };

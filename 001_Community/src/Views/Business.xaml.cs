@@ -44,8 +44,7 @@ namespace Community.Views
 
             if (InitData.HelpURL != "")
             {
-                ToolbarItem btnHelp = new ToolbarItem();
-                btnHelp = new ToolbarItem
+                ToolbarItem btnHelp = new ToolbarItem
                 {
                     IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png")
                 };

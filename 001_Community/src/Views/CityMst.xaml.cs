@@ -29,8 +29,7 @@ namespace Community.Views
             // The help button is added only when a help address is configured.
             if (InitData.HelpURL != "")
             {
-                ToolbarItem tblItem = new ToolbarItem();
-                tblItem = new ToolbarItem
+                ToolbarItem tblItem = new ToolbarItem
                 {
                     IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png"),
                 };

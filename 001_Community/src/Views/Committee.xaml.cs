@@ -30,7 +30,7 @@ namespace Community.Views
             this.Appearing += _Appring;
             if (InitData.HelpURL != "")
             {
-                var MnuAction = new ToolbarItem(); MnuAction = new ToolbarItem { IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png") };
+                var MnuAction = new ToolbarItem { IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png") };
                 MnuAction.Clicked += MnuHelp_Clicked;
                 ToolbarItems.Add(MnuAction);
             }

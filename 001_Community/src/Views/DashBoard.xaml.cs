@@ -38,8 +38,7 @@ namespace Community.Views
 
             if (InitData.HelpURL != "")
             {
-                ToolbarItem mnu_help = new ToolbarItem();
-                mnu_help = new ToolbarItem { IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png") };
+                ToolbarItem mnu_help = new ToolbarItem { IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png") };
                 mnu_help.Clicked += MnuHelp_Clicked;
                 this.ToolbarItems.Add(mnu_help);
             }
@@ -55,8 +54,7 @@ namespace Community.Views
             STK_LoggedDetails.GestureRecognizers.Add(Family_tap);
             ImgMyFamily.GestureRecognizers.Add(Family_tap);
 
-            ToolbarItem btn_notification = new ToolbarItem();
-            btn_notification = new ToolbarItem { IconImageSource = ImageSource.FromResource("Community.Images.icon_notification_bw.png") };
+            ToolbarItem btn_notification = new ToolbarItem { IconImageSource = ImageSource.FromResource("Community.Images.icon_notification_bw.png") };
             btn_notification.Clicked += BTN_Notification_Clicked;
             this.ToolbarItems.Add(btn_notification);
 

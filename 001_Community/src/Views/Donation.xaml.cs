@@ -24,8 +24,7 @@ namespace Community.Views
 			InitializeComponent ();
             if (InitData.HelpURL != "")
             {
-                var mnu_Help= new ToolbarItem();
-                mnu_Help = new ToolbarItem
+                var mnu_Help = new ToolbarItem
                 {
                     IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png")
                 };

@@ -36,8 +36,7 @@ namespace Community.Views
 
             if (InitData.HelpURL != "")
             {
-                ToolbarItem ti = new ToolbarItem();
-                ti = new ToolbarItem
+                ToolbarItem ti = new ToolbarItem
                 {
                     IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png", (System.Reflection.Assembly)null)
                 };

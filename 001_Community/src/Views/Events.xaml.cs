@@ -30,8 +30,7 @@ namespace Community.Views
 
             if (InitData.HelpURL != "")
             {
-                ToolbarItem _MnuHelp = new ToolbarItem();
-                _MnuHelp = new ToolbarItem
+                ToolbarItem _MnuHelp = new ToolbarItem
                 {
                     IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png"),
                 };

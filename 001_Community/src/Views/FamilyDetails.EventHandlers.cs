@@ -33,8 +33,7 @@ namespace Community.Views
                 imgPath = path;
 
                 var stream = await file.OpenReadAsync();
-                Stream inputStream = stream;
-                myimg.Source = ImageSource.FromStream(() => inputStream);
+                myimg.Source = ImageSource.FromStream(() => stream);
             }
             catch (Exception ex)
             {

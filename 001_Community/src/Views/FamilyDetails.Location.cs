@@ -32,9 +32,7 @@ namespace Community.Views
                 var client = new HttpClient();
                 var response = await client.PostAsync(InitData.URL + "familydetails/" + "MoveToAnotherFamily", formContent);
 
-                HttpResponseMessage wcfResponse = response;
-
-                string result = await wcfResponse.Content.ReadAsStringAsync();
+                string result = await response.Content.ReadAsStringAsync();
 
                 // The page reloads before the reply alert, so it already shows the new family when
                 // the alert appears.

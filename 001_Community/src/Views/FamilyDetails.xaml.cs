@@ -117,8 +117,7 @@ namespace Community.Views
             // The help item is added only when a help address is configured.
             if (InitData.HelpURL != "")
             {
-                ToolbarItem Help = new ToolbarItem();
-                Help = new ToolbarItem
+                ToolbarItem Help = new ToolbarItem
                 {
                     IconImageSource = "icon_info_small.png"
                 };

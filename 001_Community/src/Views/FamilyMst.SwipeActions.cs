@@ -35,11 +35,11 @@ namespace Community.Views
         }
         private void txtOTP_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (((InputView)this.txtOTP).Text.Length == this.otpDigit)
+            if (this.txtOTP.Text.Length == this.otpDigit)
             {
-                if (((InputView)this.txtOTP).Text != this.mOTP)
+                if (this.txtOTP.Text != this.mOTP)
                 {
-                    ((InputView)this.txtOTP).Text = "";
+                    this.txtOTP.Text = "";
                     DisplayAlert("Ohhh", "Wrong OTP", "Close");
                     return;
                 }
@@ -57,29 +57,29 @@ namespace Community.Views
         {
 
             this.overlay.IsVisible = true;
-            if (((InputView)this.mobileno).Text.Length >= this.mobiledigit)
+            if (this.mobileno.Text.Length >= this.mobiledigit)
             {
-                if (await this.CheckMobileNo(((InputView)this.mobileno).Text, this.countrycode))
+                if (await this.CheckMobileNo(this.mobileno.Text, this.countrycode))
                 {
                     await DisplayAlert("Error", "Duplicate Mobile No.", "Ok");
-                    ((InputView)this.mobileno).Text = "";
+                    this.mobileno.Text = "";
                 }
             }
-            if (((InputView)this.mobileno).Text != "")
+            if (this.mobileno.Text != "")
             {
-                if (this.oldMobileNo != ((InputView)this.mobileno).Text)
+                if (this.oldMobileNo != this.mobileno.Text)
                 {
                     try
                     {
                         int mNativeId = (int)PickerDatas_Native.FirstOrDefault(x => x.cityname.Equals(this.nativename.Items[this.nativename.SelectedIndex])).cityid;
                         int mCityId = (int)PickerDatas_City.FirstOrDefault(x => x.cityname.Equals(this.cityname.Items[this.cityname.SelectedIndex])).cityid;
-                        string uriCityId = InitData.URL + "FamilyDetails/SendOTP?countrycode=" + this.countrycode + "&mobileno=" + ((InputView)this.mobileno).Text + "&emailid=" + ((InputView)this.emailid).Text + "&communityid=" + InitData.CommunityID + "&usertype=" + InitData.UserType + "&nativeid=" + mNativeId + "&cityid=" + mCityId;
+                        string uriCityId = InitData.URL + "FamilyDetails/SendOTP?countrycode=" + this.countrycode + "&mobileno=" + this.mobileno.Text + "&emailid=" + this.emailid.Text + "&communityid=" + InitData.CommunityID + "&usertype=" + InitData.UserType + "&nativeid=" + mNativeId + "&cityid=" + mCityId;
                         var client = new HttpClient();
                         var responseCity = await client.PostAsync(uriCityId, null);
                         string resultSend = await responseCity.Content.ReadAsStringAsync();
                         this.mOTP = resultSend;
-                        this.oldMobileNo = ((InputView)this.mobileno).Text;
-                        ((InputView)this.txtOTP).Text = "";
+                        this.oldMobileNo = this.mobileno.Text;
+                        this.txtOTP.Text = "";
                     }
                     catch (Exception e2)
                     {
@@ -88,8 +88,8 @@ namespace Community.Views
                 }
                 else
                 {
-                    this.oldMobileNo = ((InputView)this.mobileno).Text;
-                    ((InputView)txtOTP).Text = "";
+                    this.oldMobileNo = this.mobileno.Text;
+                    txtOTP.Text = "";
                     this.mOTP = "";
                 }
             }

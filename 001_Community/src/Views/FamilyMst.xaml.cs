@@ -45,8 +45,7 @@ namespace Community.Views
 
             if (InitData.HelpURL != "")
             {
-                ToolbarItem help = new ToolbarItem();
-                help = new ToolbarItem()
+                ToolbarItem help = new ToolbarItem()
                 {
                     IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png")
                 };

@@ -107,8 +107,7 @@ namespace Community.Views
             // The help button is added only when a help URL is configured.
             if (InitData.HelpURL != "")
             {
-                ToolbarItem btnHelp = new ToolbarItem();
-                btnHelp = new ToolbarItem
+                ToolbarItem btnHelp = new ToolbarItem
                 {
                     IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png")
                 };

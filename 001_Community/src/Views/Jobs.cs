@@ -26,8 +26,7 @@ namespace Community.Views
             this.Appearing += _Appring;
             if (InitData.HelpURL != "")
             {
-                ToolbarItem MnuHelp = new ToolbarItem();
-                MnuHelp = new ToolbarItem()
+                ToolbarItem MnuHelp = new ToolbarItem()
                {
                    IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png")
                };

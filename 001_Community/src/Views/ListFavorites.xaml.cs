@@ -31,7 +31,6 @@ namespace Community.Views
             if (InitData.HelpURL != "")
             {
                 ToolbarItem tbi = new ToolbarItem();
-                tbi = new ToolbarItem();
                 tbi.IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png");
                 tbi.Clicked += MnuHelp_Clicked;
                 this.ToolbarItems.Add(tbi);

@@ -26,8 +26,7 @@ namespace Community.Views
             // The help toolbar item is added only when a help address is configured.
             if (InitData.HelpURL != "")
             {
-                ToolbarItem item = new ToolbarItem();
-                item = new ToolbarItem
+                ToolbarItem item = new ToolbarItem
                 {
                     IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png")
                 };

@@ -89,10 +89,9 @@ namespace Community.Views
             // Hidden again once the popup closes, before the result is read.
             View_Maps.IsVisible = false;
 
-            ModelGeoLocation Answer = new ModelGeoLocation();
             // The popup result is cast directly; a result that is not a ModelGeoLocation throws
             // here.
-            Answer = (ModelGeoLocation)result;
+            ModelGeoLocation Answer = (ModelGeoLocation)result;
 
             if (Answer == null)
                 return;

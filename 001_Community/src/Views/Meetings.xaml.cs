@@ -48,8 +48,7 @@ namespace Community.Views
 
             if (InitData.HelpURL != "")
             {
-                var Helpbtn = new ToolbarItem();
-                Helpbtn = new ToolbarItem
+                var Helpbtn = new ToolbarItem
                 {
                     IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png")
                 };

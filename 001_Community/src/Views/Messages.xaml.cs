@@ -26,8 +26,7 @@ namespace Community.Views
             // The help toolbar item is added only when a help address is configured.
             if (InitData.HelpURL != "")
             {
-                ToolbarItem MnuHelp = new ToolbarItem();
-                MnuHelp = new ToolbarItem { IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png"), };
+                ToolbarItem MnuHelp = new ToolbarItem { IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png"), };
                 MnuHelp.Clicked += MnuHelp_Clicked;
                 this.ToolbarItems.Add(MnuHelp);
             }

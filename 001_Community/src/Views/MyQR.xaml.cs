@@ -30,7 +30,6 @@ namespace Community.Views
             MyQRCode1.BarcodeValue = InitData.DataScheme + "://profile/" + InitData.Encrypt("0" + personID.ToString());
             var width = App.ScreenWidth;
             ToolbarItem item = new ToolbarItem();
-            item = new ToolbarItem();
             item.IconImageSource = "icon_toolbar_forward.png";
             item.Clicked += BTNShare_Clicked;
             ToolbarItems.Add(item);

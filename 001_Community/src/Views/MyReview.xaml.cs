@@ -44,7 +44,6 @@ namespace Community.Views
             if (InitData.HelpURL != "")
             {
                 ToolbarItem toolbarItem = new ToolbarItem();
-                toolbarItem = new ToolbarItem();
                 toolbarItem.IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png");
                 toolbarItem.Clicked += MnuHelp_Clicked;
                 this.ToolbarItems.Add(toolbarItem);

@@ -33,7 +33,6 @@ namespace Community.Views
             if(InitData.HelpURL != "")
             {
                 ToolbarItem tbItem1 = new ToolbarItem();
-                tbItem1 = new ToolbarItem();
                 tbItem1.IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png");
                 tbItem1.Clicked += MnuHelp_Clicked;
                 this.ToolbarItems.Add(tbItem1);

@@ -37,8 +37,7 @@ namespace Community.Views
             // The help button appears only when a help URL is set.
             if (InitData.HelpURL != "")
             {
-                ToolbarItem mnuhelp = new ToolbarItem();
-                mnuhelp = new ToolbarItem()
+                ToolbarItem mnuhelp = new ToolbarItem()
                 {
                     IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png")
                 };

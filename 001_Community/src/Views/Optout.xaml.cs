@@ -29,7 +29,6 @@ namespace Community.Views
             if (InitData.HelpURL != "")
             {
                 ToolbarItem mnuHelp = new ToolbarItem();
-                mnuHelp = new ToolbarItem();
                 mnuHelp.IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png");
                 mnuHelp.Clicked += MnuHelp_Clicked;
                 this.ToolbarItems.Add(mnuHelp);

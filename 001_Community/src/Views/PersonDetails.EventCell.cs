@@ -120,11 +120,10 @@ namespace Community.Views
         /// </summary>
         private void lblEventDate_SizeChanged(object sender, EventArgs e)
         {
-            if (sender is Label lblEventDate)
+            if (sender is Label lbl)
             {
                 // The sender is the label that was resized, so each row adjusts its own date text
                 // and not a shared one.
-                var lbl = (Label)sender;
                 double requestedWidth = lbl.Width;
                 double widthRequest = 33;
                 // The 33 offset shifts every threshold down, so a 60-wide label gives 93 and gets

@@ -136,15 +136,14 @@ namespace Community.Views
                 if (file == null)
                     return;
 
-                string newFile = file;
                 #region >> Posting Image
                 try
                 {
                     overlay.IsVisible = true;
                     string bitmapString = "";
-                    if (newFile != "")
+                    if (file != "")
                     {
-                        FileStream fs = new FileStream(newFile, FileMode.Open, FileAccess.Read);
+                        FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read);
                         Byte[] bytes = new Byte[fs.Length];
                         fs.Read(bytes, 0, Convert.ToInt32(fs.Length));
                         fs.Close();
@@ -349,9 +348,7 @@ namespace Community.Views
                     ListComments.HeightRequest = 1;
                 }
 
-                ListView list = ListComments;
-
-                list.HeightRequest += ((label.Height / 2) + 12);
+                ListComments.HeightRequest += ((label.Height / 2) + 12);
             }
         }
         private async void BTNLike_Clicked()

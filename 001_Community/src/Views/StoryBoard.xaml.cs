@@ -28,7 +28,6 @@ namespace Community.Views
             if (InitData.HelpURL != "")
             {
                 var hlptoolbar = new ToolbarItem();
-                hlptoolbar = new ToolbarItem();
                 hlptoolbar.IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png");
                 hlptoolbar.Clicked += MnuHelp_Clicked;
                 ToolbarItems.Add(hlptoolbar);

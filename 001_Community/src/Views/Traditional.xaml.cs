@@ -43,8 +43,7 @@ namespace Community.Views
 
 			if (InitData.HelpURL != "")
 			{
-				ToolbarItem MnuHelp = new ToolbarItem();
-				MnuHelp = new ToolbarItem()
+				ToolbarItem MnuHelp = new ToolbarItem()
 				{
 					IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png")
 				};

@@ -40,7 +40,6 @@ namespace Community.Views
             if (InitData.HelpURL != "")
             {
                 ToolbarItem toolbarItem = new ToolbarItem();
-                toolbarItem = new ToolbarItem();
                 toolbarItem.IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png");
                 toolbarItem.Clicked += MnuHelp_Clicked;
                 ToolbarItems.Add(toolbarItem);

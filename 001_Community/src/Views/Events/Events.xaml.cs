@@ -40,8 +40,7 @@ namespace Community.Views.Events
             // The help button is added only when a help address is configured.
             if (InitData.HelpURL != "")
             {
-                ToolbarItem btn = new ToolbarItem();
-                btn = new ToolbarItem
+                ToolbarItem btn = new ToolbarItem
                 {
                     IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png")
                 };

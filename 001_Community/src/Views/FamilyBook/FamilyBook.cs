@@ -33,8 +33,7 @@ namespace Community.Views.FamilyBook
             // The help button is added only when a help address is configured.
             if (InitData.HelpURL != "")
             {
-                ToolbarItem myToolbarItem = new ToolbarItem();
-                myToolbarItem = new ToolbarItem
+                ToolbarItem myToolbarItem = new ToolbarItem
                 {
                     IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png")
                 };

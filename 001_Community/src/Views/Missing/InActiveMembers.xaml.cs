@@ -28,8 +28,7 @@ namespace Community.Views.Missing
             // The help button appears only when a help URL is configured.
             if (InitData.HelpURL != "")
             {
-                ToolbarItem tlbHelp = new ToolbarItem();
-                tlbHelp = new ToolbarItem
+                ToolbarItem tlbHelp = new ToolbarItem
                 {
                     IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png", (System.Reflection.Assembly)null),
                 };

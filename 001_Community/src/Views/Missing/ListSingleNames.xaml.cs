@@ -93,8 +93,7 @@ namespace Community.Views.Missing
             // The help toolbar button appears only when a help URL is configured.
             if (InitData.HelpURL != "")
             {
-                ToolbarItem tbiSearch = new ToolbarItem();
-                tbiSearch = new ToolbarItem
+                ToolbarItem tbiSearch = new ToolbarItem
                 {
                     IconImageSource = ImageSource.FromResource("Community.Images.icon_info.png")
                 };
