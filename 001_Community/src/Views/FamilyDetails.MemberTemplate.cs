@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using Lang = Community.AppResources;
 
 namespace Community.Views
 {
@@ -99,7 +98,7 @@ namespace Community.Views
             leftDetails.Children.Add(CreateDetailRow("Img_MarriageStatus", "_statusname", null));
 
             var maternalHome = new StackLayout { Orientation = StackOrientation.Horizontal, Spacing = 5 };
-            var maternalHomeTitle = new Label { Text = Lang.Resources.MaternalHome };
+            var maternalHomeTitle = new Label { Text = AppResources.Resources.MaternalHome };
             maternalHomeTitle.SetDynamicResource(VisualElement.StyleProperty, "ListViewContentDetails");
             maternalHome.Children.Add(maternalHomeTitle);
             // The format prefixes the value with ": " so it reads after the maternal home caption

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using CountryPicker = Community.Controls.CustomPicker;
 using System.Net.Http;
 using Community.AppResources;
 using Plugin.FirebasePushNotification;

@@ -17,7 +17,6 @@ using ZXing;
 using ZXing.Common;
 using ZXing.QrCode;
 
-using QRCodeEncoder = ZXing.QrCode.QRCodeWriter;
 using Plugin.Screenshot;
 
 namespace Community.Views.Shopping
