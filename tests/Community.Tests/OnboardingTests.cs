@@ -53,6 +53,15 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void J02_A_digit_too_many_is_taken_back_and_sends_no_second_code()
+        {
+            using var app = LoginPage("98000000012");
+            app.Do("type txtMobile 9800000001");
+            Assert.Contains("txtMobile: \"9800000001\"", app.Do("type txtMobile 98000000012"));
+            Assert.Equal("1", app.Sql("select count(*) from outbox where mobileno = '9800000001'"));
+        }
+
+        [Fact]
         public void J02_With_an_SMS_centre_a_phone_without_the_member_s_SIM_lists_its_numbers()
         {
             Environment.SetEnvironmentVariable("COMMUNITY_SIM", "+919800000077");

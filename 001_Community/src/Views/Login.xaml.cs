@@ -60,9 +60,10 @@ namespace Community.Views
             int Length = (int)PickerCountryCode.Where(x => x._countrycode.Equals(PicCountryCode.Items[PicCountryCode.SelectedIndex])).FirstOrDefault().mobiledigit;
             if (MobileNo.Length > Length)
             {
-                txtMobile.Text = e.OldTextValue;
+                txtMobile.Text = e.OldTextValue ?? "";
             }
-            if (MobileNo.Length == Length)
+            // Cutting a longer text back to a full number brings back a number already checked.
+            if (MobileNo.Length == Length && (e.OldTextValue ?? "").Length <= Length)
             {
                 Stk_Terms.IsVisible = false;
                 CheckExists();
