@@ -752,7 +752,8 @@ namespace Community.Server
                 var admin = c.Text("select usertype in (0, 2) from familydetails where personid = @personid") == "1";
                 return new[] { new Row { ["addedit"] = admin, ["traditional"] = c.Rows(@"select t.id, t.title, t.traditionaldetails,
                     g.communitygrouptitle, @admin as addedit from traditional t left join communityview g on g.communityid = t.communityid
-                    where t.communityid = @communityid order by t.title", ("admin", admin ? 1 : 0)) } };
+                    where t.communityid = @communityid and (coalesce(@keywords, '') = '' or t.title like '%' || @keywords || '%'
+                    or t.traditionaldetails like '%' || @keywords || '%') order by t.title", ("admin", admin ? 1 : 0)) } };
             },
             ["traditional/save"] = c =>
             {

@@ -383,6 +383,15 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void J39_A_search_lists_only_the_customs_that_match()
+        {
+            using var app = Tile("Traditional");
+            app.Page<Traditional>();
+            Assert.Contains("0 રેકોર્ડ", app.Do("type SearchinListView Diwali"));
+            Assert.Contains("0. Wedding: Mameru", app.Do("type SearchinListView Mam"));
+        }
+
+        [Fact]
         public void Traditions_refuse_short_details()
         {
             using var app = Tile("Traditional");

@@ -69,7 +69,7 @@ namespace Community.Views
 			{
 				var client = new HttpClient();
 
-				var response = await client.PostAsync(InitData.URL + "traditional/GetNewList?personid=" + InitData.LoginID.ToString() + "&communityid=" + InitData.mCommunityID.ToString(), null);
+				var response = await client.PostAsync(InitData.URL + "traditional/GetNewList?personid=" + InitData.LoginID.ToString() + "&communityid=" + InitData.mCommunityID.ToString() + "&keywords=" + Uri.EscapeDataString(SearchinListView.Text ?? ""), null);
 				string strJSON = await response.Content.ReadAsStringAsync();
 				if (strJSON != "" && strJSON != null)
 				{
