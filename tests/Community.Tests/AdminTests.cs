@@ -274,6 +274,15 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void J65_A_two_part_name_opened_after_a_three_part_one_has_no_last_name()
+        {
+            using var app = Admin("Names in English", "update familydetails set membername = 'સીતા પટેલ' where personid = 2");
+            Do(app, "item ListDetail 0");
+            Do(app, "tap BtnClose");
+            Assert.Contains("lastname: \"\"", Do(app, "item ListDetail 1"));
+        }
+
+        [Fact]
         public void J66_Geo_location_records_since_a_date_and_a_home_set_where_I_stand()
         {
             using var standing = TestApp.Standing("23.0225,72.5714", TestApp.Navrangpura);

@@ -58,6 +58,8 @@ namespace Community.Views
                 // any field.
                 string[] Pname = listdata.membername.Split(" ");
                 firstname.Text = Pname[0] ?? "";
+                midname.Text = "";
+                lastname.Text = "";
                 if (Pname.Count() >= 2)
                 {
                     midname.Text = Pname[1] ?? "";
