@@ -240,28 +240,36 @@ namespace Community.Views
             }
             else
             {
-                FormUrlEncodedContent content = new FormUrlEncodedContent(new[]
+                try
                 {
-                    new KeyValuePair<string, string>("translate_to", translate_to),
-                    new KeyValuePair<string, string>("text", firstname.Text?.Trim() + " " + midname.Text?.Trim() + " " + lastname.Text?.Trim())
-                });
-                overlay.IsVisible = true;
-                HttpClient client = new HttpClient();
-                var response = await client.PostAsync(InitData.URL + "MicrosoftApi/Translate", content);
-                var result = await response.Content.ReadAsStringAsync();
-                // The reply is split back on spaces, assuming the word order matches the order
-                // sent. A fourth or later word is dropped.
-                string[] translated_result = result.Split(" ");
-                firstname.Text = translated_result[0] ?? "";
-                if (translated_result.Count() >= 2)
-                {
-                    midname.Text = translated_result[1] ?? "";
+                    FormUrlEncodedContent content = new FormUrlEncodedContent(new[]
+                    {
+                        new KeyValuePair<string, string>("translate_to", translate_to),
+                        new KeyValuePair<string, string>("text", firstname.Text?.Trim() + " " + midname.Text?.Trim() + " " + lastname.Text?.Trim())
+                    });
+                    overlay.IsVisible = true;
+                    HttpClient client = new HttpClient();
+                    var response = await client.PostAsync(InitData.URL + "MicrosoftApi/Translate", content);
+                    var result = await response.Content.ReadAsStringAsync();
+                    // The reply is split back on spaces, assuming the word order matches the order
+                    // sent. A fourth or later word is dropped.
+                    string[] translated_result = result.Split(" ");
+                    firstname.Text = translated_result[0] ?? "";
+                    if (translated_result.Count() >= 2)
+                    {
+                        midname.Text = translated_result[1] ?? "";
+                    }
+                    if (translated_result.Count() >= 3)
+                    {
+                        lastname.Text = translated_result[2] ?? "";
+                    }
+                    overlay.IsVisible = false;
                 }
-                if (translated_result.Count() >= 3)
+                catch (System.Exception ex)
                 {
-                    lastname.Text = translated_result[2] ?? "";
+                    overlay.IsVisible = false;
+                    await DisplayAlert("Error", ex.Message, "Close");
                 }
-                overlay.IsVisible = false;
             }
         }
 
