@@ -289,14 +289,12 @@ namespace Community.Views
             {
                 mcityid = (int)(PickerDatas_City.FirstOrDefault(x => x.cityname.Equals(PicCity.Items[PicCity.SelectedIndex])).cityid);
             }
-            // These lookups read the selected picker items and run outside the try block. A picker
-            // with no selection throws here, and the error alert below is not shown.
-            int mgender = (int)PickerDatas_Gender.FirstOrDefault(x => x.gender.Equals(PicGender.Items[PicGender.SelectedIndex])).genderid;
-            int moccupation = (int)PickerDatas_Occupation.FirstOrDefault(x => x.occupation.Equals(PicOccupation.Items[PicOccupation.SelectedIndex])).occuid;
-            int mrelation_id = (int)PickerDatas_Relation.FirstOrDefault(x => x.relation.Equals(PicRelation.Items[PicRelation.SelectedIndex])).relationid;
-            int mresidentid = Pickers[0].residenttype.FirstOrDefault(x => x.residenttype.Equals(PicResidentType.Items[PicResidentType.SelectedIndex])).residentid;
             try
             {
+                int mgender = (int)PickerDatas_Gender.FirstOrDefault(x => x.gender.Equals(PicGender.Items[PicGender.SelectedIndex])).genderid;
+                int moccupation = (int)PickerDatas_Occupation.FirstOrDefault(x => x.occupation.Equals(PicOccupation.Items[PicOccupation.SelectedIndex])).occuid;
+                int mrelation_id = (int)PickerDatas_Relation.FirstOrDefault(x => x.relation.Equals(PicRelation.Items[PicRelation.SelectedIndex])).relationid;
+                int mresidentid = Pickers[0].residenttype.FirstOrDefault(x => x.residenttype.Equals(PicResidentType.Items[PicResidentType.SelectedIndex])).residentid;
                 overlay.IsVisible = true;
                 string imagestring = "";
                 HttpClient client;
