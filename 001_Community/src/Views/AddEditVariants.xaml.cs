@@ -245,7 +245,7 @@ namespace Community.Views
                     {
                         if (Media[i].medialocation == "Local")
                         {
-                            UploadImage(Media[i].imagename, mID.ToString(), Media[i].imageid);
+                            await UploadImage(Media[i].imagename, mID.ToString(), Media[i].imageid);
                         }
                         if (Media[i].isdeleted == true)
                         {
@@ -256,7 +256,6 @@ namespace Community.Views
                     }
                 }
 
-                await System.Threading.Tasks.Task.Delay(10000);
                 AddEdit_Variant.IsVisible = false;
 
                 LoadData();
@@ -268,7 +267,7 @@ namespace Community.Views
             overlay.IsVisible = false;
         }
 
-        async void UploadImage(string filePath, string id, int imageid)
+        async System.Threading.Tasks.Task UploadImage(string filePath, string id, int imageid)
         {
             try
             {
