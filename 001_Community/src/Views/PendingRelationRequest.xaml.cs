@@ -96,12 +96,7 @@ namespace Community.Views
                 var JSonfacilityFee = await responseFee.Content.ReadAsStringAsync();
                 var FeesFromJson = JsonConvert.DeserializeObject<List<ModelPendingRelation>>(JSonfacilityFee);
                 ListViewData = new ObservableCollection<ModelPendingRelation>(FeesFromJson);
-                // An empty result leaves the previous ItemsSource in place, so only RowCounts
-                // reflects the zero count.
-                if (ListViewData.Count > 0)
-                {
-                    ListDetail.ItemsSource = ListViewData;
-                }
+                ListDetail.ItemsSource = ListViewData;
                 RowCounts.Text = string.Format("{0} {1}", ListViewData.Count(), Community.AppResources.Resources.NoOfRecords);
             }
             catch (Exception)
