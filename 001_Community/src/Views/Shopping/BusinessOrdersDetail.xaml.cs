@@ -140,6 +140,7 @@ namespace Community.Views.Shopping
                 }
                 catch (Exception ex)
                 {
+                    overlay.IsVisible = false;
                     await DisplayAlert("Error", ex.Message, "Close");
                 }
             }
