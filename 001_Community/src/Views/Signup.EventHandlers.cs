@@ -76,6 +76,8 @@ namespace Community.Views
             }
             catch (Exception ex)
             {
+                overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, "Ok");
             }
         }
 
