@@ -65,6 +65,7 @@ namespace Community.Views.FamilyBook
             IsBusy = true;
             LoadData();
             IsBusy = false;
+            ListNative.IsRefreshing = false;
         }
 
         void SearchinNativeView_TextChanged(System.Object sender, Xamarin.Forms.TextChangedEventArgs e)
