@@ -293,6 +293,20 @@ namespace Community.Tests
         }
 
         [Fact]
+        public void J52_A_receipt_saved_without_what_it_is_for_says_so_and_keeps_what_was_typed()
+        {
+            using var app = Menu("Receipts and Expenses");
+            app.Page<ReceiptExpenses>();
+            app.Do("item ListDetail 0");
+            app.Page<Receipts>();
+            app.Do("tap icon_add.png");
+            app.Do("type recfrom Sita R Patel");
+            app.Do("type recamount 1100");
+            Assert.Contains("+-- Error", app.Do("tap BtnSave"));
+            Assert.Contains("recfrom: \"Sita R Patel\"", app.Do("answer Ok"));
+        }
+
+        [Fact]
         public void J36_Story_board_posts_a_story_with_a_photo_and_one_with_its_YouTube_link()
         {
             using var app = Tile("Story Board");

@@ -218,8 +218,7 @@ namespace Community.Views
             {
                 overlay.IsVisible = true;
                 // Both pickers must already have a selection; with SelectedIndex at -1 the Items
-                // lookup throws, the catch hides the overlay, and nothing is saved while the form
-                // has already been closed by the caller.
+                // lookup throws, and the catch shows the error and then opens the form again.
                 int recid = (int)PickerDatas_ReceiptFor.FirstOrDefault(x => x.recfor.Equals(picRecFor.Items[picRecFor.SelectedIndex])).id;
                 int tranid = (int)PickerDatas_RecType.FirstOrDefault(x => x.trantype.Equals(picRecType.Items[picRecType.SelectedIndex])).id;
                 var formContent = new FormUrlEncodedContent(new[]
@@ -247,9 +246,11 @@ namespace Community.Views
                 if (userJson != "")
                     await DisplayAlert("Message", userJson, "Ok");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 overlay.IsVisible = false;
+                await DisplayAlert("Error", ex.Message, "Ok");
+                AddEdit_Data.IsVisible = true;
             }
         }
         /// <summary>
