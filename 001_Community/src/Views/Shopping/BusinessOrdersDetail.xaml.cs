@@ -264,8 +264,9 @@ namespace Community.Views.Shopping
                     await DisplayAlert("Error", configElementJson, "Close");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await DisplayAlert("Error", ex.Message, "Close");
             }
             overlay.IsVisible = false;
         }
