@@ -343,6 +343,7 @@ namespace Community.Tests
             Do(app, "tap Orders");
             Do(app, "item ListDetail 0");
             Do(app, "item ListDetail 0");
+            Assert.Contains("LBLDeliveryCharges: \"0\"", Do(app, "type LBLDeliveryCharges 4o"));
             Do(app, "pick pic_orderstatus 1");
             Assert.Contains("Records 0", Do(app, "tap Update"));
             Assert.Equal("1", app.Sql("select orderstatus from orders where orderid = 1"));

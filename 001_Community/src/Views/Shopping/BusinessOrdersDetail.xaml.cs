@@ -216,12 +216,12 @@ namespace Community.Views.Shopping
 
         private void LBLDeliveryCharges_Unfocused(object sender, FocusEventArgs e)
         {
-            if (string.IsNullOrEmpty(LBLDeliveryCharges.Text))
+            if (string.IsNullOrEmpty(LBLDeliveryCharges.Text) || !double.TryParse(LBLDeliveryCharges.Text, out _))
             {
                 LBLDeliveryCharges.Text = "0";
             }
             // Net is recomputed on the client as delivery plus gross, e.g. 40 + 250.5 gives
-            // "290.50". Both texts must parse as numbers or double.Parse throws.
+            // "290.50". A delivery charge that is not a number is taken as 0, as an empty one is.
             LBLNetAmount.Text = (double.Parse(LBLDeliveryCharges.Text) + double.Parse(LBLGrossAmount.Text)).ToString("######.#0");
         }
 
