@@ -599,7 +599,7 @@ namespace Community
             HttpResponseMessage response =
                 await GetDataFromHostUrl(URL + "Token/VerifyTokenV3", "Post", formContent);
 
-            var responseValue = await response.Content.ReadAsStringAsync();
+            var responseValue = response == null ? "" : await response.Content.ReadAsStringAsync();
 
             if (responseValue == "true")
             {
