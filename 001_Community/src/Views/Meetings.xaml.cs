@@ -225,8 +225,9 @@ namespace Community.Views
                     PicMeetingType.ItemsSource = PickerDatas_MeetingType;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await DisplayAlert("Error", ex.Message, "Ok");
             }
         }
         //*********PickerData Load End******************
