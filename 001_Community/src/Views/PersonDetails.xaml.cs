@@ -746,7 +746,7 @@ namespace Community.Views
 
         /// <summary>
         /// Adds this person as a committee member. The success alert is shown whatever text the
-        /// server returns, as long as no exception occurs.
+        /// server returns, as long as its status is a success and no exception occurs.
         /// </summary>
         private async void btn_AddAsCommittee_Clicked(object sender, EventArgs e)
         {
@@ -757,6 +757,7 @@ namespace Community.Views
                 var content = new FormUrlEncodedContent(new[] { new KeyValuePair<string, string>("personid", mPersonID.ToString()) });
                 HttpClient client = new HttpClient();
                 var response = await client.PostAsync(InitData.URL + "Committee/AddMembers", content);
+                response.EnsureSuccessStatusCode();
                 var result = await response.Content.ReadAsStringAsync();
                 overlay.IsVisible = false;
                 await DisplayAlert("Information", "Set as Committee Member Success....", "Ok");
