@@ -7,6 +7,7 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
 using System.Net.Http;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -91,7 +92,7 @@ namespace Community.Views
 
             overlay.IsVisible = false;
         }
-        protected async void AddUpdateData()
+        protected async Task AddUpdateData()
         {
             try
             {
@@ -132,12 +133,10 @@ namespace Community.Views
             }
         }
 
-        void BtnSave_Clicked(object sender, EventArgs e)
+        async void BtnSave_Clicked(object sender, EventArgs e)
         {
-            // AddUpdateData is async void and is not awaited, so the page is replaced on the next
-            // line while the post is still in flight; its message or error dialog shows on a page
-            // that is already gone.
-            AddUpdateData();
+            // The save and its message or error dialog finish on this page before it is replaced.
+            await AddUpdateData();
             Application.Current.MainPage = new MainPage();
         }
 
