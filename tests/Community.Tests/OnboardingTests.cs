@@ -15,9 +15,9 @@ namespace Community.Tests
     public class OnboardingTests
     {
         // First run: English on the language page, then the mobile number of a member.
-        static TestApp LoginPage(string mobile = null)
+        static TestApp LoginPage(string mobile = null, string sql = null)
         {
-            var app = new TestApp();
+            var app = new TestApp(sql: sql);
             app.Page<Views.Launchers.Language>();
             app.Do("tap English");
             app.Do("tap BtnSubmit");
@@ -59,6 +59,17 @@ namespace Community.Tests
             app.Do("type txtMobile 9800000001");
             Assert.Contains("txtMobile: \"9800000001\"", app.Do("type txtMobile 98000000012"));
             Assert.Equal("1", app.Sql("select count(*) from outbox where mobileno = '9800000001'"));
+        }
+
+        [Fact]
+        public void J02_Without_India_in_the_country_list_the_number_waits_for_a_country()
+        {
+            using var app = LoginPage("9800000002", "delete from country where countrycode = '91'");
+            Assert.Null(Otp(app, "OTP", "9800000002"));
+            app.Do("pick PicCountryCode 0");
+            app.Do("type txtMobile 980000000");
+            app.Do("type txtMobile 9800000002");
+            app.Page<Signup>();
         }
 
         [Fact]

@@ -56,6 +56,8 @@ namespace Community.Views
         private void TxtMobile_TextChanged(object sender, TextChangedEventArgs e)
         {
             string MobileNo = txtMobile.Text.Replace(".", "");
+            // With no country chosen there is no length to check the number against.
+            if (PicCountryCode.SelectedIndex < 0) return;
             MobileNo = MobileNo.Replace("-", "").Replace("#", "").Replace("*", "").Replace("+", "").Replace(",", "").Replace("(", "").Replace(")", "").Replace("/", "").Replace("N", "").Replace(";", "");
             int Length = (int)PickerCountryCode.Where(x => x._countrycode.Equals(PicCountryCode.Items[PicCountryCode.SelectedIndex])).FirstOrDefault().mobiledigit;
             if (MobileNo.Length > Length)
@@ -143,6 +145,7 @@ namespace Community.Views
             }
             catch (Exception ex)
             {
+                overlay.IsVisible = false;
                 await DisplayAlert("Error", ex.Message, "Ok");
             }
         }
@@ -166,7 +169,7 @@ namespace Community.Views
                 }
                 overlay.IsVisible = false;
             }
-            catch (Exception) { throw; }
+            catch (Exception ex) { overlay.IsVisible = false; await DisplayAlert("Error", ex.Message, "Ok"); return; }
             if (InitData.mOTP != "")
             {
                 Stk_Terms.IsVisible = true;
@@ -251,11 +254,11 @@ namespace Community.Views
                     if (PickerCountryCode.Count > 0)
                     {
                         PicCountryCode.ItemsSource = PickerCountryCode;
-                        PicCountryCode.SelectedIndex = PicCountryCode.Items.IndexOf(PickerCountryCode.Where(x => x.countrycode.Equals("91")).FirstOrDefault()._countrycode.ToString());
+                        PicCountryCode.SelectedIndex = PicCountryCode.Items.IndexOf(PickerCountryCode.Where(x => x.countrycode.Equals("91")).FirstOrDefault()?._countrycode.ToString());
                     }
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex) { await DisplayAlert("Error", ex.Message, "Close"); }
 
             try
             {
@@ -297,7 +300,7 @@ namespace Community.Views
 
             if (InitData.modelLocation.Countrycode != "")
             {
-                var cntry = PickerCountryCode.Where(x => x.mapcountrycode.Equals(InitData.modelLocation.Countrycode)).FirstOrDefault();
+                var cntry = PickerCountryCode?.Where(x => x.mapcountrycode.Equals(InitData.modelLocation.Countrycode)).FirstOrDefault();
                 if (cntry != null)
                 {
                     PicCountryCode.SelectedIndex = PicCountryCode.Items.IndexOf(cntry._countrycode.ToString());
