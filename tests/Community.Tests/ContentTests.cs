@@ -278,10 +278,13 @@ namespace Community.Tests
             app.Page<Receipts>();
             app.Do("tap icon_add.png");
             app.Do("type recfrom Sita R Patel");
-            app.Do("pick picRecFor 1");
-            app.Do("pick picRecType 0");
             app.Do("type recremarks Annadaan for Navratri");
             app.Do("type recamount 1100");
+            // Saved before saying what it is for: the error shows and the form keeps what was typed.
+            Assert.Contains("+-- Error", app.Do("tap BtnSave"));
+            Assert.Contains("recfrom: \"Sita R Patel\"", app.Do("answer Ok"));
+            app.Do("pick picRecFor 1");
+            app.Do("pick picRecType 0");
             Assert.Contains("Saved Successfully", app.Do("tap BtnSave"));
             var screen = app.Do("answer Ok");
             Assert.Contains("2 રેકોર્ડ", screen);
@@ -290,20 +293,6 @@ namespace Community.Tests
             app.Do("tap <");
             app.Page<ReceiptExpenses>();
             Assert.Contains("0. Receipts | 3100", app.Phone.Settle());
-        }
-
-        [Fact]
-        public void J52_A_receipt_saved_without_what_it_is_for_says_so_and_keeps_what_was_typed()
-        {
-            using var app = Menu("Receipts and Expenses");
-            app.Page<ReceiptExpenses>();
-            app.Do("item ListDetail 0");
-            app.Page<Receipts>();
-            app.Do("tap icon_add.png");
-            app.Do("type recfrom Sita R Patel");
-            app.Do("type recamount 1100");
-            Assert.Contains("+-- Error", app.Do("tap BtnSave"));
-            Assert.Contains("recfrom: \"Sita R Patel\"", app.Do("answer Ok"));
         }
 
         [Fact]
